@@ -1,0 +1,57 @@
+namespace Planetbase
+{
+	public class Colonist : Human
+	{
+		/// <summary>
+		/// Returns null when no other living, conscious colonist is outside. Because the comparison
+		/// is strict, ties keep the colonist met first.
+		/// </summary>
+		public static Colonist findNearestStanding(Character character)
+		{
+			float num = float.MaxValue;
+			Colonist result = null;
+			foreach (Character current in Character.mCharacters)
+			{
+				Colonist colonist = current as Colonist;
+				bool flag = current != character && colonist != null && !colonist.isDead() && !colonist.isKo() && colonist.getLocation() == Character.Location.Outside;
+				if (flag)
+				{
+					// Squared distance gives the same ordering as distance without a square root.
+					float sqrMagnitude = (character.getPosition() - colonist.getPosition()).sqrMagnitude;
+					bool flag2 = sqrMagnitude < num;
+					if (flag2)
+					{
+						result = colonist;
+						num = sqrMagnitude;
+					}
+				}
+			}
+			return result;
+		}
+		/// <summary>
+		/// Unlike findNearestStanding, this also picks knocked-out colonists, but skips any with
+		/// flag 32 set.
+		/// </summary>
+		public static Colonist findNearestVictim(Character character)
+		{
+			float num = float.MaxValue;
+			Colonist result = null;
+			foreach (Character current in Character.mCharacters)
+			{
+				Colonist colonist = current as Colonist;
+				bool flag = colonist != null && colonist.getLocation() == Character.Location.Outside && current != character && !colonist.hasFlag(32) && !colonist.isDead();
+				if (flag)
+				{
+					float sqrMagnitude = (character.getPosition() - colonist.getPosition()).sqrMagnitude;
+					bool flag2 = sqrMagnitude < num;
+					if (flag2)
+					{
+						result = colonist;
+						num = sqrMagnitude;
+					}
+				}
+			}
+			return result;
+		}
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// This class has no members, so it holds no state or behavior.
+/// </summary>
+internal class EmptyInternalClass
+{
+}
