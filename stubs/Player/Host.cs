@@ -1,0 +1,181 @@
+// The host program: it plays the engine's part for this game and nothing more. It builds the scene the engine
+// would load (the main camera and the root object with GameBehaviour and ResourceList), runs frames at 50 a second
+// through the engine stand-in's PlayerLoop and feeds them the input of a script, one command a line:
+//   frames N | seconds S | move X Y | click X Y [right] | press TEXT | key NAME | keydown NAME | keyup NAME
+//   type TEXT | screen | quit
+// A run fails (exit code 1) on an unhandled exception or once the game's ErrorManager has recorded an error.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Planetbase;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace Player
+{
+    public class Host
+    {
+        public const int FramesPerSecond = 50;
+
+        readonly TextWriter mOut;
+        readonly List<string> mErrors = new List<string>();
+
+        public bool Finished { get; private set; }
+        public int ExitCode { get; private set; }
+        public IReadOnlyList<string> Errors => mErrors;
+
+        public Host(TextWriter output)
+        {
+            mOut = output;
+        }
+
+        /// <summary>Builds a fresh scene: the main camera and the game's root object.</summary>
+        public void BuildScene()
+        {
+            PlayerLoop.ResetAll();
+            HostInput.Reset();
+            Application.logMessageReceived -= onLog;
+            Application.logMessageReceived += onLog;
+
+            GameObject camera = new GameObject("Main Camera");
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>();
+
+            // The scene's root as the engine would load it: its serialized art fields as blank placeholders.
+            GameObject template = Resources.Load<GameObject>("Scene/Game");
+            template.GetComponent<ResourceList>();
+            GameObject root = Object.Instantiate(template);
+            root.name = "Game";
+            root.AddComponent<GameBehaviour>();
+        }
+
+        void onLog(string message, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception || type == LogType.Error || type == LogType.Assert)
+            {
+                mErrors.Add(message);
+                mOut.WriteLine("[" + type + "] " + message + (string.IsNullOrEmpty(stackTrace) ? "" : "\n" + stackTrace));
+            }
+        }
+
+        /// <summary>Runs frames until done, the game quits or a fault is seen.</summary>
+        public void RunFrames(int count)
+        {
+            for (int i = 0; i < count && !Finished; i++)
+            {
+                PlayerLoop.RunFrame();
+                if (PlayerLoop.QuitRequested)
+                {
+                    PlayerLoop.Quit();
+                    Finished = true;
+                }
+                if (mErrors.Count > 0 || ErrorManager.hasErrorOcurred())
+                {
+                    ExitCode = 1;
+                    Finished = true;
+                }
+            }
+        }
+
+        /// <summary>Runs one script command; false once the run is over.</summary>
+        public bool Execute(string line)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#"))
+            {
+                return !Finished;
+            }
+            int space = line.IndexOf(' ');
+            string command = space < 0 ? line : line.Substring(0, space);
+            string argument = space < 0 ? "" : line.Substring(space + 1).Trim();
+            string[] words = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            switch (command)
+            {
+                case "frames": RunFrames(int.Parse(argument)); break;
+                case "seconds": RunFrames((int)Math.Round(float.Parse(argument, CultureInfo.InvariantCulture) * FramesPerSecond)); break;
+                case "move": HostInput.SetMousePosition(number(words[0]), number(words[1])); RunFrames(1); break;
+                case "click": click(number(words[0]), number(words[1]), words.Length > 2 && words[2] == "right" ? 1 : 0); break;
+                case "press": press(argument); break;
+                case "key": HostInput.KeyDown(key(argument)); RunFrames(1); HostInput.KeyUp(key(argument)); RunFrames(1); break;
+                case "keydown": HostInput.KeyDown(key(argument)); RunFrames(1); break;
+                case "keyup": HostInput.KeyUp(key(argument)); RunFrames(1); break;
+                case "type": HostInput.TypeText(argument); RunFrames(1); break;
+                case "screen": printScreen(); break;
+                case "quit": PlayerLoop.Quit(); Finished = true; break;
+                default: throw new ArgumentException("unknown command: " + line);
+            }
+            return !Finished;
+        }
+
+        /// <summary>Runs a whole script; returns the exit code.</summary>
+        public int Run(IEnumerable<string> script)
+        {
+            foreach (string line in script)
+            {
+                if (!Execute(line))
+                {
+                    break;
+                }
+            }
+            return ExitCode;
+        }
+
+        void click(float x, float y, int button)
+        {
+            HostInput.SetMousePosition(x, y);
+            HostInput.MouseDown(button);
+            RunFrames(1);
+            HostInput.MouseUp(button);
+            RunFrames(1);
+        }
+
+        void press(string text)
+        {
+            GuiRecord control = GUI.lastFrameControls.LastOrDefault(c => c.Text.Contains(text) || (c.Tooltip != null && c.Tooltip.Contains(text)));
+            if (control == null)
+            {
+                throw new ArgumentException("no control with text or tooltip \"" + text + "\" on screen");
+            }
+            Rect r = control.VisibleRect;
+            click(r.x + r.width / 2, r.y + r.height / 2, 0);
+        }
+
+        void printScreen()
+        {
+            foreach (GuiRecord control in GUI.lastFrameControls)
+            {
+                mOut.WriteLine(control);
+            }
+        }
+
+        static float number(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+        static KeyCode key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+    }
+
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+            Host host = new Host(Console.Out);
+            host.BuildScene();
+            List<string> script = new List<string>();
+            for (string line = input.ReadLine(); line != null; line = input.ReadLine())
+            {
+                script.Add(line);
+            }
+            try
+            {
+                return host.Run(script);
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine(e);
+                return 1;
+            }
+        }
+    }
+}
