@@ -1021,7 +1021,7 @@ namespace Planetbase
             }
             else
             {
-                startWalking(target, null);
+                startWalking(target, (Selectable[])null);
             }
         }
         /// <summary>
@@ -2624,5 +2624,6 @@ namespace Planetbase
         public const int StatusFlagArmed = 1;
         public const int StatusFlagAggressive = 2;
         public const int StatusFlagDetected = 4;
+        public static class StatusFlags { public const int CriminalChip = StatusFlagArmed; }
     }
 }

@@ -13,7 +13,7 @@ namespace Planetbase
 			foreach (Character current in Character.mCharacters)
 			{
 				Colonist colonist = current as Colonist;
-				bool flag = current != character && colonist != null && !colonist.isDead() && !colonist.isKo() && colonist.getLocation() == Character.Location.Outside;
+				bool flag = current != character && colonist != null && !colonist.isDead() && !colonist.isKo() && colonist.getLocation() == Location.Exterior;
 				if (flag)
 				{
 					// Squared distance gives the same ordering as distance without a square root.
@@ -39,7 +39,7 @@ namespace Planetbase
 			foreach (Character current in Character.mCharacters)
 			{
 				Colonist colonist = current as Colonist;
-				bool flag = colonist != null && colonist.getLocation() == Character.Location.Outside && current != character && !colonist.hasFlag(32) && !colonist.isDead();
+				bool flag = colonist != null && colonist.getLocation() == Location.Exterior && current != character && !colonist.hasFlag(32) && !colonist.isDead();
 				if (flag)
 				{
 					float sqrMagnitude = (character.getPosition() - colonist.getPosition()).sqrMagnitude;

@@ -512,7 +512,7 @@ namespace Planetbase
 		// Calculate cost
 		public override ResourceAmounts calculateCost()
 		{
-			ResourceAmounts cost = new ResourceAmounts(null);
+			ResourceAmounts cost = new ResourceAmounts((string)null);
 			
 			// Interior corridors also cost bioplastic
 			if (mLocation == Location.Interior) {
@@ -650,7 +650,7 @@ namespace Planetbase
 				// Refund equals full cost, and only for built connections.
 				return calculateCost();
 			}
-			return new ResourceAmounts(null);
+			return new ResourceAmounts((string)null);
 		}
 		
 		public override string getDescription()

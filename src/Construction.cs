@@ -10,6 +10,9 @@ namespace Planetbase
   {
     public const float MessageTimeThreshold = 60.0f;
 
+    /// <summary>Flags tested with hasFlag, which a Module answers from its ModuleType.</summary>
+    public static class Flags { public const int Mine = ModuleType.FlagMine; }
+
     // --------------------------------
     // Instance data
     // --------------------------------
@@ -381,8 +384,8 @@ namespace Planetbase
         return false;
       }
 
-      // Outside structures that need an airlock only work while linked to a built interior
-      // construction that is not extremely damaged.
+      // Airlocks only work while linked to a built interior construction that is not extremely
+      // damaged.
       if (hasFlag((int) ConstructionFlags.NeedsAirlock))
       {
         // If construction needs an airlock, check whether it has any links to interior constructions
@@ -2046,8 +2049,8 @@ namespace Planetbase
       for (int i = mConstructions.Count, j = 0; j < i; ++j)
       {
         Construction construction = mConstructions[j];
-        // Constructions still under construction are never saved. On load they are simply absent.
-        if (!construction.isDestroyed() && construction.mState != Buildable.BuildableState.UnderConstruction)
+        // Constructions still being placed are never saved. On load they are simply absent.
+        if (!construction.isDestroyed() && construction.mState != BuildableState.Placing)
         {
           construction.serialize(constructionsNode, "construction");
         }
@@ -2404,4 +2407,13 @@ namespace Planetbase
       mOnBuiltCallback = callback;
     }
   }
+
+  /// <summary>Construction flags passed to hasFlag as int: the ModuleType flags they stand for.</summary>
+  public enum ConstructionFlags { Operate = ModuleType.FlagRemotelyOperated, NeedsAirlock = ModuleType.FlagAirlock }
+
+  /// <summary>Module flags passed to hasFlag as int.</summary>
+  public enum ModuleFlags { Light = ModuleType.FlagLightAtNight }
+
+  /// <summary>Message flags passed to the Message constructors as int.</summary>
+  public enum MessageType { Science = Message.FlagWarning }
 }

@@ -9,6 +9,9 @@ namespace Planetbase
 	{
 		#region Static
 
+		/// <summary>Flags tested with hasFlag, which a component answers from its ComponentType.</summary>
+		public static class Flags { public const int Wall = ComponentType.FlagWallComponent; }
+
 		private static List<ConstructionComponent> mComponents = new List<ConstructionComponent>();
 		private static Dictionary<GameObject, ConstructionComponent> mComponentDictionary = new Dictionary<GameObject, ConstructionComponent>();
 
@@ -1009,9 +1012,9 @@ namespace Planetbase
 			Recipe recipee = findRecipee();
 			if ( recipee != null )
 			{
-				// An Unknown first ingredient means the recipe takes no specific subtypes, so the
-				// plain consumption list is used instead.
-				if ( recipee.getIngredients()[ 0 ] != ResourceSubtype.Unknown )
+				// A None first ingredient means the recipe takes no specific subtypes, so the plain
+				// consumption list is used instead.
+				if ( recipee.getIngredients()[ 0 ] != ResourceSubtype.None )
 				{
 					consumeResources( recipee );
 				}
@@ -1712,7 +1715,7 @@ namespace Planetbase
 
 		public static ConstructionComponent findComponentAwaitingMaterials( Character character, ResourceType resourceType )
 		{
-			return SearchUtil.findAwaitingMaterials<ConstructionComponent>( mComponents, character, resourceType );
+			return (ConstructionComponent) SearchUtil.findAwaitingMaterials<ConstructionComponent>( mComponents, character, resourceType );
 		}
 
 		public static void findConstructionAwaitingMaterials( Character character, SortedList<float, Buildable> sortedList )
@@ -1722,12 +1725,12 @@ namespace Planetbase
 
 		public static ConstructionComponent find( Vector3 position, BuildableState state, int maxTargets )
 		{
-			return SearchUtil.find<ConstructionComponent>( mComponents, position, state, maxTargets);
+			return (ConstructionComponent) SearchUtil.find<ConstructionComponent>( mComponents, position, state, maxTargets);
 		}
 
 		public static ConstructionComponent findAwaitingBuilder( Character character )
 		{
-			return SearchUtil.findAwaitingBuilder<ConstructionComponent>( mComponents, character );
+			return (ConstructionComponent) SearchUtil.findAwaitingBuilder<ConstructionComponent>( mComponents, character );
 		}
 
 		public static ConstructionComponent findUnoperated( Character character, Specialization specialization, bool highPriority )

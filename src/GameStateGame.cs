@@ -56,7 +56,7 @@ namespace Planetbase
 
 		private bool mGameOver = false;
 		private bool mChallengeOver = false;
-		private ChallengeStatus mChallengeStatus = ChallengeStatus.NotDone;
+		private ChallengeStatus mChallengeStatus = ChallengeStatus.InProgress;
 
 		private float mTimeSinceAutosave = 0.0f;
 
@@ -785,12 +785,12 @@ namespace Planetbase
 
 			if( ChallengeManager.getInstance().isChallengeEnabled() && !CameraManager.getInstance().isCinematic() )
 			{
-				// The status is polled only until it leaves NotDone. After that it is frozen, so
+				// The status is polled only until it leaves InProgress. After that it is frozen, so
 				// the end window is shown at most once.
-				if( mChallengeStatus == ChallengeStatus.NotDone )
+				if( mChallengeStatus == ChallengeStatus.InProgress )
 				{
 					mChallengeStatus = ChallengeManager.getInstance().getChallengeStatus();
-					if( mChallengeStatus != ChallengeStatus.NotDone && !mChallengeOver )
+					if( mChallengeStatus != ChallengeStatus.InProgress && !mChallengeOver )
 					{
 						onChallengeOver();
 					}
@@ -956,7 +956,7 @@ namespace Planetbase
 					}
 				}
 
-				if( window == null || window.getExclusivity() == GuiWindow.Exclusivity.None )
+				if( window == null || window.getExclusivity() == GuiWindow.Exclusivity.NonExclusive )
 				{
 					// Create/Destroy cost display: only do this when render has been called, not update
 					if( mCost != null && !mGameGui.isWindowVisible() )

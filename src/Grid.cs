@@ -148,7 +148,7 @@ namespace Planetbase
 			return false;
 		}
 
-		public static bool isGridConnected(bool builtOnly)
+		public static bool isGridConnected(bool builtOnly = false)
 		{
 			Construction construction = Construction.getFirst();
 			if (construction != null)

@@ -11,6 +11,7 @@ namespace Planetbase
       public const int FlagHasInfinity = 1 << 1;
       public const int FlagProgressiveStep = 1 << 2;
       public const int FlagLoop = 1 << 3;
+      public static class EFlag { public const int ShowMax = FlagShowPercentages; }
 
       public GuiAmountSelector(int min, int max, int step, RefInt value, GuiDefinitions.Callback changeCallback = null, int flags = 0)
       {

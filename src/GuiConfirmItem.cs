@@ -11,6 +11,7 @@ namespace Planetbase
         /// Bit flag tested with hasFlag; combine flags with bitwise OR.
         /// </summary>
         public const int FlagSilentYes = 1;
+        public static class EFlags { public const int NoDefaultSound = FlagSilentYes; }
 
         private int mFlags;
         private Object mParameter;

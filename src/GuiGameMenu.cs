@@ -12,7 +12,7 @@ namespace Planetbase
         //  key: Key for the locale string to use for text.
         //  callback: Callback for the item.
         //  enabled: Whether the button is enabled.
-        public void addButton(string key, GuiDefinitions.Callback callback, bool enabled)
+        public void addButton(string key, GuiDefinitions.Callback callback, bool enabled = true)
         {
             // The button uses the title font.
             GuiButtonItem item = new GuiButtonItem(StringList.get(key), callback, FontType.Title);

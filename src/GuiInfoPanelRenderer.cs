@@ -116,7 +116,7 @@ namespace Planetbase
 				currentCol -= commonSpacing + iconMargin * 0.2f;
 
 				if(mGuiRenderer.renderButton(new Rect(currentCol, infoRect.y + iconMargin, commonSpacing, commonSpacing),
-					getPanelContent(relatedPanel), Singleton<SoundList>.getInstance().ButtonClickInfo))
+					getPanelContent(relatedPanel), SoundList.getInstance().ButtonClickInfo))
 				{
 					onPanelCallback(panelCallback, relatedPanel);
 				}
@@ -171,7 +171,7 @@ namespace Planetbase
 					{
 						// Horizontal indicators stack downward. Vertical ones sit side by side on
 						// one row, and their shared height is added once after the loop.
-						if(indicator.getOrientation() == Indicator.Orientation.Horizontal)
+						if(indicator.getOrientation() == IndicatorOrientation.Horizontal)
 						{
 							Rect indicatorRect = new Rect(columnX, currentRow, infoRect.width - iconMargin * 2.5f, indicatorHeight);
 							mGuiRenderer.renderIndicator(indicatorRect, indicator, descriptionStyle);
@@ -338,7 +338,7 @@ namespace Planetbase
 				Texture2D resourceIcon = (slotIndex < resourceCount) ? resources[slotIndex].getIcon() : null;
 				string helpText = (slotIndex < resourceCount) ? resources[slotIndex].getName() : string.Empty;
 
-				if(resource != null && resource.getSubtype() != Resource.Subtype.Normal)
+				if(resource != null && resource.getSubtype() != ResourceSubtype.None)
 				{
 					helpText = helpText + " (" + resources[slotIndex].getSubtitle() + ")";
 				}

@@ -12,6 +12,7 @@ namespace Planetbase
         /// Bit flag tested with hasFlag.
         /// </summary>
         public const int FlagNobackground = 1;
+        public static class EFlags { public const int NoIcon = FlagNobackground; }
 
         private SoundDefinition mSoundDefinition;
         private Texture2D mIcon;
@@ -47,7 +48,7 @@ namespace Planetbase
             mCallbackParameter = callbackParameter;
         }
 
-        public void addCallback(GuiDefinitions.Callback callback, object callbackParameter)
+        public void addCallback(GuiDefinitions.Callback callback, object callbackParameter = null)
         {
             mCallback = callback;
             mCallbackParameter = callbackParameter;

@@ -122,12 +122,12 @@ namespace Planetbase
 					// Each failing check below overwrites the tooltip, so when several apply, the
 					// last one shown is kept. The challenge check runs last, so its tooltip takes
 					// precedence. A failing item is still listed, only disabled.
-					if (current2.hasFlag(64) && PlanetManager.getCurrentPlanet().getAtmosphereDensity() == AtmosphereDensity.None)
+					if (current2.hasFlag(64) && PlanetManager.getCurrentPlanet().getAtmosphereDensity() == Planet.Quantity.None)
 					{
 						guiMenuItem3.setEnabled(false);
 						guiMenuItem3.setTooltip(StringList.get("tooltip_no_atmosphere"));
 					}
-					if (current2.hasFlag(2097152) && PlanetManager.getCurrentPlanet().getMeteorRisk() == Risk.None)
+					if (current2.hasFlag(2097152) && PlanetManager.getCurrentPlanet().getMeteorRisk() == Planet.Quantity.None)
 					{
 						guiMenuItem3.setEnabled(false);
 						guiMenuItem3.setTooltip(StringList.get("tooltip_no_meteors"));
@@ -137,7 +137,7 @@ namespace Planetbase
 						guiMenuItem3.setEnabled(false);
 						guiMenuItem3.setTooltip(StringList.get("tooltip_no_predictable_disasters"));
 					}
-					if (current2.hasFlag(4194304) && PlanetManager.getCurrentPlanet().getThunderstormRisk() == Risk.None)
+					if (current2.hasFlag(4194304) && PlanetManager.getCurrentPlanet().getThunderstormRisk() == Planet.Quantity.None)
 					{
 						guiMenuItem3.setEnabled(false);
 						guiMenuItem3.setTooltip(StringList.get("tooltip_no_thunderstorms"));
@@ -394,10 +394,7 @@ namespace Planetbase
 							if (requiredTech != null && !Singleton<TechManager>.getInstance().isAcquired(requiredTech))
 							{
 								guiMenuItem.setEnabled(false);
-								guiMenuItem.setTooltip(StringList.get("tooltip_requires_tech", new object[]
-								{
-									requiredTech.getName()
-								}));
+								guiMenuItem.setTooltip(StringList.get("tooltip_requires_tech", requiredTech.getName()));
 							}
 							if (Singleton<ChallengeManager>.getInstance().isComponentDisabled(componentType))
 							{

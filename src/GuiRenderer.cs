@@ -45,7 +45,7 @@ namespace Planetbase
         /// becomes a title bar with an optional icon, a close button and, when a help id exists, a
         /// help button. Children start one margin in and below the root item.
         /// </summary>
-        public void renderWindow( GuiWindow window, GuiDefinitions.Callback onHelpCallback )
+        public void renderWindow( GuiWindow window, GuiDefinitions.Callback onHelpCallback = null )
         {
             GuiWindowItem rootItem = window.getRootItem();
             int margin = GuiStyles.getIconMargin();

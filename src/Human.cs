@@ -509,28 +509,28 @@ namespace Planetbase
 			// Standard death message
 			string messageText = StringList.get( "message_colonist_died", getName() );
 			Texture2D texture = ResourceList.StaticIcons.Death;
-			Message.Type condensedType = Message.Type.DeathGeneric;
+			Message condensedType = Message.DeathGeneric;
 
 			// Check for specific death cases
 			if( mSpecialization == SpecializationList.IntruderInstance )
 			{
 				messageText = StringList.get( "message_intruder_killed", getName() );
-				condensedType = Message.Type.IntrudersKilled;
+				condensedType = Message.IntrudersKilled;
 			}
 			else if( isStatusExtremelyLow( CharacterIndicator.Nutrition ) )
 			{
 				messageText = StringList.get( "message_colonist_died_starvation", getName() );
-				condensedType = Message.Type.DeathStarvation;
+				condensedType = Message.DeathStarvation;
 			}
 			else if( isStatusExtremelyLow( CharacterIndicator.Hydration ) )
 			{
 				messageText = StringList.get( "message_colonist_died_dehydration", getName() );
-				condensedType = Message.Type.DeathDehydration;
+				condensedType = Message.DeathDehydration;
 			}
 			else if( isStatusExtremelyLow( CharacterIndicator.Oxygen ) )
 			{
 				messageText = StringList.get( "message_colonist_died_oxygen", getName() );
-				condensedType = Message.Type.DeathOxygen;
+				condensedType = Message.DeathOxygen;
 			}
 			else if( mCondition != null )
 			{

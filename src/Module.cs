@@ -549,7 +549,7 @@ namespace Planetbase
 						if (num >= 20 && num2 < 20) {
 							Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_low_power_storage"), ResourceList.StaticIcons.PowerStorage, 0));
 						} else if (num >= 10 && num2 < 10) {
-							Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_critical_power_storage"), ResourceList.StaticIcons.PowerStorage, Message.Type.Alert));
+							Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_critical_power_storage"), ResourceList.StaticIcons.PowerStorage, Message.FlagWarning));
 						}
 					}
 				}
@@ -579,7 +579,7 @@ namespace Planetbase
 						if (num >= 20 && num2 < 20) {
 							Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_low_water_storage"), ResourceList.StaticIcons.Water, 0));
 						} else if (num >= 10 && num2 < 10) {
-							Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_critical_water_storage"), ResourceList.StaticIcons.Water, Message.Type.Alert));
+							Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_critical_water_storage"), ResourceList.StaticIcons.Water, Message.FlagWarning));
 						}
 					}
 				}

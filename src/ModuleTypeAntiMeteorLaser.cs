@@ -11,7 +11,7 @@ namespace Planetbase
     public ModuleTypeAntiMeteorLaser()
     {
       this.mPowerGeneration = -3000;
-      this.mIcon = ModuleType.loadIcon();
+      this.mIcon = loadIcon();
       this.mExterior = true;
       this.mMinSize = 1;
       this.mMaxSize = 1;

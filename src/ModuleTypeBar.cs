@@ -8,7 +8,7 @@ namespace Planetbase
   {
     public ModuleTypeBar()
     {
-      this.mIcon = ModuleType.loadIcon();
+      this.mIcon = loadIcon();
       this.mPowerGeneration = -1000;
       this.mMinSize = 1;
       this.mMaxSize = 2;

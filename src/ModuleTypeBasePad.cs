@@ -8,7 +8,7 @@ namespace Planetbase
   {
     public ModuleTypeBasePad()
     {
-      this.mIcon = ModuleType.loadIcon();
+      this.mIcon = loadIcon();
       this.mPowerGeneration = -250;
       this.mBaseType = true;
       this.mExterior = true;

@@ -30,7 +30,7 @@ namespace Planetbase
         (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<GmTomatoPad>(),
         (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<GmOnionPad>()
       };
-      this.mIcon = ModuleType.loadIcon();
+      this.mIcon = loadIcon();
       this.mPowerGeneration = -1000;
       this.mMinSize = 1;
       this.mMaxSize = 3;

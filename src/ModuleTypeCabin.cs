@@ -8,7 +8,7 @@ namespace Planetbase
   {
     public ModuleTypeCabin()
     {
-      this.mIcon = ModuleType.loadIcon();
+      this.mIcon = loadIcon();
       this.mPowerGeneration = -1000;
       this.mMinSize = 0;
       this.mMaxSize = 1;

@@ -9,7 +9,7 @@ namespace Planetbase
   {
     public ModuleTypeControlCenter()
     {
-      this.mIcon = ModuleType.loadIcon();
+      this.mIcon = loadIcon();
       this.mPowerGeneration = -1000;
       this.mBaseType = true;
       // Flag bits are combined into one integer; the same value is used by the lab.

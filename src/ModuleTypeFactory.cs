@@ -8,7 +8,7 @@ namespace Planetbase
   {
     public ModuleTypeFactory()
     {
-      this.mIcon = ModuleType.loadIcon();
+      this.mIcon = loadIcon();
       this.mPowerGeneration = -2000;
       this.mMinSize = 1;
       this.mMaxSize = 2;

@@ -9,7 +9,7 @@ namespace Planetbase
   {
     public ModuleTypeLandingPad()
     {
-      this.mIcon = ModuleType.loadIcon();
+      this.mIcon = loadIcon();
       this.mPowerGeneration = -2000;
       this.mExterior = true;
       this.mMinSize = 2;

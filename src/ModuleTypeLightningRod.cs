@@ -10,7 +10,7 @@ namespace Planetbase
     /// </summary>
     public ModuleTypeLightningRod()
     {
-      this.mIcon = ModuleType.loadIcon();
+      this.mIcon = loadIcon();
       this.mExterior = true;
       this.mMinSize = 0;
       this.mMaxSize = 1;

@@ -8,7 +8,7 @@ namespace Planetbase
   {
     public ModuleTypeMonolith()
     {
-      this.mIcon = ModuleType.loadIcon();
+      this.mIcon = loadIcon();
       this.mExterior = true;
       this.mMinSize = 2;
       this.mMaxSize = 2;

@@ -10,7 +10,7 @@ namespace Planetbase
   {
     public ModuleTypeOxygenGenerator()
     {
-      this.mIcon = ModuleType.loadIcon();
+      this.mIcon = loadIcon();
       this.mPowerGeneration = -1000;
       this.mWaterGeneration = -1000;
       this.mMinSize = 0;

@@ -8,7 +8,7 @@ namespace Planetbase
   {
     public ModuleTypePowerCollector()
     {
-      this.mIcon = ModuleType.loadIcon();
+      this.mIcon = loadIcon();
       this.mMinSize = 0;
       this.mMaxSize = 2;
       // Size 3 is unlocked by the mega collector tech, beyond the normal range of 0 to 2.

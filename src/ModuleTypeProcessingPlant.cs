@@ -13,7 +13,7 @@ namespace Planetbase
         (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<BioplasticProcessor>(),
         (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<MetalProcessor>()
       };
-      this.mIcon = ModuleType.loadIcon();
+      this.mIcon = loadIcon();
       this.mPowerGeneration = -1000;
       this.mMinSize = 1;
       this.mMaxSize = 2;

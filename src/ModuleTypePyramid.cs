@@ -9,7 +9,7 @@ namespace Planetbase
   {
     public ModuleTypePyramid()
     {
-      this.mIcon = ModuleType.loadIcon();
+      this.mIcon = loadIcon();
       this.mExterior = true;
       this.mMinSize = 4;
       this.mMaxSize = 4;

@@ -9,7 +9,7 @@ namespace Planetbase
     public ModuleTypeRadioAntenna()
     {
       this.mPowerGeneration = -1000;
-      this.mIcon = ModuleType.loadIcon();
+      this.mIcon = loadIcon();
       this.mExterior = true;
       this.mMinSize = 1;
       this.mMaxSize = 2;

@@ -14,7 +14,7 @@ namespace Planetbase
         (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<BotAutoRepair>(),
         (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<BotWorkshop>()
       };
-      this.mIcon = ModuleType.loadIcon();
+      this.mIcon = loadIcon();
       this.mPowerGeneration = -3000;
       this.mMinSize = 1;
       this.mMaxSize = 2;

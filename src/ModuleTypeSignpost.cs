@@ -8,7 +8,7 @@ namespace Planetbase
   {
     public ModuleTypeSignpost()
     {
-      this.mIcon = ModuleType.loadIcon();
+      this.mIcon = loadIcon();
       this.mPowerGeneration = -1000;
       this.mExterior = true;
       this.mMinSize = 0;

@@ -8,7 +8,7 @@ namespace Planetbase
   {
     public ModuleTypeSolarPanel()
     {
-      this.mIcon = ModuleType.loadIcon();
+      this.mIcon = loadIcon();
       this.mPowerGeneration = 20000;
       this.mExterior = true;
       this.mMinSize = 1;

@@ -8,7 +8,7 @@ namespace Planetbase
   {
     public ModuleTypeStarport()
     {
-      this.mIcon = ModuleType.loadIcon();
+      this.mIcon = loadIcon();
       this.mPowerGeneration = -6000;
       this.mExterior = true;
       this.mMinSize = 4;

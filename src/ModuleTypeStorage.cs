@@ -9,7 +9,7 @@ namespace Planetbase
   {
     public ModuleTypeStorage()
     {
-      this.mIcon = ModuleType.loadIcon();
+      this.mIcon = loadIcon();
       this.mPowerGeneration = -1000;
       this.mMinSize = 1;
       this.mMaxSize = 3;

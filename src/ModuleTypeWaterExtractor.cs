@@ -8,7 +8,7 @@ namespace Planetbase
   {
     public ModuleTypeWaterExtractor()
     {
-      this.mIcon = ModuleType.loadIcon();
+      this.mIcon = loadIcon();
       this.mPowerGeneration = -2000;
       this.mExterior = true;
       this.mMinSize = 0;

@@ -9,7 +9,7 @@ namespace Planetbase
   {
     public ModuleTypeWindTurbine()
     {
-      this.mIcon = ModuleType.loadIcon();
+      this.mIcon = loadIcon();
       this.mPowerGeneration = 20000;
       this.mExterior = true;
       this.mMinSize = 0;

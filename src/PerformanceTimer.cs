@@ -9,6 +9,9 @@ namespace Planetbase
     /// </summary>
     public class PerformanceTimer
     {
+        /// <summary>Warning thresholds for check(), in milliseconds, by kind of operation.</summary>
+        public enum OperationType { Ai = 2 }
+
         Stopwatch mStopwatch = new Stopwatch();
         long mLast = 0L;
         long mAverage = -1L;

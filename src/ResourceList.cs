@@ -3,6 +3,100 @@ using UnityEngine;
 
 namespace Planetbase
 {
+    /// <summary>
+    /// The scene's asset registry: art assigned in the editor to the object that also holds
+    /// GameBehaviour. The scene's instance registers itself on Awake, where the UI textures and
+    /// icons are tinted once.
+    /// </summary>
+    public class ResourceList : MonoBehaviour
+    {
+        public IconContainer Icons;
+        public UiIcons Ui;
+        public TitleTextures Title;
+        public ParticlePrefabs Particles;
+        public MaterialContainer Materials;
+        public ShipPrefabs Ships;
+
+        public Font FontMain;
+        public Font FontTitles;
+        public Font FontTitlesChinese;
+
+        public Cubemap BlackCubemap;
+
+        public Texture2D TextureCompanyLogo;
+        public Texture2D TextureCrosshair;
+        public Texture2D TextureBar;
+        public Texture2D TextureBarBackground;
+        public Texture2D TextureBarVertical;
+        public Texture2D TextureBarVerticalBackground;
+        public Texture2D TextureSlot;
+        public Texture2D TextureTransform;
+        public Texture2D TextureTickerArrowUp;
+        public Texture2D TextureTickerArrowDown;
+        public Texture2D TextureSelectionArrow;
+        public Texture2D TextureMilestoneGauge;
+        public Texture2D TextureMilestoneGaugeCompleted;
+        public Texture2D OverlayRedAlert;
+        public Texture2D OverlayYellowAlert;
+        public Texture2D ChallengeCompleted;
+        public Texture2D ChallengeNotCompleted;
+
+        public GameObject PrefabPlanetSelectionScene;
+        public GameObject PrefabSkydome;
+        public GameObject PrefabActionRadius;
+        public GameObject PrefabBlinkingLight;
+        public GameObject PrefabHumanAnimations;
+        public GameObject PrefabSignpostTextScene;
+        public GameObject PrefabCable;
+        public GameObject PrefabCableJoint;
+        public GameObject PrefabCorridorDoor;
+        public GameObject PrefabMeteorSoundEffectsNear;
+        public GameObject PrefabMeteorSoundEffectsFar;
+        public GameObject PrefabThunderSoundEffectsNear;
+        public GameObject PrefabThunderSoundEffectsFar;
+        public GameObject Thunder;
+
+        // Indexed by corridor size; a size past the end uses the last one.
+        public GameObject[] PrefabCorridorBase;
+        public GameObject[] PrefabCorridorFloor;
+        public GameObject[] PrefabCorridorTranslucent;
+        public GameObject[] PrefabCorridorJoint;
+        public GameObject[] PrefabCorridorJointBase;
+        public GameObject[] PrefabCorridorFrame;
+        public GameObject[] PrefabCorridorFrameBase;
+        public GameObject[] PrefabPathFloor;
+        public GameObject[] PrefabMeteors;
+
+        /// <summary>
+        /// The tinted icons, for code that has no instance at hand.
+        /// </summary>
+        public static IconContainer StaticIcons;
+
+        private static ResourceList mInstance;
+
+        private void Awake()
+        {
+            mInstance = this;
+
+            Ui.load();
+            Icons.process();
+            StaticIcons = Icons;
+        }
+
+        public static ResourceList getInstance()
+        {
+            return mInstance;
+        }
+
+        /// <summary>
+        /// A texture from the resources, or null when there is none at the path.
+        /// </summary>
+        public static Texture2D loadTexture(string path)
+        {
+            return Resources.Load<Texture2D>(path);
+        }
+    }
+
     // GUI base icons
     [Serializable]
     public class UiIcons

@@ -288,10 +288,10 @@ namespace Planetbase
 			}
 
             // When no clip is found the result is null, not an empty list, and callers see null.
-            // Only a missing Deposit or Walk is logged.
+            // Only a missing Idle or Walk is logged.
             if (result == null)
             {
-                if (animationType == CharacterAnimationType.Deposit || animationType == CharacterAnimationType.Walk)
+                if (animationType == CharacterAnimationType.Idle || animationType == CharacterAnimationType.Walk)
                 {
                     Debug.LogWarning("Could not find animation for specialization: " + GetType().Name + " :" + animationType.ToString());
                 }

@@ -927,6 +927,7 @@ namespace Planetbase
         public const int FlagAntiMeteorLaser = 1 << 21;
         public const int FlagLightningRod = 1 << 22;
         public const int FlagDisasterDetector = 1 << 23;
+        public static class EFlags { public const int DeadEnd = FlagDeadEnd; }
 
         protected LayoutType mLayoutType;
         /// <summary>

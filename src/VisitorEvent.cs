@@ -28,7 +28,7 @@ namespace Planetbase
         public LandingShip.Size getShipSize()
         {
             // Fewer than 9 visitors need a small landing module; 9 to 15 need a big one.
-            return mVisitorCount < 9 ? LandingShip.Size.Small : LandingShip.Size.Big;
+            return mVisitorCount < 9 ? LandingShip.Size.Regular : LandingShip.Size.Large;
         }
 
         public string getDescription()

@@ -104,7 +104,7 @@ namespace Planetbase
 
         public void onEventTriggered(VisitorEvent visitorEvent)
         {
-            Message message = new Message(StringList.get("message_incoming_transmission"), TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeRadioAntenna>().getIcon(), onEventClicked, visitorEvent, Message.ButtonMode.Action);
+            Message message = new Message(StringList.get("message_incoming_transmission"), TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeRadioAntenna>().getIcon(), onEventClicked, visitorEvent, Message.FlagImportant);
 
             MessageLog.getInstance().addMessage(message);
         }

@@ -66,7 +66,7 @@ namespace Planetbase
 				mSoundId = mSelectable.playSoundLoop(SoundList.getInstance().ConstructionRepair);
 			
 			bool unfitForWork = mTime > 65f || !mCharacter.isFitForCriticalWork() || (!mCharacter.isFitForWork() && mTime > 19.5f);
-			bool outsideSurvivableArea = buildable.getBuildLocation() == BuildLocation.Outside && !buildable.isSurvivable(mCharacter);
+			bool outsideSurvivableArea = buildable.getBuildLocation() == Location.Exterior && !buildable.isSurvivable(mCharacter);
 			if(unfitForWork || outsideSurvivableArea)
 			{
 				return true;

@@ -29,6 +29,7 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
         public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
         public float spatialBlend { get; set; }
         public int priority { get; set; } = 128;
         public AudioMixerGroup outputAudioMixerGroup { get; set; }

@@ -38,7 +38,11 @@ namespace UnityEngine
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public int cullingMask { get; set; } = -1;
         public RenderTexture targetTexture { get; set; }
-        internal float nearClipPlane => 0.3f;
+        public float nearClipPlane { get; set; } = 0.3f;
+        public float farClipPlane { get; set; } = 1000f;
+        public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
+        /// <summary>Per-layer draw distances (0 = far plane); stored only.</summary>
+        public float[] layerCullDistances { get; set; } = new float[32];
 
         public void Render() { }
 

@@ -14,6 +14,7 @@ namespace UnityEngine
     {
         internal Vector3[] mVertices = new Vector3[0];
         internal int[] mTriangles = new int[0];
+        Vector3[] mNormals = new Vector3[0];
 
         public Mesh() { }
 
@@ -21,6 +22,9 @@ namespace UnityEngine
 
         /// <summary>Setting the triangles recalculates the bounds, as in the engine; setting vertices does not.</summary>
         public int[] triangles { get => (int[])mTriangles.Clone(); set { mTriangles = (int[])value.Clone(); RecalculateBounds(); } }
+
+        /// <summary>One normal per vertex, or none.</summary>
+        public Vector3[] normals { get => (Vector3[])mNormals.Clone(); set => mNormals = (Vector3[])value.Clone(); }
 
         public Bounds bounds { get; set; }
 
@@ -36,15 +40,20 @@ namespace UnityEngine
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
         {
             var vertices = new List<Vector3>();
+            var normals = new List<Vector3>();
             var triangles = new List<int>();
+            bool allNormals = true;
             foreach (CombineInstance ci in combine)
             {
                 if (ci.mesh == null) continue;
                 int offset = vertices.Count;
                 foreach (Vector3 v in ci.mesh.mVertices) vertices.Add(useMatrices ? ci.transform.MultiplyPoint3x4(v) : v);
+                foreach (Vector3 n in ci.mesh.mNormals) normals.Add(useMatrices ? ci.transform.MultiplyVector(n).normalized : n);
+                allNormals &= ci.mesh.mNormals.Length == ci.mesh.mVertices.Length;
                 foreach (int i in ci.mesh.mTriangles) triangles.Add(i + offset);
             }
             mVertices = vertices.ToArray();
+            mNormals = allNormals ? normals.ToArray() : new Vector3[0];
             this.triangles = triangles.ToArray();
         }
 
@@ -53,6 +62,7 @@ namespace UnityEngine
             var copy = (Mesh)base.cloneInternal();
             copy.mVertices = (Vector3[])mVertices.Clone();
             copy.mTriangles = (int[])mTriangles.Clone();
+            copy.mNormals = (Vector3[])mNormals.Clone();
             return copy;
         }
 

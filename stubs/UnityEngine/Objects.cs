@@ -296,14 +296,14 @@ namespace UnityEngine
         }
 
         static bool isSerialized(FieldInfo f) =>
-            !f.IsNotSerialized && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && isSerializableType(f.FieldType);
+            !f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && isSerializableType(f.FieldType);
 
         static bool isSerializableType(Type t)
         {
             if (t.IsArray) return isSerializableType(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return isSerializableType(t.GetGenericArguments()[0]);
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.Assembly == typeof(Object).Assembly) return true;
-            return t.IsSerializable && t.Assembly != typeof(object).Assembly && !t.IsGenericType;
+            return t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly && !t.IsGenericType;
         }
 
         internal static IEnumerable<FieldInfo> instanceFields(Type type)
@@ -379,7 +379,19 @@ namespace UnityEngine
         public Transform parent { get => mParent; set => SetParent(value, true); }
         public Transform root { get { Transform t = this; while (t.mParent != null) t = t.mParent; return t; } }
         public int childCount => mChildren.Count;
-        public Transform GetChild(int index) => mChildren[index];
+        /// <summary>Child by index (a placeholder answers a missing index with blank children).</summary>
+        public Transform GetChild(int index)
+        {
+            while (mGameObject.mPlaceholder && mChildren.Count <= index) addPlaceholderChild("Child" + mChildren.Count);
+            return mChildren[index];
+        }
+
+        Transform addPlaceholderChild(string name)
+        {
+            var go = new GameObject(name, mGameObject.mInScene) { mPlaceholder = true };
+            go.transform.SetParent(this, false);
+            return go.transform;
+        }
         public IEnumerator GetEnumerator() => mChildren.ToArray().GetEnumerator();
 
         public Vector3 localPosition { get => mLocalPosition; set => mLocalPosition = value; }
@@ -399,9 +411,9 @@ namespace UnityEngine
         }
 
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 forward => rotation * Vector3.forward;
+        public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
+        public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
 
         internal Vector3 lossyScale => mParent == null ? mLocalScale : Vector3.Scale(mParent.lossyScale, mLocalScale);
 
@@ -457,12 +469,7 @@ namespace UnityEngine
             {
                 Transform found = null;
                 foreach (Transform c in t.mChildren) if (c.name == part && !c.mDestroyed) { found = c; break; }
-                if (found == null && t.mGameObject.mPlaceholder)
-                {
-                    var go = new GameObject(part, t.mGameObject.mInScene) { mPlaceholder = true };
-                    go.transform.SetParent(t, false);
-                    found = go.transform;
-                }
+                if (found == null && t.mGameObject.mPlaceholder) found = t.addPlaceholderChild(part);
                 if (found == null) return null;
                 t = found;
             }

@@ -29,6 +29,8 @@ namespace UnityEngine
             return id;
         }
 
+        public static int globalMaximumLOD { get; set; } = int.MaxValue;
+
         public static void SetGlobalColor(int nameID, Color value) { sGlobals[nameID] = value; }
         public static void SetGlobalTexture(int nameID, Texture value) { sGlobals[nameID] = value; }
     }

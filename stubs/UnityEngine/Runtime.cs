@@ -87,8 +87,8 @@ namespace UnityEngine
         internal static void logException(Exception e)
         {
             string text = e.GetType().Name + ": " + e.Message;
-            Console.Error.WriteLine(text + "\n" + e.StackTrace);
-            Application.log(text, e.StackTrace ?? "", LogType.Exception);
+            Console.Error.WriteLine(e);
+            Application.log(text, e.InnerException == null ? e.StackTrace ?? "" : e.ToString(), LogType.Exception);
         }
     }
 
@@ -103,6 +103,7 @@ namespace UnityEngine
     {
         static int sLevel;
         public static int vSyncCount { get; set; }
+        public static int antiAliasing { get; set; }
         public static int GetQualityLevel() => sLevel;
         public static void SetQualityLevel(int index) => sLevel = index;
     }
@@ -136,7 +137,7 @@ namespace UnityEngine
         /// <summary>Asset type of a path's first folder, for the untyped Load.</summary>
         static readonly Dictionary<string, Type> sFolderTypes = new Dictionary<string, Type>
         {
-            ["Prefabs"] = typeof(GameObject), ["Textures"] = typeof(Texture2D), ["Materials"] = typeof(Material),
+            ["Prefabs"] = typeof(GameObject), ["Textures"] = typeof(Texture2D), ["Terrain"] = typeof(Texture2D), ["Materials"] = typeof(Material),
             ["Audio"] = typeof(AudioClip), ["Sounds"] = typeof(AudioClip), ["Fonts"] = typeof(Font),
             ["Meshes"] = typeof(Mesh), ["Cubemaps"] = typeof(Cubemap)
         };
@@ -194,7 +195,7 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in GameObject.instanceFields(target.GetType()))
             {
-                if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized || f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
+                if (f.IsStatic || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
                 if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
                 object v = f.GetValue(target);
                 Type t = f.FieldType;
@@ -213,7 +214,7 @@ namespace UnityEngine
         {
             if (typeof(Object).IsAssignableFrom(t)) return Object.isNull(v as Object) ? placeholder(t, name) : v;
             if (t == typeof(string)) return v ?? "";
-            if (depth >= 7 || t.IsPrimitive || t.IsEnum || t.Assembly == typeof(Object).Assembly || !t.IsSerializable
+            if (depth >= 7 || t.IsPrimitive || t.IsEnum || t.Assembly == typeof(Object).Assembly || !t.IsDefined(typeof(SerializableAttribute), false)
                 || t.Assembly == typeof(object).Assembly || t.IsGenericType) return v;
             if (t.IsValueType || v == null)
             {

@@ -1,0 +1,31 @@
+namespace Planetbase
+{
+  /// <summary>
+  /// Canteen: the colony's eating place, with meal makers, tables, screens and fountains in a
+  /// cross layout; the bar requires it.
+  /// </summary>
+  public class ModuleTypeCanteen
+      : ModuleType
+  {
+    public ModuleTypeCanteen()
+    {
+      this.mIcon = loadIcon();
+      this.mPowerGeneration = -1000;
+      this.mMinSize = 1;
+      this.mMaxSize = 2;
+      this.mComponentTypes = new ComponentType[5]
+      {
+        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<MealMaker>(),
+        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<Table>(),
+        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<TableSmall>(),
+        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<VideoScreen>(),
+        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<DrinkingFountain>()
+      };
+      // Same flags as the bar.
+      this.mFlags = 141360;
+      this.mLayoutType = ModuleType.LayoutType.Cross;
+      this.mRequiredStructure.set<ModuleTypeOxygenGenerator>();
+      this.initStrings();
+    }
+  }
+}
