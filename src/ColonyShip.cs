@@ -79,7 +79,7 @@ namespace Planetbase
 			mModel.name = "Colony Ship Model";
 			mModel.transform.SetParent(mObject.transform, false);
 			mModel.disablePhysics();
-			mObject.setLayerRecursive(16);
+			mObject.setLayerRecursive(Constants.LayerShips);
 			addColonyEngineParticles(mModel, mEngineParticles);
 			setEnginesActive(mState == State.Descending);
 		}

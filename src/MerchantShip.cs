@@ -225,17 +225,9 @@ namespace Planetbase
 			}
 			foreach (ProductAmount productAmount in bought)
 			{
-				Product product = productAmount.getProduct();
-				if (product.deinstantiateInmaterial(productAmount.getAmount()))
+				if (!productAmount.getProduct().deinstantiateInmaterial(productAmount.getAmount()))
 				{
-					for (int i = 0; i < productAmount.getAmount(); ++i)
-					{
-						product.unmarkForTrading(mId);
-					}
-				}
-				else
-				{
-					mNeededProducts.add(product, productAmount.getAmount());
+					mNeededProducts.add(productAmount.getProduct(), productAmount.getAmount());
 				}
 			}
 		}

@@ -126,18 +126,15 @@ namespace Planetbase
 
 		/// <summary>
 		/// Copies the definition and its environment parameters as well, so challenge modifiers
-		/// change only the copy. The copies are inactive and are destroyed in destroy().
+		/// change only the copy. The copies are destroyed in destroy().
 		/// </summary>
 		public Planet clone()
 		{
 			Planet planet = (Planet)MemberwiseClone();
 			planet.mStartingSpecializations = new List<SpecializationCount>(mStartingSpecializations);
 			planet.mStartingResources = mStartingResources.clone();
-			GameObject definitionObject = Object.Instantiate(mDefinition.gameObject);
-			definitionObject.SetActive(false);
-			planet.mDefinition = definitionObject.GetComponent<PlanetDefinition>();
+			planet.mDefinition = Object.Instantiate(mDefinition.gameObject).GetComponent<PlanetDefinition>();
 			planet.mDefinition.EnvironmentParameters = Object.Instantiate(mDefinition.EnvironmentParameters);
-			planet.mDefinition.EnvironmentParameters.SetActive(false);
 			return planet;
 		}
 

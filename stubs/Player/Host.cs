@@ -36,6 +36,8 @@ namespace Player
         {
             PlayerLoop.ResetAll();
             HostInput.Reset();
+            // The user's documents folder, where the game keeps its profile and saves.
+            Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("HOME") ?? ".", "Documents"));
             Application.logMessageReceived -= onLog;
             Application.logMessageReceived += onLog;
 
@@ -49,6 +51,25 @@ namespace Player
             GameObject root = Object.Instantiate(template);
             root.name = "Game";
             root.AddComponent<GameBehaviour>();
+            rigPlaceholders(root.GetComponent<ResourceList>());
+        }
+
+        /// <summary>The art is blank placeholders: gives them the named anchors and the behaviours that the game
+        /// looks up in the real prefabs.</summary>
+        static void rigPlaceholders(ResourceList list)
+        {
+            for (int i = 1; i <= 4; i++)
+            {
+                PlanetDefinition definition = Resources.Load<GameObject>("Prefabs/Planets/PrefabPlanetDefinition" + i).GetComponent<PlanetDefinition>();
+                foreach (string anchor in new[] { "SunPosPlanet", "MenuShip", "SunPosShip", "TitleLocation", "MenuLocation", "SettingsLocation" })
+                {
+                    definition.TitleScene.transform.FindChild(anchor);
+                }
+            }
+            foreach (GameObject meteor in list.PrefabMeteors)
+            {
+                meteor.GetComponent<MeteorBehaviour>();
+            }
         }
 
         void onLog(string message, string stackTrace, LogType type)

@@ -69,7 +69,7 @@ namespace UnityEngine
             if (original is GameObject go) return GameObject.cloneHierarchy(go, out _);
             if (original is Component c)
             {
-                GameObject copy = GameObject.cloneHierarchy(c.gameObject, out var map);
+                GameObject.cloneHierarchy(c.gameObject, out var map);
                 return map[c];
             }
             Object o = original.cloneInternal();
@@ -140,8 +140,8 @@ namespace UnityEngine
             return c;
         }
 
-        /// <summary>First component of type T. A placeholder answers a missing concrete component type with a blank
-        /// one (game behaviours get their serialized art fields filled, mesh filters an empty mesh).</summary>
+        /// <summary>First component of type T. A placeholder answers a missing concrete component type (not colliders)
+        /// with a blank one: game behaviours get their serialized art fields filled, engine components blank assets.</summary>
         public T GetComponent<T>()
         {
             foreach (Component c in mComponents) if (c is T t && !c.mDestroyed) return t;
@@ -153,7 +153,13 @@ namespace UnityEngine
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform) || typeof(Collider).IsAssignableFrom(type)) return null;
             Component c = AddComponent(type);
             if (type.Assembly != typeof(Object).Assembly) Resources.fillPlaceholderFields(c, 0);
-            if (c is MeshFilter f) f.sharedMesh = new Mesh { name = name };
+            else
+                // engine components get blank assets (shared material, mesh, clip...); not the instancing accessors
+                foreach (PropertyInfo p in type.GetProperties(BindingFlags.Instance | BindingFlags.Public))
+                    if (p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0 && p.Name != "material" && p.Name != "mesh"
+                        && typeof(Object).IsAssignableFrom(p.PropertyType) && !typeof(GameObject).IsAssignableFrom(p.PropertyType)
+                        && !typeof(Component).IsAssignableFrom(p.PropertyType) && p.GetValue(c) == null)
+                        p.SetValue(c, Resources.placeholder(p.PropertyType, name));
             return c;
         }
 
@@ -180,7 +186,8 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
-            collect(list, includeInactive);
+            if (includeInactive || activeInHierarchy) collect(list, includeInactive);
+            if (list.Count == 0 && mPlaceholder && placeholderComponent(typeof(T)) is T blank) list.Add(blank);
             return list.ToArray();
         }
 

@@ -191,7 +191,7 @@ namespace UnityEngine
         /// <summary>Whether the sphere touches or lies inside the collider.</summary>
         internal virtual bool overlaps(Vector3 p, float r) => false;
 
-        internal bool makeHit(Ray ray, float t, Vector3 contact, Vector3 normal, out RaycastHit hit)
+        internal bool makeHit(float t, Vector3 contact, Vector3 normal, out RaycastHit hit)
         {
             hit = new RaycastHit { point = contact, normal = normal, distance = t, collider = this };
             return true;
@@ -222,7 +222,7 @@ namespace UnityEngine
             hit = default;
             if (!Physics.raySphere(ray.origin, ray.direction, c, rw + r, out float t) || t > maxDistance) return false;
             Vector3 n = (ray.GetPoint(t) - c).normalized;
-            return makeHit(ray, t, c + n * rw, n, out hit);
+            return makeHit(t, c + n * rw, n, out hit);
         }
 
         internal override bool overlaps(Vector3 p, float r)
@@ -259,7 +259,7 @@ namespace UnityEngine
             hit = default;
             if (!Physics.rayCapsule(ray.origin, ray.direction, a, b, rw + r, out float t) || t > maxDistance) return false;
             Vector3 axisPoint = Physics.closestOnSegment(ray.GetPoint(t), a, b), n = (ray.GetPoint(t) - axisPoint).normalized;
-            return makeHit(ray, t, axisPoint + n * rw, n, out hit);
+            return makeHit(t, axisPoint + n * rw, n, out hit);
         }
 
         internal override bool overlaps(Vector3 p, float r)
@@ -329,7 +329,7 @@ namespace UnityEngine
                 float fx = Math.Abs(contact.x) / Math.Max(e.x, 1e-6f), fy = Math.Abs(contact.y) / Math.Max(e.y, 1e-6f), fz = Math.Abs(contact.z) / Math.Max(e.z, 1e-6f);
                 n = fx >= fy && fx >= fz ? new Vector3(Math.Sign(contact.x), 0f, 0f) : fy >= fz ? new Vector3(0f, Math.Sign(contact.y), 0f) : new Vector3(0f, 0f, Math.Sign(contact.z));
             }
-            return makeHit(ray, best, c + q * contact, q * n, out hit);
+            return makeHit(best, c + q * contact, q * n, out hit);
         }
 
         internal override bool overlaps(Vector3 p, float r)
