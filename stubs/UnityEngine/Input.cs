@@ -14,7 +14,7 @@ namespace UnityEngine
         None = 0, Backspace = 8, Tab = 9, Escape = 27, Space = 32, Plus = 43, Minus = 45,
         Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
         Equals = 61, LeftBracket = 91, RightBracket = 93,
-        A = 97, D = 100, E = 101, F = 102, N = 110, Q = 113, R = 114, S = 115, T = 116, W = 119, X = 120, Z = 122,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
         Delete = 127,
         Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
         KeypadPeriod = 266, KeypadDivide = 267, KeypadMultiply = 268, KeypadMinus = 269, KeypadPlus = 270,

@@ -37,7 +37,7 @@ namespace Game.Tests
                 }
             }
 
-            // The game's files folder is $HOME/Documents/Planetbase (the folder must exist, else the path is "/").
+            // Util.getFilesFolder() is under $HOME/Documents, which must exist (else the path falls back to "/").
             Home = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(Home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", Home);
