@@ -158,7 +158,8 @@ namespace Planetbase
 		}
 
 		/// <summary>
-		/// Fixed timestep; the frame index counts the fixed updates of the running states.
+		/// Fixed timestep; the frame index counts the fixed updates of the running states from 0 to 63,
+		/// the cycle in which every object ticks once.
 		/// </summary>
 		public void fixedUpdate(float timeStep)
 		{
@@ -167,7 +168,7 @@ namespace Planetbase
 				mState.fixedUpdate(timeStep, mFrameIndex);
 				CameraManager.getInstance().fixedUpdate(timeStep);
 				DebugManager.getInstance().update(timeStep, mFrameIndex);
-				++mFrameIndex;
+				mFrameIndex = (mFrameIndex + 1) & 63;
 			}
 		}
 

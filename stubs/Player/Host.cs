@@ -36,6 +36,7 @@ namespace Player
         {
             PlayerLoop.ResetAll();
             HostInput.Reset();
+            Screen.SetResolution(1280, 720, true);
             // The user's documents folder, where the game keeps its profile and saves.
             Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("HOME") ?? ".", "Documents"));
             Application.logMessageReceived -= onLog;
@@ -65,10 +66,25 @@ namespace Player
                 {
                     definition.TitleScene.transform.FindChild(anchor);
                 }
+                // The menus' screen anchors (x, y in -1..1, y up), placed as in the art: every control stays on screen.
+                definition.TitleScene.transform.FindChild("TitleLocation").position = new Vector3(0f, 0.8f, 0f);
+                definition.TitleScene.transform.FindChild("MenuLocation").position = new Vector3(0.5f, 0.3f, 0f);
+                definition.TitleScene.transform.FindChild("SettingsLocation").position = new Vector3(0.85f, 0.7f, 0f);
             }
             foreach (GameObject meteor in list.PrefabMeteors)
             {
                 meteor.GetComponent<MeteorBehaviour>();
+            }
+            // Each ship model holds an engine (tagged ShipEngine) with a nozzle for its particles.
+            foreach (System.Reflection.FieldInfo field in typeof(ShipPrefabs).GetFields())
+            {
+                object value = field.GetValue(list.Ships);
+                foreach (GameObject ship in value as GameObject[] ?? new[] { (GameObject)value })
+                {
+                    Transform engine = ship.transform.FindChild("Engine");
+                    engine.gameObject.tag = "ShipEngine";
+                    engine.FindChild("Nozzle");
+                }
             }
         }
 
