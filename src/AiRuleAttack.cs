@@ -2,21 +2,38 @@ namespace Planetbase
 {
     public class AiRuleAttack : AiTargetRule
     {
+        /// <summary>
+        /// Enemies farther than this from where they were walked to are not chased.
+        /// </summary>
+        const float MaxChaseDistance = 20.0f;
+
         public AiRuleAttack()
         {
         }
 
         /// <summary>
-        /// Starts a fight with the enemy walked to while it is still standing. The interaction
-        /// makes both sides fight back.
+        /// Starts a fight with the enemy walked to while it is still standing, once within fighting
+        /// range; an enemy that moved on meanwhile is chased. The interaction makes both sides
+        /// fight back.
         /// </summary>
         public override bool update(Character character)
         {
             Character enemy = character.getTargetCharacter();
-            if (enemy != null && character.isEnemy(enemy) && false == enemy.isKo())
+            if (enemy != null && character.isEnemy(enemy) && false == enemy.isKo() && enemy.getLocation() == character.getLocation())
             {
-                Interaction.create<InteractionCombat>(character, enemy);
-                return true;
+                float range = getCombatRange(character);
+                float distance = (enemy.getPosition() - character.getPosition()).magnitude;
+                // 0.4 of slack still keeps an unarmed fighter within punching reach (1.5).
+                if (distance < range + 0.4f)
+                {
+                    Interaction.create<InteractionCombat>(character, enemy);
+                    return true;
+                }
+                if (distance < MaxChaseDistance)
+                {
+                    character.startWalking(new Target(enemy, range), (Selectable[])null);
+                    return true;
+                }
             }
             return false;
         }

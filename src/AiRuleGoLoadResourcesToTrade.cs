@@ -21,7 +21,7 @@ namespace Planetbase
                     {
                         // The cap on characters heading to one ship grows with airlocks: 3 plus 2
                         // per airlock. For example, 2 airlocks allow 7.
-                        int maximumResourvePickers = 3 + Module.getCategoryModules(Module.Category.Airlock).Count * 2;
+                        int maximumResourvePickers = 3 + (Module.getCategoryModules(Module.Category.Airlock)?.Count ?? 0) * 2;
                         if (tradingWithShip.getTargeterCount() < maximumResourvePickers)
                         {
                             // The ship is queued as the final target, so the carrier takes the

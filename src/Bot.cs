@@ -20,6 +20,7 @@ namespace Planetbase
 		public Bot()
 		{
 			Indicator condition = new Indicator( StringList.get( "condition" ), ResourceList.StaticIcons.Condition, IndicatorType.Normal, 1.0f, 1.0f, SignType.Condition );
+			condition.setLevels( 0.1f, 0.5f, 0.7f, 0.8f );
 			condition.setOrientation( IndicatorOrientation.Vertical );
 			mIndicators[(int)CharacterIndicator.Condition] = condition;
 		}

@@ -187,6 +187,12 @@ namespace Planetbase
 				this.queueAnimation("door_open");
 				this.mGearDeployed = true;
 			}
+			// A ship loaded in Landed or ClosingDoor has passed onLanded, so its blocker is
+			// restored here for destroy and onTakeOff to remove.
+			if (this.mState == LandingShip.State.Landed || this.mState == LandingShip.State.ClosingDoor)
+			{
+				NavigationGraph.getExterior().addBlocker(this.getPosition() + this.getTransform().forward, this.getRadius());
+			}
 		}
 
 		protected void playAnimation(string name, [Optional, DefaultParameterValue(WrapMode.ClampForever)] WrapMode wrapMode)

@@ -1,7 +1,7 @@
 // The host program: it plays the engine's part for this game and nothing more. It builds the scene the engine
 // would load (the main camera and the root object with GameBehaviour and ResourceList), runs frames at 50 a second
 // through the engine stand-in's PlayerLoop and feeds them the input of a script, one command a line:
-//   frames N | seconds S | move X Y | click X Y [right] | press TEXT | key NAME | keydown NAME | keyup NAME
+//   frames N | seconds S | move X Y | click X Y [right] | scroll X Y LINES | press TEXT | key NAME | keydown NAME | keyup NAME
 //   type TEXT | screen | quit
 // A run fails (exit code 1) on an unhandled exception or once the game's ErrorManager has recorded an error.
 using System;
@@ -84,6 +84,47 @@ namespace Player
                     Transform engine = ship.transform.FindChild("Engine");
                     engine.gameObject.tag = "ShipEngine";
                     engine.FindChild("Nozzle");
+                    // Its hull: the collider that clicks and placement checks hit.
+                    BoxCollider hull = ship.AddComponent<BoxCollider>();
+                    hull.center = new Vector3(0f, 2f, 0f);
+                    hull.size = new Vector3(6f, 4f, 6f);
+                }
+            }
+            // Each resource model holds the collider that clicks and placement checks hit.
+            foreach (Type type in typeof(ResourceType).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(ResourceType))))
+            {
+                BoxCollider box = Resources.Load<GameObject>("Prefabs/Resources/Prefab" + type.Name).AddComponent<BoxCollider>();
+                box.center = new Vector3(0f, 0.5f, 0f);
+                box.size = Vector3.one;
+            }
+            // Each character model holds its body (tagged CharacterBody), picked by clicks, and the anchor point
+            // (tagged AnchorPoint) where it carries a resource.
+            List<string> models = new List<string> { "Astronaut", "MaleTracksuit", "FemaleTracksuit" };
+            foreach (Type type in typeof(Specialization).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Specialization))))
+            {
+                models.AddRange(new[] { "HumanMale" + type.Name, "HumanFemale" + type.Name, "Bot" + type.Name });
+            }
+            foreach (string model in models)
+            {
+                foreach (string tag in new[] { "CharacterBody", "AnchorPoint" })
+                {
+                    Resources.Load<GameObject>("Prefabs/Characters/Prefab" + model).transform.FindChild(tag).gameObject.tag = tag;
+                }
+            }
+            // The airlock's walk points along its axis: inside (entry, forward), then out past the ground it blocks (exit).
+            Transform airlock = Resources.Load<GameObject>("Prefabs/Modules/PrefabAirlock1").transform;
+            airlock.FindChild("entry_point").localPosition = new Vector3(0f, 0f, 2f);
+            airlock.FindChild("change_point").localPosition = new Vector3(0f, 0f, 0.5f);
+            airlock.FindChild("decompression_point").localPosition = new Vector3(0f, 0f, -2f);
+            airlock.FindChild("exit_point").localPosition = new Vector3(0f, 0f, -6f);
+            // Each module model holds its floor (tagged DomeFloor): the collider that clicks and placement checks hit.
+            foreach (Type type in typeof(ModuleType).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(ModuleType))))
+            {
+                for (int i = 0; i < Module.ValidSizes.Length; i++)
+                {
+                    GameObject floor = Resources.Load<GameObject>("Prefabs/Modules/Prefab" + type.Name.Replace("ModuleType", "") + (i + 1)).transform.FindChild("Floor").gameObject;
+                    floor.tag = "DomeFloor";
+                    floor.AddComponent<BoxCollider>().size = new Vector3(Module.ValidSizes[i], 2f * Module.FloorHeight, Module.ValidSizes[i]);
                 }
             }
         }
@@ -134,6 +175,7 @@ namespace Player
                 case "seconds": RunFrames((int)Math.Round(float.Parse(argument, CultureInfo.InvariantCulture) * FramesPerSecond)); break;
                 case "move": HostInput.SetMousePosition(number(words[0]), number(words[1])); RunFrames(1); break;
                 case "click": click(number(words[0]), number(words[1]), words.Length > 2 && words[2] == "right" ? 1 : 0); break;
+                case "scroll": HostInput.SetMousePosition(number(words[0]), number(words[1])); HostInput.Scroll(number(words[2])); RunFrames(1); break;
                 case "press": press(argument); break;
                 case "key": HostInput.KeyDown(key(argument)); RunFrames(1); HostInput.KeyUp(key(argument)); RunFrames(1); break;
                 case "keydown": HostInput.KeyDown(key(argument)); RunFrames(1); break;

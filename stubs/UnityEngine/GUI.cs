@@ -295,14 +295,20 @@ namespace UnityEngine
 
         /// <summary>
         /// Controls until EndScrollView are placed at position - scrollPosition - viewRect.position and only the part
-        /// inside position is visible. Returns the scroll position clamped to the scrollable range.
+        /// inside position is visible. The mouse wheel over it scrolls it by 20 pixels a line. Returns the scroll
+        /// position clamped to the scrollable range.
         /// </summary>
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect)
         {
-            scrollPosition.x = Mathf.Clamp(scrollPosition.x, 0f, Math.Max(0f, viewRect.width - position.width));
-            scrollPosition.y = Mathf.Clamp(scrollPosition.y, 0f, Math.Max(0f, viewRect.height - position.height));
             Vector2 offset = offsetInternal;
             Rect screen = new Rect(position.x + offset.x, position.y + offset.y, position.width, position.height);
+            if (Event.current?.type == EventType.ScrollWheel && screen.Contains(Event.current.screenMousePosition))
+            {
+                scrollPosition += Event.current.delta * 20f;
+                Event.current.Use();
+            }
+            scrollPosition.x = Mathf.Clamp(scrollPosition.x, 0f, Math.Max(0f, viewRect.width - position.width));
+            scrollPosition.y = Mathf.Clamp(scrollPosition.y, 0f, Math.Max(0f, viewRect.height - position.height));
             sGroups.Add(new ScrollGroup { offset = new Vector2(screen.x - scrollPosition.x - viewRect.x, screen.y - scrollPosition.y - viewRect.y), clip = intersect(screen, clipRect) });
             return scrollPosition;
         }

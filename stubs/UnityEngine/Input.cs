@@ -27,7 +27,7 @@ namespace UnityEngine
         JoystickButton18, JoystickButton19
     }
 
-    public enum EventType { MouseDown = 0, MouseUp = 1, KeyDown = 4, KeyUp = 5, Repaint = 7, Used = 12 }
+    public enum EventType { MouseDown = 0, MouseUp = 1, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Used = 12 }
 
     /// <summary>The GUI event of the running OnGUI pass; null outside OnGUI, as in the engine.</summary>
     public class Event
@@ -36,6 +36,8 @@ namespace UnityEngine
         public KeyCode keyCode;
         public int button;
         public bool shift;
+        /// <summary>The wheel's turn in lines for ScrollWheel (positive scrolls down).</summary>
+        public Vector2 delta;
         internal Vector2 screenMousePosition;
 
         public static Event current { get; set; }
@@ -124,6 +126,14 @@ namespace UnityEngine
             Input.buttonsHeld.Remove(button);
             Input.buttonsUp.Add(button);
             Input.events.Enqueue(Event.create(EventType.MouseUp, KeyCode.None, button));
+        }
+
+        /// <summary>Turns the mouse wheel by this many lines (positive scrolls down).</summary>
+        public static void Scroll(float lines)
+        {
+            Event wheel = Event.create(EventType.ScrollWheel, KeyCode.None, 0);
+            wheel.delta = new Vector2(0f, lines);
+            Input.events.Enqueue(wheel);
         }
 
         /// <summary>Does nothing for a key already held.</summary>

@@ -37,6 +37,12 @@ namespace Game.Tests
                 }
             }
 
+            // As in a fresh process, the error screen's record of a fault in the last run is gone.
+            foreach (string field in new[] { "mFatalErrorString", "mErrorMessage" })
+            {
+                typeof(ErrorManager).GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+            }
+
             // Util.getFilesFolder() is under $HOME/Documents, which must exist (else the path falls back to "/").
             Home = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(Home, "Documents"));
