@@ -19,9 +19,9 @@ namespace Game.Tests
         readonly StringWriter mOutput = new StringWriter();
 
         public Host Host { get; }
-        public string Home { get; }
+        public static readonly string Home = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
-        public GameRun()
+        public GameRun(bool restart = false)
         {
             // The last run's game state tears itself down as on a state switch, then every manager is dropped.
             if (Singleton<GameManager>.mInstance != null)
@@ -43,10 +43,14 @@ namespace Game.Tests
                 typeof(ErrorManager).GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
             }
 
-            // Util.getFilesFolder() is under $HOME/Documents, which must exist (else the path falls back to "/").
-            Home = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(Home, "Documents"));
+            // The game fixes its files folder ($HOME/Documents/Planetbase) once a process, so each run empties it,
+            // unless it is a restart of the program that must find the last run's profile and saves.
             Environment.SetEnvironmentVariable("HOME", Home);
+            if (!restart && Directory.Exists(Path.Combine(Home, "Documents")))
+            {
+                Directory.Delete(Path.Combine(Home, "Documents"), true);
+            }
+            Directory.CreateDirectory(Path.Combine(Home, "Documents"));
 
             Host = new Host(mOutput);
             Host.BuildScene();

@@ -63,7 +63,7 @@ namespace Game.Tests
             Assert.Equal(1366, Screen.width);
             Assert.NotNull(game.Find(StringList.get("new_game")));
 
-            game = new GameRun();
+            game = new GameRun(restart: true);
             Assert.Equal(1280, Screen.width);
             game.Title().Run("press " + StringList.get("settings"), "seconds 2");
             Assert.Equal((1366, 768), (Screen.width, Screen.height));
@@ -101,7 +101,7 @@ namespace Game.Tests
                 game.Run("press " + StringList.get("back"), "seconds 1");
                 Assert.NotNull(game.Find(StringList.get("settings")));
 
-                game = startGame(new GameRun());
+                game = startGame(new GameRun(restart: true));
                 Transform camera = CameraManager.getInstance().getCamera().transform;
                 Vector3 start = camera.position;
                 game.Run("keydown W", "seconds 1", "keyup W", "keydown UpArrow", "seconds 1", "keyup UpArrow");
@@ -146,7 +146,7 @@ namespace Game.Tests
             shown(game);
             // Saved with the profile (here on leaving the settings), the record outlasts a restart.
             game.Run("press " + StringList.get("settings"), "seconds 1", "press " + StringList.get("back"), "seconds 1");
-            shown(new GameRun().Title());
+            shown(new GameRun(restart: true).Title());
         }
 
         /// <summary>JOB 20 on the title: the credits scroll up and go back; switch planet cycles through the planets and
