@@ -14,12 +14,13 @@ namespace Planetbase
         /// <summary>
         /// Starts a fight with the enemy walked to while it is still standing, once within fighting
         /// range; an enemy that moved on meanwhile is chased. The interaction makes both sides
-        /// fight back.
+        /// fight back. An enemy passing an airlock is left alone: the airlock would carry it away
+        /// from the fight.
         /// </summary>
         public override bool update(Character character)
         {
             Character enemy = character.getTargetCharacter();
-            if (enemy != null && character.isEnemy(enemy) && false == enemy.isKo() && enemy.getLocation() == character.getLocation())
+            if (enemy != null && character.isEnemy(enemy) && false == enemy.isKo() && enemy.getLocation() == character.getLocation() && !(enemy.getFirstInteraction() is InteractionAirlock))
             {
                 float range = getCombatRange(character);
                 float distance = (enemy.getPosition() - character.getPosition()).magnitude;

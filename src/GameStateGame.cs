@@ -2032,13 +2032,13 @@ namespace Planetbase
 		{
 			mGameGui.setWindow( new GuiTutorialMessage( mTutorialManager.getTitle(), mTutorialManager.getMessage(), mTutorialManager.getIcon(), onTutorialMessageClicked ) );
 			mTutorialToast = null;
-			mMenuSystem.setMainMenu();
 			// A tutorial message forces the player out of edit mode so the main menu state matches
 			// the message.
 			if( mMode == Mode.EditingModule )
 			{
 				endEditingModule();
 			}
+			mMenuSystem.setMainMenu();
 		}
 
 		public void onTutorialAction( object message )

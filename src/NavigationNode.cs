@@ -93,9 +93,13 @@ namespace Planetbase
 			return mLinks.Length;
 		}
 
+		/// <summary>
+		/// The graphs' colours change with it, so their caches are marked stale.
+		/// </summary>
 		public void setEnabled (bool enabled)
 		{
 			mEnabled = enabled;
+			NavigationGraph.requestUpdateCache ();
 		}
 
 		public bool isActive ()

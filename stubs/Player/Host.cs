@@ -75,6 +75,32 @@ namespace Player
             {
                 meteor.GetComponent<MeteorBehaviour>();
             }
+            list.Thunder.GetComponent<ThunderBehaviour>();
+            // The anti-meteor laser turns its head (tagged DomeMobile), whose barrel holds the beam's anchor point.
+            Transform barrel = Resources.Load<GameObject>("Prefabs/Modules/PrefabAntiMeteorLaser2").transform.FindChild("Head/Barrel");
+            barrel.parent.gameObject.tag = "DomeMobile";
+            barrel.FindChild("Beam").gameObject.tag = "AnchorPoint";
+            // The lightning rod's mast (tagged DomeStatic) glows as it releases a strike's power; its mesh sizes the repair reach.
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject mast = Resources.Load<GameObject>("Prefabs/Modules/PrefabLightningRod" + (i + 1)).transform.FindChild("Mast").gameObject;
+                mast.tag = "DomeStatic";
+                mast.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, Vector3.one * Module.ValidSizes[i]) };
+            }
+            // The remotely operated modules animate as their operator arrives, then as the operator leaves.
+            foreach (string module in new[] { "Telescope", "RadioAntenna" })
+            {
+                for (int i = 1; i <= Module.ValidSizes.Length; i++)
+                {
+                    Animation animation = Resources.Load<GameObject>("Prefabs/Modules/Prefab" + module + i).AddComponent<Animation>();
+                    animation.AddClip(new AnimationClip(), "Activate");
+                    animation.AddClip(new AnimationClip(), "Deactivate");
+                }
+            }
+            // The sound list holds a sound for each action of each module.
+            Resources.Load<GameObject>("Prefabs/Misc/PrefabSoundList").GetComponent<SoundList>().Modules =
+                (from ModuleName module in Enum.GetValues(typeof(ModuleName)) from ModuleAction action in Enum.GetValues(typeof(ModuleAction))
+                 select new ModuleSoundDefinition { Module = module, ModuleAction = action }).ToArray();
             // Each ship model holds an engine (tagged ShipEngine) with a nozzle for its particles.
             foreach (System.Reflection.FieldInfo field in typeof(ShipPrefabs).GetFields())
             {
@@ -96,6 +122,11 @@ namespace Player
                 BoxCollider box = Resources.Load<GameObject>("Prefabs/Resources/Prefab" + type.Name).AddComponent<BoxCollider>();
                 box.center = new Vector3(0f, 0.5f, 0f);
                 box.size = Vector3.one;
+            }
+            // Each component model holds a mesh whose bounds clicks hit.
+            foreach (Type type in typeof(ComponentType).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(ComponentType))))
+            {
+                Resources.Load<GameObject>("Prefabs/Components/Prefab" + type.Name).AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(new Vector3(0f, 0.5f, 0f), Vector3.one) };
             }
             // Each character model holds its body (tagged CharacterBody), picked by clicks, and the anchor point
             // (tagged AnchorPoint) where it carries a resource.
@@ -126,6 +157,13 @@ namespace Player
                     floor.tag = "DomeFloor";
                     floor.AddComponent<BoxCollider>().size = new Vector3(Module.ValidSizes[i], 2f * Module.FloorHeight, Module.ValidSizes[i]);
                 }
+            }
+            // The components that throw sparks hold two particle points: where the sparks hit, then where they start.
+            foreach (string component in new[] { "BotAutoRepair", "SparesWorkshop", "ArmsWorkshop" })
+            {
+                Transform model = Resources.Load<GameObject>("Prefabs/Components/Prefab" + component).transform;
+                model.FindChild("SparksHit").gameObject.tag = "ParticlePoint";
+                model.FindChild("SparksStart").gameObject.tag = "ParticlePoint";
             }
         }
 

@@ -320,7 +320,7 @@ namespace UnityEngine
                     else { a = new Vector3(s1 * e.x, s2 * e.y, -e.z); b = new Vector3(s1 * e.x, s2 * e.y, e.z); }
                     if (Physics.rayCapsule(o, d, a, b, r, out float t)) best = Math.Min(best, t);
                 }
-            if (best > maxDistance) return false;
+            if (float.IsPositiveInfinity(best) || best > maxDistance) return false;
             Vector3 centerAt = local.GetPoint(best), contact = clampBox(centerAt, e), n;
             if (r > 0f && (centerAt - contact).sqrMagnitude > 1e-12f) n = (centerAt - contact).normalized;
             else

@@ -8,11 +8,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class SaveTests : IDisposable
+    public class SaveTests
     {
-        /// <summary>The game keeps its folders' paths from the first run of the test process: empties them for the next test.</summary>
-        public void Dispose() => Directory.Delete(Path.GetDirectoryName(SaveData.FolderName), true);
-
         /// <summary>Runs frames until the game state has loaded and draws its panel, past the intro.</summary>
         internal static GameRun inGame(GameRun game)
         {
@@ -24,17 +21,21 @@ namespace Game.Tests
             return game;
         }
 
+        static double sum(ICollection<Indicator> indicators) => indicators.Where(i => i != null).Sum(i => i.getValue());
+
         /// <summary>The colony as the game's objects hold it: name, clock, camera, characters and their indicators,
-        /// resources, ships and buildings.</summary>
+        /// resources, ships and the solar panel's state and indicators.</summary>
         static Dictionary<string, double> colony()
         {
             Vector3 camera = CameraManager.getInstance().getPosition();
+            Module panel = Module.findOfType(TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeSolarPanel>());
             Dictionary<string, double> state = new Dictionary<string, double> {
                 [Colony.getInstance().getName()] = Colony.getInstance().getLongitude(), ["time"] = Colony.getInstance().getGameTime(),
-                ["camera x"] = camera.x, ["camera z"] = camera.z, ["ships"] = Ship.getCountOfType<Ship>(), ["modules"] = Module.getModuleCount() };
+                ["camera x"] = camera.x, ["camera z"] = camera.z, ["ships"] = Ship.getCountOfType<Ship>(), ["modules"] = Module.getModuleCount(),
+                ["panel"] = (panel.isBuilt() ? 10 : 0) + sum(panel.getIndicators()) };
             foreach (Character character in SpecializationList.get().SelectMany(s => Character.getSpecializationCharacters(s) ?? new List<Character>()))
             {
-                state[character.getName()] = character.getIndicators().Where(i => i != null).Sum(i => i.getValue());
+                state[character.getName()] = sum(character.getIndicators());
             }
             foreach (ResourceAmount amount in Resource.getTotalAmounts())
             {
@@ -71,8 +72,16 @@ namespace Game.Tests
         {
             GameRun game = new GameRun().Title().Run("press " + StringList.get("new_game"), "frames 2", "press " + StringList.get("no"), "frames 2");
             Rect planet = game.Find(PlanetList.get()[0].getName()).Rect;
-            inGame(game.Run($"click {planet.x + planet.width / 2} {Screen.height / 2}", "seconds 3", "press " + StringList.get("start_game"))).Run("seconds 20");
-            Dictionary<string, double> first = save(game.Run("keydown W", "seconds 1", "keyup W"), "save1");
+            inGame(game.Run($"click {(int)(planet.x + planet.width / 2)} {Screen.height / 2}", "seconds 3", "press " + StringList.get("start_game"))).Run("seconds 20");
+            // A solar panel placed beside the ship, as the build menu does; saved half built, then built by the bots.
+            ModuleType solar = TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeSolarPanel>();
+            Module panel = Module.create(Ship.getFirstOfType<ColonyShip>().getPosition() + new Vector3(20f, 0f, 0f), solar.getDefaultSize(), solar);
+            panel.onUserPlaced();
+            for (int i = 0; i < 300 && sum(panel.getIndicators()) < 0.3; i++)
+            {
+                game.Run("frames 10");
+            }
+            Dictionary<string, double> first = save(game.Run("keydown W", "frames 10", "keyup W"), "save1");
             Dictionary<string, double> second = save(game.Run("seconds 30"), "save2");
             Assert.NotEqual(first["time"], second["time"]);
 
@@ -86,7 +95,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "broken", "save2", "save1" }, rows.Select(r => r.Text.Split(" - ")[1]));
             Assert.True(!rows[0].Enabled && rows[0].Text.EndsWith("(invalid)") && rows[2].Enabled && rows[2].Text.StartsWith(Colony.getInstance().getName()));
             GuiRecord delete = game.Controls.First(c => c.Image == "Colored Cancel" && c.Rect.y > rows[0].Rect.y && c.Rect.y < rows[0].Rect.y + rows[0].Rect.height);
-            game.Run($"click {delete.Rect.x + 1} {delete.Rect.y + 1}", "frames 2", "press " + StringList.get("yes"), "frames 2");
+            game.Run($"click {(int)delete.Rect.x + 1} {(int)delete.Rect.y + 1}", "frames 2", "press " + StringList.get("yes"), "frames 2");
             Assert.False(File.Exists(SaveData.FolderName + "/broken.sav"));
             Assert.Null(game.Find("broken"));
             inGame(game.Run("press save1"));

@@ -1,16 +1,16 @@
+// Jobs 9-11: landing permissions, trade with merchant ships, visitors and visitor events. The landing pad, the
+// starport and the small base the visitors breathe in are built through the game's own API (building them is job 5);
+// the ships, the windows and the characters then run as the player meets them.
+using System;
 using System.Linq;
 using Planetbase;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Game.Tests
 {
     public class ShipTests
     {
-        readonly ITestOutputHelper mOut;
-        public ShipTests(ITestOutputHelper o) { mOut = o; }
-
         static GameRun newGame()
         {
             GameRun game = new GameRun().Title().Run("press " + StringList.get("new_game"), "frames 2");
@@ -28,56 +28,305 @@ namespace Game.Tests
             return game.Run("seconds 1");
         }
 
-        static Module build<T>(Vector3 near, int size) where T : ModuleType
+        /// <summary>A built module on the first free spot around near that can be linked to linkTo, linked to it.</summary>
+        static Module build<T>(Vector3 near, int size, Module linkTo) where T : ModuleType
         {
-            ModuleType type = TypeList<ModuleType, ModuleTypeList>.find<T>();
-            float floor = TerrainGenerator.getInstance().getFloorHeight();
-            Module module = Module.create(near, size, type);
-            for (int r = 20; r < 200; r += 5)
-            for (int a = 0; a < 360; a += 30)
+            Module module = Module.create(near, size, TypeList<ModuleType, ModuleTypeList>.find<T>());
+            for (int r = 10; r < 200; r += 2)
             {
-                Vector3 p = near + Quaternion.Euler(0, a, 0) * Vector3.forward * r;
-                p.y = floor;
-                Vector3 hit;
-                PhysicsUtil.findFloor(p + Vector3.up * 10, out hit, 256);
-                if (module.canPlaceModule(hit, Vector3.up, Module.ValidSizes[size]))
+                for (int a = 0; a < 360; a += 15)
                 {
-                    module.setPosition(new Vector3(p.x, floor, p.z));
-                    module.onUserPlaced();
-                    module.onBuilt();
-                    return module;
+                    Vector3 p = near + Quaternion.Euler(0, a, 0) * Vector3.forward * r;
+                    p.y = TerrainGenerator.getInstance().getFloorHeight();
+                    if (module.canPlaceModule(p, Vector3.up, Module.ValidSizes[size]) && (linkTo == null || Connection.canLink(linkTo, module, linkTo.getPosition(), p)))
+                    {
+                        module.setPosition(p);
+                        module.onUserPlaced();
+                        module.onBuilt();
+                        if (linkTo != null)
+                        {
+                            Connection connection = Connection.create(linkTo, module);
+                            connection.onUserPlaced();
+                            connection.onBuilt();
+                        }
+                        return module;
+                    }
                 }
             }
-            throw new System.Exception("no place");
+            throw new InvalidOperationException("no place for " + typeof(T).Name);
         }
 
+        /// <summary>A landing pad powered by a solar panel next to the colony ship.</summary>
+        static Module pad(GameRun game)
+        {
+            Vector3 at = Ship.getFirstOfType<ColonyShip>().getPosition();
+            Module pad = build<ModuleTypeLandingPad>(at, 2, build<ModuleTypeSolarPanel>(at, 2, null));
+            game.Run("seconds 1");
+            Assert.True(pad.isOperational());
+            return pad;
+        }
+
+        /// <summary>Runs the ship manager's clock (its spawn timers) for this long.</summary>
+        static void shipTime(float seconds)
+        {
+            for (float t = 0; t < seconds; t += 1.1372f)
+            {
+                LandingShipManager.getInstance().update(1.1372f);
+            }
+        }
+
+        static T landed<T>(GameRun game) where T : LandingShip
+        {
+            T ship = Ship.getFirstOfType<T>();
+            for (int i = 0; i < 60 && !ship.isLanded(); i++)
+            {
+                game.Run("seconds 1");
+            }
+            Assert.True(ship.isLanded());
+            return ship;
+        }
+
+        static GameRun click(GameRun game, GuiRecord control)
+        {
+            float x = control.Rect.x + control.Rect.width / 2, y = control.Rect.y + control.Rect.height / 2;
+            return game.Run($"move {x} {y}", $"click {x} {y}", "frames 1");
+        }
+
+        static GuiRecord button(GameRun game, Func<GuiRecord, bool> match) =>
+            game.Controls.Last(c => c.Kind == GuiControlKind.Button && match(c));
+
+        static GuiRecord icon(GameRun game, string image) => button(game, c => c.Image != null && c.Image.EndsWith(image));
+
+        /// <summary>Clicks the ship, after a click on open ground that closes any info panel over it.</summary>
+        static GameRun clickShip(GameRun game, Ship ship)
+        {
+            Vector3 p = Camera.main.WorldToScreenPoint(ship.getPosition());
+            return game.Run("seconds 1", "move 640 100", "click 640 100", "frames 2", $"move {p.x} {Screen.height - p.y}", $"click {p.x} {Screen.height - p.y}", "frames 2");
+        }
+
+        /// <summary>JOB 9: the window's ship types and percentages decide what lands: with colonists and merchants
+        /// unticked nothing comes; visitors stay locked without a starport; colonists set to all guards land as guards.</summary>
         [Fact]
-        public void Explore()
+        public void LandingPermissionsWindowDecidesWhichShipsLandAtThePad()
         {
             GameRun game = newGame();
-            Vector3 at = Ship.getFirstOfType<ColonyShip>()?.getPosition() ?? Vector3.zero;
-            mOut.WriteLine("colony ship at " + at);
-            Module solar = build<ModuleTypeSolarPanel>(at, 1);
-            Module pad = build<ModuleTypeLandingPad>(solar.getPosition(), 2);
-            Connection c = Connection.create(solar, pad);
-            c.onUserPlaced(); c.onBuilt();
-            game.Run("seconds 2");
-            mOut.WriteLine("pad " + pad.getPosition() + " op=" + pad.isOperational() + " power=" + pad.isPowered() + " built=" + pad.isBuilt());
-            GuiRecord first(string img) => game.Controls.First(g => g.Kind == GuiControlKind.Button && g.Image != null && g.Image.EndsWith(img));
-            GuiRecord last(string img) => game.Controls.Last(g => g.Kind == GuiControlKind.Button && g.Image != null && g.Image.EndsWith(img));
-            void click(GuiRecord r) { float cx = r.Rect.x + r.Rect.width / 2, cy = r.Rect.y + r.Rect.height / 2; game.Run($"move {cx} {cy}", $"click {cx} {cy}", "frames 1"); }
-            void dump() { foreach (var g in game.Controls) if (g.Kind != GuiControlKind.DrawTexture) mOut.WriteLine(g.ToString()); }
-            VisitorEventManager.getInstance().onEventTriggered(new VisitorEvent(TypeList<VisitorEventType, VisitorEventTypeList>.find<VisitorEventFugitives>(), 6));
-            game.Run("seconds 1", "press " + StringList.get("message_incoming_transmission"), "frames 2", "press " + StringList.get("yes"), "frames 2");
-            VisitorShip ship = Ship.getFirstOfType<VisitorShip>();
-            mOut.WriteLine("ship " + ship);
-            int coins0 = Resource.getTotalAmounts().getAmount(ResourceTypeList.CoinsInstance);
-            for (int k = 0; k < 150 && !ship.isDestroyed(); k++)
+            Module landingPad = pad(game);
+            game.Run("key F5", "frames 2");
+            GuiRecord box(string tooltip) => button(game, c => c.Tooltip != null && c.Tooltip.StartsWith(StringList.get(tooltip)));
+            Assert.False(box("tooltip_permission_visitors").Enabled);
+            click(game, box("tooltip_permission_colonists"));
+            click(game, box("tooltip_permission_merchants"));
+            Assert.All(game.Controls.Where(c => c.Text == "+"), c => Assert.False(c.Enabled));
+            game.Run("key F5", "frames 1");
+            shipTime(2000);
+            Assert.Equal(0, Ship.getCountOfType<LandingShip>());
+
+            // Colonists again, all of them guards: raising one share takes it from the others.
+            game.Run("key F5", "frames 2");
+            click(game, box("tooltip_permission_colonists"));
+            string guard = SpecializationList.find<Guard>().getName();
+            float row = game.Find(guard).Rect.y;
+            for (int i = 0; i < 25; i++)
             {
-                game.Run("seconds 10");
-                mOut.WriteLine(k + " landed=" + ship.isLanded() + " pending=" + ship.getPendingVisitorCount() + " guests=" + Character.getCountOfType<Guest>() + " coins=" + (Resource.getTotalAmounts().getAmount(ResourceTypeList.CoinsInstance) - coins0) + " prestige=" + Colony.getInstance().getPrestigeIndicator().getValue());
-                foreach (Character ch in (System.Collections.Generic.List<Character>)typeof(Character).GetField("mCharacters", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)) if (ch is Guest g) mOut.WriteLine("   " + g.getName() + " " + g.getState() + " cond=" + g.getCondition() + " rule=" + g.getCurrentAiRule()?.GetType().Name + " low=" + g.isLowStatus() + " " + string.Join(",", g.getIndicators().Where(i => i != null).Select(i => i.getName() + ":" + i.getValue().ToString("0.00"))));
+                click(game, button(game, c => c.Text == "+" && c.Rect.y == row));
             }
+            Assert.Equal(new[] { "0%", "0%", "0%", "0%", "100%" }, game.Controls.Where(c => c.Text.EndsWith("%") && c.Tooltip == StringList.get("tooltip_specialization_target")).Select(c => c.Text));
+            game.Run("key F5", "frames 1");
+            int colonists = Character.getCountOfType<Colonist>(), guards = Character.getCountOfSpecialization(SpecializationList.find<Guard>());
+            shipTime(400);
+            Assert.Equal(0, Ship.getCountOfType<MerchantShip>());
+            ColonistShip ship = landed<ColonistShip>(game);
+            Assert.True((ship.getPosition() - landingPad.getFloorPosition()).magnitude < 0.5f);
+            int arrived = Character.getCountOfType<Colonist>() - colonists;
+            Assert.InRange(arrived, 2, 4);
+            Assert.Equal(guards + arrived, Character.getCountOfSpecialization(SpecializationList.find<Guard>()));
+        }
+
+        /// <summary>JOB 10: a merchant lands; clicking it opens the merchant window; its goods for the colony's metal;
+        /// the bought goods are unloaded at once, the colonists carry the metal to the ship, which then leaves.</summary>
+        [Fact]
+        public void MerchantWindowTradesGoodsThatTheColonistsCarryToTheShip()
+        {
+            GameRun game = newGame();
+            pad(game);
+            LandingShipManager.getInstance().trySpawnMerchantShip();
+            MerchantShip ship = landed<MerchantShip>(game);
+            clickShip(game, ship);
+            Assert.NotNull(game.Find(StringList.get("trading")));
+            Assert.NotNull(game.Find(ship.getMerchantName()));
+
+            ResourceType bought = null;
+            foreach (ProductAmount amount in ship.getProductAmounts())
+            {
+                if (amount.getProduct() is ProductResource product && !product.getResourceType().isInmaterial())
+                {
+                    bought = product.getResourceType();
+                }
+            }
+            int boughtBefore = Resource.getCountOfType(bought), metalBefore = Resource.getCountOfType(ResourceTypeList.MetalInstance);
+            click(game, button(game, c => c.Image == bought.getIcon().name && c.Rect.y < game.Find(StringList.get("merchant_trade")).Rect.y));
+            int paid = 0;
+            while (!icon(game, "Colored Trade").Enabled)
+            {
+                click(game, icon(game, ResourceTypeList.MetalInstance.getIcon().name));
+                paid++;
+            }
+            click(game, icon(game, "Colored Trade"));
+            Assert.Null(game.Find(StringList.get("trading")));
+            Assert.Equal(boughtBefore + 1, Resource.getCountOfType(bought));
+
+            for (int i = 0; i < 300 && !ship.isDestroyed(); i++)
+            {
+                game.Run("seconds 1");
+            }
+            Assert.True(ship.isDestroyed());
+            Assert.Equal(metalBefore - paid, Resource.getCountOfType(ResourceTypeList.MetalInstance));
+        }
+
+        /// <summary>The trade is enabled only once the colony gives as much as the merchant's goods plus commission;
+        /// closing the window frees the goods picked for it; dismissing sends the merchant away without a trade.</summary>
+        [Fact]
+        public void MerchantWindowRefusesShortTradesFreesGoodsOnCloseAndDismissSendsTheShipAway()
+        {
+            GameRun game = newGame();
+            pad(game);
+            LandingShipManager.getInstance().trySpawnMerchantShip();
+            MerchantShip ship = landed<MerchantShip>(game);
+            clickShip(game, ship);
+            string metal = ResourceTypeList.MetalInstance.getIcon().name, coins = ResourceTypeList.CoinsInstance.getIcon().name;
+            int stock = Resource.getCountOfType(ResourceTypeList.MetalInstance);
+            click(game, icon(game, metal));
+            for (int i = 0; i < 20; i++)
+            {
+                click(game, button(game, c => c.Image == coins && c.Rect.y < game.Find(StringList.get("merchant_trade")).Rect.y));
+            }
+            Assert.False(icon(game, "Colored Trade").Enabled);
+            click(game, icon(game, metal));
+            Assert.True(icon(game, "Colored Trade").Enabled);
+            Assert.Equal(stock - 2, Resource.calculateTradeableCounts().getAmount(ResourceTypeList.MetalInstance));
+
+            click(game, button(game, c => c.Image == "Colored Cancel" && c.Rect.y < game.Find(StringList.get("merchant_stock")).Rect.y));
+            Assert.Null(game.Find(StringList.get("trading")));
+            Assert.Equal(stock, Resource.calculateTradeableCounts().getAmount(ResourceTypeList.MetalInstance));
+
+            clickShip(game, ship);
+            click(game, icon(game, "Colored Cancel"));
+            Assert.False(ship.canTrade());
+            for (int i = 0; i < 60 && !ship.isDestroyed(); i++)
+            {
+                game.Run("seconds 1");
+            }
+            Assert.True(ship.isDestroyed());
+            Assert.Equal(stock, Resource.getCountOfType(ResourceTypeList.MetalInstance));
+        }
+
+        /// <summary>The base the visitors breathe in: water, oxygen and an airlock, powered from the pad's panel; and a
+        /// starport for the large ships.</summary>
+        static Module visitorBase(Module landingPad)
+        {
+            Module water = build<ModuleTypeWaterExtractor>(landingPad.getPosition(), 0, landingPad);
+            Module oxygen = build<ModuleTypeOxygenGenerator>(water.getPosition(), 1, water);
+            build<ModuleTypeAirlock>(oxygen.getPosition(), 0, oxygen);
+            build<ModuleTypeStarport>(landingPad.getPosition(), 4, landingPad);
+            return oxygen;
+        }
+
+        /// <summary>JOB 11: no transmission is heard until a worker mans the radio console for the antenna; then an
+        /// intercepted transmission offers a visitor event; accepting it lands the event's visitors, who breathe in
+        /// the base and, once cared for and after their stay, board again paying the event's reward; the ship leaves
+        /// with the last of them.</summary>
+        [Fact]
+        public void TransmissionBringsVisitorsWhoPayTheEventsRewardOnLeaving()
+        {
+            GameRun game = newGame();
+            Module oxygen = visitorBase(pad(game));
+            Module control = build<ModuleTypeControlCenter>(oxygen.getPosition(), 1, oxygen);
+            Module antenna = build<ModuleTypeRadioAntenna>(control.getPosition(), 2, control);
+            string transmission = StringList.get("message_incoming_transmission");
+            for (int i = 0; i < 10; i++)
+            {
+                VisitorEventManager.getInstance().update(901);
+            }
+            Assert.Null(game.Run("frames 2").Find(transmission));
+
+            ConstructionComponent console = ConstructionComponent.create(control, TypeList<ComponentType, ComponentTypeList>.find<RadioConsole>());
+            console.setPosition(control.getPosition() + Vector3.right * 2);
+            control.addComponent(console);
+            console.onUserPlaced();
+            console.onBuilt();
+            for (int i = 0; i < 200 && antenna.isUnoperated(); i++)
+            {
+                game.Run("seconds 1");
+            }
+            for (int i = 0; i < 30 && game.Find(transmission) == null; i++)
+            {
+                VisitorEventManager.getInstance().update(901);
+                game.Run("frames 2");
+            }
+            foreach (Character c in (System.Collections.Generic.List<Character>)typeof(Character).GetField("mCharacters", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)) Console.WriteLine("DBG " + c.getSpecialization().GetType().Name + " " + c.getName() + " " + c.getState() + " " + c.getLocation() + " rule=" + c.getCurrentAiRule()?.GetType().Name + " pos=" + c.getPosition() + string.Join(",", c.getIndicators().Where(i => i != null).Select(i => i.getName() + ":" + i.getValue().ToString("0.00"))));
+            Console.WriteLine("DBG unop=" + antenna.isUnoperated() + " op=" + antenna.isOperational() + " chance=" + VisitorEventManager.getInstance().getRadioInterceptionChance() + " console=" + console.isOperational() + " control=" + control.isOperational() + " pos " + control.getPosition() + " " + antenna.getPosition());
+            game.Run("seconds 1", "press " + transmission, "frames 2");
+            Assert.NotNull(game.Find(StringList.get("transmission")));
+            game.Run("press " + StringList.get("yes"), "frames 1");
+            Assert.Null(game.Find(StringList.get("transmission")));
+
+            VisitorShip ship = landed<VisitorShip>(game);
+            game.Run("frames 2");
+            int count = ship.getPendingVisitorCount();
+            Assert.InRange(count, 5, 15);
+            Assert.Equal(count, Character.getSpecializationCharacters(SpecializationList.VisitorInstance).Count(c => c.isLowStatus()));
+            // The colony's care (meals, water, beds, the sick bay) is stood in for: their needs are filled.
+            foreach (Human visitor in Character.getSpecializationCharacters(SpecializationList.VisitorInstance))
+            {
+                visitor.clearCondition();
+                foreach (Indicator indicator in visitor.getIndicators().Where(i => i != null))
+                {
+                    indicator.setValue(indicator.getMax());
+                }
+            }
+            int coins = Resource.getCountOfType(ResourceTypeList.CoinsInstance);
+            float prestige = Colony.getInstance().getPrestigeIndicator().getValue();
+            for (int i = 0; i < 400 && !ship.isDestroyed(); i++)
+            {
+                game.Run("seconds 1");
+            }
+            Assert.True(ship.isDestroyed());
+            Assert.Empty(Character.getSpecializationCharacters(SpecializationList.VisitorInstance));
+            VisitorEventType type = ((VisitorEvent)typeof(VisitorShip).GetField("mVisitorEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ship)).getVisitorEventType();
+            Assert.Equal(coins + count * type.getCoinsReward(), Resource.getCountOfType(ResourceTypeList.CoinsInstance));
+            Assert.Equal(prestige + count * type.getPrestigeReward(), Colony.getInstance().getPrestigeIndicator().getValue());
+        }
+
+        /// <summary>A merchant saved while landed comes back landed with its stock, blocking the ground in front of
+        /// it again, and frees that ground when it takes off.</summary>
+        [Fact]
+        public void ShipLoadedWhileLandedKeepsItsStockAndFreesItsGroundOnTakeOff()
+        {
+            GameRun game = newGame();
+            pad(game);
+            LandingShipManager.getInstance().trySpawnMerchantShip();
+            MerchantShip ship = landed<MerchantShip>(game);
+            int stock = ship.getProductAmounts().getTotalAmount();
+            game.Run("key F9", "seconds 1");
+            GameManager.getInstance().setGameStateTitle();
+            game.Title().Run("press " + StringList.get("continue_game"), "frames 2");
+            for (int i = 0; i < 90 && game.Find(StringList.get("colonists")) == null; i++)
+            {
+                game.Run("seconds 1");
+            }
+            ship = landed<MerchantShip>(game);
+            Assert.Equal(stock, ship.getProductAmounts().getTotalAmount());
+            NavigationNode node = NavigationGraph.getExterior().findNearestNode(ship.getPosition() + ship.getDirection(), 1, null);
+            Assert.False(node.isActive());
+
+            clickShip(game, ship);
+            click(game, icon(game, "Colored Cancel"));
+            for (int i = 0; i < 60 && !ship.isDestroyed(); i++)
+            {
+                game.Run("seconds 1");
+            }
+            Assert.True(ship.isDestroyed());
+            Assert.True(node.isActive());
         }
     }
 }
