@@ -43,7 +43,7 @@ namespace Game.Tests
                 typeof(ErrorManager).GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
             }
 
-            // The game fixes its files folder ($HOME/Documents/Planetbase) once a process, so each run empties it,
+            // The game fixes its files folder (under $HOME/Documents) once a process, so each run empties it,
             // unless it is a restart of the program that must find the last run's profile and saves.
             Environment.SetEnvironmentVariable("HOME", Home);
             if (!restart && Directory.Exists(Path.Combine(Home, "Documents")))
