@@ -384,8 +384,8 @@ namespace Planetbase
         return false;
       }
 
-      // Airlocks only work while linked to a built interior construction that is not extremely
-      // damaged.
+      // Outside structures that need an airlock only work while linked to a built interior
+      // construction that is not extremely damaged.
       if (hasFlag((int) ConstructionFlags.NeedsAirlock))
       {
         // If construction needs an airlock, check whether it has any links to interior constructions

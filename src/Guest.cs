@@ -66,16 +66,5 @@ namespace Planetbase
 			mPrestige = Serialization.deserializeInt( node["prestige"] );
 			mVisitTime = Serialization.deserializeFloat( node["visit-time"] );
 		}
-
-		public override string getDescription()
-		{
-			string description = base.getDescription();
-			if( Singleton<DebugManager>.getInstance().showExtraDescriptionInfo() && ( mFee > 0 || mPrestige > 0 ) )
-			{
-				description += "Fee: " + mFee + ", Prestige: " + mPrestige + "\n";
-			}
-
-			return description;
-		}
 	}
 }

@@ -13,17 +13,8 @@ namespace Planetbase
 		/// </summary>
 		public static class EFlags
 		{
-			public const int Weapon = 1;
 			/// <summary>Kept as a count (coins), never as an object in the world.</summary>
 			public const int Inmaterial = 2;
-			/// <summary>Carried in the hands, without the exoskeleton.</summary>
-			public const int Light = 4;
-			/// <summary>Consumed while held at the character's anchor point.</summary>
-			public const int ConsumedInHand = 8;
-			/// <summary>Can be consumed on the floor when no place to consume is found.</summary>
-			public const int ConsumableOnFloor = 16;
-			public const int Supplies = 32;
-			public const int Manufacturable = 64;
 			/// <summary>Used up by constructions, so part of the total may not be usable.</summary>
 			public const int Used = 128;
 		}

@@ -17,12 +17,7 @@ namespace Steamworks
         public override string ToString() => m_AppId.ToString();
     }
 
-    public struct PublishedFileId_t
-    {
-        public ulong m_PublishedFileId;
-
-        public PublishedFileId_t(ulong value) { m_PublishedFileId = value; }
-    }
+    public struct PublishedFileId_t { }
 
     public struct UserStatsReceived_t
     {

@@ -1,7 +1,7 @@
 // Stands in for the lightning effects package's base classes that src/DigitalRuby/ThunderAndLightning extends
 // (LightningBoltScript, LightningBoltPrefabScriptBase, LightningBoltPrefabScript, LightningBoltParameters).
 // Bolts are created on the prefab script's timer with their parameters computed; nothing is drawn: a created bolt
-// is only kept in Bolts until its lifetime has passed.
+// is only kept until its lifetime has passed.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -20,9 +20,6 @@ namespace DigitalRuby.ThunderAndLightning
     public class LightningBoltScript : MonoBehaviour
     {
         readonly List<LightningBoltParameters> mBolts = new List<LightningBoltParameters>();
-
-        /// <summary>The live bolts, oldest first.</summary>
-        public IReadOnlyList<LightningBoltParameters> Bolts => mBolts;
 
         /// <summary>Nothing to set up here; derived scripts set up in their overrides.</summary>
         protected virtual void Start()

@@ -19,7 +19,7 @@ namespace UnityEngine
         public float length { get; set; }
     }
 
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+    public enum AudioRolloffMode { Logarithmic }
 
     public class AudioSource : Behaviour
     {

@@ -5,8 +5,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0, Forward = 1, DeferredLighting = 2, DeferredShading = 3 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
+    public enum RenderingPath { DeferredLighting = 2 }
 
     public sealed class Camera : Behaviour
     {
@@ -39,8 +39,6 @@ namespace UnityEngine
         public int cullingMask { get; set; } = -1;
         public RenderTexture targetTexture { get; set; }
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
         /// <summary>Per-layer draw distances (0 = far plane); stored only.</summary>
         public float[] layerCullDistances { get; set; } = new float[32];
 

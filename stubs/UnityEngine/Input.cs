@@ -62,7 +62,6 @@ namespace UnityEngine
         internal static readonly Queue<Event> events = new Queue<Event>();
         internal static readonly HashSet<int> buttonsHeld = new HashSet<int>(), buttonsDown = new HashSet<int>(), buttonsUp = new HashSet<int>();
         internal static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
-        internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         /// <summary>Screen pixels with the origin at the bottom left, as the engine gives it.</summary>
         public static Vector3 mousePosition => new Vector3(guiMousePosition.x, Screen.height - guiMousePosition.y, 0f);
@@ -74,8 +73,8 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => buttonsDown.Contains(button);
         public static bool GetMouseButtonUp(int button) => buttonsUp.Contains(button);
 
-        /// <summary>The value the host set for this axis; 0 for an axis never set.</summary>
-        public static float GetAxisRaw(string axisName) => axes.TryGetValue(axisName, out float value) ? value : 0f;
+        /// <summary>The host drives no axis: always 0.</summary>
+        public static float GetAxisRaw(string axisName) => 0f;
 
         /// <summary>Nothing to start: the host sets this frame's state and edges before the frame runs.</summary>
         internal static void beginFrameInternal()
@@ -96,7 +95,6 @@ namespace UnityEngine
             endFrameInternal();
             buttonsHeld.Clear();
             keysHeld.Clear();
-            axes.Clear();
             events.Clear();
             typedText.Clear();
             guiMousePosition = Vector2.zero;
@@ -158,9 +156,6 @@ namespace UnityEngine
 
         /// <summary>Characters for the focused text field in the next OnGUI pass ('\b' deletes one); dropped when no field has focus.</summary>
         public static void TypeText(string text) { Input.typedText.Append(text); }
-
-        /// <summary>Holds an axis (e.g. "Zoom", "JoystickX") at a value until set again.</summary>
-        public static void SetAxis(string axisName, float value) { Input.axes[axisName] = value; }
 
         /// <summary>Releases everything and forgets queued events, typed text, axes and text-field focus.</summary>
         public static void Reset()

@@ -9,7 +9,7 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
+    public enum PrimitiveType { Cube = 3, Quad = 5 }
     public enum Space { World = 0, Self = 1 }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
@@ -60,7 +60,6 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public static Object Instantiate(Object original) => instantiate(original);
         public static T Instantiate<T>(T original) where T : Object => (T)instantiate(original);
 
         static Object instantiate(Object original)
@@ -440,7 +439,6 @@ namespace UnityEngine
             return mParent == null ? v : mParent.TransformPoint(v);
         }
 
-        internal Vector3 TransformDirection(Vector3 d) => rotation * d;
 
         public Vector3 InverseTransformPoint(Vector3 p)
         {

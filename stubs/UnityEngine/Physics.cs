@@ -1,5 +1,5 @@
 // Part of the engine stand-in: stands in for the engine's physics queries (Raycast, SphereCast, SphereCastAll,
-// CheckSphere) over the colliders of active scene objects (box, sphere, capsule, mesh, terrain heightfield) with
+// CheckSphere) over the colliders of active scene objects (box, mesh, terrain heightfield) with
 // layer masks, and for Rigidbody (moved by its velocity and gravity each fixed step; no collision response).
 using System;
 using System.Collections.Generic;
@@ -195,77 +195,6 @@ namespace UnityEngine
         {
             hit = new RaycastHit { point = contact, normal = normal, distance = t, collider = this };
             return true;
-        }
-    }
-
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-
-        internal override void onAdded()
-        {
-            MeshFilter f = gameObject.GetComponent<MeshFilter>();
-            if (f != null && f.sharedMesh != null) { Bounds b = f.sharedMesh.bounds; center = b.center; radius = Mathf.Max(b.extents.x, Mathf.Max(b.extents.y, b.extents.z)); }
-        }
-
-        void world(out Vector3 c, out float r)
-        {
-            Vector3 s = transform.lossyScale;
-            c = transform.TransformPoint(center);
-            r = radius * Mathf.Max(Math.Abs(s.x), Mathf.Max(Math.Abs(s.y), Math.Abs(s.z)));
-        }
-
-        internal override bool cast(Ray ray, float r, float maxDistance, out RaycastHit hit)
-        {
-            world(out Vector3 c, out float rw);
-            hit = default;
-            if (!Physics.raySphere(ray.origin, ray.direction, c, rw + r, out float t) || t > maxDistance) return false;
-            Vector3 n = (ray.GetPoint(t) - c).normalized;
-            return makeHit(t, c + n * rw, n, out hit);
-        }
-
-        internal override bool overlaps(Vector3 p, float r)
-        {
-            world(out Vector3 c, out float rw);
-            return (p - c).sqrMagnitude <= (rw + r) * (rw + r);
-        }
-    }
-
-    public class CapsuleCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
-        /// <summary>Axis of the capsule: 0 = x, 1 = y, 2 = z.</summary>
-        public int direction { get; set; } = 1;
-
-        void world(out Vector3 a, out Vector3 b, out float r)
-        {
-            Vector3 s = transform.lossyScale;
-            float sx = Math.Abs(s.x), sy = Math.Abs(s.y), sz = Math.Abs(s.z);
-            Vector3 axis = direction == 0 ? Vector3.right : direction == 1 ? Vector3.up : Vector3.forward;
-            float along = direction == 0 ? sx : direction == 1 ? sy : sz;
-            r = radius * (direction == 0 ? Math.Max(sy, sz) : direction == 1 ? Math.Max(sx, sz) : Math.Max(sx, sy));
-            Vector3 c = transform.TransformPoint(center), w = transform.rotation * axis;
-            float half = Math.Max(0f, height * along * 0.5f - r);
-            a = c - w * half;
-            b = c + w * half;
-        }
-
-        internal override bool cast(Ray ray, float r, float maxDistance, out RaycastHit hit)
-        {
-            world(out Vector3 a, out Vector3 b, out float rw);
-            hit = default;
-            if (!Physics.rayCapsule(ray.origin, ray.direction, a, b, rw + r, out float t) || t > maxDistance) return false;
-            Vector3 axisPoint = Physics.closestOnSegment(ray.GetPoint(t), a, b), n = (ray.GetPoint(t) - axisPoint).normalized;
-            return makeHit(t, axisPoint + n * rw, n, out hit);
-        }
-
-        internal override bool overlaps(Vector3 p, float r)
-        {
-            world(out Vector3 a, out Vector3 b, out float rw);
-            return (p - Physics.closestOnSegment(p, a, b)).sqrMagnitude <= (rw + r) * (rw + r);
         }
     }
 

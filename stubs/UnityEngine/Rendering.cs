@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+    public enum ShadowCastingMode { Off, On }
 }
 
 namespace UnityEngine
@@ -189,7 +189,7 @@ namespace UnityEngine
         }
     }
 
-    public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
+    public enum FogMode { ExponentialSquared = 3 }
 
     public static class RenderSettings
     {
@@ -200,9 +200,9 @@ namespace UnityEngine
         public static FogMode fogMode { get; set; } = FogMode.ExponentialSquared;
     }
 
-    public enum LightType { Spot, Directional, Point, Area }
-    public enum LightShadows { None, Hard, Soft }
-    public enum LightRenderMode { Auto, ForcePixel, ForceVertex }
+    public enum LightType { Point = 2 }
+    public enum LightShadows { Hard = 1, Soft }
+    public enum LightRenderMode { ForceVertex = 2 }
 
     public class Light : Behaviour
     {
@@ -236,8 +236,8 @@ namespace UnityEngine
         public string text { get; set; } = "";
     }
 
-    public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-    public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers }
+    public enum WrapMode { Once = 1, Loop = 2, ClampForever = 8 }
+    public enum AnimationCullingType { BasedOnRenderers = 1 }
 
     /// <summary>An animation clip asset. No keys here: its length is 0 unless set.</summary>
     public class AnimationClip : Object

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum DetailRenderMode { GrassBillboard = 0, VertexLit = 1, Grass = 2 }
+    public enum DetailRenderMode { VertexLit = 1, Grass = 2 }
 
     public sealed class SplatPrototype
     {
@@ -185,7 +185,7 @@ namespace UnityEngine
 
     public sealed class Terrain : Behaviour
     {
-        public enum MaterialType { BuiltInStandard = 0, BuiltInLegacyDiffuse = 1, BuiltInLegacySpecular = 2, Custom = 3 }
+        public enum MaterialType { Custom = 3 }
 
         public TerrainData terrainData { get; set; }
         public Material materialTemplate { get; set; }

@@ -9,7 +9,7 @@ namespace UnityEngine
     public enum TextureFormat { RGB24 = 3, ARGB32 = 5 }
     public enum RenderTextureFormat { ARGB32 = 0 }
     public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+    public enum FilterMode { Bilinear = 1 }
 
     public class Texture : Object
     {
@@ -72,8 +72,6 @@ namespace UnityEngine
             Color top = Color.Lerp(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), fx);
             return Color.Lerp(bottom, top, fy);
         }
-
-        internal Color[] GetPixels() => (Color[])mPixels.Clone();
 
         public Color32[] GetPixels32() => Array.ConvertAll(mPixels, c => (Color32)c);
 

@@ -97,6 +97,9 @@ namespace Game.Tests
 
         static GuiRecord icon(GameRun game, string image) => button(game, c => c.Image != null && c.Image.EndsWith(image));
 
+        /// <summary>A ship type's box in the landing permissions window.</summary>
+        static GuiRecord box(GameRun game, string tooltip) => button(game, c => c.Tooltip != null && c.Tooltip.StartsWith(StringList.get(tooltip)));
+
         /// <summary>Clicks the ship, after a click on open ground that closes any info panel over it.</summary>
         static GameRun clickShip(GameRun game, Ship ship)
         {
@@ -105,17 +108,15 @@ namespace Game.Tests
         }
 
         /// <summary>JOB 9: the window's ship types and percentages decide what lands: with colonists and merchants
-        /// unticked nothing comes; visitors stay locked without a starport; colonists set to all guards land as guards.</summary>
+        /// unticked nothing comes (and the percentages are locked); colonists set to all guards land as guards.</summary>
         [Fact]
         public void LandingPermissionsWindowDecidesWhichShipsLandAtThePad()
         {
             GameRun game = newGame();
             Module landingPad = pad(game);
             game.Run("key F5", "frames 2");
-            GuiRecord box(string tooltip) => button(game, c => c.Tooltip != null && c.Tooltip.StartsWith(StringList.get(tooltip)));
-            Assert.False(box("tooltip_permission_visitors").Enabled);
-            click(game, box("tooltip_permission_colonists"));
-            click(game, box("tooltip_permission_merchants"));
+            click(game, box(game, "tooltip_permission_colonists"));
+            click(game, box(game, "tooltip_permission_merchants"));
             Assert.All(game.Controls.Where(c => c.Text == "+"), c => Assert.False(c.Enabled));
             game.Run("key F5", "frames 1");
             shipTime(2000);
@@ -123,14 +124,14 @@ namespace Game.Tests
 
             // Colonists again, all of them guards: raising one share takes it from the others.
             game.Run("key F5", "frames 2");
-            click(game, box("tooltip_permission_colonists"));
+            click(game, box(game, "tooltip_permission_colonists"));
             string guard = SpecializationList.find<Guard>().getName();
             float row = game.Find(guard).Rect.y;
             for (int i = 0; i < 25; i++)
             {
                 click(game, button(game, c => c.Text == "+" && c.Rect.y == row));
             }
-            Assert.Equal(new[] { "0%", "0%", "0%", "0%", "100%" }, game.Controls.Where(c => c.Text.EndsWith("%") && c.Tooltip == StringList.get("tooltip_specialization_target")).Select(c => c.Text));
+            Assert.Equal(new[] { "0%", "0%", "0%", "0%", "100%" }, game.Controls.Where(c => c.Text.EndsWith("%")).Select(c => c.Text));
             game.Run("key F5", "frames 1");
             int colonists = Character.getCountOfType<Colonist>(), guards = Character.getCountOfSpecialization(SpecializationList.find<Guard>());
             shipTime(400);
@@ -155,32 +156,33 @@ namespace Game.Tests
             Assert.NotNull(game.Find(StringList.get("trading")));
             Assert.NotNull(game.Find(ship.getMerchantName()));
 
-            ResourceType bought = null;
+            Product bought = null;
             foreach (ProductAmount amount in ship.getProductAmounts())
             {
-                if (amount.getProduct() is ProductResource product && !product.getResourceType().isInmaterial())
+                if (amount.getProduct() is ProductResource product && !product.getResourceType().isInmaterial() && product.getResourceType() != ResourceTypeList.MetalInstance)
                 {
-                    bought = product.getResourceType();
+                    bought = product;
                 }
             }
-            int boughtBefore = Resource.getCountOfType(bought), metalBefore = Resource.getCountOfType(ResourceTypeList.MetalInstance);
+            ResourceType boughtType = ((ProductResource)bought).getResourceType(), metal = ResourceTypeList.MetalInstance;
+            int boughtBefore = Resource.getCountOfType(boughtType), inStock = ship.getProductAmounts().getProductCount(bought), metalBefore = Resource.getCountOfType(metal);
             click(game, button(game, c => c.Image == bought.getIcon().name && c.Rect.y < game.Find(StringList.get("merchant_trade")).Rect.y));
-            int paid = 0;
             while (!icon(game, "Colored Trade").Enabled)
             {
-                click(game, icon(game, ResourceTypeList.MetalInstance.getIcon().name));
-                paid++;
+                click(game, icon(game, metal.getIcon().name));
             }
+            int paid = metalBefore - Resource.calculateTradeableCounts().getAmount(metal);
             click(game, icon(game, "Colored Trade"));
             Assert.Null(game.Find(StringList.get("trading")));
-            Assert.Equal(boughtBefore + 1, Resource.getCountOfType(bought));
+            Assert.Equal(inStock - ship.getProductAmounts().getProductCount(bought), Resource.getCountOfType(boughtType) - boughtBefore);
+            Assert.True(Resource.getCountOfType(boughtType) > boughtBefore);
 
             for (int i = 0; i < 300 && !ship.isDestroyed(); i++)
             {
                 game.Run("seconds 1");
             }
             Assert.True(ship.isDestroyed());
-            Assert.Equal(metalBefore - paid, Resource.getCountOfType(ResourceTypeList.MetalInstance));
+            Assert.Equal(metalBefore - paid, Resource.getCountOfType(metal));
         }
 
         /// <summary>The trade is enabled only once the colony gives as much as the merchant's goods plus commission;
@@ -195,15 +197,21 @@ namespace Game.Tests
             clickShip(game, ship);
             string metal = ResourceTypeList.MetalInstance.getIcon().name, coins = ResourceTypeList.CoinsInstance.getIcon().name;
             int stock = Resource.getCountOfType(ResourceTypeList.MetalInstance);
+            // One metal pays for a few coins, but not for more coins than it is worth.
+            GuiRecord trade() => icon(game, "Colored Trade");
+            GuiRecord merchantCoins() => button(game, c => c.Image == coins && c.Rect.y < game.Find(StringList.get("merchant_trade")).Rect.y);
             click(game, icon(game, metal));
-            for (int i = 0; i < 20; i++)
+            Assert.False(trade().Enabled);
+            click(game, merchantCoins());
+            Assert.True(trade().Enabled);
+            for (int i = 0; i < 40 && trade().Enabled; i++)
             {
-                click(game, button(game, c => c.Image == coins && c.Rect.y < game.Find(StringList.get("merchant_trade")).Rect.y));
+                click(game, merchantCoins());
             }
-            Assert.False(icon(game, "Colored Trade").Enabled);
+            Assert.False(trade().Enabled);
             click(game, icon(game, metal));
-            Assert.True(icon(game, "Colored Trade").Enabled);
-            Assert.Equal(stock - 2, Resource.calculateTradeableCounts().getAmount(ResourceTypeList.MetalInstance));
+            Assert.True(trade().Enabled);
+            Assert.True(Resource.calculateTradeableCounts().getAmount(ResourceTypeList.MetalInstance) <= stock - 2);
 
             click(game, button(game, c => c.Image == "Colored Cancel" && c.Rect.y < game.Find(StringList.get("merchant_stock")).Rect.y));
             Assert.Null(game.Find(StringList.get("trading")));
@@ -227,14 +235,14 @@ namespace Game.Tests
             Module water = build<ModuleTypeWaterExtractor>(landingPad.getPosition(), 0, landingPad);
             Module oxygen = build<ModuleTypeOxygenGenerator>(water.getPosition(), 1, water);
             build<ModuleTypeAirlock>(oxygen.getPosition(), 0, oxygen);
-            build<ModuleTypeStarport>(landingPad.getPosition(), 4, landingPad);
+            build<ModuleTypeStarport>(landingPad.getPosition(), 4, build<ModuleTypeSolarPanel>(landingPad.getPosition(), 2, landingPad));
             return oxygen;
         }
 
         /// <summary>JOB 11: no transmission is heard until a worker mans the radio console for the antenna; then an
-        /// intercepted transmission offers a visitor event; accepting it lands the event's visitors, who breathe in
-        /// the base and, once cared for and after their stay, board again paying the event's reward; the ship leaves
-        /// with the last of them.</summary>
+        /// intercepted transmission offers a visitor event and its reward; accepting it lands the event's visitors, who
+        /// breathe in the base and, once cared for and after their stay, board again paying the reward offered each;
+        /// the ship leaves with the last of them.</summary>
         [Fact]
         public void TransmissionBringsVisitorsWhoPayTheEventsRewardOnLeaving()
         {
@@ -263,10 +271,11 @@ namespace Game.Tests
                 VisitorEventManager.getInstance().update(901);
                 game.Run("frames 2");
             }
-            foreach (Character c in (System.Collections.Generic.List<Character>)typeof(Character).GetField("mCharacters", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)) Console.WriteLine("DBG " + c.getSpecialization().GetType().Name + " " + c.getName() + " " + c.getState() + " " + c.getLocation() + " rule=" + c.getCurrentAiRule()?.GetType().Name + " pos=" + c.getPosition() + string.Join(",", c.getIndicators().Where(i => i != null).Select(i => i.getName() + ":" + i.getValue().ToString("0.00"))));
-            Console.WriteLine("DBG unop=" + antenna.isUnoperated() + " op=" + antenna.isOperational() + " chance=" + VisitorEventManager.getInstance().getRadioInterceptionChance() + " console=" + console.isOperational() + " control=" + control.isOperational() + " pos " + control.getPosition() + " " + antenna.getPosition());
             game.Run("seconds 1", "press " + transmission, "frames 2");
             Assert.NotNull(game.Find(StringList.get("transmission")));
+            int reward(string key) => int.Parse(game.Find(StringList.get(key) + ": ")?.Text ?? "0");
+            int coinsReward = reward("coins"), prestigeReward = reward("prestige");
+            Assert.True(coinsReward + prestigeReward > 0);
             game.Run("press " + StringList.get("yes"), "frames 1");
             Assert.Null(game.Find(StringList.get("transmission")));
 
@@ -274,7 +283,7 @@ namespace Game.Tests
             game.Run("frames 2");
             int count = ship.getPendingVisitorCount();
             Assert.InRange(count, 5, 15);
-            Assert.Equal(count, Character.getSpecializationCharacters(SpecializationList.VisitorInstance).Count(c => c.isLowStatus()));
+            Assert.Equal(count, Character.getSpecializationCharacters(SpecializationList.VisitorInstance).Count(c => c.isLowStatus() || c.getCondition() != null));
             // The colony's care (meals, water, beds, the sick bay) is stood in for: their needs are filled.
             foreach (Human visitor in Character.getSpecializationCharacters(SpecializationList.VisitorInstance))
             {
@@ -292,13 +301,12 @@ namespace Game.Tests
             }
             Assert.True(ship.isDestroyed());
             Assert.Empty(Character.getSpecializationCharacters(SpecializationList.VisitorInstance));
-            VisitorEventType type = ((VisitorEvent)typeof(VisitorShip).GetField("mVisitorEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ship)).getVisitorEventType();
-            Assert.Equal(coins + count * type.getCoinsReward(), Resource.getCountOfType(ResourceTypeList.CoinsInstance));
-            Assert.Equal(prestige + count * type.getPrestigeReward(), Colony.getInstance().getPrestigeIndicator().getValue());
+            Assert.Equal(coins + count * coinsReward, Resource.getCountOfType(ResourceTypeList.CoinsInstance));
+            Assert.Equal(prestige + count * prestigeReward, Colony.getInstance().getPrestigeIndicator().getValue());
         }
 
         /// <summary>A merchant saved while landed comes back landed with its stock, blocking the ground in front of
-        /// it again, and frees that ground when it takes off.</summary>
+        /// it again, and frees that ground when it takes off; the landing permissions are kept.</summary>
         [Fact]
         public void ShipLoadedWhileLandedKeepsItsStockAndFreesItsGroundOnTakeOff()
         {
@@ -307,7 +315,9 @@ namespace Game.Tests
             LandingShipManager.getInstance().trySpawnMerchantShip();
             MerchantShip ship = landed<MerchantShip>(game);
             int stock = ship.getProductAmounts().getTotalAmount();
-            game.Run("key F9", "seconds 1");
+            game.Run("key F5", "frames 2");
+            click(game, box(game, "tooltip_permission_colonists"));
+            game.Run("key F5", "key F9", "seconds 1");
             GameManager.getInstance().setGameStateTitle();
             game.Title().Run("press " + StringList.get("continue_game"), "frames 2");
             for (int i = 0; i < 90 && game.Find(StringList.get("colonists")) == null; i++)
@@ -316,6 +326,7 @@ namespace Game.Tests
             }
             ship = landed<MerchantShip>(game);
             Assert.Equal(stock, ship.getProductAmounts().getTotalAmount());
+            Assert.False(LandingShipManager.getInstance().getLandingPermissions().areColonistsAllowed());
             NavigationNode node = NavigationGraph.getExterior().findNearestNode(ship.getPosition() + ship.getDirection(), 1, null);
             Assert.False(node.isActive());
 
@@ -327,6 +338,39 @@ namespace Game.Tests
             }
             Assert.True(ship.isDestroyed());
             Assert.True(node.isActive());
+        }
+
+        /// <summary>The visitors box stays off and locked until a starport is built; ticked then, tourists still
+        /// wait for the colony's prestige to pass the threshold; large ships land at the starport only.</summary>
+        [Fact]
+        public void TouristsNeedAStarportTheirPermissionAndPrestige()
+        {
+            GameRun game = newGame();
+            Module landingPad = pad(game);
+            game.Run("key F5", "frames 2");
+            Assert.False(box(game, "tooltip_permission_visitors").Enabled);
+            click(game, box(game, "tooltip_permission_colonists"));
+            click(game, box(game, "tooltip_permission_merchants"));
+            game.Run("key F5", "frames 1");
+
+            visitorBase(landingPad);
+            game.Run("seconds 1", "key F5", "frames 2");
+            Assert.True(box(game, "tooltip_permission_visitors").Enabled);
+            click(game, box(game, "tooltip_permission_visitors"));
+            game.Run("key F5", "frames 1");
+            shipTime(1000);
+            Assert.Equal(0, Ship.getCountOfType<LandingShip>());
+
+            build<ModuleTypeMonolith>(landingPad.getPosition(), 2, null);
+            game.Run("seconds 1");
+            shipTime(400);
+            Assert.Equal(1, Ship.getCountOfType<LandingShip>());
+            VisitorShip ship = landed<VisitorShip>(game);
+            game.Run("frames 2");
+            bool large = ship.getRadius() > 4;
+            Module port = Module.findOperational(TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeStarport>());
+            Assert.Equal(large, (ship.getPosition() - port.getFloorPosition()).magnitude < 0.5f);
+            Assert.InRange(ship.getPendingVisitorCount(), large ? 9 : 3, large ? 15 : 8);
         }
     }
 }

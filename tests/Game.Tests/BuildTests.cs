@@ -1,0 +1,283 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Planetbase;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class BuildTests
+    {
+        /// <summary>Title -> new game on the first planet -> runs until the colony ship has landed its crew.</summary>
+        static GameRun newGame()
+        {
+            GameRun game = new GameRun().Title().Run("press " + StringList.get("new_game"), "frames 2");
+            if (game.Find(StringList.get("play_tutorial_suggestion")) != null)
+            {
+                game.Run("press " + StringList.get("no"), "frames 2");
+            }
+            Rect label = game.Find(PlanetList.get()[0].getName()).Rect;
+            game.Run(FormattableString.Invariant($"click {label.x + label.width / 2} {Screen.height / 2}"), "seconds 1", "press " + StringList.get("start_game"));
+            for (int i = 0; i < 90 && game.Find(StringList.get("colonists")) == null; i++)
+            {
+                game.Run("seconds 1");
+            }
+            return game.Run("seconds 1");
+        }
+
+        /// <summary>The script position (pixels from the top left) where the camera shows this world position.</summary>
+        static string at(Vector3 position, float dx = 0f)
+        {
+            Vector3 p = Camera.main.WorldToScreenPoint(position);
+            return FormattableString.Invariant($"{p.x + dx} {Screen.height - p.y}");
+        }
+
+        /// <summary>Moves the camera with the move keys until it looks at the position.</summary>
+        static void focus(GameRun game, Vector3 position)
+        {
+            for (int i = 0; i < 60; i++)
+            {
+                Transform t = Camera.main.transform;
+                Vector3 d = position - (t.position - t.forward * (t.position.y / t.forward.y));
+                float forward = Vector3.Dot(d, new Vector3(t.forward.x, 0f, t.forward.z).normalized), right = Vector3.Dot(d, t.right);
+                if (Mathf.Abs(forward) < 5f && Mathf.Abs(right) < 5f)
+                {
+                    return;
+                }
+                string key = Mathf.Abs(forward) > Mathf.Abs(right) ? (forward > 0f ? "W" : "S") : (right > 0f ? "D" : "A");
+                game.Run("keydown " + key, "frames 5", "keyup " + key);
+            }
+        }
+
+        /// <summary>Build menu (interior N, exterior X) -> the module type -> grown with the zoom key -> a click on the
+        /// ground at the position.</summary>
+        static void place(GameRun game, string type, Vector3 position, int grow = 0)
+        {
+            focus(game, position);
+            game.Run("key " + (TypeList<ModuleType, ModuleTypeList>.get().First(t => t.GetType().Name == type).isExterior() ? "X" : "N"), "frames 2", "press (Build)" + type, "frames 15");
+            game.Run(Enumerable.Repeat("key R", grow).Append("move " + at(position)).Append("move " + at(position, 1f)).Append("click " + at(position, 1f)).Append("frames 2").ToArray());
+        }
+
+        /// <summary>Places the module at the given distance from a module it is to be linked to (the first that has room,
+        /// else from the point), trying the directions around it from the preferred one (degrees from +z) on until the
+        /// ground and the neighbours let it stand and the link is offered; one that can't be linked there is recycled.</summary>
+        static Module near(GameRun game, string type, Vector3 around, float distance, float angle, int grow, params Module[] linkTo)
+        {
+            foreach (Module parent in linkTo.DefaultIfEmpty())
+            {
+                for (int i = 0; i < 32; i++)
+                {
+                    int count = Module.getModuleCount();
+                    Vector3 position = (parent?.getPosition() ?? around) + Quaternion.Euler(0f, angle + (i % 2 == 0 ? 22.5f : -22.5f) * ((i % 16 + 1) / 2), 0f) * Vector3.forward * (distance + i / 16 * 3f);
+                    place(game, type, position, grow);
+                    if (Module.getModuleCount() > count)
+                    {
+                        Module module = Module.findClosest(position);
+                        if (parent == null || link(game, parent, module))
+                        {
+                            return module;
+                        }
+                        game.Run("key Delete", "frames 2");
+                    }
+                }
+            }
+            throw new Exception("no place for " + type);
+        }
+
+        /// <summary>Clicks the construction (around the characters walking over it) until it is selected.</summary>
+        static void select(GameRun game, Selectable selectable)
+        {
+            for (int i = 0; i < 6 && Selection.getSelected() != selectable; i++)
+            {
+                game.Run("click " + at(selectable.getPosition() + new Vector3(i % 3 - 1, 0f, i / 3)), "frames 15");
+            }
+            Assert.Same(selectable, Selection.getSelected());
+        }
+
+        /// <summary>Selects one module, then the other; presses the link button drawn between them when it is offered.</summary>
+        static bool link(GameRun game, Module a, Module b)
+        {
+            game.Run("key Escape", "frames 2");
+            focus(game, (a.getPosition() + b.getPosition()) * 0.5f);
+            select(game, a);
+            select(game, b);
+            if (Selection.getLinkTarget() != a)
+            {
+                return false;
+            }
+            game.Run("press " + StringList.get("tooltip_link"), "frames 2");
+            return true;
+        }
+
+        static void until(GameRun game, Func<bool> condition, int seconds = 300)
+        {
+            for (int i = 0; i < seconds && !condition(); i++)
+            {
+                game.Run("seconds 1");
+            }
+            Assert.True(condition());
+        }
+
+        static int count<T>() where T : ResourceType => Resource.getCountOfType(ResourceTypeList.find<T>());
+
+        /// <summary>JOB 5: the build menu places an airlock and a grown oxygen generator, a corridor links them;
+        /// bots and colonists bring the materials from the ship's cargo and build all three.</summary>
+        [Fact]
+        public void BuildMenuPlacesModulesThatTheColonyLinksAndBuilds()
+        {
+            GameRun game = newGame();
+            int metal = count<Metal>(), bioplastic = count<Bioplastic>();
+            float away = Camera.main.transform.eulerAngles.y;
+            Module airlock = near(game, nameof(ModuleTypeAirlock), Ship.getFirstOfType<ColonyShip>().getPosition(), 25f, away, 0);
+            // On the airlock the generator can't stand: the click is refused with the hint and nothing is added.
+            int modules = Module.getModuleCount();
+            place(game, nameof(ModuleTypeOxygenGenerator), airlock.getPosition());
+            Assert.Equal(modules, Module.getModuleCount());
+            Assert.NotNull(game.Find(StringList.get("hint_placement_invalid")));
+            // Beside it, grown one size with the zoom key, and linked.
+            Module oxygen = near(game, nameof(ModuleTypeOxygenGenerator), default, 22f, away, 1, airlock);
+            Assert.Equal(1, oxygen.getSizeIndex());
+            Construction corridor = oxygen.getLink(0);
+            Assert.Same(airlock, corridor.getLink(0) == oxygen ? corridor.getLink(1) : corridor.getLink(0));
+
+            HashSet<string> workers = new HashSet<string>();
+            for (int i = 0; i < 300 && !corridor.isBuilt(); i++)
+            {
+                game.Run("seconds 1");
+                foreach (Character character in SpecializationList.get().SelectMany(s => Character.getSpecializationCharacters(s) ?? new List<Character>()))
+                {
+                    string rule = character.getCurrentAiRule()?.GetType().Name;
+                    if (rule == nameof(AiRuleGoDeliverConstructionMaterials) || rule == nameof(AiRuleGoBuild))
+                    {
+                        workers.Add(character.GetType().Name + " " + rule);
+                    }
+                }
+            }
+            Assert.True(airlock.isBuilt() && oxygen.isBuilt() && corridor.isBuilt());
+            Assert.Subset(workers, new HashSet<string> { "Colonist AiRuleGoDeliverConstructionMaterials", "Bot AiRuleGoDeliverConstructionMaterials", "Bot AiRuleGoBuild" });
+            ResourceAmounts cost = new ResourceAmounts();
+            Array.ForEach(new[] { airlock, oxygen, corridor }, c => cost.add(c.calculateCost()));
+            Assert.Equal(metal - cost.getAmount(ResourceTypeList.find<Metal>()), count<Metal>());
+            Assert.Equal(bioplastic - cost.getAmount(ResourceTypeList.find<Bioplastic>()), count<Bioplastic>());
+        }
+
+        /// <summary>The build menu: the modules that need an oxygen generator stay disabled until one is built; the zoom
+        /// keys size the ghost within its type's sizes, its cost following; a right click or escape cancels it.</summary>
+        [Fact]
+        public void PlacementSizesWithinTheTypeAndCanBeCancelled()
+        {
+            GameRun game = newGame().Run("key N", "frames 2");
+            Assert.Null(game.Find("(Build)" + nameof(ModuleTypeCanteen)));
+            Assert.Contains(game.Controls, c => !c.Enabled && c.Tooltip == StringList.get("tooltip_requires", ModuleTypeList.find<ModuleTypeOxygenGenerator>().getName()));
+
+            Vector3 ground = Ship.getFirstOfType<ColonyShip>().getPosition() + Camera.main.transform.right * 25f;
+            string metal = ResourceTypeList.find<Metal>().getName();
+            game.Run("press (Build)" + nameof(ModuleTypeOxygenGenerator), "frames 15", "move " + at(ground), "frames 2");
+            Assert.Equal("1", game.Find(metal).Text);
+            game.Run("key R", "key R", "frames 2");
+            Assert.Equal("2", game.Find(metal).Text);
+            game.Run("key F", "key F", "frames 2");
+            Assert.Equal("1", game.Find(metal).Text);
+            game.Run("click " + at(ground) + " right", "frames 2");
+            Assert.Equal(0, Module.getModuleCount());
+
+            game.Run("key N", "frames 2", "press (Build)" + nameof(ModuleTypeAirlock), "frames 15", "move " + at(ground), "frames 2");
+            Assert.Equal(1, Module.getModuleCount());
+            game.Run("key Escape", "frames 2");
+            Assert.Equal(0, Module.getModuleCount());
+        }
+
+        /// <summary>A new module must stand where a corridor could link it: beside an airlock already linked inside
+        /// (a dead end), out of the generator's reach, a water extractor is placed and linked (then recycled), a second
+        /// generator is refused.</summary>
+        [Fact]
+        public void PlacementNeedsAModuleItCanBeLinkedTo()
+        {
+            GameRun game = newGame();
+            float away = Camera.main.transform.eulerAngles.y;
+            Module airlock = near(game, nameof(ModuleTypeAirlock), Ship.getFirstOfType<ColonyShip>().getPosition(), 25f, away, 0);
+            Module oxygen = near(game, nameof(ModuleTypeOxygenGenerator), default, 22f, away, 0, airlock);
+            Vector3 side = Quaternion.Euler(0f, 90f, 0f) * (oxygen.getPosition() - airlock.getPosition()).normalized, spot = default;
+            int modules = Module.getModuleCount();
+            for (int i = 0; i < 6 && Module.getModuleCount() == modules; i++)
+            {
+                spot = airlock.getPosition() + side * (i % 2 == 0 ? 1f : -1f) * (20f + i / 2 * 3f);
+                place(game, nameof(ModuleTypeWaterExtractor), spot);
+            }
+            Module extractor = Module.findClosest(spot);
+            Assert.True(link(game, airlock, extractor));
+            select(game, extractor);
+            game.Run("key Delete", "frames 2");
+            Assert.True(extractor.isDestroyed() && airlock.getLinkCount() == 1);
+
+            place(game, nameof(ModuleTypeOxygenGenerator), spot);
+            Assert.Equal(modules, Module.getModuleCount());
+            Assert.NotNull(game.Find(StringList.get("hint_placement_invalid")));
+        }
+
+        /// <summary>Selects the built module, opens its edit menu, picks the component and clicks the floor at the
+        /// position; the last component of the module is returned, or null when the click was refused with the hint.</summary>
+        static ConstructionComponent placeComponent(GameRun game, Module module, string type, Vector3 position)
+        {
+            int count = module.getComponentCount();
+            focus(game, module.getPosition());
+            select(game, module);
+            game.Run("press " + StringList.get("tooltip_edit"), "frames 2", "press (Build)" + type, "frames 15",
+                "move " + at(position), "move " + at(position, 1f), "click " + at(position, 1f), "frames 2");
+            ConstructionComponent component = module.getComponentCount() > count ? module.getComponents().Last() : null;
+            Assert.True(component != null || game.Find(StringList.get("hint_placement_invalid")) != null);
+            game.Run("key Escape", "frames 2", "key Escape", "frames 2");
+            return component;
+        }
+
+        /// <summary>JOB 6: a base with power (solar panel, power collector for the night), water, oxygen, a canteen,
+        /// a processing plant and a factory. Components placed from the edit menus are built and operate: colonists
+        /// drink at the canteen's fountain, the factory's spares workshop turns metal and bioplastic into spares.</summary>
+        [Fact]
+        public void ComponentsPlacedInABuiltModuleAreBuiltAndOperate()
+        {
+            GameRun game = newGame();
+            float away = Camera.main.transform.eulerAngles.y;
+            Module airlock = near(game, nameof(ModuleTypeAirlock), Ship.getFirstOfType<ColonyShip>().getPosition(), 25f, away, 0);
+            Module oxygen = near(game, nameof(ModuleTypeOxygenGenerator), default, 20f, away, 0, airlock);
+            Module solar = near(game, nameof(ModuleTypeSolarPanel), default, 22f, away + 90f, 0, airlock, oxygen);
+            Module water = near(game, nameof(ModuleTypeWaterExtractor), default, 20f, away - 90f, 0, airlock, solar, oxygen);
+            Module collector = near(game, nameof(ModuleTypePowerCollector), default, 20f, away + 90f, 0, solar, airlock);
+            until(game, () => oxygen.isBuilt());
+            Module plant = near(game, nameof(ModuleTypeProcessingPlant), default, 26f, away, 0, oxygen);
+            Module canteen = near(game, nameof(ModuleTypeCanteen), default, 26f, away - 90f, 0, oxygen, plant);
+            until(game, () => canteen.getLink(0).isBuilt());
+
+            // A table clicked onto the fountain is refused.
+            Vector3 spot = canteen.getPosition() + (canteen.getTransform().forward + canteen.getTransform().right) * 2f;
+            ConstructionComponent fountain = placeComponent(game, canteen, nameof(DrinkingFountain), spot);
+            Assert.Null(placeComponent(game, canteen, nameof(Table), spot));
+            Assert.Same(fountain, canteen.getComponents().Single());
+
+            until(game, () => plant.isBuilt());
+            Module factory = near(game, nameof(ModuleTypeFactory), default, 26f, away, 0, plant, canteen, oxygen);
+            until(game, () => factory.getLink(0).isBuilt());
+
+            // The grids reach the new module: power, water and then oxygen from the generator.
+            until(game, () => factory.isPowered() && factory.hasWater() && factory.getOxygenIndicator().getValue() > 0.5f, 60);
+            Assert.True(oxygen.isOperational() && collector.getStoredPower() > 0);
+            ConstructionComponent workshop = placeComponent(game, factory, nameof(SparesWorkshop),
+                factory.getPosition() + (factory.getTransform().forward + factory.getTransform().right) * 2f);
+            until(game, () => fountain.isBuilt() && workshop.isBuilt());
+
+            // In the second the workshop takes its metal and bioplastic, two spares come out. Meanwhile colonists drink at the fountain.
+            int metal = count<Metal>(), bioplastic = count<Bioplastic>(), spares = count<Spares>();
+            bool drunk = false;
+            for (int i = 0; i < 600 && count<Metal>() == metal; i++)
+            {
+                spares = count<Spares>();
+                drunk |= fountain.getInteractionCount() > 0;
+                game.Run("seconds 1");
+            }
+            Assert.True(count<Metal>() < metal && count<Bioplastic>() < bioplastic);
+            Assert.Equal(spares + 2, count<Spares>());
+            Assert.True(drunk);
+        }
+    }
+}
