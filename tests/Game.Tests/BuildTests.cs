@@ -66,10 +66,10 @@ namespace Game.Tests
         {
             foreach (Module parent in linkTo.DefaultIfEmpty())
             {
-                for (int i = 0; i < 32; i++)
+                for (int i = 0; i < 48; i++)
                 {
                     int count = Module.getModuleCount();
-                    Vector3 position = (parent?.getPosition() ?? around) + Quaternion.Euler(0f, angle + (i % 2 == 0 ? 22.5f : -22.5f) * ((i % 16 + 1) / 2), 0f) * Vector3.forward * (distance + i / 16 * 3f);
+                    Vector3 position = (parent?.getPosition() ?? around) + Quaternion.Euler(0f, angle + (i % 2 == 0 ? 22.5f : -22.5f) * ((i % 16 + 1) / 2), 0f) * Vector3.forward * (distance + (i / 16 == 1 ? 3f : i / 16 * -1.5f));
                     place(game, type, position, grow);
                     if (Module.getModuleCount() > count)
                     {
@@ -100,14 +100,18 @@ namespace Game.Tests
         {
             game.Run("key Escape", "frames 2");
             focus(game, (a.getPosition() + b.getPosition()) * 0.5f);
-            select(game, a);
-            select(game, b);
-            if (Selection.getLinkTarget() != a)
+            // A click landing on a character walking by in between breaks the pair: then both are clicked again.
+            for (int i = 0; i < 3; i++)
             {
-                return false;
+                select(game, a);
+                select(game, b);
+                if (Selection.getLinkTarget() == a)
+                {
+                    game.Run("press " + StringList.get("tooltip_link"), "frames 2");
+                    return true;
+                }
             }
-            game.Run("press " + StringList.get("tooltip_link"), "frames 2");
-            return true;
+            return false;
         }
 
         static void until(GameRun game, Func<bool> condition, int seconds = 300)
@@ -198,12 +202,16 @@ namespace Game.Tests
             float away = Camera.main.transform.eulerAngles.y;
             Module airlock = near(game, nameof(ModuleTypeAirlock), Ship.getFirstOfType<ColonyShip>().getPosition(), 25f, away, 0);
             Module oxygen = near(game, nameof(ModuleTypeOxygenGenerator), default, 22f, away, 0, airlock);
-            Vector3 side = Quaternion.Euler(0f, 90f, 0f) * (oxygen.getPosition() - airlock.getPosition()).normalized, spot = default;
+            Vector3 forward = (oxygen.getPosition() - airlock.getPosition()).normalized, spot = default;
             int modules = Module.getModuleCount();
-            for (int i = 0; i < 6 && Module.getModuleCount() == modules; i++)
+            foreach (Vector3 candidate in from d in new[] { 20f, 23f, 26f } from a in new[] { 90f, -90f, 110f, -110f }
+                     select airlock.getPosition() + Quaternion.Euler(0f, a, 0f) * forward * d)
             {
-                spot = airlock.getPosition() + side * (i % 2 == 0 ? 1f : -1f) * (20f + i / 2 * 3f);
-                place(game, nameof(ModuleTypeWaterExtractor), spot);
+                // Out of the generator's reach (the corridor's length and both radii).
+                if (Module.getModuleCount() == modules && (candidate - oxygen.getPosition()).magnitude > 28f)
+                {
+                    place(game, nameof(ModuleTypeWaterExtractor), spot = candidate);
+                }
             }
             Module extractor = Module.findClosest(spot);
             Assert.True(link(game, airlock, extractor));
@@ -242,11 +250,11 @@ namespace Game.Tests
             Module airlock = near(game, nameof(ModuleTypeAirlock), Ship.getFirstOfType<ColonyShip>().getPosition(), 25f, away, 0);
             Module oxygen = near(game, nameof(ModuleTypeOxygenGenerator), default, 20f, away, 0, airlock);
             Module solar = near(game, nameof(ModuleTypeSolarPanel), default, 22f, away + 90f, 0, airlock, oxygen);
-            Module water = near(game, nameof(ModuleTypeWaterExtractor), default, 20f, away - 90f, 0, airlock, solar, oxygen);
             Module collector = near(game, nameof(ModuleTypePowerCollector), default, 20f, away + 90f, 0, solar, airlock);
             until(game, () => oxygen.isBuilt());
             Module plant = near(game, nameof(ModuleTypeProcessingPlant), default, 26f, away, 0, oxygen);
             Module canteen = near(game, nameof(ModuleTypeCanteen), default, 26f, away - 90f, 0, oxygen, plant);
+            near(game, nameof(ModuleTypeWaterExtractor), default, 20f, away - 90f, 0, airlock, canteen, oxygen, solar);
             until(game, () => canteen.getLink(0).isBuilt());
 
             // A table clicked onto the fountain is refused.
