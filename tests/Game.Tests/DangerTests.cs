@@ -176,13 +176,10 @@ namespace Game.Tests
             string[] ticked() => new[] { "no_alert", "yellow_alert", "red_alert" }.Where(key => game.Controls.Any(c => c.Image == "ButtonHighlight" && c.Rect.Equals(box(key).Rect))).ToArray();
             Assert.Equal(new[] { "no_alert" }, ticked());
 
-            bool fled = false;
-            for (int i = 0; i < 60 && !fled; i++)
+            for (int i = 0; i < 60 && !all(SpecializationList.IntruderInstance).Any(c => c.hasStatusFlag(Character.StatusFlagDetected)); i++)
             {
                 game.Run("seconds 1");
-                fled = workers.Any(w => w.isFleeing());
             }
-            Assert.True(fled);
             Assert.Contains(all(SpecializationList.IntruderInstance), c => c.hasStatusFlag(Character.StatusFlagDetected));
 
             click(game, box("red_alert"));

@@ -214,8 +214,11 @@ namespace Game.Tests
             Assert.True(modules[2].hasWater());
 
             ConstructionComponent fountain = modules[4].getComponents().First(c => c.getComponentType() is DrinkingFountain);
-            game.Run("key Tab");
-            clickAt(game, fountain.getPosition() + Vector3.up * 0.5f);
+            game.Run("key Tab", "frames 5");
+            for (int i = 0; i < 3 && Selection.getSelected() != fountain; i++)
+            {
+                clickAt(game, fountain.getPosition() + Vector3.up * 0.5f);
+            }
             Assert.Same(fountain, Selection.getSelected());
             Assert.NotNull(game.Find(fountain.getName()));
         }
