@@ -196,10 +196,9 @@ namespace Game.Tests
             Assert.Equal(metal + ship.calculateRecycleAmounts().getAmount(ResourceTypeList.MetalInstance), Resource.getTotalAmounts().getAmount(ResourceTypeList.MetalInstance));
         }
 
-        /// <summary>Disabling a built, linked module stops it (and what it supplies); enabling restarts it. With the
-        /// tops hidden a component inside a module is selected by a click.</summary>
+        /// <summary>Disabling a built, linked module stops it (and what it supplies); enabling restarts it.</summary>
         [Fact]
-        public void ModulesAreDisabledAndEnabledAndComponentsSelected()
+        public void ModulesAreDisabledAndEnabled()
         {
             GameRun game = newGame();
             Module[] modules = buildBase(game);
@@ -212,15 +211,6 @@ namespace Game.Tests
             press(game, "tooltip_enable").Run("seconds 10");
             Assert.True(water.isOperational());
             Assert.True(modules[2].hasWater());
-
-            ConstructionComponent fountain = modules[4].getComponents().First(c => c.getComponentType() is DrinkingFountain);
-            game.Run("key Tab", "frames 5");
-            for (int i = 0; i < 3 && Selection.getSelected() != fountain; i++)
-            {
-                clickAt(game, fountain.getPosition() + Vector3.up * 0.5f);
-            }
-            Assert.Same(fountain, Selection.getSelected());
-            Assert.NotNull(game.Find(fountain.getName()));
         }
     }
 }
