@@ -33,7 +33,7 @@ namespace Game.Tests
             return FormattableString.Invariant($"{p.x + dx} {Screen.height - p.y}");
         }
 
-        /// <summary>Moves the camera with the move keys until it looks at the position.</summary>
+        /// <summary>Moves the camera with the move keys until it looks at the position, then lets it come to rest.</summary>
         static void focus(GameRun game, Vector3 position)
         {
             for (int i = 0; i < 60; i++)
@@ -43,10 +43,15 @@ namespace Game.Tests
                 float forward = Vector3.Dot(d, new Vector3(t.forward.x, 0f, t.forward.z).normalized), right = Vector3.Dot(d, t.right);
                 if (Mathf.Abs(forward) < 5f && Mathf.Abs(right) < 5f)
                 {
-                    return;
+                    break;
                 }
                 string key = Mathf.Abs(forward) > Mathf.Abs(right) ? (forward > 0f ? "W" : "S") : (right > 0f ? "D" : "A");
                 game.Run("keydown " + key, "frames 5", "keyup " + key);
+            }
+            for (Vector3 last = Vector3.zero; (Camera.main.transform.position - last).sqrMagnitude > 1e-4f;)
+            {
+                last = Camera.main.transform.position;
+                game.Run("frames 1");
             }
         }
 
@@ -114,13 +119,13 @@ namespace Game.Tests
             return false;
         }
 
-        static void until(GameRun game, Func<bool> condition, int seconds = 300)
+        static void until(GameRun game, Func<bool> condition, int seconds = 300, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
         {
             for (int i = 0; i < seconds && !condition(); i++)
             {
                 game.Run("seconds 1");
             }
-            Assert.True(condition());
+            Assert.True(condition(), "still waiting at line " + line);
         }
 
         static int count<T>() where T : ResourceType => Resource.getCountOfType(ResourceTypeList.find<T>());
@@ -132,7 +137,7 @@ namespace Game.Tests
         {
             GameRun game = newGame();
             int metal = count<Metal>(), bioplastic = count<Bioplastic>();
-            float away = Camera.main.transform.eulerAngles.y;
+            float away = flattest(Ship.getFirstOfType<ColonyShip>().getPosition());
             Module airlock = near(game, nameof(ModuleTypeAirlock), Ship.getFirstOfType<ColonyShip>().getPosition(), 25f, away, 0);
             // On the airlock the generator can't stand: the click is refused with the hint and nothing is added.
             int modules = Module.getModuleCount();
@@ -199,7 +204,7 @@ namespace Game.Tests
         public void PlacementNeedsAModuleItCanBeLinkedTo()
         {
             GameRun game = newGame();
-            float away = Camera.main.transform.eulerAngles.y;
+            float away = flattest(Ship.getFirstOfType<ColonyShip>().getPosition());
             Module airlock = near(game, nameof(ModuleTypeAirlock), Ship.getFirstOfType<ColonyShip>().getPosition(), 25f, away, 0);
             Module oxygen = near(game, nameof(ModuleTypeOxygenGenerator), default, 22f, away, 0, airlock);
             Vector3 forward = (oxygen.getPosition() - airlock.getPosition()).normalized, spot = default;
@@ -224,6 +229,12 @@ namespace Game.Tests
             Assert.NotNull(game.Find(StringList.get("hint_placement_invalid")));
         }
 
+        /// <summary>The direction (degrees from +z) from the point in which the ground stays flattest, as the player
+        /// picks where to build.</summary>
+        static float flattest(Vector3 origin) => Enumerable.Range(0, 12).Select(i => i * 30f).OrderBy(angle =>
+            (from x in new[] { -30f, -15f, 0f, 15f, 30f } from z in new[] { 20f, 40f, 60f, 80f, 100f }
+             select PhysicsUtil.findFloor(origin + Quaternion.Euler(0f, angle, 0f) * new Vector3(x, 0f, z), out Vector3 floor) ? Mathf.Abs(floor.y - origin.y) : 100f).Sum()).First();
+
         /// <summary>Selects the built module, opens its edit menu, picks the component and clicks the floor at the
         /// position; the last component of the module is returned, or null when the click was refused with the hint.</summary>
         static ConstructionComponent placeComponent(GameRun game, Module module, string type, Vector3 position)
@@ -246,7 +257,7 @@ namespace Game.Tests
         public void ComponentsPlacedInABuiltModuleAreBuiltAndOperate()
         {
             GameRun game = newGame();
-            float away = Camera.main.transform.eulerAngles.y;
+            float away = flattest(Ship.getFirstOfType<ColonyShip>().getPosition());
             Module airlock = near(game, nameof(ModuleTypeAirlock), Ship.getFirstOfType<ColonyShip>().getPosition(), 25f, away, 0);
             Module oxygen = near(game, nameof(ModuleTypeOxygenGenerator), default, 20f, away, 0, airlock);
             Module solar = near(game, nameof(ModuleTypeSolarPanel), default, 22f, away + 90f, 0, airlock, oxygen);
@@ -274,17 +285,17 @@ namespace Game.Tests
                 factory.getPosition() + (factory.getTransform().forward + factory.getTransform().right) * 2f);
             until(game, () => fountain.isBuilt() && workshop.isBuilt());
 
-            // In the second the workshop takes its metal and bioplastic, two spares come out. Meanwhile colonists drink at the fountain.
-            int metal = count<Metal>(), bioplastic = count<Bioplastic>(), spares = count<Spares>();
-            bool drunk = false;
-            for (int i = 0; i < 600 && count<Metal>() == metal; i++)
+            // Two spares come out at once, from the metal and bioplastic the workshop took. Meanwhile colonists drink.
+            int metal = count<Metal>(), bioplastic = count<Bioplastic>();
+            bool produced = false, drunk = false;
+            for (int i = 0; i < 600 && !produced; i++)
             {
-                spares = count<Spares>();
+                int spares = count<Spares>();
                 drunk |= fountain.getInteractionCount() > 0;
                 game.Run("seconds 1");
+                produced = count<Spares>() == spares + 2;
             }
-            Assert.True(count<Metal>() < metal && count<Bioplastic>() < bioplastic);
-            Assert.Equal(spares + 2, count<Spares>());
+            Assert.True(produced && count<Metal>() < metal && count<Bioplastic>() < bioplastic);
             Assert.True(drunk);
         }
     }
