@@ -71,9 +71,11 @@ namespace Player
                 definition.TitleScene.transform.FindChild("MenuLocation").position = new Vector3(0.5f, 0.3f, 0f);
                 definition.TitleScene.transform.FindChild("SettingsLocation").position = new Vector3(0.85f, 0.7f, 0f);
             }
+            // Meteors fly straight along the line the game aims them on.
             foreach (GameObject meteor in list.PrefabMeteors)
             {
                 meteor.GetComponent<MeteorBehaviour>();
+                meteor.GetComponent<Rigidbody>().useGravity = false;
             }
             list.Thunder.GetComponent<ThunderBehaviour>();
             // The anti-meteor laser turns its head (tagged DomeMobile), whose barrel holds the beam's anchor point.

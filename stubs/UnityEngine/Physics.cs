@@ -1,6 +1,6 @@
 // Part of the engine stand-in: stands in for the engine's physics queries (Raycast, SphereCast, SphereCastAll,
 // CheckSphere) over the colliders of active scene objects (box, mesh, terrain heightfield) with
-// layer masks, and for Rigidbody (moved by its velocity and gravity each fixed step; no collision response).
+// layer masks, and for Rigidbody (moved by its velocity and, unless turned off, gravity each fixed step; no collision response).
 using System;
 using System.Collections.Generic;
 
@@ -74,7 +74,7 @@ namespace UnityEngine
             foreach (Rigidbody b in sBodies.ToArray())
             {
                 if (!b.gameObject.liveInScene) continue;
-                b.velocity += sGravity * dt;
+                if (b.useGravity) b.velocity += sGravity * dt;
                 Transform t = b.transform;
                 t.position += b.velocity * dt;
                 float w = b.angularVelocity.magnitude;
@@ -381,6 +381,7 @@ namespace UnityEngine
         }
 
         public Vector3 velocity { get; set; }
+        public bool useGravity { get; set; } = true;
         /// <summary>Radians per second around the vector's direction.</summary>
         public Vector3 angularVelocity { get; set; }
         public Vector3 position { get => transform.position; set => transform.position = value; }

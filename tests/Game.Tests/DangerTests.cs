@@ -295,9 +295,11 @@ namespace Game.Tests
             Module laser = build<ModuleTypeAntiMeteorLaser>(panel.getPosition(), 1, panel);
             Indicator chance = laser.getIndicators().First(i => i.getName() == StringList.get("laser_chance"));
             Indicator charge = laser.getIndicators().First(i => i.getName() == StringList.get("laser_charge"));
+            // Meteors are aimed at open ground within the laser's reach, away from the base.
+            Vector3 aim = laser.getPosition() + (laser.getPosition() - panel.getPosition()).normalized * 60;
             game.Run("seconds 2");
             Assert.Equal(0, chance.getValue());
-            Assert.False(shotDown(game, laser.getPosition()));
+            Assert.False(shotDown(game, aim));
 
             List<double> times = meteors(game, 35);
             Assert.InRange(times[1] - times[0], 14, 16);
@@ -310,7 +312,7 @@ namespace Game.Tests
             for (int i = 0; i < 10 && !any; i++)
             {
                 float before = charge.getValue();
-                any = shotDown(game, laser.getPosition());
+                any = shotDown(game, aim);
                 Assert.True(!any || charge.getValue() < before);
                 game.Run("seconds 30");
             }
