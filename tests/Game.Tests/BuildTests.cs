@@ -9,23 +9,6 @@ namespace Game.Tests
 {
     public class BuildTests
     {
-        /// <summary>Title -> new game on the first planet -> runs until the colony ship has landed its crew.</summary>
-        static GameRun newGame()
-        {
-            GameRun game = new GameRun().Title().Run("press " + StringList.get("new_game"), "frames 2");
-            if (game.Find(StringList.get("play_tutorial_suggestion")) != null)
-            {
-                game.Run("press " + StringList.get("no"), "frames 2");
-            }
-            Rect label = game.Find(PlanetList.get()[0].getName()).Rect;
-            game.Run(FormattableString.Invariant($"click {label.x + label.width / 2} {Screen.height / 2}"), "seconds 1", "press " + StringList.get("start_game"));
-            for (int i = 0; i < 90 && game.Find(StringList.get("colonists")) == null; i++)
-            {
-                game.Run("seconds 1");
-            }
-            return game.Run("seconds 1");
-        }
-
         /// <summary>The script position (pixels from the top left) where the camera shows this world position.</summary>
         static string at(Vector3 position, float dx = 0f)
         {
@@ -135,7 +118,7 @@ namespace Game.Tests
         [Fact]
         public void BuildMenuPlacesModulesThatTheColonyLinksAndBuilds()
         {
-            GameRun game = newGame();
+            GameRun game = new GameRun().Title().NewGame();
             int metal = count<Metal>(), bioplastic = count<Bioplastic>();
             float away = flattest(Ship.getFirstOfType<ColonyShip>().getPosition());
             Module airlock = near(game, nameof(ModuleTypeAirlock), Ship.getFirstOfType<ColonyShip>().getPosition(), 25f, away, 0);
@@ -176,7 +159,7 @@ namespace Game.Tests
         [Fact]
         public void PlacementSizesWithinTheTypeAndCanBeCancelled()
         {
-            GameRun game = newGame().Run("key N", "frames 2");
+            GameRun game = new GameRun().Title().NewGame().Run("key N", "frames 2");
             Assert.Null(game.Find("(Build)" + nameof(ModuleTypeCanteen)));
             Assert.Contains(game.Controls, c => !c.Enabled && c.Tooltip == StringList.get("tooltip_requires", ModuleTypeList.find<ModuleTypeOxygenGenerator>().getName()));
 
@@ -203,7 +186,7 @@ namespace Game.Tests
         [Fact]
         public void PlacementNeedsAModuleItCanBeLinkedTo()
         {
-            GameRun game = newGame();
+            GameRun game = new GameRun().Title().NewGame();
             float away = flattest(Ship.getFirstOfType<ColonyShip>().getPosition());
             Module airlock = near(game, nameof(ModuleTypeAirlock), Ship.getFirstOfType<ColonyShip>().getPosition(), 25f, away, 0);
             Module oxygen = near(game, nameof(ModuleTypeOxygenGenerator), default, 22f, away, 0, airlock);
@@ -256,7 +239,7 @@ namespace Game.Tests
         [Fact]
         public void ComponentsPlacedInABuiltModuleAreBuiltAndOperate()
         {
-            GameRun game = newGame();
+            GameRun game = new GameRun().Title().NewGame();
             float away = flattest(Ship.getFirstOfType<ColonyShip>().getPosition());
             Module airlock = near(game, nameof(ModuleTypeAirlock), Ship.getFirstOfType<ColonyShip>().getPosition(), 25f, away, 0);
             Module oxygen = near(game, nameof(ModuleTypeOxygenGenerator), default, 20f, away, 0, airlock);

@@ -22,47 +22,7 @@ namespace Game.Tests
                 Profile.getInstance().addPlanetMilestone(0, milestone);
                 Profile.getInstance().addPlanetMilestone(1, milestone);
             }
-            game.Run("press " + StringList.get("new_game"), "frames 2");
-            if (game.Find(StringList.get("play_tutorial_suggestion")) != null)
-            {
-                game.Run("press " + StringList.get("no"), "frames 2");
-            }
-            Rect label = game.Find(PlanetList.get()[planet].getName()).Rect;
-            float x = label.x + label.width / 2, y = Screen.height / 2;
-            game.Run($"move {x} {y}", $"click {x} {y}", "seconds 1", "press " + StringList.get("start_game"));
-            for (int i = 0; i < 90 && game.Find(StringList.get("colonists")) == null; i++)
-            {
-                game.Run("seconds 1");
-            }
-            return game.Run("seconds 1");
-        }
-
-        /// <summary>A built module of this type on the first free spot around a point, linked to another module
-        /// (building is tested elsewhere; these jobs need a built base).</summary>
-        static Module build<T>(Vector3 near, int size, Module linkTo = null) where T : ModuleType
-        {
-            Module module = Module.create(near, size, TypeList<ModuleType, ModuleTypeList>.find<T>());
-            float floor = TerrainGenerator.getInstance().getFloorHeight();
-            for (int r = 15; r < 300; r += 5)
-            {
-                for (int a = 0; a < 360; a += 15)
-                {
-                    Vector3 p = near + Quaternion.Euler(0, a, 0) * Vector3.forward * r;
-                    PhysicsUtil.findFloor(new Vector3(p.x, floor + 10, p.z), out Vector3 hit, 256);
-                    if (module.canPlaceModule(hit, Vector3.up, Module.ValidSizes[size]))
-                    {
-                        module.setPosition(new Vector3(p.x, floor, p.z));
-                        module.onUserPlaced();
-                        module.onBuilt();
-                        if (linkTo != null)
-                        {
-                            link(module, linkTo);
-                        }
-                        return module;
-                    }
-                }
-            }
-            throw new System.InvalidOperationException("no place for " + typeof(T).Name);
+            return game.NewGame(planet);
         }
 
         static void link(Module a, Module b)
@@ -76,12 +36,12 @@ namespace Game.Tests
         /// center holding a built console of this type; returns the control center.</summary>
         static Module controlCenter<T>() where T : ComponentType
         {
-            Module solar = build<ModuleTypeSolarPanel>(Ship.getFirstOfType<ColonyShip>().getPosition(), 1);
-            build<ModuleTypeSolarPanel>(solar.getPosition(), 1, solar);
-            build<ModuleTypePowerCollector>(solar.getPosition(), 1, solar);
-            Module oxygen = build<ModuleTypeOxygenGenerator>(build<ModuleTypeWaterExtractor>(solar.getPosition(), 0, solar).getPosition(), 0, solar);
-            Module control = build<ModuleTypeControlCenter>(oxygen.getPosition(), 1, oxygen);
-            link(build<ModuleTypeAirlock>(oxygen.getPosition(), 0, oxygen), control);
+            Module solar = GameRun.Build<ModuleTypeSolarPanel>(Ship.getFirstOfType<ColonyShip>().getPosition(), 1);
+            GameRun.Build<ModuleTypeSolarPanel>(solar.getPosition(), 1, solar);
+            GameRun.Build<ModuleTypePowerCollector>(solar.getPosition(), 1, solar);
+            Module oxygen = GameRun.Build<ModuleTypeOxygenGenerator>(GameRun.Build<ModuleTypeWaterExtractor>(solar.getPosition(), 0, solar).getPosition(), 0, solar);
+            Module control = GameRun.Build<ModuleTypeControlCenter>(oxygen.getPosition(), 1, oxygen);
+            link(GameRun.Build<ModuleTypeAirlock>(oxygen.getPosition(), 0, oxygen), control);
             ConstructionComponent console = ConstructionComponent.create(control, TypeList<ComponentType, ComponentTypeList>.find<T>());
             console.setPosition(control.getPosition() + Vector3.right * 2);
             control.addComponent(console);
@@ -93,9 +53,6 @@ namespace Game.Tests
         static float condition(Module module) => module.getIndicators().First(i => i.getName() == StringList.get("condition")).getValue();
 
         static List<Character> all(Specialization specialization) => Character.getSpecializationCharacters(specialization) ?? new List<Character>();
-
-        static GameRun click(GameRun game, GuiRecord control) =>
-            game.Run($"click {control.Rect.x + control.Rect.width / 2} {control.Rect.y + control.Rect.height / 2}", "frames 2");
 
         /// <summary>The intruder countdown as the quicksave (F9) writes it.</summary>
         static float countdown(GameRun game)
@@ -115,7 +72,7 @@ namespace Game.Tests
         {
             GameRun game = newGame(0);
             Module control = controlCenter<SecurityConsole>();
-            build<ModuleTypeLandingPad>(control.getPosition(), 2, Module.findOfType(TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeSolarPanel>()));
+            GameRun.Build<ModuleTypeLandingPad>(control.getPosition(), 2, Module.findOfType(TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeSolarPanel>()));
             LandingPermissions permissions = LandingShipManager.getInstance().getLandingPermissions();
             permissions.getMerchantRefBool().set(false);
             foreach (Specialization specialization in SpecializationList.getColonistSpecializations())
@@ -165,6 +122,10 @@ namespace Game.Tests
         {
             GameRun game = newGame(0);
             Module control = controlCenter<SecurityConsole>();
+            for (int i = 0; i < 120 && !control.isBreathable(); i++)
+            {
+                game.Run("seconds 1");
+            }
             Character.create(SpecializationList.find<Guard>(), control.getPosition(), Location.Interior);
             Character[] workers = { Character.create(SpecializationList.find<Worker>(), control.getPosition(), Location.Interior), Character.create(SpecializationList.find<Worker>(), control.getPosition(), Location.Interior) };
             for (int i = 0; i < 3; i++)
@@ -182,10 +143,10 @@ namespace Game.Tests
             }
             Assert.Contains(all(SpecializationList.IntruderInstance), c => c.hasStatusFlag(Character.StatusFlagDetected));
 
-            click(game, box("red_alert"));
+            game.Click(box("red_alert"));
             Assert.Equal(AlertState.RedAlert, SecurityManager.getInstance().getAlertState());
             Assert.Equal(new[] { "red_alert" }, ticked());
-            click(game, box("red_alert"));
+            game.Click(box("red_alert"));
             Assert.Equal(new[] { "red_alert" }, ticked());
             Assert.False(SecurityManager.getInstance().isGoingOutsideAllowed());
             bool charged = false;
@@ -260,7 +221,7 @@ namespace Game.Tests
             Assert.Equal(Planet.Quantity.Low, PlanetManager.getCurrentPlanet().getMeteorRisk());
             List<double> times = meteors(game, 65);
             Assert.InRange(times[1] - times[0], 29, 31);
-            Module panel = build<ModuleTypeSolarPanel>(Ship.getFirstOfType<ColonyShip>().getPosition(), 1);
+            Module panel = GameRun.Build<ModuleTypeSolarPanel>(Ship.getFirstOfType<ColonyShip>().getPosition(), 1);
             for (int i = 0; i < 30 && condition(panel) > 0; i++)
             {
                 MeteorManager.getInstance().spawnMeteor(panel.getPosition());
@@ -291,8 +252,8 @@ namespace Game.Tests
             GameRun game = newGame(2);
             controlCenter<TelescopeConsole>();
             Module panel = Module.findOfType(TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeSolarPanel>());
-            build<ModuleTypeTelescope>(panel.getPosition(), 2, panel);
-            Module laser = build<ModuleTypeAntiMeteorLaser>(panel.getPosition(), 1, panel);
+            GameRun.Build<ModuleTypeTelescope>(panel.getPosition(), 2, panel);
+            Module laser = GameRun.Build<ModuleTypeAntiMeteorLaser>(panel.getPosition(), 1, panel);
             Indicator chance = laser.getIndicators().First(i => i.getName() == StringList.get("laser_chance"));
             Indicator charge = laser.getIndicators().First(i => i.getName() == StringList.get("laser_charge"));
             // Meteors are aimed at open ground within the laser's reach, away from the base.
@@ -327,14 +288,14 @@ namespace Game.Tests
         {
             GameRun game = newGame(3);
             ThunderstormManager storm = ThunderstormManager.getInstance();
-            Module panel = build<ModuleTypeSolarPanel>(Ship.getFirstOfType<ColonyShip>().getPosition(), 1);
+            Module panel = GameRun.Build<ModuleTypeSolarPanel>(Ship.getFirstOfType<ColonyShip>().getPosition(), 1);
             storm.spawnThunder(panel.getPosition());
             game.Run("seconds 1");
             Assert.Equal(0, condition(panel));
             Assert.NotNull(game.Find(StringList.get("message_lightning_strike")));
 
-            Module collector = build<ModuleTypePowerCollector>(panel.getPosition(), 0, panel);
-            Module rod = build<ModuleTypeLightningRod>(collector.getPosition(), 0, collector);
+            Module collector = GameRun.Build<ModuleTypePowerCollector>(panel.getPosition(), 0, panel);
+            Module rod = GameRun.Build<ModuleTypeLightningRod>(collector.getPosition(), 0, collector);
             Assert.True((rod.getPosition() - collector.getPosition()).magnitude < rod.getActionRadius());
             game.Run("seconds 1");
             storm.spawnThunder(collector.getPosition());

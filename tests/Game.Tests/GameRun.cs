@@ -90,5 +90,66 @@ namespace Game.Tests
             Assert.Fail("no title menu after 20 s:\n" + string.Join("\n", Controls));
             return this;
         }
+
+        /// <summary>From the title: new game (past the tutorial suggestion a fresh profile gets) -> the planet, clicked
+        /// under its name -> start, then runs until the colony ship has landed its crew.</summary>
+        public GameRun NewGame(int planet = 0)
+        {
+            Run("press " + StringList.get("new_game"), "frames 2");
+            if (Find(StringList.get("play_tutorial_suggestion")) != null)
+            {
+                Run("press " + StringList.get("no"), "frames 2");
+            }
+            Rect label = Find(PlanetList.get()[planet].getName()).Rect;
+            float x = label.x + label.width / 2, y = Screen.height / 2;
+            Run(FormattableString.Invariant($"move {x} {y}"), FormattableString.Invariant($"click {x} {y}"), "seconds 1", "press " + StringList.get("start_game"));
+            for (int i = 0; i < 90 && Find(StringList.get("colonists")) == null; i++)
+            {
+                Run("seconds 1");
+            }
+            return Run("seconds 1");
+        }
+
+        /// <summary>Moves the mouse to the middle of the control and clicks it.</summary>
+        public GameRun Click(GuiRecord control)
+        {
+            float x = control.Rect.x + control.Rect.width / 2, y = control.Rect.y + control.Rect.height / 2;
+            return Run(FormattableString.Invariant($"move {x} {y}"), FormattableString.Invariant($"click {x} {y}"), "frames 2");
+        }
+
+        /// <summary>A built module of this type on the first free spot around a point that can be linked to linkTo,
+        /// linked to it (building is tested through the player's tools elsewhere; other jobs need a built base).</summary>
+        public static Module Build<T>(Vector3 near, int size, Module linkTo = null) where T : ModuleType
+        {
+            Module module = Module.create(near, size, TypeList<ModuleType, ModuleTypeList>.find<T>());
+            float floor = TerrainGenerator.getInstance().getFloorHeight();
+            // A spot the link tool would accept first; else, in a crowded base, any free spot (the link is built anyway).
+            for (int pass = 0; pass < 2; pass++)
+            {
+                for (int r = 10; r < 300; r += 2)
+                {
+                    for (int a = 0; a < 360; a += 15)
+                    {
+                        Vector3 p = near + Quaternion.Euler(0, a, 0) * Vector3.forward * r;
+                        PhysicsUtil.findFloor(new Vector3(p.x, floor + 10, p.z), out Vector3 hit, 256);
+                        p.y = floor;
+                        if (module.canPlaceModule(hit, Vector3.up, Module.ValidSizes[size]) && (linkTo == null || pass == 1 || Connection.canLink(linkTo, module, linkTo.getPosition(), p)))
+                        {
+                            module.setPosition(p);
+                            module.onUserPlaced();
+                            module.onBuilt();
+                            if (linkTo != null)
+                            {
+                                Connection connection = Connection.create(linkTo, module);
+                                connection.onUserPlaced();
+                                connection.onBuilt();
+                            }
+                            return module;
+                        }
+                    }
+                }
+            }
+            throw new InvalidOperationException("no place for " + typeof(T).Name);
+        }
     }
 }

@@ -9,66 +9,15 @@ namespace Game.Tests
     /// <summary>JOBS 14 (techs and milestones) and 15 (information windows).</summary>
     public class InfoTests
     {
-        /// <summary>Title -> new game on the first planet -> runs until the colony ship has landed.</summary>
-        static GameRun newGame()
-        {
-            GameRun game = new GameRun().Title().Run("press " + StringList.get("new_game"), "frames 2");
-            if (game.Find(StringList.get("play_tutorial_suggestion")) != null)
-            {
-                game.Run("press " + StringList.get("no"), "frames 2");
-            }
-            Rect label = game.Find(PlanetList.get()[0].getName()).Rect;
-            float x = label.x + label.width / 2, y = Screen.height / 2;
-            game.Run($"move {x} {y}", $"click {x} {y}", "seconds 1", "press " + StringList.get("start_game"));
-            for (int i = 0; i < 90 && game.Find(StringList.get("colonists")) == null; i++)
-            {
-                game.Run("seconds 1");
-            }
-            return game.Run("seconds 1");
-        }
-
-        /// <summary>A built module of this type on the first free spot around a point, linked to another module
-        /// (the colony's build jobs are tested elsewhere; these windows only read the built base).</summary>
-        static Module build<T>(Vector3 near, int size, Module linkTo = null) where T : ModuleType
-        {
-            Module module = Module.create(near, size, TypeList<ModuleType, ModuleTypeList>.find<T>());
-            float floor = TerrainGenerator.getInstance().getFloorHeight();
-            for (int r = 15; r < 200; r += 5)
-            {
-                for (int a = 0; a < 360; a += 30)
-                {
-                    Vector3 p = near + Quaternion.Euler(0, a, 0) * Vector3.forward * r;
-                    PhysicsUtil.findFloor(new Vector3(p.x, floor + 10, p.z), out Vector3 hit, 256);
-                    if (module.canPlaceModule(hit, Vector3.up, Module.ValidSizes[size]))
-                    {
-                        module.setPosition(new Vector3(p.x, floor, p.z));
-                        module.onUserPlaced();
-                        module.onBuilt();
-                        if (linkTo != null)
-                        {
-                            Connection connection = Connection.create(module, linkTo);
-                            connection.onUserPlaced();
-                            connection.onBuilt();
-                        }
-                        return module;
-                    }
-                }
-            }
-            throw new System.InvalidOperationException("no place for " + typeof(T).Name);
-        }
-
         /// <summary>A solar panel powering a landing pad beside the colony ship, operating after a second.</summary>
         static void landingPad(GameRun game)
         {
-            Module solar = build<ModuleTypeSolarPanel>(Ship.getFirstOfType<ColonyShip>().getPosition(), 1);
-            build<ModuleTypeLandingPad>(solar.getPosition(), 2, solar);
+            Module solar = GameRun.Build<ModuleTypeSolarPanel>(Ship.getFirstOfType<ColonyShip>().getPosition(), 1);
+            GameRun.Build<ModuleTypeLandingPad>(solar.getPosition(), 2, solar);
             game.Run("seconds 1");
         }
 
         static GuiRecord button(GameRun game, string image) => game.Controls.Last(c => c.Kind == GuiControlKind.Button && c.Image == image);
-
-        static GameRun click(GameRun game, GuiRecord control) =>
-            game.Run($"click {control.Rect.x + control.Rect.width / 2} {control.Rect.y + control.Rect.height / 2}", "frames 1");
 
         static bool ticked(GameRun game, GuiRecord checkbox) => game.Controls.Any(c => c.Image == "ButtonHighlight" && c.Rect.Equals(checkbox.Rect));
 
@@ -78,7 +27,7 @@ namespace Game.Tests
         [Fact]
         public void TechBoughtFromAMerchantIsAcquiredAndShownInTheTechsWindow()
         {
-            GameRun game = newGame();
+            GameRun game = new GameRun().Title().NewGame();
             landingPad(game);
             // Merchants come in random trades: the first that offers one of the cheaper techs.
             MerchantShip ship = null;
@@ -100,16 +49,16 @@ namespace Game.Tests
             game.Run($"move {at.x} {Screen.height - at.y}", $"click {at.x} {Screen.height - at.y}", "frames 1");
             Assert.NotNull(game.Find(StringList.get("trading")));
 
-            click(game, button(game, tech.getIcon().name));
+            game.Click(button(game, tech.getIcon().name));
             Assert.False(button(game, ResourceList.StaticIcons.Trade.name).Enabled);
             // Medical supplies first (the most value for the ship's cargo space), then metal.
             int supplies = Resource.calculateTradeableCounts().getAmount(ResourceTypeList.find<MedicalSupplies>());
             for (int i = 0; i < 40 && !button(game, ResourceList.StaticIcons.Trade.name).Enabled; i++)
             {
-                click(game, button(game, (i < supplies ? ResourceTypeList.find<MedicalSupplies>() : ResourceTypeList.MetalInstance).getIcon().name));
+                game.Click(button(game, (i < supplies ? ResourceTypeList.find<MedicalSupplies>() : ResourceTypeList.MetalInstance).getIcon().name));
             }
             Assert.False(TechManager.getInstance().isAcquired(tech));
-            click(game, button(game, ResourceList.StaticIcons.Trade.name)).Run("frames 2");
+            game.Click(button(game, ResourceList.StaticIcons.Trade.name)).Run("frames 2");
             Assert.True(TechManager.getInstance().isAcquired(tech));
 
             game.Run("seconds 3", "press " + StringList.get("tech_x_acquired", tech.getName()), "frames 2");
@@ -126,7 +75,7 @@ namespace Game.Tests
         [Fact]
         public void MilestoneReachedIsReportedRecordedAndShownInTheMilestonesWindow()
         {
-            GameRun game = newGame();
+            GameRun game = new GameRun().Title().NewGame();
             landingPad(game);
             LandingShipManager.getInstance().trySpawnColonistShip();
             Milestone expansion = MilestoneList.find<MilestoneExpansion>();
@@ -159,7 +108,7 @@ namespace Game.Tests
         [Fact]
         public void StatsWindowCountsTheColonyAndChartsPlotItsHistories()
         {
-            GameRun game = newGame().Run("key F2", "frames 2");
+            GameRun game = new GameRun().Title().NewGame().Run("key F2", "frames 2");
             Assert.Equal(Character.getCountOfType<Colonist>().ToString(), game.Controls.Last(c => c.Tooltip == StringList.get("colonists")).Text);
             foreach (Specialization specialization in SpecializationList.get().Where(s => s != SpecializationList.VisitorInstance && s != SpecializationList.IntruderInstance))
             {
@@ -184,14 +133,14 @@ namespace Game.Tests
             GuiRecord colonistBox = game.Controls.Last(c => c.Kind == GuiControlKind.Button && c.Tooltip == StringList.get("colonist"));
             GuiRecord botBox = game.Controls.Last(c => c.Kind == GuiControlKind.Button && c.Tooltip == StringList.get("bot"));
             bool wasTicked = ticked(game, colonistBox);
-            click(game, colonistBox);
+            game.Click(colonistBox);
             Assert.NotEqual(wasTicked, ticked(game, colonistBox));
             if (ticked(game, botBox))
             {
-                click(game, botBox);
+                game.Click(botBox);
             }
             game.Run("keydown LeftShift");
-            click(game, botBox).Run("keyup LeftShift");
+            game.Click(botBox).Run("keyup LeftShift");
             Assert.True(ticked(game, botBox));
             Assert.Equal(1, game.Controls.Count(c => c.Image == "ButtonHighlight"));
         }
@@ -204,13 +153,13 @@ namespace Game.Tests
         public void GridsWindowShowsTheGridBalancesAndDisablesNonVitalStructures()
         {
             // Before any grid exists the window shows empty storage.
-            GameRun game = newGame().Run("key F4", "frames 2");
+            GameRun game = new GameRun().Title().NewGame().Run("key F4", "frames 2");
             Assert.NotNull(game.Find(StringList.get("power_storage") + ": 0 / 0"));
             game.Run("key F4");
-            Module solar = build<ModuleTypeSolarPanel>(Ship.getFirstOfType<ColonyShip>().getPosition(), 1);
-            Module oxygen = build<ModuleTypeOxygenGenerator>(solar.getPosition(), 1, solar);
-            build<ModuleTypeWaterExtractor>(oxygen.getPosition(), 1, oxygen);
-            Module factory = build<ModuleTypeFactory>(oxygen.getPosition(), 1, oxygen);
+            Module solar = GameRun.Build<ModuleTypeSolarPanel>(Ship.getFirstOfType<ColonyShip>().getPosition(), 1);
+            Module oxygen = GameRun.Build<ModuleTypeOxygenGenerator>(solar.getPosition(), 1, solar);
+            GameRun.Build<ModuleTypeWaterExtractor>(oxygen.getPosition(), 1, oxygen);
+            Module factory = GameRun.Build<ModuleTypeFactory>(oxygen.getPosition(), 1, oxygen);
             game.Run("seconds 3", "key F4", "frames 2");
 
             Grid grid = Grid.getLargest();
@@ -239,17 +188,17 @@ namespace Game.Tests
         [Fact]
         public void ManufactureLimitChangedInItsWindowStopsAndResumesProduction()
         {
-            GameRun game = newGame();
-            Module solar = build<ModuleTypeSolarPanel>(Ship.getFirstOfType<ColonyShip>().getPosition(), 1);
-            Module oxygen = build<ModuleTypeOxygenGenerator>(solar.getPosition(), 1, solar);
-            Module factory = build<ModuleTypeFactory>(oxygen.getPosition(), 1, oxygen);
+            GameRun game = new GameRun().Title().NewGame();
+            Module solar = GameRun.Build<ModuleTypeSolarPanel>(Ship.getFirstOfType<ColonyShip>().getPosition(), 1);
+            Module oxygen = GameRun.Build<ModuleTypeOxygenGenerator>(solar.getPosition(), 1, solar);
+            Module factory = GameRun.Build<ModuleTypeFactory>(oxygen.getPosition(), 1, oxygen);
             ConstructionComponent workshop = ConstructionComponent.create(factory, TypeList<ComponentType, ComponentTypeList>.find<SparesWorkshop>());
             workshop.setPosition(factory.getFloorPosition());
             factory.addComponent(workshop);
             workshop.onUserPlaced();
             workshop.onBuilt();
             game.Run("seconds 2", "press " + StringList.get("menu_base_management"), "frames 2");
-            click(game, game.Controls.Last(c => c.Kind == GuiControlKind.Button && c.Tooltip.StartsWith(StringList.get("manufacture_limits"))));
+            game.Click(game.Controls.Last(c => c.Kind == GuiControlKind.Button && c.Tooltip.StartsWith(StringList.get("manufacture_limits"))));
 
             ResourceType spares = ResourceTypeList.find<Spares>();
             RefInt limit = ManufactureLimits.getInstance().getResourceLimit(spares);
@@ -259,19 +208,19 @@ namespace Game.Tests
             Assert.True(ManufactureLimits.getInstance().isUnderLimit(workshop));
             while (limit.get() > held)
             {
-                click(game, minus);
+                game.Click(minus);
             }
             Assert.Equal(held.ToString(), game.Controls.Single(c => c.Rect.y == row && c.Kind == GuiControlKind.Label && c.Rect.x > minus.Rect.x).Text);
             Assert.False(ManufactureLimits.getInstance().isUnderLimit(workshop));
-            click(game, plus);
+            game.Click(plus);
             Assert.True(ManufactureLimits.getInstance().isUnderLimit(workshop));
             // Below zero the limit wraps round to unlimited.
             for (int i = 0; i < 20 && limit.get() > 0; i++)
             {
-                click(game, minus);
+                game.Click(minus);
             }
             Assert.False(ManufactureLimits.getInstance().isUnderLimit(workshop));
-            click(game, minus);
+            game.Click(minus);
             Assert.NotNull(game.Find(StringList.get("infinity")));
             Assert.True(ManufactureLimits.getInstance().isUnderLimit(workshop));
         }
@@ -282,7 +231,7 @@ namespace Game.Tests
         [Fact]
         public void HelpWindowShowsTheTopicsOfHelpXmlAndEachWindowsTopic()
         {
-            GameRun game = newGame().Run("key F1", "frames 2");
+            GameRun game = new GameRun().Title().NewGame().Run("key F1", "frames 2");
             HelpItem home = HelpManager.getInstance().findItem("help");
             Assert.NotNull(game.Find(home.getText()));
             Assert.Equal(0, TimeManager.getInstance().getTimeScale());
@@ -297,17 +246,17 @@ namespace Game.Tests
             Assert.NotNull(game.Find(grids.getText()));
             game.Run("press " + StringList.get("previous"), "frames 2");
             Assert.NotNull(game.Find(home.getText()));
-            click(game, button(game, ResourceList.StaticIcons.Cancel.name));
+            game.Click(button(game, ResourceList.StaticIcons.Cancel.name));
             Assert.Null(game.Find(home.getText()));
             Assert.True(TimeManager.getInstance().getTimeScale() > 0);
 
             game.Run("key F3", "frames 2");
-            click(game, button(game, ResourceList.StaticIcons.Help.name)).Run("frames 1");
+            game.Click(button(game, ResourceList.StaticIcons.Help.name)).Run("frames 1");
             Assert.NotNull(game.Find(HelpManager.getInstance().findItem("charts").getText()));
 
             // Four minutes in, a hint suggests the colony ship's topic.
             HelpItem colonyShip = HelpManager.getInstance().findItem("colony_ship");
-            click(game, button(game, ResourceList.StaticIcons.Cancel.name)).Run("key KeypadPlus", "key KeypadPlus");
+            game.Click(button(game, ResourceList.StaticIcons.Cancel.name)).Run("key KeypadPlus", "key KeypadPlus");
             for (int i = 0; i < 60 && game.Find(colonyShip.getTitle()) == null; i++)
             {
                 game.Run("seconds 1");
@@ -322,7 +271,7 @@ namespace Game.Tests
         [Fact]
         public void TechsUnlockSizesAndBotsAndMilestonesNeedAllTheirConditions()
         {
-            GameRun game = newGame();
+            GameRun game = new GameRun().Title().NewGame();
             Milestone technocracy = MilestoneList.find<MilestoneTechnocracy>(), megalomania = MilestoneList.find<MilestoneMegalomania>();
             Specialization driller = SpecializationList.find<Driller>();
             ModuleType[] upgraded = ModuleTypeList.get().Where(t => t.getExtraSizeTech() != null).ToArray();
@@ -335,8 +284,8 @@ namespace Game.Tests
             {
                 TechManager.getInstance().acquire(tech);
             }
-            Module solar = build<ModuleTypeSolarPanel>(Ship.getFirstOfType<ColonyShip>().getPosition(), 1);
-            build<ModuleTypeMonolith>(solar.getPosition(), 2, solar);
+            Module solar = GameRun.Build<ModuleTypeSolarPanel>(Ship.getFirstOfType<ColonyShip>().getPosition(), 1);
+            GameRun.Build<ModuleTypeMonolith>(solar.getPosition(), 2, solar);
             game.Run("seconds 1");
             Assert.True(MilestoneManager.getInstance().isCompleted(megalomania));
             Assert.False(MilestoneManager.getInstance().isCompleted(technocracy));

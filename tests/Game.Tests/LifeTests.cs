@@ -9,23 +9,6 @@ namespace Game.Tests
 {
     public class LifeTests
     {
-        /// <summary>Title -> new game on the first planet -> runs until the colony ship has landed its crew.</summary>
-        static GameRun newGame()
-        {
-            GameRun game = new GameRun().Title().Run("press " + StringList.get("new_game"), "frames 2");
-            if (game.Find(StringList.get("play_tutorial_suggestion")) != null)
-            {
-                game.Run("press " + StringList.get("no"), "frames 2");
-            }
-            Rect label = game.Find(PlanetList.get()[0].getName()).Rect;
-            game.Run(FormattableString.Invariant($"click {label.x + label.width / 2} {Screen.height / 2}"), "seconds 1", "press " + StringList.get("start_game"));
-            for (int i = 0; i < 90 && game.Find(StringList.get("colonists")) == null; i++)
-            {
-                game.Run("seconds 1");
-            }
-            return game.Run("seconds 1");
-        }
-
         /// <summary>Clicks the screen point where the camera shows this world position.</summary>
         static GameRun clickAt(GameRun game, Vector3 position)
         {
@@ -106,7 +89,7 @@ namespace Game.Tests
         [Fact]
         public void ColonistsAndBotsLiveByTheirRulesInTheBase()
         {
-            GameRun game = newGame();
+            GameRun game = new GameRun().Title().NewGame();
             HashSet<string> rules = new HashSet<string>();
             Module[] modules = buildBase(game);
             int meals = Resource.getTotalAmounts().getAmount(ResourceTypeList.MealInstance);
@@ -134,7 +117,7 @@ namespace Game.Tests
         [Fact]
         public void ColonistsLeftOutsideSuffocateAndTheGameIsOver()
         {
-            GameRun game = newGame().Run("seconds 90");
+            GameRun game = new GameRun().Title().NewGame().Run("seconds 90");
             Assert.All(colonists(), c => Assert.True(indicator(c, "oxygen") < 0.9f && indicator(c, "nutrition") == 1f));
             game.Run("seconds 300");
             Assert.All(colonists(), c => Assert.True(indicator(c, "nutrition") < 1f));
@@ -158,7 +141,7 @@ namespace Game.Tests
         [Fact]
         public void ClickSelectsAndTheInfoPanelShowsItsActionsApply()
         {
-            GameRun game = newGame();
+            GameRun game = new GameRun().Title().NewGame();
             Vector3 eye = Camera.main.transform.position;
             Character colonist = colonists().OrderBy(c => (c.getPosition() - eye).sqrMagnitude).First();
             clickAt(game, colonist.getPosition() + Vector3.up);
@@ -200,7 +183,7 @@ namespace Game.Tests
         [Fact]
         public void ModulesAreDisabledAndEnabled()
         {
-            GameRun game = newGame();
+            GameRun game = new GameRun().Title().NewGame();
             Module[] modules = buildBase(game);
             Module water = modules[1];
             clickAt(game, water.getPosition() + Vector3.up * 0.5f);

@@ -11,56 +11,11 @@ namespace Game.Tests
 {
     public class ShipTests
     {
-        static GameRun newGame()
-        {
-            GameRun game = new GameRun().Title().Run("press " + StringList.get("new_game"), "frames 2");
-            if (game.Find(StringList.get("play_tutorial_suggestion")) != null)
-            {
-                game.Run("press " + StringList.get("no"), "frames 2");
-            }
-            Rect label = game.Find(PlanetList.get()[0].getName()).Rect;
-            float x = label.x + label.width / 2, y = Screen.height / 2;
-            game.Run($"move {x} {y}", $"click {x} {y}", "seconds 1", "press " + StringList.get("start_game"));
-            for (int i = 0; i < 90 && game.Find(StringList.get("colonists")) == null; i++)
-            {
-                game.Run("seconds 1");
-            }
-            return game.Run("seconds 1");
-        }
-
-        /// <summary>A built module on the first free spot around near that can be linked to linkTo, linked to it.</summary>
-        static Module build<T>(Vector3 near, int size, Module linkTo) where T : ModuleType
-        {
-            Module module = Module.create(near, size, TypeList<ModuleType, ModuleTypeList>.find<T>());
-            for (int r = 10; r < 200; r += 2)
-            {
-                for (int a = 0; a < 360; a += 15)
-                {
-                    Vector3 p = near + Quaternion.Euler(0, a, 0) * Vector3.forward * r;
-                    p.y = TerrainGenerator.getInstance().getFloorHeight();
-                    if (module.canPlaceModule(p, Vector3.up, Module.ValidSizes[size]) && (linkTo == null || Connection.canLink(linkTo, module, linkTo.getPosition(), p)))
-                    {
-                        module.setPosition(p);
-                        module.onUserPlaced();
-                        module.onBuilt();
-                        if (linkTo != null)
-                        {
-                            Connection connection = Connection.create(linkTo, module);
-                            connection.onUserPlaced();
-                            connection.onBuilt();
-                        }
-                        return module;
-                    }
-                }
-            }
-            throw new InvalidOperationException("no place for " + typeof(T).Name);
-        }
-
         /// <summary>A landing pad powered by a solar panel next to the colony ship.</summary>
         static Module pad(GameRun game)
         {
             Vector3 at = Ship.getFirstOfType<ColonyShip>().getPosition();
-            Module pad = build<ModuleTypeLandingPad>(at, 2, build<ModuleTypeSolarPanel>(at, 2, null));
+            Module pad = GameRun.Build<ModuleTypeLandingPad>(at, 2, GameRun.Build<ModuleTypeSolarPanel>(at, 2, null));
             game.Run("seconds 1");
             Assert.True(pad.isOperational());
             return pad;
@@ -86,12 +41,6 @@ namespace Game.Tests
             return ship;
         }
 
-        static GameRun click(GameRun game, GuiRecord control)
-        {
-            float x = control.Rect.x + control.Rect.width / 2, y = control.Rect.y + control.Rect.height / 2;
-            return game.Run($"move {x} {y}", $"click {x} {y}", "frames 1");
-        }
-
         static GuiRecord button(GameRun game, Func<GuiRecord, bool> match) =>
             game.Controls.Last(c => c.Kind == GuiControlKind.Button && match(c));
 
@@ -112,11 +61,11 @@ namespace Game.Tests
         [Fact]
         public void LandingPermissionsWindowDecidesWhichShipsLandAtThePad()
         {
-            GameRun game = newGame();
+            GameRun game = new GameRun().Title().NewGame();
             Module landingPad = pad(game);
             game.Run("key F5", "frames 2");
-            click(game, box(game, "tooltip_permission_colonists"));
-            click(game, box(game, "tooltip_permission_merchants"));
+            game.Click(box(game, "tooltip_permission_colonists"));
+            game.Click(box(game, "tooltip_permission_merchants"));
             Assert.All(game.Controls.Where(c => c.Text == "+"), c => Assert.False(c.Enabled));
             game.Run("key F5", "frames 1");
             shipTime(2000);
@@ -124,12 +73,12 @@ namespace Game.Tests
 
             // Colonists again, all of them guards: raising one share takes it from the others.
             game.Run("key F5", "frames 2");
-            click(game, box(game, "tooltip_permission_colonists"));
+            game.Click(box(game, "tooltip_permission_colonists"));
             string guard = SpecializationList.find<Guard>().getName();
             float row = game.Find(guard).Rect.y;
             for (int i = 0; i < 25; i++)
             {
-                click(game, button(game, c => c.Text == "+" && c.Rect.y == row));
+                game.Click(button(game, c => c.Text == "+" && c.Rect.y == row));
             }
             Assert.Equal(new[] { "0%", "0%", "0%", "0%", "100%" }, game.Controls.Where(c => c.Text.EndsWith("%")).Select(c => c.Text));
             game.Run("key F5", "frames 1");
@@ -148,7 +97,7 @@ namespace Game.Tests
         [Fact]
         public void MerchantWindowTradesGoodsThatTheColonistsCarryToTheShip()
         {
-            GameRun game = newGame();
+            GameRun game = new GameRun().Title().NewGame();
             pad(game);
             LandingShipManager.getInstance().trySpawnMerchantShip();
             MerchantShip ship = landed<MerchantShip>(game);
@@ -166,13 +115,13 @@ namespace Game.Tests
             }
             ResourceType boughtType = ((ProductResource)bought).getResourceType(), metal = ResourceTypeList.MetalInstance;
             int boughtBefore = Resource.getCountOfType(boughtType), inStock = ship.getProductAmounts().getProductCount(bought), metalBefore = Resource.getCountOfType(metal);
-            click(game, button(game, c => c.Image == bought.getIcon().name && c.Rect.y < game.Find(StringList.get("merchant_trade")).Rect.y));
+            game.Click(button(game, c => c.Image == bought.getIcon().name && c.Rect.y < game.Find(StringList.get("merchant_trade")).Rect.y));
             while (!icon(game, "Colored Trade").Enabled)
             {
-                click(game, icon(game, metal.getIcon().name));
+                game.Click(icon(game, metal.getIcon().name));
             }
             int paid = metalBefore - Resource.calculateTradeableCounts().getAmount(metal);
-            click(game, icon(game, "Colored Trade"));
+            game.Click(icon(game, "Colored Trade"));
             Assert.Null(game.Find(StringList.get("trading")));
             Assert.Equal(inStock - ship.getProductAmounts().getProductCount(bought), Resource.getCountOfType(boughtType) - boughtBefore);
             Assert.True(Resource.getCountOfType(boughtType) > boughtBefore);
@@ -190,7 +139,7 @@ namespace Game.Tests
         [Fact]
         public void MerchantWindowRefusesShortTradesFreesGoodsOnCloseAndDismissSendsTheShipAway()
         {
-            GameRun game = newGame();
+            GameRun game = new GameRun().Title().NewGame();
             pad(game);
             LandingShipManager.getInstance().trySpawnMerchantShip();
             MerchantShip ship = landed<MerchantShip>(game);
@@ -200,25 +149,25 @@ namespace Game.Tests
             // One metal pays for a few coins, but not for more coins than it is worth.
             GuiRecord trade() => icon(game, "Colored Trade");
             GuiRecord merchantCoins() => button(game, c => c.Image == coins && c.Rect.y < game.Find(StringList.get("merchant_trade")).Rect.y);
-            click(game, icon(game, metal));
+            game.Click(icon(game, metal));
             Assert.False(trade().Enabled);
-            click(game, merchantCoins());
+            game.Click(merchantCoins());
             Assert.True(trade().Enabled);
             for (int i = 0; i < 40 && trade().Enabled; i++)
             {
-                click(game, merchantCoins());
+                game.Click(merchantCoins());
             }
             Assert.False(trade().Enabled);
-            click(game, icon(game, metal));
+            game.Click(icon(game, metal));
             Assert.True(trade().Enabled);
             Assert.True(Resource.calculateTradeableCounts().getAmount(ResourceTypeList.MetalInstance) <= stock - 2);
 
-            click(game, button(game, c => c.Image == "Colored Cancel" && c.Rect.y < game.Find(StringList.get("merchant_stock")).Rect.y));
+            game.Click(button(game, c => c.Image == "Colored Cancel" && c.Rect.y < game.Find(StringList.get("merchant_stock")).Rect.y));
             Assert.Null(game.Find(StringList.get("trading")));
             Assert.Equal(stock, Resource.calculateTradeableCounts().getAmount(ResourceTypeList.MetalInstance));
 
             clickShip(game, ship);
-            click(game, icon(game, "Colored Cancel"));
+            game.Click(icon(game, "Colored Cancel"));
             Assert.False(ship.canTrade());
             for (int i = 0; i < 60 && !ship.isDestroyed(); i++)
             {
@@ -232,10 +181,10 @@ namespace Game.Tests
         /// starport for the large ships.</summary>
         static Module visitorBase(Module landingPad)
         {
-            Module water = build<ModuleTypeWaterExtractor>(landingPad.getPosition(), 0, landingPad);
-            Module oxygen = build<ModuleTypeOxygenGenerator>(water.getPosition(), 1, water);
-            build<ModuleTypeAirlock>(oxygen.getPosition(), 0, oxygen);
-            build<ModuleTypeStarport>(landingPad.getPosition(), 4, build<ModuleTypeSolarPanel>(landingPad.getPosition(), 2, landingPad));
+            Module water = GameRun.Build<ModuleTypeWaterExtractor>(landingPad.getPosition(), 0, landingPad);
+            Module oxygen = GameRun.Build<ModuleTypeOxygenGenerator>(water.getPosition(), 1, water);
+            GameRun.Build<ModuleTypeAirlock>(oxygen.getPosition(), 0, oxygen);
+            GameRun.Build<ModuleTypeStarport>(landingPad.getPosition(), 4, GameRun.Build<ModuleTypeSolarPanel>(landingPad.getPosition(), 2, landingPad));
             return oxygen;
         }
 
@@ -246,10 +195,10 @@ namespace Game.Tests
         [Fact]
         public void TransmissionBringsVisitorsWhoPayTheEventsRewardOnLeaving()
         {
-            GameRun game = newGame();
+            GameRun game = new GameRun().Title().NewGame();
             Module oxygen = visitorBase(pad(game));
-            Module control = build<ModuleTypeControlCenter>(oxygen.getPosition(), 1, oxygen);
-            Module antenna = build<ModuleTypeRadioAntenna>(control.getPosition(), 2, control);
+            Module control = GameRun.Build<ModuleTypeControlCenter>(oxygen.getPosition(), 1, oxygen);
+            Module antenna = GameRun.Build<ModuleTypeRadioAntenna>(control.getPosition(), 2, control);
             string transmission = StringList.get("message_incoming_transmission");
             for (int i = 0; i < 10; i++)
             {
@@ -310,13 +259,13 @@ namespace Game.Tests
         [Fact]
         public void ShipLoadedWhileLandedKeepsItsStockAndFreesItsGroundOnTakeOff()
         {
-            GameRun game = newGame();
+            GameRun game = new GameRun().Title().NewGame();
             pad(game);
             LandingShipManager.getInstance().trySpawnMerchantShip();
             MerchantShip ship = landed<MerchantShip>(game);
             int stock = ship.getProductAmounts().getTotalAmount();
             game.Run("key F5", "frames 2");
-            click(game, box(game, "tooltip_permission_colonists"));
+            game.Click(box(game, "tooltip_permission_colonists"));
             game.Run("key F5", "key F9", "seconds 1");
             GameManager.getInstance().setGameStateTitle();
             game.Title().Run("press " + StringList.get("continue_game"), "frames 2");
@@ -331,7 +280,7 @@ namespace Game.Tests
             Assert.False(node.isActive());
 
             clickShip(game, ship);
-            click(game, icon(game, "Colored Cancel"));
+            game.Click(icon(game, "Colored Cancel"));
             for (int i = 0; i < 60 && !ship.isDestroyed(); i++)
             {
                 game.Run("seconds 1");
@@ -345,23 +294,23 @@ namespace Game.Tests
         [Fact]
         public void TouristsNeedAStarportTheirPermissionAndPrestige()
         {
-            GameRun game = newGame();
+            GameRun game = new GameRun().Title().NewGame();
             Module landingPad = pad(game);
             game.Run("key F5", "frames 2");
             Assert.False(box(game, "tooltip_permission_visitors").Enabled);
-            click(game, box(game, "tooltip_permission_colonists"));
-            click(game, box(game, "tooltip_permission_merchants"));
+            game.Click(box(game, "tooltip_permission_colonists"));
+            game.Click(box(game, "tooltip_permission_merchants"));
             game.Run("key F5", "frames 1");
 
             visitorBase(landingPad);
             game.Run("seconds 1", "key F5", "frames 2");
             Assert.True(box(game, "tooltip_permission_visitors").Enabled);
-            click(game, box(game, "tooltip_permission_visitors"));
+            game.Click(box(game, "tooltip_permission_visitors"));
             game.Run("key F5", "frames 1");
             shipTime(1000);
             Assert.Equal(0, Ship.getCountOfType<LandingShip>());
 
-            build<ModuleTypeMonolith>(landingPad.getPosition(), 2, null);
+            GameRun.Build<ModuleTypeMonolith>(landingPad.getPosition(), 2, null);
             game.Run("seconds 1");
             shipTime(400);
             Assert.Equal(1, Ship.getCountOfType<LandingShip>());

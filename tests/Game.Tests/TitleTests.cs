@@ -27,24 +27,6 @@ namespace Game.Tests
         static string[] values(GameRun game) =>
             new[] { "resolution", "quality", "anti_aliasing", "sfx_volume", "music_volume" }.Select(k => row(game, k)[2].Text).ToArray();
 
-        /// <summary>Title -> new game (past the tutorial suggestion) -> the first planet -> start, until the crew has landed.</summary>
-        static GameRun startGame(GameRun game)
-        {
-            game.Title().Run("press " + StringList.get("new_game"), "frames 2");
-            if (game.Find(StringList.get("play_tutorial_suggestion")) != null)
-            {
-                game.Run("press " + StringList.get("no"), "frames 2");
-            }
-            Rect label = game.Find(PlanetList.get()[0].getName()).Rect;
-            game.Run($"click {label.x + label.width / 2} {Screen.height / 2}", "seconds 3", "press " + StringList.get("start_game"));
-            for (int i = 0; i < 90 && game.Find(StringList.get("colonists")) == null; i++)
-            {
-                game.Run("seconds 1");
-            }
-            Assert.False(CameraManager.getInstance().isCinematic());
-            return game.Run("seconds 1");
-        }
-
         /// <summary>JOB 17: changed settings apply at once, are saved on leaving and are read back by a restarted game;
         /// values wrap at both ends of their range.</summary>
         [Fact]
@@ -101,7 +83,7 @@ namespace Game.Tests
                 game.Run("press " + StringList.get("back"), "seconds 1");
                 Assert.NotNull(game.Find(StringList.get("settings")));
 
-                game = startGame(new GameRun(restart: true));
+                game = new GameRun(restart: true).Title().NewGame();
                 Transform camera = CameraManager.getInstance().getCamera().transform;
                 Vector3 start = camera.position;
                 game.Run("keydown W", "seconds 1", "keyup W", "keydown UpArrow", "seconds 1", "keyup UpArrow");
@@ -132,7 +114,7 @@ namespace Game.Tests
         [Fact]
         public void LandingIsRecordedAndShownOnTheAchievementsScreen()
         {
-            GameRun game = startGame(new GameRun()).Run("seconds " + (AchievementList.getCount() + 1));
+            GameRun game = new GameRun().Title().NewGame().Run("seconds " + (AchievementList.getCount() + 1));
             game.Run("press " + StringList.get("game_menu"), "frames 2", "press " + StringList.get("exit_game"), "frames 2", "press " + StringList.get("yes"), "seconds 2");
             void shown(GameRun run)
             {
@@ -179,7 +161,7 @@ namespace Game.Tests
         [Fact]
         public void ExitPromptPausesAndReturnsToTheTitle()
         {
-            GameRun game = startGame(new GameRun());
+            GameRun game = new GameRun().Title().NewGame();
             game.Run("press " + StringList.get("game_menu"), "frames 2", "press " + StringList.get("exit_game"), "frames 2");
             Assert.NotNull(game.Find(StringList.get("confirm_exit")));
             Assert.True(TimeManager.getInstance().isPaused());
