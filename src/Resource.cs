@@ -97,16 +97,7 @@ namespace Planetbase
 		public override void destroy()
 		{
 			base.destroy();
-			if (mStorageSlot != null)
-			{
-				StorageSlot slot = mStorageSlot;
-				mStorageSlot = null;
-				slot.removeResource(this);
-			}
-			if (mContainer != null)
-			{
-				mContainer.remove(this);
-			}
+			takeOut();
 			if (mSelected)
 			{
 				Selection.clear();
@@ -253,6 +244,15 @@ namespace Planetbase
 		/// </summary>
 		public void load()
 		{
+			takeOut();
+			mState = State.Loaded;
+		}
+
+		/// <summary>
+		/// Takes it out of its storage slot or container, if it is in one.
+		/// </summary>
+		private void takeOut()
+		{
 			if (mStorageSlot != null)
 			{
 				StorageSlot slot = mStorageSlot;
@@ -263,8 +263,6 @@ namespace Planetbase
 			{
 				mContainer.remove(this);
 			}
-
-			mState = State.Loaded;
 		}
 
 		public void attach(Transform parent)

@@ -264,8 +264,13 @@ namespace Game.Tests
             // The grids reach the new module: power, water and then oxygen from the generator.
             until(game, () => factory.isPowered() && factory.hasWater() && factory.getOxygenIndicator().getValue() > 0.5f, 60);
             Assert.True(oxygen.isOperational() && collector.getStoredPower() > 0);
-            ConstructionComponent workshop = placeComponent(game, factory, nameof(SparesWorkshop),
-                factory.getPosition() + (factory.getTransform().forward + factory.getTransform().right) * 2f);
+            // Where the click is refused, the player tries the next corner.
+            ConstructionComponent workshop = null;
+            for (int i = 0; i < 4 && workshop == null; i++)
+            {
+                workshop = placeComponent(game, factory, nameof(SparesWorkshop),
+                    factory.getPosition() + Quaternion.Euler(0f, 90f * i, 0f) * (factory.getTransform().forward + factory.getTransform().right) * 2f);
+            }
             until(game, () => fountain.isBuilt() && workshop.isBuilt());
 
             // Two spares come out at once, from the metal and bioplastic the workshop took. Meanwhile colonists drink.

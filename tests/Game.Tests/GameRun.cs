@@ -117,6 +117,26 @@ namespace Game.Tests
             return Run(FormattableString.Invariant($"move {x} {y}"), FormattableString.Invariant($"click {x} {y}"), "frames 2");
         }
 
+        /// <summary>Moves the camera with the move keys until the world point is well on screen and the camera has come
+        /// to rest, then points at it (for this many frames) and clicks it.</summary>
+        public GameRun ClickAt(Vector3 p, int hoverFrames = 1)
+        {
+            Vector3 s = Camera.main.WorldToScreenPoint(p);
+            for (int i = 0; i < 200 && (s.x < 250 || s.x > 1030 || s.y < 150 || s.y > 520 || s.z < 0); i++)
+            {
+                string key = s.z < 0 || s.y < 150 ? "S" : s.y > 520 ? "W" : s.x < 250 ? "A" : "D";
+                Run("keydown " + key, "frames 3", "keyup " + key);
+                s = Camera.main.WorldToScreenPoint(p);
+            }
+            for (Vector3 last = Vector3.zero; (Camera.main.transform.position - last).sqrMagnitude > 1e-4f;)
+            {
+                last = Camera.main.transform.position;
+                Run("frames 1");
+            }
+            s = Camera.main.WorldToScreenPoint(p);
+            return Run(FormattableString.Invariant($"move {s.x} {Screen.height - s.y}"), "frames " + hoverFrames, FormattableString.Invariant($"click {s.x} {Screen.height - s.y}"), "frames 3");
+        }
+
         /// <summary>A built module of this type on the first free spot around a point that can be linked to linkTo,
         /// linked to it (building is tested through the player's tools elsewhere; other jobs need a built base).</summary>
         public static Module Build<T>(Vector3 near, int size, Module linkTo = null) where T : ModuleType

@@ -9,13 +9,6 @@ namespace Game.Tests
 {
     public class LifeTests
     {
-        /// <summary>Clicks the screen point where the camera shows this world position.</summary>
-        static GameRun clickAt(GameRun game, Vector3 position)
-        {
-            Vector3 p = Camera.main.WorldToScreenPoint(position);
-            return game.Run(FormattableString.Invariant($"move {p.x} {Screen.height - p.y}"), FormattableString.Invariant($"click {p.x} {Screen.height - p.y}"), "frames 2");
-        }
-
         /// <summary>Clicks the menu button with this tooltip (not the tooltip shown under the mouse), then draws a frame.</summary>
         static GameRun press(GameRun game, string tooltip)
         {
@@ -144,18 +137,18 @@ namespace Game.Tests
             GameRun game = new GameRun().Title().NewGame();
             Vector3 eye = Camera.main.transform.position;
             Character colonist = colonists().OrderBy(c => (c.getPosition() - eye).sqrMagnitude).First();
-            clickAt(game, colonist.getPosition() + Vector3.up);
+            game.ClickAt(colonist.getPosition() + Vector3.up);
             Assert.Same(colonist, Selection.getSelected());
             Assert.NotNull(game.Find(colonist.getName()));
             Assert.NotNull(game.Find(StringList.get("oxygen")));
 
             Resource resource = Resource.findNearest(eye, null);
-            clickAt(game, resource.getPosition() + Vector3.up * 0.5f);
+            game.ClickAt(resource.getPosition() + Vector3.up * 0.5f);
             Assert.Same(resource, Selection.getSelected());
             Assert.NotNull(game.Find(resource.getResourceType().getName()));
 
             Module panel = place<ModuleTypeSolarPanel>(new Vector3(-20, 0, 0), 1, null);
-            clickAt(game, panel.getPosition() + Vector3.up * 0.5f);
+            game.ClickAt(panel.getPosition() + Vector3.up * 0.5f);
             Assert.Same(panel, Selection.getSelected());
             Assert.NotNull(game.Find(StringList.get("pending_resources")));
             press(game, "tooltip_priority_up");
@@ -170,7 +163,7 @@ namespace Game.Tests
 
             ColonyShip ship = Ship.getFirstOfType<ColonyShip>();
             int metal = Resource.getTotalAmounts().getAmount(ResourceTypeList.MetalInstance);
-            clickAt(game, ship.getPosition() + Vector3.up * 2f);
+            game.ClickAt(ship.getPosition() + Vector3.up * 2f);
             Assert.Same(ship, Selection.getSelected());
             press(game, "tooltip_recycle").Run("press " + StringList.get("no"), "frames 2");
             Assert.False(ship.isDestroyed());
@@ -179,14 +172,15 @@ namespace Game.Tests
             Assert.Equal(metal + ship.calculateRecycleAmounts().getAmount(ResourceTypeList.MetalInstance), Resource.getTotalAmounts().getAmount(ResourceTypeList.MetalInstance));
         }
 
-        /// <summary>Disabling a built, linked module stops it (and what it supplies); enabling restarts it.</summary>
+        /// <summary>Disabling a built, linked module stops it (and what it supplies); enabling restarts it. With the
+        /// tops hidden a component inside a module is selected by a click.</summary>
         [Fact]
-        public void ModulesAreDisabledAndEnabled()
+        public void ModulesAreDisabledAndEnabledAndComponentsSelected()
         {
             GameRun game = new GameRun().Title().NewGame();
             Module[] modules = buildBase(game);
             Module water = modules[1];
-            clickAt(game, water.getPosition() + Vector3.up * 0.5f);
+            game.ClickAt(water.getPosition() + Vector3.up * 0.5f);
             Assert.Same(water, Selection.getSelected());
             press(game, "tooltip_disable").Run("seconds 10");
             Assert.False(water.isEnabled());
@@ -194,6 +188,15 @@ namespace Game.Tests
             press(game, "tooltip_enable").Run("seconds 10");
             Assert.True(water.isOperational());
             Assert.True(modules[2].hasWater());
+
+            ConstructionComponent fountain = modules[4].getComponents().First(c => c.getComponentType() is DrinkingFountain);
+            game.Run("key Tab", "frames 5");
+            for (int i = 0; i < 3 && Selection.getSelected() != fountain; i++)
+            {
+                game.ClickAt(fountain.getPosition() + Vector3.up * 0.5f);
+            }
+            Assert.Same(fountain, Selection.getSelected());
+            Assert.NotNull(game.Find(fountain.getName()));
         }
     }
 }

@@ -22,18 +22,10 @@ namespace Game.Tests
             return game.Run("press " + StringList.get("ok"), "frames 3");
         }
 
-        /// <summary>Moves the camera with the keys until the ground point is well on screen, then clicks it.</summary>
         static GameRun click(GameRun game, Vector3 p)
         {
             p.y = TerrainGenerator.getInstance().getFloorHeight();
-            Vector3 s = Camera.main.WorldToScreenPoint(p);
-            for (int i = 0; i < 200 && (s.x < 250 || s.x > 1030 || s.y < 150 || s.y > 520 || s.z < 0); i++)
-            {
-                string key = s.z < 0 || s.y < 150 ? "S" : s.y > 520 ? "W" : s.x < 250 ? "A" : "D";
-                game.Run("keydown " + key, "frames 3", "keyup " + key);
-                s = Camera.main.WorldToScreenPoint(p);
-            }
-            return game.Run($"move {s.x} {Screen.height - s.y}", "frames 20", $"click {s.x} {Screen.height - s.y}", "frames 3");
+            return game.ClickAt(p, 20);
         }
 
         /// <summary>Build -> interior/exterior -> the module type's button -> a click on the ground.</summary>
