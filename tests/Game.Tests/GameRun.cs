@@ -151,9 +151,8 @@ namespace Game.Tests
                     for (int a = 0; a < 360; a += 15)
                     {
                         Vector3 p = near + Quaternion.Euler(0, a, 0) * Vector3.forward * r;
-                        PhysicsUtil.findFloor(new Vector3(p.x, floor + 10, p.z), out Vector3 hit, 256);
                         p.y = floor;
-                        if (module.canPlaceModule(hit, Vector3.up, Module.ValidSizes[size]) && (linkTo == null || pass == 1 || Connection.canLink(linkTo, module, linkTo.getPosition(), p)))
+                        if (module.canPlaceModule(p, Vector3.up, Module.ValidSizes[size]) && (linkTo == null || pass == 1 || Connection.canLink(linkTo, module, linkTo.getPosition(), p)))
                         {
                             module.setPosition(p);
                             module.onUserPlaced();

@@ -177,15 +177,16 @@ namespace Game.Tests
             Assert.Equal(stock, Resource.getCountOfType(ResourceTypeList.MetalInstance));
         }
 
-        /// <summary>The base the visitors breathe in: water, oxygen and an airlock, powered from the pad's panel; and a
-        /// starport for the large ships.</summary>
+        /// <summary>The base the visitors breathe in: water, oxygen, a control center (returned) and an airlock, powered
+        /// from the pad's panel; and a starport for the large ships.</summary>
         static Module visitorBase(Module landingPad)
         {
             Module water = GameRun.Build<ModuleTypeWaterExtractor>(landingPad.getPosition(), 0, landingPad);
             Module oxygen = GameRun.Build<ModuleTypeOxygenGenerator>(water.getPosition(), 1, water);
+            Module control = GameRun.Build<ModuleTypeControlCenter>(oxygen.getPosition(), 1, oxygen);
             GameRun.Build<ModuleTypeAirlock>(oxygen.getPosition(), 0, oxygen);
             GameRun.Build<ModuleTypeStarport>(landingPad.getPosition(), 4, GameRun.Build<ModuleTypeSolarPanel>(landingPad.getPosition(), 2, landingPad));
-            return oxygen;
+            return control;
         }
 
         /// <summary>JOB 11: no transmission is heard until a worker mans the radio console for the antenna; then an
@@ -196,8 +197,7 @@ namespace Game.Tests
         public void TransmissionBringsVisitorsWhoPayTheEventsRewardOnLeaving()
         {
             GameRun game = new GameRun().Title().NewGame();
-            Module oxygen = visitorBase(pad(game));
-            Module control = GameRun.Build<ModuleTypeControlCenter>(oxygen.getPosition(), 1, oxygen);
+            Module control = visitorBase(pad(game));
             Module antenna = GameRun.Build<ModuleTypeRadioAntenna>(control.getPosition(), 2, control);
             string transmission = StringList.get("message_incoming_transmission");
             for (int i = 0; i < 10; i++)
