@@ -157,7 +157,7 @@ namespace UnityEngine
         /// <summary>Characters for the focused text field in the next OnGUI pass ('\b' deletes one); dropped when no field has focus.</summary>
         public static void TypeText(string text) { Input.typedText.Append(text); }
 
-        /// <summary>Releases everything and forgets queued events, typed text, axes and text-field focus.</summary>
+        /// <summary>Releases everything and forgets queued events, typed text and text-field focus.</summary>
         public static void Reset()
         {
             Input.resetInternal();

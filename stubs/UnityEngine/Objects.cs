@@ -439,7 +439,6 @@ namespace UnityEngine
             return mParent == null ? v : mParent.TransformPoint(v);
         }
 
-
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             if (mParent != null) p = mParent.InverseTransformPoint(p);

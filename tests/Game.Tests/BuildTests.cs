@@ -16,6 +16,9 @@ namespace Game.Tests
             return FormattableString.Invariant($"{p.x + dx} {Screen.height - p.y}");
         }
 
+        /// <summary>Moves the mouse onto the ground position (the placement preview follows it) and clicks there.</summary>
+        static string[] clickOn(Vector3 position) => new[] { "move " + at(position), "move " + at(position, 1f), "click " + at(position, 1f), "frames 2" };
+
         /// <summary>Moves the camera with the move keys until it looks at the position, then lets it come to rest.</summary>
         static void focus(GameRun game, Vector3 position)
         {
@@ -31,11 +34,7 @@ namespace Game.Tests
                 string key = Mathf.Abs(forward) > Mathf.Abs(right) ? (forward > 0f ? "W" : "S") : (right > 0f ? "D" : "A");
                 game.Run("keydown " + key, "frames 5", "keyup " + key);
             }
-            for (Vector3 last = Vector3.zero; (Camera.main.transform.position - last).sqrMagnitude > 1e-4f;)
-            {
-                last = Camera.main.transform.position;
-                game.Run("frames 1");
-            }
+            game.CameraAtRest();
         }
 
         /// <summary>Build menu (interior N, exterior X) -> the module type -> grown with the zoom key -> a click on the
@@ -44,7 +43,7 @@ namespace Game.Tests
         {
             focus(game, position);
             game.Run("key " + (TypeList<ModuleType, ModuleTypeList>.get().First(t => t.GetType().Name == type).isExterior() ? "X" : "N"), "frames 2", "press (Build)" + type, "frames 15");
-            game.Run(Enumerable.Repeat("key R", grow).Append("move " + at(position)).Append("move " + at(position, 1f)).Append("click " + at(position, 1f)).Append("frames 2").ToArray());
+            game.Run(Enumerable.Repeat("key R", grow).Concat(clickOn(position)).ToArray());
         }
 
         /// <summary>Places the module at the given distance from a module it is to be linked to (the first that has room,
@@ -225,8 +224,7 @@ namespace Game.Tests
             int count = module.getComponentCount();
             focus(game, module.getPosition());
             select(game, module);
-            game.Run("press " + StringList.get("tooltip_edit"), "frames 2", "press (Build)" + type, "frames 15",
-                "move " + at(position), "move " + at(position, 1f), "click " + at(position, 1f), "frames 2");
+            game.Run("press " + StringList.get("tooltip_edit"), "frames 2", "press (Build)" + type, "frames 15").Run(clickOn(position));
             ConstructionComponent component = module.getComponentCount() > count ? module.getComponents().Last() : null;
             Assert.True(component != null || game.Find(StringList.get("hint_placement_invalid")) != null);
             game.Run("key Escape", "frames 2", "key Escape", "frames 2");

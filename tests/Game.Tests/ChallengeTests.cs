@@ -16,8 +16,11 @@ namespace Game.Tests
         static GuiRecord row(GameRun game, string name) =>
             game.Controls.Last(c => c.Kind == GuiControlKind.Button && c.Rect.y <= game.Controls.First(l => l.Kind == GuiControlKind.Label && l.Text.StartsWith(name)).Rect.y);
 
-        static GameRun pick(GameRun game, string name) =>
-            game.Run($"click {(int)row(game, name).Rect.x + 10} {(int)row(game, name).Rect.y + 10}", "frames 2");
+        static GameRun pick(GameRun game, string name)
+        {
+            Rect r = row(game, name).Rect;
+            return game.Run($"click {(int)r.x + 10} {(int)r.y + 10}", "frames 2");
+        }
 
         /// <summary>Past the challenge's loading screen (it waits for a key) into the game.</summary>
         static GameRun start(GameRun game)

@@ -42,11 +42,7 @@ namespace Game.Tests
             Module oxygen = GameRun.Build<ModuleTypeOxygenGenerator>(GameRun.Build<ModuleTypeWaterExtractor>(solar.getPosition(), 0, solar).getPosition(), 0, solar);
             Module control = GameRun.Build<ModuleTypeControlCenter>(oxygen.getPosition(), 1, oxygen);
             link(GameRun.Build<ModuleTypeAirlock>(oxygen.getPosition(), 0, oxygen), control);
-            ConstructionComponent console = ConstructionComponent.create(control, TypeList<ComponentType, ComponentTypeList>.find<T>());
-            console.setPosition(control.getPosition() + Vector3.right * 2);
-            control.addComponent(console);
-            console.onUserPlaced();
-            console.onBuilt();
+            GameRun.BuildComponent<T>(control, control.getPosition() + Vector3.right * 2);
             return control;
         }
 

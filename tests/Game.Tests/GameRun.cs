@@ -128,13 +128,20 @@ namespace Game.Tests
                 Run("keydown " + key, "frames 3", "keyup " + key);
                 s = Camera.main.WorldToScreenPoint(p);
             }
+            CameraAtRest();
+            s = Camera.main.WorldToScreenPoint(p);
+            return Run(FormattableString.Invariant($"move {s.x} {Screen.height - s.y}"), "frames " + hoverFrames, FormattableString.Invariant($"click {s.x} {Screen.height - s.y}"), "frames 3");
+        }
+
+        /// <summary>Runs frames until the camera has stopped moving.</summary>
+        public GameRun CameraAtRest()
+        {
             for (Vector3 last = Vector3.zero; (Camera.main.transform.position - last).sqrMagnitude > 1e-4f;)
             {
                 last = Camera.main.transform.position;
                 Run("frames 1");
             }
-            s = Camera.main.WorldToScreenPoint(p);
-            return Run(FormattableString.Invariant($"move {s.x} {Screen.height - s.y}"), "frames " + hoverFrames, FormattableString.Invariant($"click {s.x} {Screen.height - s.y}"), "frames 3");
+            return this;
         }
 
         /// <summary>A built module of this type on the first free spot around a point that can be linked to linkTo,
@@ -169,6 +176,17 @@ namespace Game.Tests
                 }
             }
             throw new InvalidOperationException("no place for " + typeof(T).Name);
+        }
+
+        /// <summary>A built component of this type in the module, at the position.</summary>
+        public static ConstructionComponent BuildComponent<T>(Module module, Vector3 position) where T : ComponentType
+        {
+            ConstructionComponent component = ConstructionComponent.create(module, TypeList<ComponentType, ComponentTypeList>.find<T>());
+            component.setPosition(position);
+            module.addComponent(component);
+            component.onUserPlaced();
+            component.onBuilt();
+            return component;
         }
     }
 }

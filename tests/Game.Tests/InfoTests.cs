@@ -44,9 +44,7 @@ namespace Game.Tests
                 game.Run("seconds 1");
             }
             CameraManager.getInstance().scrollToPosition(ship.getPosition());
-            game.Run("seconds 2");
-            Vector3 at = Camera.main.WorldToScreenPoint(ship.getPosition());
-            game.Run($"move {at.x} {Screen.height - at.y}", $"click {at.x} {Screen.height - at.y}", "frames 1");
+            game.Run("seconds 2").ClickAt(ship.getPosition());
             Assert.NotNull(game.Find(StringList.get("trading")));
 
             game.Click(button(game, tech.getIcon().name));
@@ -192,11 +190,7 @@ namespace Game.Tests
             Module solar = GameRun.Build<ModuleTypeSolarPanel>(Ship.getFirstOfType<ColonyShip>().getPosition(), 1);
             Module oxygen = GameRun.Build<ModuleTypeOxygenGenerator>(solar.getPosition(), 1, solar);
             Module factory = GameRun.Build<ModuleTypeFactory>(oxygen.getPosition(), 1, oxygen);
-            ConstructionComponent workshop = ConstructionComponent.create(factory, TypeList<ComponentType, ComponentTypeList>.find<SparesWorkshop>());
-            workshop.setPosition(factory.getFloorPosition());
-            factory.addComponent(workshop);
-            workshop.onUserPlaced();
-            workshop.onBuilt();
+            ConstructionComponent workshop = GameRun.BuildComponent<SparesWorkshop>(factory, factory.getFloorPosition());
             game.Run("seconds 2", "press " + StringList.get("menu_base_management"), "frames 2");
             game.Click(game.Controls.Last(c => c.Kind == GuiControlKind.Button && c.Tooltip.StartsWith(StringList.get("manufacture_limits"))));
 

@@ -70,9 +70,7 @@ namespace Game.Tests
         [Fact]
         public void SaveFromTheMenuThenContinueAndLoadGameRestoreTheColony()
         {
-            GameRun game = new GameRun().Title().Run("press " + StringList.get("new_game"), "frames 2", "press " + StringList.get("no"), "frames 2");
-            Rect planet = game.Find(PlanetList.get()[0].getName()).Rect;
-            inGame(game.Run($"click {(int)(planet.x + planet.width / 2)} {Screen.height / 2}", "seconds 3", "press " + StringList.get("start_game"))).Run("seconds 20");
+            GameRun game = new GameRun().Title().NewGame().Run("seconds 20");
             // A solar panel placed beside the ship, as the build menu does; saved half built, then built by the bots.
             ModuleType solar = TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeSolarPanel>();
             Module panel = Module.create(Ship.getFirstOfType<ColonyShip>().getPosition() + new Vector3(20f, 0f, 0f), solar.getDefaultSize(), solar);

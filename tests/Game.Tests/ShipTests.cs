@@ -50,11 +50,8 @@ namespace Game.Tests
         static GuiRecord box(GameRun game, string tooltip) => button(game, c => c.Tooltip != null && c.Tooltip.StartsWith(StringList.get(tooltip)));
 
         /// <summary>Clicks the ship, after a click on open ground that closes any info panel over it.</summary>
-        static GameRun clickShip(GameRun game, Ship ship)
-        {
-            Vector3 p = Camera.main.WorldToScreenPoint(ship.getPosition());
-            return game.Run("seconds 1", "move 640 100", "click 640 100", "frames 2", $"move {p.x} {Screen.height - p.y}", $"click {p.x} {Screen.height - p.y}", "frames 2");
-        }
+        static GameRun clickShip(GameRun game, Ship ship) =>
+            game.Run("seconds 1", "move 640 100", "click 640 100", "frames 2").ClickAt(ship.getPosition());
 
         /// <summary>JOB 9: the window's ship types and percentages decide what lands: with colonists and merchants
         /// unticked nothing comes (and the percentages are locked); colonists set to all guards land as guards.</summary>
@@ -206,11 +203,7 @@ namespace Game.Tests
             }
             Assert.Null(game.Run("frames 2").Find(transmission));
 
-            ConstructionComponent console = ConstructionComponent.create(control, TypeList<ComponentType, ComponentTypeList>.find<RadioConsole>());
-            console.setPosition(control.getPosition() + Vector3.right * 2);
-            control.addComponent(console);
-            console.onUserPlaced();
-            console.onBuilt();
+            GameRun.BuildComponent<RadioConsole>(control, control.getPosition() + Vector3.right * 2);
             for (int i = 0; i < 200 && antenna.isUnoperated(); i++)
             {
                 game.Run("seconds 1");

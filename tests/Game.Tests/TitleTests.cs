@@ -19,7 +19,7 @@ namespace Game.Tests
         {
             for (int i = 0; i < times; i++)
             {
-                game.Run($"click {control.Rect.x + control.Rect.width / 2} {control.Rect.y + control.Rect.height / 2}", "frames 2");
+                game.Click(control);
             }
             return game;
         }

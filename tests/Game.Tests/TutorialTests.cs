@@ -33,8 +33,7 @@ namespace Game.Tests
         {
             ModuleType type = ModuleTypeList.find<T>();
             game.Run("press " + StringList.get("build"), "frames 2", "press " + StringList.get(type.isExterior() ? "build_exterior" : "build_interior"), "frames 2");
-            Rect r = game.Controls.Last(c => c.Tooltip == "(Build)" + type.GetType().Name).Rect;
-            return click(game.Run($"click {r.x + r.width / 2} {r.y + r.height / 2}", "frames 2"), p);
+            return click(game.Click(game.Controls.Last(c => c.Tooltip == "(Build)" + type.GetType().Name)), p);
         }
 
         /// <summary>Title -> tutorial -> welcome -> the camera stage, done with the move and turn keys -> structures.</summary>
