@@ -64,7 +64,7 @@ namespace Planetbase
 			mComponents.Add( this );
 
 			mProductionProgress = new Indicator( StringList.get( "production_progress" ), ResourceList.StaticIcons.Build, IndicatorType.Progress );
-			mConditionIndicator = new Indicator( StringList.get( "condition" ), ResourceList.StaticIcons.Condition, IndicatorType.Condition );
+			mConditionIndicator = new Indicator( StringList.get( "condition" ), ResourceList.StaticIcons.Condition, IndicatorType.Condition, Indicator.InvalidValue );
 		}
 
 		private void init( ComponentType componentType )
@@ -79,7 +79,7 @@ namespace Planetbase
 
 			if ( mComponentType.requiresMaintenance() )
 			{
-				// Maintained types start at full condition.
+				// Maintained types start at full condition; the others keep an invalid one.
 				mConditionIndicator.setValue( 1 );
 			}
 
@@ -1597,9 +1597,8 @@ namespace Planetbase
 				EnvironmentManager environmentManager = Singleton<EnvironmentManager>.getInstance();
 				if ( !environmentManager.isDay() )
 				{
-					// At night the sign flips, so a generator becomes a consumer of half its
-					// daytime rate; with integer division, 5 becomes -2 and 4 becomes -2.
-					oxygenGeneration = -oxygenGeneration / 2;
+					// With integer division, 5 becomes 2.
+					oxygenGeneration = oxygenGeneration / 2;
 				}
 			}
 			return oxygenGeneration;

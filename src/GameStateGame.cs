@@ -216,10 +216,9 @@ namespace Planetbase
 
 		private bool isZeroBumpiness( Vector3 position, float floorheight, int samples, float radius )
 		{
-			// The step is PI / samples, so the probes cover only a half circle from angle 0 up to
-			// just under PI, on the +x side. With samples = 6 and radius 6, the probes sit 30
+			// The probes go round the whole circle. With samples = 6 and radius 6, they sit 60
 			// degrees apart at 6 units from the centre.
-			float step = Mathf.PI / samples;
+			float step = 2f * Mathf.PI / samples;
 			float angle = 0.0f;
 			for( int i = 0; i < samples; ++i )
 			{

@@ -28,6 +28,16 @@ namespace Planetbase
 			mPrestige = prestige;
 		}
 
+		public int getFee()
+		{
+			return mFee;
+		}
+
+		public int getPrestige()
+		{
+			return mPrestige;
+		}
+
 		public float getVisitTime()
 		{
 			return mVisitTime;

@@ -220,11 +220,10 @@ namespace Planetbase
         // Gets a description of the camera move keys. This simply concatenates the actual key descriptions without separators.
         public string getCameraMoveDescription()
         {
-            // The order here is back, left, forward, right, which gives "SAWD" with the defaults
-            // rather than the usual WASD order.
-            return mBindings[(int)ActionType.CameraMoveBack].getDescription()
+            // Forward, left, back, right: "WASD" with the defaults.
+            return mBindings[(int)ActionType.CameraMoveForward].getDescription()
                 + mBindings[(int)ActionType.CameraMoveLeft].getDescription()
-                + mBindings[(int)ActionType.CameraMoveForward].getDescription()
+                + mBindings[(int)ActionType.CameraMoveBack].getDescription()
                 + mBindings[(int)ActionType.CameraMoveRight].getDescription();
         }
 

@@ -509,9 +509,6 @@ namespace Planetbase
 
 		private void updateTakingOff(float timeStep)
 		{
-			// mStateTime is also advanced in update, so during take-off it runs at twice real
-			// time. The 1-second gear and 30-second despawn thresholds are in this doubled time.
-			this.mStateTime += timeStep;
 			this.updateTakeoffControls(timeStep);
 			this.updateFlight(timeStep);
 			this.updateEngines(this.mVelocity.z, timeStep);

@@ -1798,7 +1798,7 @@ namespace Planetbase
 				for (int i = 0; i < positions.Length; i++)
 				{
 					PhysicsUtil.findFloor(positions[i], out intersection, 256);
-					if (intersection.y < floorHeight + 1f || intersection.y > floorHeight - 1f)
+					if (intersection.y < floorHeight + 1f && intersection.y > floorHeight - 1f)
 					{
 						flag = true;
 						break;

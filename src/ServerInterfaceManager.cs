@@ -158,6 +158,7 @@ namespace Planetbase
         public override void completeAchievement(Achievement achievement)
         {
             Singleton<Profile>.getInstance().addAchievement(achievement.GetType().Name);
+            Singleton<Profile>.getInstance().save();
             Debug.Log("Completed Achievements: " + achievement);
         }
 

@@ -109,21 +109,21 @@ namespace Planetbase
 		}
 
 		/// <summary>
-		/// Called when a visitor of this ship is removed, by boarding or by dying. A visitor of an
-		/// event who comes back alive and free of any condition pays the event's rewards: its coins
-		/// to the colony's stock and its prestige to the colony.
+		/// Called when a visitor of this ship is removed, by boarding or by dying. A visitor who
+		/// comes back alive and free of any condition pays its own fee to the colony's stock and
+		/// its prestige to the colony, as its event type set them (a tourist's are 0).
 		/// </summary>
 		public void onVisitorReturned(Human visitor)
 		{
 			--mPendingVisitorCount;
-			if (mVisitorEvent != null && !visitor.isDead() && visitor.getCondition() == null)
+			Guest guest = (Guest)visitor;
+			if (!visitor.isDead() && visitor.getCondition() == null)
 			{
-				VisitorEventType eventType = mVisitorEvent.getVisitorEventType();
-				if (eventType.getCoinsReward() > 0)
+				if (guest.getFee() > 0)
 				{
-					Resource.addInmaterialResource(new ResourceAmount(ResourceTypeList.CoinsInstance, eventType.getCoinsReward()));
+					Resource.addInmaterialResource(new ResourceAmount(ResourceTypeList.CoinsInstance, guest.getFee()));
 				}
-				Singleton<Colony>.getInstance().addPrestige(eventType.getPrestigeReward());
+				Singleton<Colony>.getInstance().addPrestige(guest.getPrestige());
 			}
 		}
 

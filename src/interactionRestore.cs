@@ -60,7 +60,7 @@ namespace Planetbase
 		{
 			// For humans the text is built with getDescription rather than getPassiveDescription.
 			if(mSelectable is Human)
-				return base.getDescription() + StringList.get("being_healed", mSelectable.getName());
+				return base.getDescription() + StringList.get("being_healed", mCharacter.getName());
 			else
 				return StringList.get("being_maintained", mCharacter.getName());
 		}
