@@ -233,7 +233,8 @@ namespace Game.Tests
 
         /// <summary>JOB 6: a base with power (solar panel, power collector for the night), water, oxygen, a canteen,
         /// a processing plant and a factory. Components placed from the edit menus are built and operate: colonists
-        /// drink at the canteen's fountain, the factory's spares workshop turns metal and bioplastic into spares.</summary>
+        /// drink at the canteen's fountain, the factory's spares workshop turns metal and bioplastic into spares, the
+        /// canteen's meal maker (a producer that needs no maintenance) turns vegetables into meals.</summary>
         [Fact]
         public void ComponentsPlacedInABuiltModuleAreBuiltAndOperate()
         {
@@ -255,6 +256,14 @@ namespace Game.Tests
             Assert.Null(placeComponent(game, canteen, nameof(Table), spot));
             Assert.Same(fountain, canteen.getComponents().Single());
 
+            // Where the click is refused, the player tries the next corner.
+            ConstructionComponent mealMaker = null;
+            for (int i = 1; i < 4 && mealMaker == null; i++)
+            {
+                mealMaker = placeComponent(game, canteen, nameof(MealMaker),
+                    canteen.getPosition() + Quaternion.Euler(0f, 90f * i, 0f) * (canteen.getTransform().forward + canteen.getTransform().right) * 2f);
+            }
+
             until(game, () => plant.isBuilt());
             Module factory = near(game, nameof(ModuleTypeFactory), default, 26f, away, 0, plant, canteen, oxygen);
             until(game, () => factory.getLink(0).isBuilt());
@@ -269,19 +278,29 @@ namespace Game.Tests
                 workshop = placeComponent(game, factory, nameof(SparesWorkshop),
                     factory.getPosition() + Quaternion.Euler(0f, 90f * i, 0f) * (factory.getTransform().forward + factory.getTransform().right) * 2f);
             }
-            until(game, () => fountain.isBuilt() && workshop.isBuilt());
-
-            // Two spares come out at once, from the metal and bioplastic the workshop took. Meanwhile colonists drink.
-            int metal = count<Metal>(), bioplastic = count<Bioplastic>();
-            bool produced = false, drunk = false;
-            for (int i = 0; i < 600 && !produced; i++)
+            until(game, () => fountain.isBuilt() && workshop.isBuilt() && mealMaker.isBuilt());
+            // The biodome's harvest is stood in for: vegetables land beside the ship's cargo, for the colony to bring in.
+            Ship ship = Ship.getFirstOfType<ColonyShip>();
+            for (int i = 0; i < 6; i++)
             {
-                int spares = count<Spares>();
+                Vector3 position = ship.getPosition() + ship.getTransform().right * 20f + ship.getDirection() * i + Vector3.up * 10f;
+                Resource.create(ResourceTypeList.find<Vegetables>(), ResourceSubtype.Lettuce, position, Location.Exterior).drop(Resource.State.Idle);
+            }
+
+            // Two spares come out at once, from the metal and bioplastic the workshop took; a meal comes out of the
+            // vegetables (the colonists only eat meals). Meanwhile colonists drink.
+            int metal = count<Metal>(), bioplastic = count<Bioplastic>();
+            bool produced = false, cooked = false, drunk = false;
+            for (int i = 0; i < 600 && !(produced && cooked); i++)
+            {
+                int spares = count<Spares>(), meals = count<Meal>();
                 drunk |= fountain.getInteractionCount() > 0;
                 game.Run("seconds 1");
-                produced = count<Spares>() == spares + 2;
+                produced |= count<Spares>() == spares + 2;
+                cooked |= count<Meal>() > meals;
             }
             Assert.True(produced && count<Metal>() < metal && count<Bioplastic>() < bioplastic);
+            Assert.True(cooked && count<Vegetables>() < 6);
             Assert.True(drunk);
         }
     }

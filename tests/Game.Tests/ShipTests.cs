@@ -235,15 +235,16 @@ namespace Game.Tests
                     indicator.setValue(indicator.getMax());
                 }
             }
-            int coins = Resource.getCountOfType(ResourceTypeList.CoinsInstance);
+            // Each guest pays its coins as it boards (the prestige shows at the colony's next tick).
             float prestige = Colony.getInstance().getPrestigeIndicator().getValue();
             for (int i = 0; i < 400 && !ship.isDestroyed(); i++)
             {
+                int coins = Resource.getCountOfType(ResourceTypeList.CoinsInstance), guests = ship.getPendingVisitorCount();
                 game.Run("seconds 1");
+                Assert.Equal(coins + (guests - ship.getPendingVisitorCount()) * coinsReward, Resource.getCountOfType(ResourceTypeList.CoinsInstance));
             }
             Assert.True(ship.isDestroyed());
             Assert.Empty(Character.getSpecializationCharacters(SpecializationList.VisitorInstance));
-            Assert.Equal(coins + count * coinsReward, Resource.getCountOfType(ResourceTypeList.CoinsInstance));
             Assert.Equal(prestige + count * prestigeReward, Colony.getInstance().getPrestigeIndicator().getValue());
         }
 

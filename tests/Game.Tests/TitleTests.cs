@@ -126,8 +126,7 @@ namespace Game.Tests
                 Assert.NotNull(run.Find(StringList.get("new_game")));
             }
             shown(game);
-            // Saved with the profile (here on leaving the settings), the record outlasts a restart.
-            game.Run("press " + StringList.get("settings"), "seconds 1", "press " + StringList.get("back"), "seconds 1");
+            // Saved with the profile as it is earned, the record outlasts a restart.
             shown(new GameRun(restart: true).Title());
         }
 
