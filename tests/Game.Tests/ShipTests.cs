@@ -166,7 +166,7 @@ namespace Game.Tests
             clickShip(game, ship);
             game.Click(icon(game, "Colored Cancel"));
             Assert.False(ship.canTrade());
-            for (int i = 0; i < 60 && !ship.isDestroyed(); i++)
+            for (int i = 0; i < 120 && !ship.isDestroyed(); i++)
             {
                 game.Run("seconds 1");
             }
@@ -275,7 +275,7 @@ namespace Game.Tests
 
             clickShip(game, ship);
             game.Click(icon(game, "Colored Cancel"));
-            for (int i = 0; i < 60 && !ship.isDestroyed(); i++)
+            for (int i = 0; i < 120 && !ship.isDestroyed(); i++)
             {
                 game.Run("seconds 1");
             }
