@@ -1,8 +1,8 @@
 // The host program: it plays the engine's part for this game and nothing more. It builds the scene the engine
 // would load (the main camera and the root object with GameBehaviour and ResourceList), runs frames at 50 a second
 // through the engine stand-in's PlayerLoop and feeds them the input of a script, one command a line:
-//   frames N | seconds S | move X Y | click X Y [right] | scroll X Y LINES | press TEXT | key NAME | keydown NAME | keyup NAME
-//   type TEXT | screen | quit
+//   frames N | seconds S | move X Y | click X Y [right|middle] | drag X1 Y1 X2 Y2 [right|middle] | scroll X Y LINES
+//   press TEXT | key NAME | keydown NAME | keyup NAME | type TEXT | screen | quit
 // A run fails (exit code 1) on an unhandled exception or once the game's ErrorManager has recorded an error.
 using System;
 using System.Collections.Generic;
@@ -21,6 +21,7 @@ namespace Player
 
         readonly TextWriter mOut;
         readonly List<string> mErrors = new List<string>();
+        bool mComponentsRigged;
 
         public bool Finished { get; private set; }
         public int ExitCode { get; private set; }
@@ -125,11 +126,6 @@ namespace Player
                 box.center = new Vector3(0f, 0.5f, 0f);
                 box.size = Vector3.one;
             }
-            // Each component model holds a mesh whose bounds clicks hit.
-            foreach (Type type in typeof(ComponentType).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(ComponentType))))
-            {
-                Resources.Load<GameObject>("Prefabs/Components/Prefab" + type.Name).AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(new Vector3(0f, 0.5f, 0f), Vector3.one) };
-            }
             // Each character model holds its body (tagged CharacterBody), picked by clicks, and the anchor point
             // (tagged AnchorPoint) where it carries a resource.
             List<string> models = new List<string> { "Astronaut", "MaleTracksuit", "FemaleTracksuit" };
@@ -169,6 +165,26 @@ namespace Player
             }
         }
 
+        /// <summary>Each component model (the prefab its type loads: its own prefab name, else Prefab&lt;ClassName&gt;) holds
+        /// a mesh whose bounds clicks hit and, unless the game makes one itself, the anchor point (tagged AnchorPoint)
+        /// where its user stands: before its front, just outside its radius and the character's, facing it.</summary>
+        static void rigComponents()
+        {
+            foreach (ComponentType type in TypeList<ComponentType, ComponentTypeList>.get())
+            {
+                string prefab = (string)typeof(ComponentType).GetField("mPrefabName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(type);
+                GameObject model = Resources.Load<GameObject>("Prefabs/Components/" + (prefab ?? "Prefab" + type.GetType().Name));
+                model.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(new Vector3(0f, 0.5f, 0f), Vector3.one) };
+                if (!type.hasFlag(ComponentType.FlagAutoAnchor))
+                {
+                    Transform anchor = model.transform.FindChild("AnchorPoint");
+                    anchor.gameObject.tag = "AnchorPoint";
+                    anchor.localPosition = new Vector3(0f, 0f, type.getRadius() + 0.3f);
+                    anchor.localRotation = Quaternion.Euler(0f, 180f, 0f);
+                }
+            }
+        }
+
         void onLog(string message, string stackTrace, LogType type)
         {
             if (type == LogType.Exception || type == LogType.Error || type == LogType.Assert)
@@ -184,6 +200,12 @@ namespace Player
             for (int i = 0; i < count && !Finished; i++)
             {
                 PlayerLoop.RunFrame();
+                // The component types are made once the first frame has loaded the profile and the strings they read.
+                if (!mComponentsRigged)
+                {
+                    mComponentsRigged = true;
+                    rigComponents();
+                }
                 if (PlayerLoop.QuitRequested)
                 {
                     PlayerLoop.Quit();
@@ -200,6 +222,7 @@ namespace Player
         /// <summary>Runs one script command; false once the run is over.</summary>
         public bool Execute(string line)
         {
+            string text = line.TrimStart();
             line = line.Trim();
             if (line.Length == 0 || line.StartsWith("#"))
             {
@@ -214,13 +237,15 @@ namespace Player
                 case "frames": RunFrames(int.Parse(argument)); break;
                 case "seconds": RunFrames((int)Math.Round(float.Parse(argument, CultureInfo.InvariantCulture) * FramesPerSecond)); break;
                 case "move": HostInput.SetMousePosition(number(words[0]), number(words[1])); RunFrames(1); break;
-                case "click": click(number(words[0]), number(words[1]), words.Length > 2 && words[2] == "right" ? 1 : 0); break;
+                case "click": click(number(words[0]), number(words[1]), button(words, 2)); break;
+                case "drag": drag(number(words[0]), number(words[1]), number(words[2]), number(words[3]), button(words, 4)); break;
                 case "scroll": HostInput.SetMousePosition(number(words[0]), number(words[1])); HostInput.Scroll(number(words[2])); RunFrames(1); break;
                 case "press": press(argument); break;
                 case "key": HostInput.KeyDown(key(argument)); RunFrames(1); HostInput.KeyUp(key(argument)); RunFrames(1); break;
                 case "keydown": HostInput.KeyDown(key(argument)); RunFrames(1); break;
                 case "keyup": HostInput.KeyUp(key(argument)); RunFrames(1); break;
-                case "type": HostInput.TypeText(argument); RunFrames(1); break;
+                // The text as written, with its leading and trailing spaces.
+                case "type": HostInput.TypeText(text.Length > command.Length ? text.Substring(command.Length + 1) : ""); RunFrames(1); break;
                 case "screen": printScreen(); break;
                 case "quit": PlayerLoop.Quit(); Finished = true; break;
                 default: throw new ArgumentException("unknown command: " + line);
@@ -241,14 +266,34 @@ namespace Player
             return ExitCode;
         }
 
+        /// <summary>The mouse is at the point for a frame before the button goes down, as a user's is.</summary>
         void click(float x, float y, int button)
         {
             HostInput.SetMousePosition(x, y);
+            RunFrames(1);
             HostInput.MouseDown(button);
             RunFrames(1);
             HostInput.MouseUp(button);
             RunFrames(1);
         }
+
+        /// <summary>Down at the first point, moves to the second over ten frames, up there.</summary>
+        void drag(float x1, float y1, float x2, float y2, int button)
+        {
+            HostInput.SetMousePosition(x1, y1);
+            RunFrames(1);
+            HostInput.MouseDown(button);
+            RunFrames(1);
+            for (int i = 1; i <= 10; i++)
+            {
+                HostInput.SetMousePosition(x1 + (x2 - x1) * i / 10, y1 + (y2 - y1) * i / 10);
+                RunFrames(1);
+            }
+            HostInput.MouseUp(button);
+            RunFrames(1);
+        }
+
+        static int button(string[] words, int index) => words.Length <= index ? 0 : words[index] == "right" ? 1 : words[index] == "middle" ? 2 : 0;
 
         void press(string text)
         {

@@ -58,6 +58,8 @@ namespace UnityEngine
     public static class Input
     {
         internal static Vector2 guiMousePosition;
+        /// <summary>This frame's wheel turn in lines (positive scrolls down).</summary>
+        internal static float wheelLines;
         internal static readonly StringBuilder typedText = new StringBuilder();
         internal static readonly Queue<Event> events = new Queue<Event>();
         internal static readonly HashSet<int> buttonsHeld = new HashSet<int>(), buttonsDown = new HashSet<int>(), buttonsUp = new HashSet<int>();
@@ -73,8 +75,9 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => buttonsDown.Contains(button);
         public static bool GetMouseButtonUp(int button) => buttonsUp.Contains(button);
 
-        /// <summary>The host drives no axis: always 0.</summary>
-        public static float GetAxisRaw(string axisName) => 0f;
+        /// <summary>The "Zoom" axis is the wheel: 0.1 a line (a notch), positive turned forward (scrolling up). No
+        /// joystick here: its axes stay 0.</summary>
+        public static float GetAxisRaw(string axisName) => axisName == "Zoom" ? -0.1f * wheelLines : 0f;
 
         /// <summary>Nothing to start: the host sets this frame's state and edges before the frame runs.</summary>
         internal static void beginFrameInternal()
@@ -88,6 +91,7 @@ namespace UnityEngine
             buttonsUp.Clear();
             keysDown.Clear();
             keysUp.Clear();
+            wheelLines = 0f;
         }
 
         internal static void resetInternal()
@@ -126,12 +130,13 @@ namespace UnityEngine
             Input.events.Enqueue(Event.create(EventType.MouseUp, KeyCode.None, button));
         }
 
-        /// <summary>Turns the mouse wheel by this many lines (positive scrolls down).</summary>
+        /// <summary>Turns the mouse wheel by this many lines (positive scrolls down): a GUI event, and the next frame's Zoom axis.</summary>
         public static void Scroll(float lines)
         {
             Event wheel = Event.create(EventType.ScrollWheel, KeyCode.None, 0);
             wheel.delta = new Vector2(0f, lines);
             Input.events.Enqueue(wheel);
+            Input.wheelLines += lines;
         }
 
         /// <summary>Does nothing for a key already held.</summary>

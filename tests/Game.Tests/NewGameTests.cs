@@ -40,8 +40,8 @@ namespace Game.Tests
             return game.Run("seconds 1");
         }
 
-        /// <summary>JOB 2: the locked planet can't be picked, the available one can; an empty colony name keeps
-        /// start disabled; the staged load builds terrain and navigation and the ship lands the planet's crew and cargo.</summary>
+        /// <summary>JOB 2: the locked planet can't be picked, the available one can; a colony name of spaces keeps
+        /// start disabled; the globe turned by dragging gives the site; the staged load builds terrain and navigation and the ship lands the planet's crew and cargo.</summary>
         [Fact]
         public void NewGameLandsTheColonyShipWithThePlanetsCrewAndResources()
         {
@@ -55,12 +55,19 @@ namespace Game.Tests
             Assert.NotNull(game.Find(StringList.get("select_location")));
             string name = Colony.getInstance().getName();
             Assert.StartsWith(StringList.get("base") + " D", name);
-            game.Run("press " + name).Run(Enumerable.Repeat("key Backspace", name.Length).ToArray());
+            game.Run("press " + name).Run(Enumerable.Repeat("key Backspace", name.Length).ToArray()).Run("type   ");
+            Assert.Equal("  ", Colony.getInstance().getName());
             Assert.False(game.Find(StringList.get("start_game")).Enabled);
-            game.Run("type Alpha");
+            game.Run("key Backspace", "key Backspace", "type Alpha");
             Assert.True(game.Find(StringList.get("start_game")).Enabled);
 
+            // Dragging down turns the globe north; the game starts on the site it shows.
+            game.Run("drag 640 300 640 420", "frames 1");
+            int latitude = Colony.getInstance().getLatitude(), longitude = Colony.getInstance().getLongitude();
+            Assert.InRange(latitude, 10, 50);
+            Assert.NotNull(game.Find(Util.getLocationString(latitude, longitude)));
             startAndLand(game);
+            Assert.Equal((latitude, longitude), (Colony.getInstance().getLatitude(), Colony.getInstance().getLongitude()));
             Assert.Equal("Alpha", Colony.getInstance().getName());
             Character worker = Character.find(SpecializationList.find<Worker>());
             Assert.True(NavigationGraph.isExteriorLocationReachable(worker.getPosition()));
@@ -98,7 +105,7 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>JOB 4: the bound camera keys move, turn and zoom the camera within its heights (looking down more
+        /// <summary>JOB 4: the bound camera keys, the middle button's drag and the wheel move, turn and zoom the camera within its heights (looking down more
         /// steeply higher up); the speed keys step the game clock's pace between x1 and x4; the game menu pauses it.</summary>
         [Fact]
         public void CameraKeysMoveTurnAndZoomAndSpeedKeysAndPauseRuleTheGameClock()
@@ -111,11 +118,17 @@ namespace Game.Tests
             Assert.True(Vector3.Dot(camera.position - start, forward) > 20);
             game.Run("keydown Q", "seconds 1", "keyup Q");
             Assert.InRange((camera.eulerAngles.y - yaw + 540) % 360 - 180, -95f, -85f);
+            yaw = camera.eulerAngles.y;
+            game.Run("drag 540 400 740 400 middle");
+            Assert.InRange((camera.eulerAngles.y - yaw + 540) % 360 - 180, 45f, 55f);
             game.Run("keydown R", "seconds 3", "keyup R");
             float lowPitch = camera.eulerAngles.x;
             game.Run("keydown F", "seconds 3", "keyup F");
             Assert.Equal(TerrainGenerator.getInstance().getFloorHeight() + 80, camera.position.y, 1);
             Assert.True(camera.eulerAngles.x > lowPitch + 20);
+            // The wheel turned forward three notches lowers it by 30.
+            game.Run("scroll 640 400 -3");
+            Assert.Equal(TerrainGenerator.getInstance().getFloorHeight() + 50, camera.position.y, 1);
 
             // The clock's pace over a second after each key, against the normal pace: plus stops at x4, minus at x1.
             Indicator clock = EnvironmentManager.getInstance().getTimeIndicator();
