@@ -231,10 +231,24 @@ namespace Game.Tests
             return component;
         }
 
+        /// <summary>Places the component in a corner of the module, from the first one given: where the click is refused,
+        /// the player tries the next one.</summary>
+        static ConstructionComponent inCorner(GameRun game, Module module, string type, int first = 0)
+        {
+            ConstructionComponent component = null;
+            for (int i = first; i < 4 && component == null; i++)
+            {
+                component = placeComponent(game, module, type,
+                    module.getPosition() + Quaternion.Euler(0f, 90f * i, 0f) * (module.getTransform().forward + module.getTransform().right) * 2f);
+            }
+            return component;
+        }
+
         /// <summary>JOB 6: a base with power (solar panel, power collector for the night), water, oxygen, a canteen,
         /// a processing plant and a factory. Components placed from the edit menus are built and operate: colonists
         /// drink at the canteen's fountain, the factory's spares workshop turns metal and bioplastic into spares, the
-        /// canteen's meal maker (a producer that needs no maintenance) turns vegetables into meals.</summary>
+        /// canteen's meal maker (a producer that needs no maintenance) turns vegetables into meals, the processing plant's
+        /// metal processor turns ore into metal. A click on a pad selects it.</summary>
         [Fact]
         public void ComponentsPlacedInABuiltModuleAreBuiltAndOperate()
         {
@@ -256,13 +270,7 @@ namespace Game.Tests
             Assert.Null(placeComponent(game, canteen, nameof(Table), spot));
             Assert.Same(fountain, canteen.getComponents().Single());
 
-            // Where the click is refused, the player tries the next corner.
-            ConstructionComponent mealMaker = null;
-            for (int i = 1; i < 4 && mealMaker == null; i++)
-            {
-                mealMaker = placeComponent(game, canteen, nameof(MealMaker),
-                    canteen.getPosition() + Quaternion.Euler(0f, 90f * i, 0f) * (canteen.getTransform().forward + canteen.getTransform().right) * 2f);
-            }
+            ConstructionComponent mealMaker = inCorner(game, canteen, nameof(MealMaker), 1);
 
             until(game, () => plant.isBuilt());
             Module factory = near(game, nameof(ModuleTypeFactory), default, 26f, away, 0, plant, canteen, oxygen);
@@ -271,13 +279,7 @@ namespace Game.Tests
             // The grids reach the new module: power, water and then oxygen from the generator.
             until(game, () => factory.isPowered() && factory.hasWater() && factory.getOxygenIndicator().getValue() > 0.5f, 60);
             Assert.True(oxygen.isOperational() && collector.getStoredPower() > 0);
-            // Where the click is refused, the player tries the next corner.
-            ConstructionComponent workshop = null;
-            for (int i = 0; i < 4 && workshop == null; i++)
-            {
-                workshop = placeComponent(game, factory, nameof(SparesWorkshop),
-                    factory.getPosition() + Quaternion.Euler(0f, 90f * i, 0f) * (factory.getTransform().forward + factory.getTransform().right) * 2f);
-            }
+            ConstructionComponent workshop = inCorner(game, factory, nameof(SparesWorkshop));
             until(game, () => fountain.isBuilt() && workshop.isBuilt() && mealMaker.isBuilt());
             // The biodome's harvest is stood in for: vegetables land beside the ship's cargo, for the colony to bring in.
             Ship ship = Ship.getFirstOfType<ColonyShip>();
@@ -302,6 +304,27 @@ namespace Game.Tests
             Assert.True(produced && count<Metal>() < metal && count<Bioplastic>() < bioplastic);
             Assert.True(cooked && count<Vegetables>() < 6);
             Assert.True(drunk);
+
+            // The processing plant's metal processor turns ore, laid by the ship as a mine would, into metal. Hovering it
+            // over the plant's floor needs its anchor point.
+            ConstructionComponent processor = inCorner(game, plant, nameof(MetalProcessor));
+            until(game, () => processor.isBuilt());
+            PhysicsUtil.findFloor(ship.getPosition() - ship.getTransform().right * 9f, out Vector3 floor);
+            Resource.create(ResourceTypeList.OreInstance, floor, Location.Exterior).drop(Resource.State.Idle);
+            // The metal comes out into the processor, whence the workshop's carriers may soon take it: watched each frame.
+            bool smelted = false;
+            for (int i = 0; i < 900 * Player.Host.FramesPerSecond && !(smelted && count<Ore>() == 0); i++)
+            {
+                game.Run("frames 1");
+                smelted |= processor.contains(ResourceTypeList.MetalInstance);
+            }
+            Assert.True(smelted && count<Ore>() == 0);
+
+            // With the tops hidden, a click on a pad (its model is the prefab its type names) selects it, not its dome.
+            Module dome = GameRun.Build<ModuleTypeBioDome>(ship.getPosition(), 1);
+            ConstructionComponent pad = GameRun.BuildComponent<WheatPad>(dome, dome.getPosition() + dome.getTransform().right * 2f);
+            game.Run("key Tab", "frames 5").ClickAt(pad.getPosition() + Vector3.up * 0.5f);
+            Assert.Same(pad, Selection.getSelected());
         }
     }
 }
