@@ -175,7 +175,8 @@ namespace Game.Tests
             Assert.True(oxygen.isEnabled() && solar.isEnabled());
             Assert.NotEqual(power, balance(GridResource.Power));
             Assert.NotNull(game.Find(balance(GridResource.Power)));
-            game.Run("press " + StringList.get("tooltip_enable_all_Structures"), "seconds 3");
+            // The grid counts the module again at its next balance (2 s after the module's tick has seen it on).
+            game.Run("press " + StringList.get("tooltip_enable_all_Structures"), "seconds 5");
             Assert.True(factory.isEnabled());
             Assert.NotNull(game.Find(power));
         }
