@@ -257,7 +257,7 @@ namespace Planetbase
 
         public static bool exists(string key)
         {
-            return mStrings.ContainsKey(key);
+            return mStrings.ContainsKey(key) || mFallbackStrings.ContainsKey(key);
         }
 
         public static string[] getPluralEndings()
