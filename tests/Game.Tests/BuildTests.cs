@@ -94,7 +94,7 @@ namespace Game.Tests
                 select(game, b);
                 if (Selection.getLinkTarget() == a)
                 {
-                    game.Run("press " + StringList.get("tooltip_link"), "frames 2");
+                    game.Click(game.Hud("tooltip_link"));
                     return true;
                 }
             }

@@ -50,7 +50,7 @@ namespace Game.Tests
             Assert.NotNull(Character.find(SpecializationList.find<Driller>()));
             Assert.Equal(40, Resource.getTotalAmounts().getAmount(ResourceTypeList.MetalInstance));
             Assert.False(LandingShipManager.getInstance().getLandingPermissions().areVisitorsAllowed());
-            Assert.Equal("0" + StringList.get("charts_day_initial"), game.Find(StringList.get("charts_day_initial")).Text);
+            Assert.Contains(game.Controls, c => c.Text == "0" + StringList.get("charts_day_initial"));
             Assert.NotNull(game.Find(StringList.get("mining_station_alpha_objective")));
             Assert.Equal(ChallengeStatus.InProgress, ChallengeManager.getInstance().getChallengeStatus());
 

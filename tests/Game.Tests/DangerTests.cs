@@ -224,7 +224,7 @@ namespace Game.Tests
                 game.Run("seconds 4");
             }
             Assert.Equal(0, condition(panel));
-            Assert.NotNull(game.Find(StringList.get("message_meteor_hit")));
+            Assert.NotNull(game.Find(StringList.get("message_meteor_hit", panel.getName())));
         }
 
         /// <summary>Drops a meteor on the spot and runs until it is gone or has landed; true when it went in the air.</summary>
@@ -288,7 +288,7 @@ namespace Game.Tests
             storm.spawnThunder(panel.getPosition());
             game.Run("seconds 1");
             Assert.Equal(0, condition(panel));
-            Assert.NotNull(game.Find(StringList.get("message_lightning_strike")));
+            Assert.NotNull(game.Find(StringList.get("message_lightning_strike", panel.getName())));
 
             Module collector = GameRun.Build<ModuleTypePowerCollector>(panel.getPosition(), 0, panel);
             Module rod = GameRun.Build<ModuleTypeLightningRod>(collector.getPosition(), 0, collector);

@@ -63,6 +63,11 @@ namespace Game.Tests
         public GuiRecord Find(string text) =>
             Controls.LastOrDefault(c => c.Text.Contains(text) || (c.Tooltip != null && c.Tooltip.Contains(text)));
 
+        /// <summary>The last control whose tooltip is this key's string, maybe followed by its shortcut key: a HUD button or
+        /// counter (Find also takes any text holding the string, such as a tutorial task or a loading hint).</summary>
+        public GuiRecord Hud(string key) =>
+            Controls.LastOrDefault(c => c.Tooltip == StringList.get(key) || c.Tooltip.StartsWith(StringList.get(key) + " ("));
+
         /// <summary>Runs script lines; fails the test with the host's errors once the game faults.</summary>
         public GameRun Run(params string[] lines)
         {
@@ -103,7 +108,7 @@ namespace Game.Tests
             Rect label = Find(PlanetList.get()[planet].getName()).Rect;
             float x = label.x + label.width / 2, y = Screen.height / 2;
             Run(FormattableString.Invariant($"move {x} {y}"), FormattableString.Invariant($"click {x} {y}"), "seconds 1", "press " + StringList.get("start_game"));
-            for (int i = 0; i < 90 && Find(StringList.get("colonists")) == null; i++)
+            for (int i = 0; i < 90 && Hud("colonists") == null; i++)
             {
                 Run("seconds 1");
             }

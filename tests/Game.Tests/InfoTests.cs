@@ -295,7 +295,7 @@ namespace Game.Tests
             game.Run("key F9", "seconds 1");
             GameManager.getInstance().setGameStateTitle();
             game.Title().Run("press " + StringList.get("continue_game"));
-            for (int i = 0; i < 60 && game.Find(StringList.get("colonists")) == null; i++)
+            for (int i = 0; i < 60 && game.Hud("colonists") == null; i++)
             {
                 game.Run("seconds 1");
             }

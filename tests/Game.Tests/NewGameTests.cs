@@ -32,7 +32,7 @@ namespace Game.Tests
         {
             game.Run("press " + StringList.get("start_game"), "frames 2");
             Assert.NotNull(game.Find(StringList.get("loading")));
-            for (int i = 0; i < 90 && game.Find(StringList.get("colonists")) == null; i++)
+            for (int i = 0; i < 90 && game.Hud("colonists") == null; i++)
             {
                 game.Run("seconds 1");
             }
@@ -71,7 +71,7 @@ namespace Game.Tests
             Assert.Equal("Alpha", Colony.getInstance().getName());
             Character worker = Character.find(SpecializationList.find<Worker>());
             Assert.True(NavigationGraph.isExteriorLocationReachable(worker.getPosition()));
-            Assert.Equal(classD.getStartingHumans().ToString(), game.Find(StringList.get("colonists")).Text);
+            Assert.Equal(classD.getStartingHumans().ToString(), game.Hud("colonists").Text);
             Assert.Equal(Character.getCount() - classD.getStartingHumans(), int.Parse(game.Find(StringList.get("bots")).Text));
             Assert.Equal(classD.getStartingSpecializations().Sum(s => s.getCount()), Character.getCount());
 

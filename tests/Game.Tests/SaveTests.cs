@@ -13,11 +13,11 @@ namespace Game.Tests
         /// <summary>Runs frames until the game state has loaded and draws its panel, past the intro.</summary>
         internal static GameRun inGame(GameRun game)
         {
-            for (int i = 0; i < 60 * Player.Host.FramesPerSecond && (game.Find(StringList.get("colonists")) == null || CameraManager.getInstance().isCinematic()); i++)
+            for (int i = 0; i < 60 * Player.Host.FramesPerSecond && (game.Hud("colonists") == null || CameraManager.getInstance().isCinematic()); i++)
             {
                 game.Run("frames 1");
             }
-            Assert.NotNull(game.Find(StringList.get("colonists")));
+            Assert.NotNull(game.Hud("colonists"));
             return game;
         }
 

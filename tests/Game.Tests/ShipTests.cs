@@ -263,7 +263,7 @@ namespace Game.Tests
             game.Run("key F5", "key F9", "seconds 1");
             GameManager.getInstance().setGameStateTitle();
             game.Title().Run("press " + StringList.get("continue_game"), "frames 2");
-            for (int i = 0; i < 90 && game.Find(StringList.get("colonists")) == null; i++)
+            for (int i = 0; i < 90 && game.Hud("colonists") == null; i++)
             {
                 game.Run("seconds 1");
             }

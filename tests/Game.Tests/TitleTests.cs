@@ -34,6 +34,13 @@ namespace Game.Tests
         {
             GameRun game = new GameRun().Title().Run("press " + StringList.get("settings"), "seconds 2");
             Assert.Equal("1280x720", values(game)[0]);
+            // Language + (first: a language switch resets the other rows) loads the next built-in language, its own name
+            // and the rest from English (a worker is no bot); - goes back.
+            click(game, row(game, "language")[3]);
+            Assert.Equal(("de", "Deutsch"), (Profile.getInstance().getLanguage(), row(game, "language")[2].Text));
+            Assert.Equal(StringList.get("specialization_worker"), SpecializationList.find<Worker>().getName(Human.Gender.Male));
+            click(game, row(game, "language")[1]);
+            Assert.Equal(("en", "English"), (Profile.getInstance().getLanguage(), row(game, "language")[2].Text));
             click(game, row(game, "resolution")[3]);
             click(game, row(game, "quality")[3]);
             click(game, row(game, "anti_aliasing")[3]);

@@ -32,7 +32,7 @@ namespace Game.Tests
         static GameRun build<T>(GameRun game, Vector3 p) where T : ModuleType
         {
             ModuleType type = ModuleTypeList.find<T>();
-            game.Run("press " + StringList.get("build"), "frames 2", "press " + StringList.get(type.isExterior() ? "build_exterior" : "build_interior"), "frames 2");
+            game.Click(game.Hud("build")).Click(game.Hud(type.isExterior() ? "build_exterior" : "build_interior"));
             return click(game.Click(game.Controls.Last(c => c.Tooltip == "(Build)" + type.GetType().Name)), p);
         }
 
@@ -56,7 +56,7 @@ namespace Game.Tests
 
             // Select one module, then the other; the link button between them lays the corridor (a colonist standing
             // on a module takes the click, so the player clicks again a little aside).
-            for (int i = 0; i < 10 && game.Find(StringList.get("tooltip_link")) == null; i++)
+            for (int i = 0; i < 10 && game.Hud("tooltip_link") == null; i++)
             {
                 Vector3 aside = Quaternion.Euler(0, 70 * i, 0) * Vector3.forward * (i == 0 ? 0 : 2.5f);
                 if (i > 0)
@@ -65,7 +65,7 @@ namespace Game.Tests
                 }
                 click(click(game, Oxygen + aside), Solar + aside);
             }
-            game.Run("press " + StringList.get("tooltip_link"), "seconds 4");
+            game.Click(game.Hud("tooltip_link")).Run("seconds 4");
             Assert.NotNull(game.Find(StringList.get("tutorial_increase_speed")));
             // Once faster (the speed toast shows for 3 s first), the prompt turns to waiting for construction.
             game.Run("key KeypadPlus", "seconds 3.2");
