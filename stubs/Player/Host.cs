@@ -266,27 +266,20 @@ namespace Player
             return ExitCode;
         }
 
-        /// <summary>The mouse is at the point for a frame before the button goes down, as a user's is.</summary>
-        void click(float x, float y, int button)
-        {
-            HostInput.SetMousePosition(x, y);
-            RunFrames(1);
-            HostInput.MouseDown(button);
-            RunFrames(1);
-            HostInput.MouseUp(button);
-            RunFrames(1);
-        }
+        /// <summary>A click is a drag that doesn't move.</summary>
+        void click(float x, float y, int button) => drag(x, y, x, y, button, 0);
 
-        /// <summary>Down at the first point, moves to the second over ten frames, up there.</summary>
-        void drag(float x1, float y1, float x2, float y2, int button)
+        /// <summary>The mouse is at the first point for a frame before the button goes down, as a user's is; it moves to
+        /// the second over this many frames, and the button goes up there.</summary>
+        void drag(float x1, float y1, float x2, float y2, int button, int steps = 10)
         {
             HostInput.SetMousePosition(x1, y1);
             RunFrames(1);
             HostInput.MouseDown(button);
             RunFrames(1);
-            for (int i = 1; i <= 10; i++)
+            for (int i = 1; i <= steps; i++)
             {
-                HostInput.SetMousePosition(x1 + (x2 - x1) * i / 10, y1 + (y2 - y1) * i / 10);
+                HostInput.SetMousePosition(x1 + (x2 - x1) * i / steps, y1 + (y2 - y1) * i / steps);
                 RunFrames(1);
             }
             HostInput.MouseUp(button);
