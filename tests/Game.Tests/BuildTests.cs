@@ -17,7 +17,7 @@ namespace Game.Tests
         }
 
         /// <summary>Moves the mouse onto the ground position (the placement preview follows it) and clicks there.</summary>
-        static string[] clickOn(Vector3 position) => new[] { "move " + at(position), "move " + at(position, 1f), "click " + at(position, 1f), "frames 2" };
+        static string[] clickOn(Vector3 position) => new[] { "move " + at(position), "click " + at(position, 1f), "frames 2" };
 
         /// <summary>Moves the camera with the move keys until it looks at the position, then lets it come to rest.</summary>
         static void focus(GameRun game, Vector3 position)

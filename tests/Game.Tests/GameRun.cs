@@ -107,7 +107,7 @@ namespace Game.Tests
             }
             Rect label = Find(PlanetList.get()[planet].getName()).Rect;
             float x = label.x + label.width / 2, y = Screen.height / 2;
-            Run(FormattableString.Invariant($"move {x} {y}"), FormattableString.Invariant($"click {x} {y}"), "seconds 1", "press " + StringList.get("start_game"));
+            Run(FormattableString.Invariant($"click {x} {y}"), "seconds 1", "press " + StringList.get("start_game"));
             for (int i = 0; i < 90 && Hud("colonists") == null; i++)
             {
                 Run("seconds 1");
@@ -115,11 +115,11 @@ namespace Game.Tests
             return Run("seconds 1");
         }
 
-        /// <summary>Moves the mouse to the middle of the control and clicks it.</summary>
+        /// <summary>Clicks the middle of the control.</summary>
         public GameRun Click(GuiRecord control)
         {
             float x = control.Rect.x + control.Rect.width / 2, y = control.Rect.y + control.Rect.height / 2;
-            return Run(FormattableString.Invariant($"move {x} {y}"), FormattableString.Invariant($"click {x} {y}"), "frames 2");
+            return Run(FormattableString.Invariant($"click {x} {y}"), "frames 2");
         }
 
         /// <summary>Moves the camera with the move keys until the world point is well on screen and the camera has come

@@ -24,7 +24,7 @@ namespace Game.Tests
         {
             Rect label = game.Find(planet.getName()).Rect;
             float x = label.x + label.width / 2, y = Screen.height / 2;
-            return game.Run($"move {x} {y}", $"click {x} {y}", "seconds 1");
+            return game.Run($"click {x} {y}", "seconds 1");
         }
 
         /// <summary>Starts on the chosen location and runs until the intro has landed the colony ship.</summary>

@@ -51,7 +51,7 @@ namespace Game.Tests
 
         /// <summary>Clicks the ship, after a click on open ground that closes any info panel over it.</summary>
         static GameRun clickShip(GameRun game, Ship ship) =>
-            game.Run("seconds 1", "move 640 100", "click 640 100", "frames 2").ClickAt(ship.getPosition());
+            game.Run("seconds 1", "click 640 100", "frames 2").ClickAt(ship.getPosition());
 
         /// <summary>JOB 9: the window's ship types and percentages decide what lands: with colonists and merchants
         /// unticked nothing comes (and the percentages are locked); colonists set to all guards land as guards.</summary>
