@@ -29,12 +29,15 @@ namespace Planetbase
                         // Aims at twice the minimum distance out along the line away from the
                         // construction, snapped to a nav node. For example, a radius of 4 gives a
                         // point 12 from the centre.
-                        Vector3 newPosition = NavigationGraph.getExterior().findNearestNode(nearestConstruction.getPosition() + direction * minimumDistance * 2.0f, 0).getPosition();
-                        // A small random offset stops characters that were pushed together from
-                        // landing on the same node.
-                        newPosition += MathUtil.randFlatVector( 0.5f );
-                        character.startWalking( new Target( newPosition, Location.Exterior ) );
-                        return true;
+                        NavigationNode escapeNode = NavigationGraph.getExterior().findNearestNode(nearestConstruction.getPosition() + direction * minimumDistance * 2.0f, 0);
+                        if( null != escapeNode ) {
+                            Vector3 newPosition = escapeNode.getPosition();
+                            // A small random offset stops characters that were pushed together from
+                            // landing on the same node.
+                            newPosition += MathUtil.randFlatVector( 0.5f );
+                            character.startWalking( new Target( newPosition, Location.Exterior ) );
+                            return true;
+                        }
                     }
                 }
 
