@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using System;
 using System.Reflection;
+using System.Globalization;
 using UnityEngine;
 
 namespace Planetbase
@@ -67,7 +68,10 @@ namespace Planetbase
 
 				XmlElement challengeNode = ( XmlElement )document[ "challenge" ];
 				if( challengeNode == null )
+				{
 					UnityEngine.Debug.LogError( "Error loading: " + path + "\nChallenge has no root node" );
+					throw new ChallengeException( "Challenge has no root node" );
+				}
 
 				// NOTE: Need to load the localization text to get the correct strings below!
 				StringList.loadChallengeStrings( Path.GetDirectoryName( path ), Singleton<Profile>.getInstance().getLanguage() );
@@ -363,7 +367,7 @@ namespace Planetbase
 			if( attribute != null )
 			{
 				float result;
-				if( float.TryParse( attribute.Value, out result ) )
+				if( float.TryParse( attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out result ) )
 					return result;
 				else
 					throw new ChallengeException( "Invalid float value: '" + attribute.Value + "'" );
@@ -388,7 +392,7 @@ namespace Planetbase
 				{
 					string part = parts[i].Trim();
 					float value;
-					if( !float.TryParse( part, out value ) )
+					if( !float.TryParse( part, NumberStyles.Float, CultureInfo.InvariantCulture, out value ) )
 						throw new ChallengeException( "Invalid float value: " + part );
 
 					vector[i] = value;
