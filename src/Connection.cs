@@ -423,9 +423,9 @@ namespace Planetbase
 
 		public override float distanceTo(Vector3 position)
 		{
-			Vector3 direction = mObject.transform.up;
-			Vector3 start = mObject.transform.position - mObject.transform.up * mLength * 0.5f;
-			Vector3 end = mObject.transform.position + mObject.transform.up * mLength * 0.5f;
+			Vector3 direction = mObject.transform.forward;
+			Vector3 start = mObject.transform.position - mObject.transform.forward * mLength * 0.5f;
+			Vector3 end = mObject.transform.position + mObject.transform.forward * mLength * 0.5f;
 
 			// Projection of the point onto the axis, measured from start; inside 0..mLength uses
 			// perpendicular distance, otherwise the nearer end.
@@ -551,7 +551,7 @@ namespace Planetbase
 				mFrames[index].SetActive(visible);
 				
 				// Navigation nodes at this end
-				if (mNavigationNodes[index] != null) {
+				if (index < mNavigationNodes.Count && mNavigationNodes[index] != null) {
 					mNavigationNodes[index].setEnabled(!locked);
 					mNavigationNodes[index + 4].setEnabled(!locked);
 				}
