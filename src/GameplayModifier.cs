@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Planetbase
 {
@@ -91,8 +92,8 @@ namespace Planetbase
 		
 		private void loadParamFloat()
 		{
-			// float.TryParse uses the current culture's number format.
-			if(!float.TryParse(mParam, out mFloat))
+			// float.TryParse uses the invariant culture's number format.
+			if(!float.TryParse(mParam, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out mFloat))
 			{
 				throw new ChallengeException("Parameter for modifier " + mType + " should be a number");
 			}
