@@ -345,7 +345,7 @@ namespace Planetbase
 						{
 							foreach (Construction link in construction.getLinks())
 							{
-								if (link.isPowered() || getGeneration(link, gridResource) > 0)
+								if (isResourceAvailable(link, gridResource) || getGeneration(link, gridResource) > 0)
 								{
 									float requirement = -getGeneration(construction, gridResource);
 									// Strictly less-than: a demand exactly equal to what is left
