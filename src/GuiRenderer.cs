@@ -1093,15 +1093,15 @@ namespace Planetbase
         }
         
         /// <summary>
-        /// When resources is null, requiredCount handles it, but count reads resources.Count
-        /// directly. With alternative set, a "|" separator half an icon wide goes between entries,
+        /// When resources is null, requiredCount and count are zero and nothing is drawn.
+        /// With alternative set, a "|" separator half an icon wide goes between entries,
         /// but not after the last one.
         /// </summary>
         public void renderResourceConsumption( System.Collections.Generic.List<ResourceType> resources, float x, float y, string hint, bool alternative )
         {
             int requiredCount = ( resources != null ) ? resources.Count : 0;
             int iconSize = GuiStyles.getIconSizeSmall();
-            int count = resources.Count;
+            int count = requiredCount;
             for ( int i = 0; i < count; ++i )
             {
                 Texture2D texture = ( i < requiredCount ) ? resources[ i ].getIcon() : ResourceList.getInstance().TextureSlot;
