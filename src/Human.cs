@@ -422,9 +422,9 @@ namespace Planetbase
 						if( UnityEngine.Random.Range( 0, 3 ) == 0 )
 						{
 							Human otherBeing = findNearest( this );
-							// Assumes another living human exists; with none, findNearest returns
-							// null. Infection needs the other within 10 units, compared squared.
-							if( (otherBeing.getPosition() - getPosition()).sqrMagnitude < 10.0f * 10.0f )
+							// With no other living human, findNearest returns null and nothing
+							// spreads. Infection needs the other within 10 units, compared squared.
+							if( otherBeing != null && (otherBeing.getPosition() - getPosition()).sqrMagnitude < 10.0f * 10.0f )
 							{
 								otherBeing.setCondition( conditionType );
 								mInmunityToContagionTime = 3600.0f;  // 1 hour to be prepared to get contagious condition again
