@@ -50,7 +50,7 @@ namespace Planetbase
 			float num = 1f;
 			num *= 1.25f - ratio * 0.5f;
 			num *= 1.25f - ratio2 * 0.5f;
-			num *= 1.25f - Mathf.Clamp01((float)Character.getCount() * 0.0025f);
+			num *= 1.25f - Mathf.Clamp01((float)Character.getCount() * 0.0025f) * 0.5f;
 			float challengePeriodModifier = this.getChallengePeriodModifier();
 			num *= challengePeriodModifier;
 			float num2 = 1f;
