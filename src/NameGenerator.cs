@@ -49,8 +49,8 @@ namespace Planetbase
 			if( random == 0 )
 			{
 				name += firstNames[mRandom.Next( 0, firstNames.Length )] + " ";
-				// Indexing [0] fails on an empty entry, as blank lines between separators give
-				// when the list ends with a newline.
+				// Indexing [0] relies on loadList dropping the empty entries that blank lines
+				// between separators would give.
 				name += firstNames[mRandom.Next( 0, firstNames.Length )][0] + ". ";
 			}
 			else if( random == 1 )
@@ -96,9 +96,9 @@ namespace Planetbase
 		string[] loadList( string name )
 		{
 			TextAsset textAsset = (TextAsset)Resources.Load( "Text/" + name );
-			// Splitting on both '\n' and '\r' turns CRLF line endings into empty entries in the
-			// list.
-			string[] list = textAsset.text.Split( Separators );
+			// Splitting on both '\n' and '\r' and dropping empty entries handles CRLF line
+			// endings and trailing newlines.
+			string[] list = textAsset.text.Split( Separators, StringSplitOptions.RemoveEmptyEntries );
 			
 			return list;
 		}
