@@ -24,6 +24,11 @@ namespace Planetbase
 		
 		public void destroyAll()
 		{
+			if(null == mResources)
+			{
+				return;
+			}
+			
 			foreach(Resource resource in mResources)
 			{
 				resource.destroy();
