@@ -27,6 +27,10 @@ namespace Planetbase
 					moduleSelectable != null &&
 					Connection.canLink(moduleSelected, moduleSelectable))
 				{
+					if(mLinkTarget != null && mLinkTarget != selectable)
+					{
+						mLinkTarget.setSelected(false);
+					}
 					mLinkTarget = mSelected;
 				}
 			}
