@@ -213,9 +213,7 @@ namespace Planetbase
       mEnabled = Serialization.deserializeBool(node["enabled"]);
       mLocked = Serialization.deserializeBool(node["locked"]);
       mHighPriority = Serialization.deserializeBool(node["high-priority"]);
-      // time-built is written as a double but read back as a float, so very long build times lose
-      // precision on load.
-      mTimeBuilt = Serialization.deserializeFloat(node["time-built"]);
+      mTimeBuilt = Serialization.deserializeDouble(node["time-built"]);
 
       // Deserialize components
       XmlNode componentsNode = node["components"];

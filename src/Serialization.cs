@@ -404,9 +404,8 @@ namespace Planetbase
 		{
 			if (node != null)
 			{
-				// Parsed through float, so the result carries only single precision even though it
-				// is returned as a double.
-				return float.Parse(node.Attributes[0].Value);
+				// Parsed as a double, so the full precision of the stored text is kept.
+				return double.Parse(node.Attributes[0].Value);
 			}
 
 			Debug.LogWarning("Could not deserialize double");
@@ -441,9 +440,8 @@ namespace Planetbase
 		public static List<T> deserializeList<T>(XmlNode node)
 		{
 			string list = deserializeString(node);
-			// An empty string splits into one empty element, so ChangeType gets "" for an empty
-			// list and typically throws for numeric T.
-			string[] split = list.Split(' ');
+			// An empty string stands for an empty list, so it is not split into one empty element.
+			string[] split = list.Length > 0 ? list.Split(' ') : new string[0];
 			List<T> newList = new List<T>();
 			for (int strIndex = 0; strIndex < split.Length; ++strIndex)
 			{
