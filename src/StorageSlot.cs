@@ -69,7 +69,7 @@ namespace Planetbase
         {
             mResources.Remove(resource);
 
-            float height = 0;
+            float height = 0.2F;
             foreach (Resource remainingResource in mResources)
             {
                 remainingResource.setPosition(mPosition + Vector3.up*height);
