@@ -222,6 +222,7 @@ namespace Planetbase
             catch (XmlException e)
             {
                 Debug.LogError("Error loading XML file: " + path + ". Exception: " + e);
+                return;
             }
 
             XmlNode stringsNode = doc["strings"];
