@@ -58,6 +58,7 @@ namespace Planetbase
                     if (tech == null)
                     {
                         Debug.LogError("Invalid tech name: " + techName);
+                        continue;
                     }
                     mAcquiredTechs.Add(tech);
                 }
