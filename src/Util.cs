@@ -227,6 +227,19 @@ namespace Planetbase
 
             int upscale = Mathf.Max(1, overlayTexture.width / baseTexture.width);
 
+            if (overlayTexture.width < width || overlayTexture.height < (height - 1) * upscale + 1)
+            {
+                overlayPixels = new Color32[width * height];
+                for (int y = 0; y < height; ++y)
+                {
+                    for (int x = 0; x < width; ++x)
+                    {
+                        overlayPixels[y * width + x] = overlayTexture.GetPixelBilinear((float)x / width, (float)y / height);
+                    }
+                }
+                upscale = 1;
+            }
+
             for (int row = 0; row < height; ++row)
             {
                 for (int col = 0; col < width; ++col)
