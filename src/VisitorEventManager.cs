@@ -51,10 +51,14 @@ namespace Planetbase
 
             mNextEventTime = Serialization.deserializeFloat(node["next-event-time"]);
 
-            // Always creates an event on load, even if none was saved, so the manager does not
-            // regenerate one.
-            mNextEvent = new VisitorEvent();
-            mNextEvent.deserialize(node["visitor-event"]);
+            // Creates an event on load only if one was saved; otherwise the manager generates a
+            // new one on the next update.
+            mNextEvent = null;
+            if (node["visitor-event"] != null)
+            {
+                mNextEvent = new VisitorEvent();
+                mNextEvent.deserialize(node["visitor-event"]);
+            }
         }
 
         public void update(float timeStep)
