@@ -129,6 +129,22 @@ namespace Game.Tests
             Assert.NotNull(game.Title().Find(StringList.get("new_game")));
         }
 
+        /// <summary>The flu spreads only to another living human: the colony's last colonist lives through it.</summary>
+        [Fact]
+        public void FluOfTheLastColonistSpreadsToNobody()
+        {
+            GameRun game = new GameRun().Title().NewGame();
+            Human last = (Human)colonists().First();
+            colonists().Where(c => c != last).ToList().ForEach(c => c.destroy());
+            last.setCondition(TypeList<ConditionType, ConditionTypeList>.find<ConditionFlu>());
+            for (int i = 0; i < 400 && last.getCondition() != null; i++)
+            {
+                game.Run("seconds 1");
+            }
+            Assert.Null(last.getCondition());
+            Assert.False(last.isDead());
+        }
+
         /// <summary>JOB 8: a click selects a colonist, a resource, a module or the ship and the info panel shows it;
         /// a placed module's priority is raised and lowered; recycling asks first, and a refusal keeps the ship.</summary>
         [Fact]
