@@ -112,7 +112,7 @@ namespace Game.Tests
 
         static int count<T>() where T : ResourceType => Resource.getCountOfType(ResourceTypeList.find<T>());
 
-        /// <summary>JOB 5: the build menu places an airlock and a grown oxygen generator, a corridor links them;
+        /// <summary>The build menu places an airlock and a grown oxygen generator, a corridor links them;
         /// bots and colonists bring the materials from the ship's cargo and build all three.</summary>
         [Fact]
         public void BuildMenuPlacesModulesThatTheColonyLinksAndBuilds()
@@ -244,7 +244,7 @@ namespace Game.Tests
             return component;
         }
 
-        /// <summary>JOB 6: a base with power (solar panel, power collector for the night), water, oxygen, a canteen,
+        /// <summary>A base with power (solar panel, power collector for the night), water, oxygen, a canteen,
         /// a processing plant and a factory. Components placed from the edit menus are built and operate: colonists
         /// drink at the canteen's fountain, the factory's spares workshop turns metal and bioplastic into spares, the
         /// canteen's meal maker (a producer that needs no maintenance) turns vegetables into meals, the processing plant's

@@ -32,7 +32,7 @@ namespace Game.Tests
             return SaveTests.inGame(game.Run("key Space"));
         }
 
-        /// <summary>JOB 18: the locked challenge can't be picked; Mining Station Alpha starts with its crew, cargo and
+        /// <summary>The locked challenge can't be picked; Mining Station Alpha starts with its crew, cargo and
         /// rules and tracks its objectives; saved and continued past its ten days, it fails.</summary>
         [Fact]
         public void MiningStationAlphaTracksItsObjectivesAndFailsPastItsTimeLimit()

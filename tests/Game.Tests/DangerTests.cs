@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>JOBS 12 (security: intruders, guards, the security window, combat) and 13 (disasters, as each
+    /// <summary>Security (intruders, guards, the security window, combat) and disasters (as each
     /// planet's risks allow).</summary>
     public class DangerTests
     {
@@ -59,7 +59,7 @@ namespace Game.Tests
             return float.Parse(save.SelectSingleNode("//time-to-next-intruder").Attributes["value"].Value);
         }
 
-        /// <summary>JOB 12: below the planet's prestige threshold the intruder countdown stands still; past it the
+        /// <summary>Below the planet's prestige threshold the intruder countdown stands still; past it the
         /// countdown drains (4x at full prestige) and, once out, the next colonist ship brings intruders instead (2, plus
         /// the extra ones for prestige far past the threshold): they land, make for the base and, once inside, the guards
         /// (the only colonists the landing permissions let in; merchants kept off the pad) fight them.</summary>
@@ -154,7 +154,7 @@ namespace Game.Tests
             Assert.True(charged);
         }
 
-        /// <summary>JOB 13: each planet's risks allow only its own storm (a sandstorm on class D, a blizzard on F, a solar
+        /// <summary>Each planet's risks allow only its own storm (a sandstorm on class D, a blizzard on F, a solar
         /// flare on M); struck, it drops the game to normal speed, shows its message and rages up to full strength and
         /// down again until it ends: the storms darken the day, and every storm wears down colonists caught outside.</summary>
         [Theory]

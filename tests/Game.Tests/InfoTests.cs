@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>JOBS 14 (techs and milestones) and 15 (information windows).</summary>
+    /// <summary>Techs and milestones, and the information windows.</summary>
     public class InfoTests
     {
         /// <summary>A solar panel powering a landing pad beside the colony ship, operating after a second.</summary>
@@ -21,7 +21,7 @@ namespace Game.Tests
 
         static bool ticked(GameRun game, GuiRecord checkbox) => game.Controls.Any(c => c.Image == "ButtonHighlight" && c.Rect.Equals(checkbox.Rect));
 
-        /// <summary>JOB 14: a merchant with techs lands; the player moves one of its techs into the trade (trade
+        /// <summary>A merchant with techs lands; the player moves one of its techs into the trade (trade
         /// refused while the base offers nothing), offers goods until the value is covered and trades: the tech is
         /// acquired, its message opens the techs window, which shows it enabled and the others disabled.</summary>
         [Fact]
@@ -67,7 +67,7 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>JOB 14: a colonist ship lands more colonists than the colony started with: the expansion
+        /// <summary>A colonist ship lands more colonists than the colony started with: the expansion
         /// milestone is reached (survival, a day away, is not), reported, recorded in the profile for the planet and
         /// shown completed in the milestones window; its message plays the milestone shot, paused, then resumes.</summary>
         [Fact]
@@ -100,7 +100,7 @@ namespace Game.Tests
             Assert.True(TimeManager.getInstance().getTimeScale() > 0);
         }
 
-        /// <summary>JOB 15: the stats window (F2) counts the colony's colonists, each specialization and each
+        /// <summary>The stats window (F2) counts the colony's colonists, each specialization and each
         /// resource as the game holds them; the charts window (F3) plots the histories sampled six times a day, and
         /// its checkboxes pick the series shown (shift keeps only the clicked one).</summary>
         [Fact]
@@ -143,7 +143,7 @@ namespace Game.Tests
             Assert.Equal(1, game.Controls.Count(c => c.Image == "ButtonHighlight"));
         }
 
-        /// <summary>JOB 15: over a solar panel, oxygen generator, water extractor and factory, the grids window (F4)
+        /// <summary>Over a solar panel, oxygen generator, water extractor and factory, the grids window (F4)
         /// shows the largest grid's power and water use against generation (empty storage before any grid) and the
         /// colony's breathing humans against oxygen generation; disable turns off the non-vital factory (its power
         /// use leaves the balance), enable brings it back.</summary>
@@ -181,7 +181,7 @@ namespace Game.Tests
             Assert.NotNull(game.Find(power));
         }
 
-        /// <summary>JOB 15: with a factory built, the manufacture limits window (base management menu) steps a
+        /// <summary>With a factory built, the manufacture limits window (base management menu) steps a
         /// resource's limit down from unlimited; production of it stops once the colony holds the limit, and
         /// resumes when it is raised; stepping below zero makes it unlimited again.</summary>
         [Fact]
@@ -220,7 +220,7 @@ namespace Game.Tests
             Assert.True(ManufactureLimits.getInstance().isUnderLimit(workshop));
         }
 
-        /// <summary>JOB 15: help (F1) pauses the game and lists the topics that help.xml links from its home item;
+        /// <summary>Help (F1) pauses the game and lists the topics that help.xml links from its home item;
         /// a topic shows its text, previous goes back, closing resumes the game; a window's own help button and a
         /// game hint's message (the colony ship's, four minutes in) open their topics.</summary>
         [Fact]

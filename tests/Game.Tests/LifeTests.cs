@@ -77,7 +77,7 @@ namespace Game.Tests
 
         static float indicator(Character character, string name) => character.getIndicators().First(i => i?.getName() == StringList.get(name)).getValue();
 
-        /// <summary>JOB 7: in a base, colonists and bots follow their AI rules (carry materials and build, breathe
+        /// <summary>In a base, colonists and bots follow their AI rules (carry materials and build, breathe
         /// inside, eat, drink, sleep, store resources, restore bots); their indicators fall and are restored.</summary>
         [Fact]
         public void ColonistsAndBotsLiveByTheirRulesInTheBase()
@@ -105,7 +105,7 @@ namespace Game.Tests
             Assert.All(colonists(), c => Assert.False(c.isIndicatorLow(CharacterIndicator.Oxygen)));
         }
 
-        /// <summary>JOB 7, the end: colonists left outside lose oxygen (their other needs only after the grace
+        /// <summary>The end of colony life: colonists left outside lose oxygen (their other needs only after the grace
         /// period), die, their deaths are reported, and with no colonist left the game is over.</summary>
         [Fact]
         public void ColonistsLeftOutsideSuffocateAndTheGameIsOver()
@@ -145,7 +145,7 @@ namespace Game.Tests
             Assert.False(last.isDead());
         }
 
-        /// <summary>JOB 8: a click selects a colonist, a resource, a module or the ship and the info panel shows it;
+        /// <summary>A click selects a colonist, a resource, a module or the ship and the info panel shows it;
         /// a placed module's priority is raised and lowered; recycling asks first, and a refusal keeps the ship.</summary>
         [Fact]
         public void ClickSelectsAndTheInfoPanelShowsItsActionsApply()

@@ -40,7 +40,7 @@ namespace Game.Tests
             return game.Run("seconds 1");
         }
 
-        /// <summary>JOB 2: the locked planet can't be picked, the available one can; a colony name of spaces keeps
+        /// <summary>The locked planet can't be picked, the available one can; a colony name of spaces keeps
         /// start disabled; the globe turned by dragging gives the site; the staged load builds terrain and navigation and the ship lands the planet's crew and cargo.</summary>
         [Fact]
         public void NewGameLandsTheColonyShipWithThePlanetsCrewAndResources()
@@ -105,7 +105,7 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>JOB 4: the bound camera keys, the middle button's drag and the wheel move, turn and zoom the camera within its heights (looking down more
+        /// <summary>The bound camera keys, the middle button's drag and the wheel move, turn and zoom the camera within its heights (looking down more
         /// steeply higher up); the speed keys step the game clock's pace between x1 and x4; the game menu pauses it.</summary>
         [Fact]
         public void CameraKeysMoveTurnAndZoomAndSpeedKeysAndPauseRuleTheGameClock()

@@ -65,7 +65,7 @@ namespace Game.Tests
         static GameRun exitToTitle(GameRun game) =>
             game.Run("key F10", "press " + StringList.get("exit_game"), "frames 2", "press " + StringList.get("yes")).Title();
 
-        /// <summary>JOB 16: two saves from the game menu; continue loads the newest valid one, skipping an unreadable
+        /// <summary>Two saves from the game menu; continue loads the newest valid one, skipping an unreadable
         /// file; the load list marks that file invalid, deletes it on confirmation and loads the older save.</summary>
         [Fact]
         public void SaveFromTheMenuThenContinueAndLoadGameRestoreTheColony()

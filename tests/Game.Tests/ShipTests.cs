@@ -53,7 +53,7 @@ namespace Game.Tests
         static GameRun clickShip(GameRun game, Ship ship) =>
             game.Run("seconds 1", "click 640 100", "frames 2").ClickAt(ship.getPosition());
 
-        /// <summary>JOB 9: the window's ship types and percentages decide what lands: with colonists and merchants
+        /// <summary>The window's ship types and percentages decide what lands: with colonists and merchants
         /// unticked nothing comes (and the percentages are locked); colonists set to all guards land as guards.</summary>
         [Fact]
         public void LandingPermissionsWindowDecidesWhichShipsLandAtThePad()
@@ -89,7 +89,7 @@ namespace Game.Tests
             Assert.Equal(guards + arrived, Character.getCountOfSpecialization(SpecializationList.find<Guard>()));
         }
 
-        /// <summary>JOB 10: a merchant lands; clicking it opens the merchant window; its goods for the colony's metal;
+        /// <summary>A merchant lands; clicking it opens the merchant window; its goods for the colony's metal;
         /// the bought goods are unloaded at once, the colonists carry the metal to the ship, which then leaves.</summary>
         [Fact]
         public void MerchantWindowTradesGoodsThatTheColonistsCarryToTheShip()
@@ -186,7 +186,7 @@ namespace Game.Tests
             return control;
         }
 
-        /// <summary>JOB 11: no transmission is heard until a worker mans the radio console for the antenna; then an
+        /// <summary>No transmission is heard until a worker mans the radio console for the antenna; then an
         /// intercepted transmission offers a visitor event and its reward; accepting it lands the event's visitors, who
         /// breathe in the base and, once cared for and after their stay, board again paying the reward offered each;
         /// the ship leaves with the last of them.</summary>

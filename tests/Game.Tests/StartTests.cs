@@ -6,7 +6,7 @@ namespace Game.Tests
 {
     public class StartTests
     {
-        /// <summary>JOB 1 and quit from the title (JOB 20): logo, then the title menu; quit ends the run cleanly.</summary>
+        /// <summary>Start and quit from the title: logo, then the title menu; quit ends the run cleanly.</summary>
         [Fact]
         public void StartShowsLogoThenTitleMenuAndQuitEndsTheRun()
         {

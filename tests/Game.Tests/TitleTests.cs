@@ -27,7 +27,7 @@ namespace Game.Tests
         static string[] values(GameRun game) =>
             new[] { "resolution", "quality", "anti_aliasing", "sfx_volume", "music_volume" }.Select(k => row(game, k)[2].Text).ToArray();
 
-        /// <summary>JOB 17: changed settings apply at once, are saved on leaving and are read back by a restarted game;
+        /// <summary>Changed settings apply at once, are saved on leaving and are read back by a restarted game;
         /// values wrap at both ends of their range.</summary>
         [Fact]
         public void SettingsPersistInTheProfileAcrossARestart()
@@ -69,7 +69,7 @@ namespace Game.Tests
             Assert.Equal(1280, Screen.width);
         }
 
-        /// <summary>JOB 17: a control rebound on the controls screen takes its key from every other action, an invalid
+        /// <summary>A control rebound on the controls screen takes its key from every other action, an invalid
         /// key is ignored and Escape clears a mapping; the bindings are saved, a restarted game moves the camera with the
         /// new key only, and the confirmed reset restores the defaults.</summary>
         [Fact]
@@ -116,7 +116,7 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>JOB 19: as the game runs, the offline interface checks one achievement a tick and records the
+        /// <summary>As the game runs, the offline interface checks one achievement a tick and records the
         /// landing on the first planet in the profile; the achievements screen shows it unlocked, also after a restart.</summary>
         [Fact]
         public void LandingIsRecordedAndShownOnTheAchievementsScreen()
@@ -137,7 +137,7 @@ namespace Game.Tests
             shown(new GameRun(restart: true).Title());
         }
 
-        /// <summary>JOB 20 on the title: the credits scroll up and go back; switch planet cycles through the planets and
+        /// <summary>On the title: the credits scroll up and go back; switch planet cycles through the planets and
         /// rebuilds the title scene; the planet is kept between title screens, a restart takes the latest save's (else 0).</summary>
         [Fact]
         public void CreditsScrollAndSwitchPlanetCyclesTheTitleScene()
@@ -162,7 +162,7 @@ namespace Game.Tests
             Assert.Equal(SaveData.getMostRecentSave()?.getPlanetIndex() ?? 0, PlanetManager.getInstance().getCurrentPlanetIndex());
         }
 
-        /// <summary>JOB 20 in the game: the menu's exit prompt pauses the game; "no" resumes it, "yes" ends the colony
+        /// <summary>In the game: the menu's exit prompt pauses the game; "no" resumes it, "yes" ends the colony
         /// and returns to the title.</summary>
         [Fact]
         public void ExitPromptPausesAndReturnsToTheTitle()

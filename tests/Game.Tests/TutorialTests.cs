@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>JOBS 3: the tutorial's stages advance as the player does what each asks.</summary>
+    /// <summary>The tutorial's stages advance as the player does what each asks.</summary>
     public class TutorialTests
     {
         static readonly Vector3 Oxygen = new Vector3(939, 0, 951), Solar = new Vector3(919, 0, 950);
