@@ -148,7 +148,7 @@ namespace Planetbase
 			if (mModuleType.getWaterStorageCapacity(getSizeFactor()) > 0) {
 				mWaterStorageIndicator.setValue(0f);
 			}
-			if (hasFlag(2097152)) {
+			if (hasFlag(ModuleType.FlagAntiMeteorLaser)) {
 				mLaserChargeIndicator.setValue(0f);
 			}
 			if (mModuleType.getPowerStorageCapacity(getSizeFactor()) > 0f) {
@@ -270,9 +270,9 @@ namespace Planetbase
 			if (getLocation() == Location.Interior) {
 				createNavigationNodes();
 			}
-			// Modules without flag 256 get flattened foundations 1.5 radii wide; modules with it
+			// Modules without FlagNoFoundations get flattened foundations 1.5 radii wide; modules with it
 			// only clear their footprint.
-			if (!hasFlag(256)) {
+			if (!hasFlag(ModuleType.FlagNoFoundations)) {
 				Singleton<TerrainGenerator>.getInstance().addFoundations(getPosition(), getRadius() * 2f, getRadius() * FlattenSize, getPosition().y);
 			}
 			else {
@@ -369,7 +369,7 @@ namespace Planetbase
 				// getConditionDecayTime seconds.
 				this.mConditionIndicator.decrease(timeStep / this.mModuleType.getConditionDecayTime(this.mSizeIndex));
 			}
-			if (this.hasFlag(262144) && this.isBuilt())
+			if (this.hasFlag(ModuleType.FlagRemotelyOperated) && this.isBuilt())
 			{
 				if (this.mOperatorComponent == null && !this.mDescriptionItems.contains(DescriptionItem.Unoperated))
 				{
@@ -438,10 +438,10 @@ namespace Planetbase
 			if (isBuilt() && isEnabled()) {
 				int num = getMaxPowerGeneration();
 				if (num > 0) {
-					if (hasFlag(64)) {
+					if (hasFlag(ModuleType.FlagNeedsWind)) {
 						num = Mathf.RoundToInt(Singleton<EnvironmentManager>.getInstance().getWindIndicator().getValue() * (float)num);
 					}
-					if (hasFlag(128)) {
+					if (hasFlag(ModuleType.FlagNeedsLight)) {
 						num = Mathf.RoundToInt(Singleton<EnvironmentManager>.getInstance().getLightAmount() * (float)num);
 					}
 					// Heavy damage stops generation entirely and light damage halves it. Both
@@ -471,7 +471,7 @@ namespace Planetbase
 		// Function:    getAnimationSpeed
 		public override float getAnimationSpeed()
 		{
-			if (mModuleType.hasFlag(64))
+			if (mModuleType.hasFlag(ModuleType.FlagNeedsWind))
 			{
 				float scalable_speed = base.getAnimationSpeed() * Singleton<EnvironmentManager>.getInstance().getWindIndicator().getValue();				
 				return scalable_speed;
@@ -486,7 +486,7 @@ namespace Planetbase
 				int num = calculateCurrentPowerGeneration();
 				if (num != mCurrentPowerGeneration) {
 					mCurrentPowerGeneration = num;
-					if (hasFlag(65536)) {
+					if (hasFlag(ModuleType.FlagAnimated)) {
 						playDefaultAnimation(num > 0f, WrapMode.Loop);
 					}
 					if (mGrid != null) {
@@ -589,7 +589,7 @@ namespace Planetbase
 		// Function:    updateBlinkingLights
 		private void updateBlinkingLights(float timeStep)
 		{
-			if (hasFlag(4096) && isOperational()) {
+			if (hasFlag(ModuleType.FlagBlinkingLights) && isOperational()) {
 				if (anyTargeters()) {
 					if (mBlinkingLights == null) {
 						mBlinkingLights = new BlinkingLight[4];
@@ -618,7 +618,7 @@ namespace Planetbase
 		private void updateNacelle(float timeStep)
 		{
 			// The nacelle follows the wind only above 10% of the wind indicator's ratio.
-			if (hasFlag(64) && mObjectMobile != null && isOperational() && !isExtremelyDamaged() && Singleton<EnvironmentManager>.getInstance().getWindIndicator().getRatio() > 0.1f) {
+			if (hasFlag(ModuleType.FlagNeedsWind) && mObjectMobile != null && isOperational() && !isExtremelyDamaged() && Singleton<EnvironmentManager>.getInstance().getWindIndicator().getRatio() > 0.1f) {
 				rotateObject(mObjectMobile, Singleton<EnvironmentManager>.getInstance().getWindDirection(), timeStep);
 			}
 		}
@@ -626,7 +626,7 @@ namespace Planetbase
 		// Function:    updatePanels
 		private void updatePanels(float timeStep)
 		{
-			if (hasFlag(128) && mObjectMobile != null && isOperational()) {
+			if (hasFlag(ModuleType.FlagNeedsLight) && mObjectMobile != null && isOperational()) {
 				EnvironmentManager instance = Singleton<EnvironmentManager>.getInstance();
 				if (instance.isDay() && !isExtremelyDamaged()) {
 					// Panels track the sun's horizontal direction, and only by day.
@@ -641,7 +641,7 @@ namespace Planetbase
 		// Function:    updateScanAnimation
 		private void updateScanAnimation(float timeStep)
 		{
-			if (hasFlag(524288) && mObjectMobile != null) {
+			if (hasFlag(ModuleType.FlagScanAnimation) && mObjectMobile != null) {
 				bool flag = isOperational() && !isUnoperated();
 				if (flag) {
 					if (mAnimation == null || !mAnimation.isPlaying) {
@@ -719,7 +719,7 @@ namespace Planetbase
         // Function:    updateLaser
         public void updateLaser(float timeStep)
         {
-			if (hasFlag(2097152) && isBuilt()) {
+			if (hasFlag(ModuleType.FlagAntiMeteorLaser) && isBuilt()) {
 				GameObject mObjectMobile = this.mObjectMobile;
 				GameObject gameObject = this.mObjectMobile.transform.GetChild(0).gameObject;
 				if (mTargetMeteor == null) {
@@ -1088,7 +1088,7 @@ namespace Planetbase
 		{
 			Vector3 floorPosition = getFloorPosition();
 			position = floorPosition;
-			if (hasFlag(2048)) {
+			if (hasFlag(ModuleType.FlagWalkable)) {
 				if (mModuleType.getLayoutType() == ModuleType.LayoutType.Circular) {
 					NavigationNode navigationNode = mNavigationNodes[UnityEngine.Random.Range(0, mNavigationNodes.Count)];
 					Vector3 nodePosition = navigationNode.getPosition();
@@ -1153,7 +1153,7 @@ namespace Planetbase
 			// Blocks the module's area on the exterior graph. destroy removes the same radius, so
 			// getNavRadius must return the same value both times.
 			NavigationGraph.getExterior().addBlocker(getPosition(), getNavRadius());
-			if (hasFlag(2))
+			if (hasFlag(ModuleType.FlagMine))
 			{
 				createMineNavigationNodes();
 			}
@@ -1171,7 +1171,7 @@ namespace Planetbase
 			initWaterDescription(getMaxWaterGeneration());
 			// Storage is created only when none was loaded, so a restored save keeps its stored
 			// resources.
-			if (hasFlag(8) && mResourceStorage == null) {
+			if (hasFlag(ModuleType.FlagStorage) && mResourceStorage == null) {
 				mResourceStorage = new ResourceStorage(getFloorPosition(), getRadius());
 				this.mResourceStorageIndicator.setValue(0f);
 			}
@@ -1180,7 +1180,7 @@ namespace Planetbase
 			{
 				mDescriptionItems.add(new DescriptionItem(mModuleType.getPrestige().ToString(), ResourceList.StaticIcons.Prestige, StringList.get("prestige") + ": " + prestige));
 			}
-			if (mModuleType.hasFlag(1024))
+			if (mModuleType.hasFlag(ModuleType.FlagDeadEnd))
 			{
 				mDescriptionItems.add(new DescriptionItem(string.Empty, ResourceList.StaticIcons.DeadEnd, StringList.get("tooltip_dead_end")));
 			}
@@ -1203,11 +1203,11 @@ namespace Planetbase
 		// Function:    createIndicators
 		private void createIndicators()
 		{
-			if (hasFlag(2)) {
+			if (hasFlag(ModuleType.FlagMine)) {
 				ResourceType oreInstance = ResourceTypeList.OreInstance;
 				mProductionProgressIndicator = new Indicator(StringList.get("production_progress", oreInstance.getName()), oreInstance.getIcon(), IndicatorType.Progress, 0f, 1f);
 			}
-			if (hasFlag(8)) {
+			if (hasFlag(ModuleType.FlagStorage)) {
 				Texture2D icon = TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeStorage>().getIcon();
 				mResourceStorageIndicator = new Indicator(StringList.get("storage"), icon, IndicatorType.Progress, 0f, 1f);
 			}
@@ -1217,7 +1217,7 @@ namespace Planetbase
 			if (mModuleType.getWaterStorageCapacity(1f) > 0) {
 				mWaterStorageIndicator = new Indicator(StringList.get("water_storage"), ResourceList.StaticIcons.Water, IndicatorType.Storage, 0f, 1f);
 			}
-			if (hasFlag(2097152)) {
+			if (hasFlag(ModuleType.FlagAntiMeteorLaser)) {
 				Texture2D icon2 = TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeAntiMeteorLaser>().getIcon();
 				mLaserChargeIndicator = new Indicator(StringList.get("laser_charge"), icon2, IndicatorType.Normal, 0f, 1f);
 			}
@@ -1229,7 +1229,7 @@ namespace Planetbase
 				Texture2D icon4 = TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeTelescope>().getIcon();
 				mDisasterInterceptionChanceIndicator = new Indicator(StringList.get("disaster_interception_chance"), icon4, IndicatorType.InterceptionChance, 0f, 1f);
 			}
-			if (hasFlag(2097152)) {
+			if (hasFlag(ModuleType.FlagAntiMeteorLaser)) {
 				Texture2D icon5 = TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeTelescope>().getIcon();
 				mDisasterInterceptionChanceIndicator = new Indicator(StringList.get("laser_chance"), icon5, IndicatorType.InterceptionChance, 0f, 1f);
 			}
@@ -1266,8 +1266,8 @@ namespace Planetbase
 		// Function:    calculateHeight
 		private void calculateHeight()
 		{
-			if (hasFlag(16)) {
-				// Modules with flag 16 use radius + 1 as their height; all others measure the top
+			if (hasFlag(ModuleType.FlagDome)) {
+				// Modules with FlagDome use radius + 1 as their height; all others measure the top
 				// of their renderers' bounds.
 				mHeight = getRadius() + 1f;
 			} else {
@@ -1597,7 +1597,7 @@ namespace Planetbase
 		// new ore there.
 		private void updateMining(float timeStep)
 		{
-			if (this.hasFlag(2) && this.hasInteraction<InteractionWork>() && this.isBuilt())
+			if (this.hasFlag(ModuleType.FlagMine) && this.hasInteraction<InteractionWork>() && this.isBuilt())
 			{
 				this.mProductionProgressIndicator.setIcon(ResourceTypeList.OreInstance.getIcon());
 				if (!this.mProductionProgressIndicator.isValidValue())
@@ -1669,7 +1669,7 @@ namespace Planetbase
 		public override bool isVital()
 		{
 			float sizeFactor = getSizeFactor();
-			return hasFlag(4)
+			return hasFlag(ModuleType.FlagAirlock)
 				|| mModuleType.getPowerCollection(mSizeIndex) > 0 
 				|| mModuleType.getWaterGeneration(sizeFactor) > 0 
 				|| mModuleType.getOxygenGeneration(sizeFactor) > 0 
@@ -1762,10 +1762,10 @@ namespace Planetbase
 		{
 			float floorHeight = Singleton<TerrainGenerator>.getInstance().getFloorHeight();
 			float distance_from_floor = position.y - floorHeight;
-			// Modules with flag 2 fall in the Mine category. They must sit between 1 and 3 units
+			// Modules with FlagMine fall in the Mine category. They must sit between 1 and 3 units
 			// above the base floor (5 and 15 floor heights), while other modules must be within
 			// ±0.1 of it.
-			if (hasFlag(2)) {
+			if (hasFlag(ModuleType.FlagMine)) {
 				// Is it close enough or too close to the floor?
 				if (distance_from_floor < FloorHeight*5.0f || distance_from_floor > FloorHeight*15.0f) {
 					return false;
@@ -1792,7 +1792,7 @@ namespace Planetbase
 				position + new Vector3(-num2, 0f, -num2)
 			};
 			Vector3 intersection;
-			if (hasFlag(2))
+			if (hasFlag(ModuleType.FlagMine))
 			{
 				bool flag = false;
 				for (int i = 0; i < positions.Length; i++)
@@ -1876,7 +1876,7 @@ namespace Planetbase
 			{
 				return false;
 			}
-			if (hasFlag(2))
+			if (hasFlag(ModuleType.FlagMine))
 			{
 				Vector3 normalized = new Vector3(normal.x, 0f, normal.z).normalized;
 				// 0.866025448 is cos 30°. A mine is turned to face the surface normal only when it
@@ -2133,7 +2133,7 @@ namespace Planetbase
 		// cross and circular layouts.
 		private void clampComponentPosition(ConstructionComponent component)
 		{
-			if (!component.hasFlag(256)) {
+			if (!component.hasFlag(ComponentType.FlagWallComponent)) {
 				ModuleType.LayoutType layoutType = mModuleType.getLayoutType();
 				Vector3 position = getPosition();
 				// Cross and circular layouts keep components 1 unit from the wall. For example,
@@ -2158,7 +2158,7 @@ namespace Planetbase
 			int count = mComponents.Count;
 			for (int i = 0; i < count; i++) {
 				ConstructionComponent constructionComponent = mComponents[i];
-				if (constructionComponent.hasFlag(256)) {
+				if (constructionComponent.hasFlag(ComponentType.FlagWallComponent)) {
 					Transform anchorPoint = constructionComponent.getAnchorPoint(-1);
 					// Blocks positions within 1 unit of a wall-mounted component's anchor.
 					if (anchorPoint != null && (component.getPosition() - anchorPoint.position).sqrMagnitude < 1f) {
@@ -2182,14 +2182,14 @@ namespace Planetbase
 			float radius_of_component = component.getRadius();
 			Vector3 vector = mObject.transform.InverseTransformPoint(component.getPosition());
 			ModuleType.LayoutType layoutType = mModuleType.getLayoutType();
-			bool hasNoFoundation = component.hasFlag(256);
+			bool hasNoFoundation = component.hasFlag(ComponentType.FlagWallComponent);
 			Vector3 floorPosition = getFloorPosition();
-			if (component.hasFlag(256))
+			if (component.hasFlag(ComponentType.FlagWallComponent))
 			{
 				Vector3 normalized = (component.getPosition() - floorPosition).normalized;
 				normalized.y = 0f;
 				normalized.Normalize();
-				float num2 = component.hasFlag(65536) ? radius_of_module : (radius_of_module - component.getComponentType().getWallSeparation());
+				float num2 = component.hasFlag(ComponentType.FlagHangingComponent) ? radius_of_module : (radius_of_module - component.getComponentType().getWallSeparation());
 				// Wall-mounted components are pushed to 95% of the wall distance and turned to
 				// face the centre. 57.29578 converts radians to degrees.
 				component.setPosition(floorPosition + normalized * num2 * 0.95f);
@@ -2202,7 +2202,7 @@ namespace Planetbase
 				}
 			}
 			float num3;
-			if (hasFlag(8192) && !component.hasFlag(256))
+			if (hasFlag(ModuleType.FlagSnapComponents) && !component.hasFlag(ComponentType.FlagWallComponent))
 			{
 				// Snaps to a grid whose cells are 2.05 component radii wide, placing components in
 				// cell centres. In a cross layout, the grid is shifted 0.625 away from each axis
@@ -2224,7 +2224,7 @@ namespace Planetbase
 				Vector3 vector2 = mObject.transform.right * vector.x + mObject.transform.forward * vector.z;
 				component.setPosition(getFloorPosition() + vector2);
 			}
-			if (component.hasFlag(524288))
+			if (component.hasFlag(ComponentType.FlagKeepAnchorPointAwayFromCorridor))
 			{
 				Transform anchorPoint2 = component.getAnchorPoint(-1);
 				Vector3 vector3 = mObject.transform.InverseTransformPoint(anchorPoint2.position);
@@ -2233,7 +2233,7 @@ namespace Planetbase
 					component.setRotation(component.getRotation() + 90f);
 				}
 			}
-			if (component.hasFlag(16777216))
+			if (component.hasFlag(ComponentType.FlagFaceCorridor))
 			{
 				if (Mathf.Abs(vector.z) > FoundationSize)
 				{
@@ -2249,7 +2249,7 @@ namespace Planetbase
 				}
 			}
 			vector.y = 0f;
-			if (component.hasFlag(2097152))
+			if (component.hasFlag(ComponentType.FlagQuadrantAutoRotation))
 			{
 				num3 = radius_of_component * FoundationSize;
 				// Components placed beyond 2 radii on either axis turn 90°.
@@ -2301,7 +2301,7 @@ namespace Planetbase
 		// Function:    isNextToLink
 		private bool isNextToLink(ConstructionComponent component)
 		{
-			if (component.hasFlag(256))
+			if (component.hasFlag(ComponentType.FlagWallComponent))
 			{
 				float radius = component.getRadius();
 				float radius2 = getRadius();
@@ -2463,19 +2463,19 @@ namespace Planetbase
 		private Module.Category getCategory()
 		{
 			// Categories are checked in order, and the first match wins.
-			if (hasFlag(4))
+			if (hasFlag(ModuleType.FlagAirlock))
 			{
 				return Module.Category.Airlock;
 			}
-			if (hasFlag(4194304))
+			if (hasFlag(ModuleType.FlagLightningRod))
 			{
 				return Module.Category.LightningRod;
 			}
-			if (hasFlag(2))
+			if (hasFlag(ModuleType.FlagMine))
 			{
 				return Module.Category.Mine;
 			}
-			if (hasFlag(8))
+			if (hasFlag(ModuleType.FlagStorage))
 			{
 				return Module.Category.Storage;
 			}
@@ -2601,7 +2601,7 @@ namespace Planetbase
 		// Function:    hasPriorityControls
 		public override bool hasPriorityControls(out bool buttonHighPriority)
 		{
-			if (hasFlag(1048576))
+			if (hasFlag(ModuleType.FlagPriorityControls))
 			{
 				buttonHighPriority = !isHighPriority();
 				return true;
@@ -3078,7 +3078,7 @@ namespace Planetbase
 			float num2 = 32400f;
 			for (int i = 0; i < count; i++) {
 				Module module = mModules[i];
-				if (module.hasFlag(2097152) && module.isOperational() && module.mTargetMeteor == null) {
+				if (module.hasFlag(ModuleType.FlagAntiMeteorLaser) && module.isOperational() && module.mTargetMeteor == null) {
 					Vector3 vector = module.getPosition() - position;
 					vector.y = 0f;
 					if (vector.sqrMagnitude < num2 || Singleton<DebugManager>.getInstance().is100PercentInterceptionChance()) {
