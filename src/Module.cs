@@ -948,7 +948,7 @@ namespace Planetbase
 			NavigationGraph interior = NavigationGraph.getInterior();
 			// Converts the yaw from degrees to radians, so the ring turns with the module's random
 			// rotation.
-			float startAngle = mObject.transform.localRotation.eulerAngles.y * 0.0174532924f;
+			float startAngle = mObject.transform.localRotation.eulerAngles.y * Mathf.Deg2Rad;
 			List<NavigationNode> ringNodes = new List<NavigationNode>();
 			for (int i = 0; i < count; i++) {
 				float angle = startAngle + 6.28318548f * i / count;
@@ -1398,7 +1398,7 @@ namespace Planetbase
 				}
 				mModel = gameObject;
 				mModel.transform.SetParent(mObject.transform, false);
-				mModel.layer = 11;
+				mModel.layer = Constants.LayerConstructions;
 				mModel.disablePhysics();
 			}
 			mAnimation = mModel.GetComponent<Animation>();
@@ -1421,12 +1421,12 @@ namespace Planetbase
 				mObjectTranslucent = mModel.findTaggedObject("DomeStaticTranslucent");
 			}
 			mObjectMobile = mModel.findTaggedObject("DomeMobile");
-			// Props go on layer 13, matching setupLayers.
+			// Props go on LayerProps, matching setupLayers.
 			if (gameObject != null) {
 				foreach (Transform transform in gameObject.transform) {
 					GameObject gameObject3 = transform.gameObject;
 					if (gameObject3.CompareTag("DomeProp")) {
-						gameObject3.layer = 13;
+						gameObject3.layer = Constants.LayerProps;
 					}
 				}
 			}
@@ -1797,7 +1797,7 @@ namespace Planetbase
 				bool flag = false;
 				for (int i = 0; i < positions.Length; i++)
 				{
-					PhysicsUtil.findFloor(positions[i], out intersection, 256);
+					PhysicsUtil.findFloor(positions[i], out intersection, Constants.LayerMaskTerrain);
 					if (intersection.y < floorHeight + 1f && intersection.y > floorHeight - 1f)
 					{
 						flag = true;
@@ -1813,7 +1813,7 @@ namespace Planetbase
 			{
 				for (int j = 0; j < positions.Length; j++)
 				{
-					PhysicsUtil.findFloor(positions[j], out intersection, 256);
+					PhysicsUtil.findFloor(positions[j], out intersection, Constants.LayerMaskTerrain);
 					// Each non-mine sample must lie between 1 below and 2 above the floor height,
 					// otherwise the ground is too uneven for the foundation.
 					if (intersection.y > floorHeight + 2f || intersection.y < floorHeight - 1f)
@@ -1868,11 +1868,11 @@ namespace Planetbase
 			}
 			// Two further clearance checks follow: a 10-unit margin against one layer mask, then a
 			// 2-unit margin against another.
-			if (Physics.CheckSphere(position, size * 0.5f + 10f, 65536))
+			if (Physics.CheckSphere(position, size * 0.5f + 10f, Constants.LayerMaskShips))
 			{
 				return false;
 			}
-			if (Physics.CheckSphere(position, size * 0.5f + 2f, 1024))
+			if (Physics.CheckSphere(position, size * 0.5f + 2f, Constants.LayerMaskResources))
 			{
 				return false;
 			}
@@ -2033,17 +2033,17 @@ namespace Planetbase
 		// on the entire model (so the layer change will be visible).
 		private void setupLayers()
 		{
-			GameObjectExtensions.setLayerRecursive(mModel, 11);
+			GameObjectExtensions.setLayerRecursive(mModel, Constants.LayerConstructions);
 			if (getLocation() == Location.Interior) {
 				if (mObjectFloor != null) {
-					GameObjectExtensions.setLayerRecursive(mObjectFloor, 12);
+					GameObjectExtensions.setLayerRecursive(mObjectFloor, Constants.LayerInteriorFloors);
 				}
 			} else if (mObjectFloor != null) {
-				GameObjectExtensions.setLayerRecursive(mObjectFloor, 22);
+				GameObjectExtensions.setLayerRecursive(mObjectFloor, Constants.LayerExteriorFloors);
 			}
 			List<GameObject> list = GameObjectExtensions.findTaggedObjects(mModel, "DomeProp");
 			for (int i = 0; i < list.Count; i++) {
-				GameObjectExtensions.setLayerRecursive(list[i], 13);
+				GameObjectExtensions.setLayerRecursive(list[i], Constants.LayerProps);
 			}
 		}
 
@@ -2766,7 +2766,7 @@ namespace Planetbase
 
 		// Function:    findOperational
 		// static
-		public static Module findOperational(Character character, int flag, int maxTargeters = 2147483647)
+		public static Module findOperational(Character character, int flag, int maxTargeters = int.MaxValue)
 		{
 			float num = float.MaxValue;
 			Module result = null;
@@ -2894,7 +2894,7 @@ namespace Planetbase
 		// static
 		//
 		// Finds an operational module that's not being targeted by too many people.
-		public static Module findOperational(Vector3 position, int flag, int maxTargets = 2147483647)
+		public static Module findOperational(Vector3 position, int flag, int maxTargets = int.MaxValue)
 		{
 			float max_distance = float.MaxValue;
 			Module result = null;
