@@ -324,7 +324,7 @@ namespace Planetbase
 		{
 			if (mGrid != null && mGatheredPower > 0f)
 			{
-				float powerCollection = (float)mModuleType.getPowerCollection(mSizeIndex);
+				float powerCollection = mModuleType.getPowerCollection(mSizeIndex);
 				// Releases gathered power at a quarter of the collection value per second, so a
 				// full gather drains into the grid over 4 seconds. Each step is capped at what is
 				// left, so the value never goes negative.
@@ -439,10 +439,10 @@ namespace Planetbase
 				int num = getMaxPowerGeneration();
 				if (num > 0) {
 					if (hasFlag(ModuleType.FlagNeedsWind)) {
-						num = Mathf.RoundToInt(Singleton<EnvironmentManager>.getInstance().getWindIndicator().getValue() * (float)num);
+						num = Mathf.RoundToInt(Singleton<EnvironmentManager>.getInstance().getWindIndicator().getValue() * num);
 					}
 					if (hasFlag(ModuleType.FlagNeedsLight)) {
-						num = Mathf.RoundToInt(Singleton<EnvironmentManager>.getInstance().getLightAmount() * (float)num);
+						num = Mathf.RoundToInt(Singleton<EnvironmentManager>.getInstance().getLightAmount() * num);
 					}
 					// Heavy damage stops generation entirely and light damage halves it. Both
 					// apply after the wind and light scaling and before the rounding to thousands.
@@ -473,8 +473,7 @@ namespace Planetbase
 		{
 			if (mModuleType.hasFlag(ModuleType.FlagNeedsWind))
 			{
-				float scalable_speed = base.getAnimationSpeed() * Singleton<EnvironmentManager>.getInstance().getWindIndicator().getValue();				
-				return scalable_speed;
+				return base.getAnimationSpeed() * Singleton<EnvironmentManager>.getInstance().getWindIndicator().getValue();
 			}
 			return base.getAnimationSpeed();
 		}
@@ -507,7 +506,7 @@ namespace Planetbase
 					// lies in [-2, 0]. With a maximum of 4000, the result stays between 2000 and
 					// 4000. The wave advances 0.01 radians per unit of mTimeBuilt, so one full
 					// cycle takes about 628 units.
-					mCurrentWaterGeneration = maxWaterGeneration + (int)((float)maxWaterGeneration * 0.25f * (Math.Sin((double)mTimeBuilt * 0.00999999977648258) - 1.0));
+					mCurrentWaterGeneration = maxWaterGeneration + (int)(maxWaterGeneration * 0.25f * (Math.Sin(mTimeBuilt * 0.00999999977648258) - 1.0));
 				}
 				else {
 					mCurrentWaterGeneration = maxWaterGeneration;
@@ -642,8 +641,7 @@ namespace Planetbase
 		private void updateScanAnimation(float timeStep)
 		{
 			if (hasFlag(ModuleType.FlagScanAnimation) && mObjectMobile != null) {
-				bool flag = isOperational() && !isUnoperated();
-				if (flag) {
+				if (isOperational() && !isUnoperated()) {
 					if (mAnimation == null || !mAnimation.isPlaying) {
 						mObjectMobile.transform.Rotate(0f, 4f * timeStep, 0f);
 					}
@@ -664,10 +662,9 @@ namespace Planetbase
 		public void updateAmbientSound()
 		{
 			if (mAmbientSound != null) {
-				bool flag = CameraManager.getInstance().isSoundInRange(mAmbientSound, getPosition());
 				// The ambient loop plays only when in hearing range and operational. A generator
 				// must also be producing power.
-				if (flag && isOperational() && (getMaxPowerGeneration() <= 0 || getPowerGeneration() > 0)) {
+				if (CameraManager.getInstance().isSoundInRange(mAmbientSound, getPosition()) && isOperational() && (getMaxPowerGeneration() <= 0 || getPowerGeneration() > 0)) {
 					if (mAmbientSoundId == -1) {
 						mAmbientSoundId = Singleton<AudioPlayer>.getInstance().playLoop(mAmbientSound, this);
 					}
@@ -720,7 +717,6 @@ namespace Planetbase
         public void updateLaser(float timeStep)
         {
 			if (hasFlag(ModuleType.FlagAntiMeteorLaser) && isBuilt()) {
-				GameObject mObjectMobile = this.mObjectMobile;
 				GameObject gameObject = this.mObjectMobile.transform.GetChild(0).gameObject;
 				if (mTargetMeteor == null) {
 					if (mLaserLine != null) {
@@ -796,8 +792,7 @@ namespace Planetbase
 			if (mRotating) {
 				// Turns at most 0.1 radians per second, so a 90° correction takes roughly 16
 				// seconds.
-				Vector3 forward = Vector3.RotateTowards(gameObject.transform.forward, targetDirection, timeStep * 0.1f, 0.1f);
-				gameObject.transform.forward = forward;
+				gameObject.transform.forward = Vector3.RotateTowards(gameObject.transform.forward, targetDirection, timeStep * 0.1f, 0.1f);
 				mRotating = (num < 0.996f);
 			} else {
 				mRotating = (num < 0.81f);
@@ -1608,7 +1603,7 @@ namespace Planetbase
 
 				// One worker mines at rate 1, two at 1.5 and three at 2. With a work speed of 1,
 				// one ore takes 150 seconds.
-				float num = 0.5f + (float)this.getInteractionCount() * 0.5f;
+				float num = 0.5f + this.getInteractionCount() * 0.5f;
 				if (this.mProductionProgressIndicator.increase(timeStep * character.getWorkSpeed() * num / 150f))
 				{
 					// Progress resets even when no drop spot is found, so that ore is lost.
@@ -1918,7 +1913,7 @@ namespace Planetbase
                     ResourceAmount resourceAmount2 = resourceAmounts.get(j);
                     // Refund is 80% rounded up: a cost of 10 returns 8, and a damaged cost of 10
                     // becomes 9, then 7.2, rounded up to 8.
-                    resourceAmount2.setAmount(Mathf.CeilToInt((float)resourceAmount2.getAmount() * 0.8f));
+                    resourceAmount2.setAmount(Mathf.CeilToInt(resourceAmount2.getAmount() * 0.8f));
                 }
             }
             foreach (ConstructionComponent current in mComponents)
@@ -2107,8 +2102,7 @@ namespace Planetbase
 				result = isValidLayoutPosition(component);
 			}
 
-			bool flag = intersectsAnyComponents(component);
-			return !flag && result;
+			return !intersectsAnyComponents(component) && result;
 		}
 
 		// Function:    snapToComponentLocation
@@ -2529,8 +2523,7 @@ namespace Planetbase
 				direction = buildTask.getBuildDirection(direction);
 				// Workers stand 0.75 beyond the task's z extent, on the side the build direction
 				// points from.
-				Vector3 result = buildTask.getPosition() - direction * (buildTask.getExtents().z + 0.75f);
-				return result;
+				return buildTask.getPosition() - direction * (buildTask.getExtents().z + 0.75f);
 			}
 			direction = Vector3.forward;
 			return getPosition() - direction * getRadius();
@@ -2632,7 +2625,7 @@ namespace Planetbase
 			{
 				// Refills the gathered amount to one full collection. updateGridRecharge then
 				// hands it to the grid over the following seconds.
-				mGatheredPower = (float)mModuleType.getPowerCollection(mSizeIndex);
+				mGatheredPower = mModuleType.getPowerCollection(mSizeIndex);
 			}
 		}
 	#endregion
@@ -2840,7 +2833,7 @@ namespace Planetbase
 						{
 							// Each character already using an airlock adds 10 to its path
 							// distance.
-							float num2 = airlockDistance.getDistance() + 10f * (float)airlock.getPotentialUserCount(character);
+							float num2 = airlockDistance.getDistance() + 10f * airlock.getPotentialUserCount(character);
 							if (num2 < num)
 							{
 								result = airlockDistance.getAirlock();
@@ -2867,7 +2860,7 @@ namespace Planetbase
 					if (!module.isDestroyed() && module.isOperational() && module.isSurvivable(character))
 					{
 						float num5 = (module.getPosition() - exteriorPosition).sqrMagnitude;
-						float num6 = 10f * (float)module.getPotentialUserCount(character);
+						float num6 = 10f * module.getPotentialUserCount(character);
 						// The fallback compares squared distances, so the user penalty is squared
 						// as well, keeping the two on the same scale. Only airlocks with the same
 						// exterior colour index as the nearest node are accepted.
@@ -2875,8 +2868,7 @@ namespace Planetbase
 						if (num5 < num3)
 						{
 							int exteriorColorIndex = NavigationGraph.getExteriorColorIndex(module.getPosition());
-							bool flag = num4 == exteriorColorIndex;
-							if (flag)
+							if (num4 == exteriorColorIndex)
 							{
 								result2 = module;
 								num3 = num5;
