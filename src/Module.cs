@@ -292,8 +292,8 @@ namespace Planetbase
 				// Anchor points are cached as world positions at placement time. Components later
 				// snap to the nearest one.
 				mComponentLocations = new SimpleTransform[componentTransformLocations.Count];
-				int num = componentTransformLocations.Count;
-				for (int i = 0; i < num; i++) {
+				int count = componentTransformLocations.Count;
+				for (int i = 0; i < count; i++) {
 					mComponentLocations[i] = new SimpleTransform(componentTransformLocations[i].transform.position, componentTransformLocations[i].transform.localRotation);
 				}
 			}
@@ -328,14 +328,14 @@ namespace Planetbase
 				// Releases gathered power at a quarter of the collection value per second, so a
 				// full gather drains into the grid over 4 seconds. Each step is capped at what is
 				// left, so the value never goes negative.
-				float val = Mathf.Min(powerCollection * timeStep * 0.25f, mGatheredPower);
+				float releasedPower = Mathf.Min(powerCollection * timeStep * 0.25f, mGatheredPower);
 				// The glow stays at full brightness until less than 2/3 of a full gather remains,
 				// then fades linearly to 0. For example, with collection 1000 and 400 gathered,
 				// the glow is 0.6.
-				float num = Mathf.Clamp01(mGatheredPower * 1.5f / powerCollection);
-				mGatheredPower -= val;
-				mGrid.recharge(val);
-				GameObjectExtensions.setColorPropertyRecursive(mObject.findTaggedObject("DomeStatic"), ShaderProperty.EmissionColor, num * new Color(0.75f, 1f, 1f, 1f), -1);
+				float glow = Mathf.Clamp01(mGatheredPower * 1.5f / powerCollection);
+				mGatheredPower -= releasedPower;
+				mGrid.recharge(releasedPower);
+				GameObjectExtensions.setColorPropertyRecursive(mObject.findTaggedObject("DomeStatic"), ShaderProperty.EmissionColor, glow * new Color(0.75f, 1f, 1f, 1f), -1);
 			}
 		}		
 
@@ -436,34 +436,34 @@ namespace Planetbase
         private int calculateCurrentPowerGeneration()
 		{
 			if (isBuilt() && isEnabled()) {
-				int num = getMaxPowerGeneration();
-				if (num > 0) {
+				int powerGeneration = getMaxPowerGeneration();
+				if (powerGeneration > 0) {
 					if (hasFlag(ModuleType.FlagNeedsWind)) {
-						num = Mathf.RoundToInt(Singleton<EnvironmentManager>.getInstance().getWindIndicator().getValue() * num);
+						powerGeneration = Mathf.RoundToInt(Singleton<EnvironmentManager>.getInstance().getWindIndicator().getValue() * powerGeneration);
 					}
 					if (hasFlag(ModuleType.FlagNeedsLight)) {
-						num = Mathf.RoundToInt(Singleton<EnvironmentManager>.getInstance().getLightAmount() * num);
+						powerGeneration = Mathf.RoundToInt(Singleton<EnvironmentManager>.getInstance().getLightAmount() * powerGeneration);
 					}
 					// Heavy damage stops generation entirely and light damage halves it. Both
 					// apply after the wind and light scaling and before the rounding to thousands.
 					if (mConditionIndicator.isExtremelyLow())
 					{
-						num = 0;
+						powerGeneration = 0;
 					}
 					else if (mConditionIndicator.isLow())
 					{
-						num /= 2;
+						powerGeneration /= 2;
 					}
 					// Rounds to the nearest thousand, with halves rounding up: 12499 gives 12000
 					// and 12500 gives 13000. This only runs for positive output, so integer
 					// division truncating toward zero does no harm here.
-					num = (num + 500) / 1000 * 1000;
+					powerGeneration = (powerGeneration + 500) / 1000 * 1000;
 				} else {
 					// Modules that generate no power of their own, or whose maximum is zero or
 					// negative, add their components' generation to that value instead.
-					num += getComponentPowerGeneration();
+					powerGeneration += getComponentPowerGeneration();
 				}
-				return num;
+				return powerGeneration;
 			}
 			return 0;
 		}
@@ -482,11 +482,11 @@ namespace Planetbase
 		public void updatePowerGeneration()
 		{
 			if (isBuilt()) {
-				int num = calculateCurrentPowerGeneration();
-				if (num != mCurrentPowerGeneration) {
-					mCurrentPowerGeneration = num;
+				int powerGeneration = calculateCurrentPowerGeneration();
+				if (powerGeneration != mCurrentPowerGeneration) {
+					mCurrentPowerGeneration = powerGeneration;
 					if (hasFlag(ModuleType.FlagAnimated)) {
-						playDefaultAnimation(num > 0f, WrapMode.Loop);
+						playDefaultAnimation(powerGeneration > 0f, WrapMode.Loop);
 					}
 					if (mGrid != null) {
 						mGrid.requestCalculateBalance();
@@ -538,16 +538,16 @@ namespace Planetbase
 						// Percentages are taken before and after the drain, so each warning fires
 						// only on the tick that crosses 20% or 10%. For example, going from 21% to
 						// 19% posts the low warning exactly once.
-						int num = 100 * getOverallPowerStorage() / overallPowerStorageCapacity;
+						int percentBefore = 100 * getOverallPowerStorage() / overallPowerStorageCapacity;
 						if (mPowerStorageIndicator.decrease(-balance * timeStep)) {
 							mGrid.calculateBalance();
 						}
-						int num2 = 100 * getOverallPowerStorage() / overallPowerStorageCapacity;
+						int percentAfter = 100 * getOverallPowerStorage() / overallPowerStorageCapacity;
 						// The else-if means a single drop from above 20% to below 10% posts only
 						// the low warning, not the critical one.
-						if (num >= 20 && num2 < 20) {
+						if (percentBefore >= 20 && percentAfter < 20) {
 							Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_low_power_storage"), ResourceList.StaticIcons.PowerStorage, 0));
-						} else if (num >= 10 && num2 < 10) {
+						} else if (percentBefore >= 10 && percentAfter < 10) {
 							Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_critical_power_storage"), ResourceList.StaticIcons.PowerStorage, Message.FlagWarning));
 						}
 					}
@@ -570,14 +570,14 @@ namespace Planetbase
 						int overallWaterStorageCapacity = getOverallWaterStorageCapacity();
 						// Uses the same crossing logic as power storage: one message per threshold
 						// crossed, computed from totals in thousands.
-						int num = 100 * getOverallWaterStorage() / overallWaterStorageCapacity;
+						int percentBefore = 100 * getOverallWaterStorage() / overallWaterStorageCapacity;
 						if (mWaterStorageIndicator.decrease(-balance * timeStep)) {
 							mGrid.calculateBalance();
 						}
-						int num2 = 100 * getOverallWaterStorage() / overallWaterStorageCapacity;
-						if (num >= 20 && num2 < 20) {
+						int percentAfter = 100 * getOverallWaterStorage() / overallWaterStorageCapacity;
+						if (percentBefore >= 20 && percentAfter < 20) {
 							Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_low_water_storage"), ResourceList.StaticIcons.Water, 0));
-						} else if (num >= 10 && num2 < 10) {
+						} else if (percentBefore >= 10 && percentAfter < 10) {
 							Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_critical_water_storage"), ResourceList.StaticIcons.Water, Message.FlagWarning));
 						}
 					}
@@ -626,10 +626,10 @@ namespace Planetbase
 		private void updatePanels(float timeStep)
 		{
 			if (hasFlag(ModuleType.FlagNeedsLight) && mObjectMobile != null && isOperational()) {
-				EnvironmentManager instance = Singleton<EnvironmentManager>.getInstance();
-				if (instance.isDay() && !isExtremelyDamaged()) {
+				EnvironmentManager environmentManager = Singleton<EnvironmentManager>.getInstance();
+				if (environmentManager.isDay() && !isExtremelyDamaged()) {
 					// Panels track the sun's horizontal direction, and only by day.
-					Vector3 sunDirection = -instance.getSunDirection();
+					Vector3 sunDirection = -environmentManager.getSunDirection();
 					sunDirection.y = 0f;
 					sunDirection.Normalize();
 					rotateObject(mObjectMobile, sunDirection, timeStep);
@@ -647,11 +647,11 @@ namespace Planetbase
 					}
 				}
 				if (mObjectMobile.transform.childCount > 0) {
-					GameObject gameObject = mObjectMobile.transform.GetChild(0).gameObject;
-					if (gameObject.CompareTag("DomeMobile")) {
-						float x = gameObject.transform.localRotation.x;
+					GameObject mobileChild = mObjectMobile.transform.GetChild(0).gameObject;
+					if (mobileChild.CompareTag("DomeMobile")) {
+						float x = mobileChild.transform.localRotation.x;
 						if (Mathf.Abs(x + 35f) > 1f) {
-							gameObject.transform.localRotation = Quaternion.Euler(-35f, 0f, 0f);
+							mobileChild.transform.localRotation = Quaternion.Euler(-35f, 0f, 0f);
 						}
 					}
 				}
@@ -682,15 +682,15 @@ namespace Planetbase
 				// The start sound plays once together with the loop; stopping the loop plays the
 				// end sound.
 				if (mTurnSoundId == -1) {
-					SoundDefinition moduleSound = SoundList.getInstance().getModuleSound(mModuleType, ModuleAction.TurnLoop);
-					SoundDefinition moduleSound2 = SoundList.getInstance().getModuleSound(mModuleType, ModuleAction.TurnStart);
-					Singleton<AudioPlayer>.getInstance().play(moduleSound2, this);
-					mTurnSoundId = Singleton<AudioPlayer>.getInstance().playLoop(moduleSound, this);
+					SoundDefinition loopSound = SoundList.getInstance().getModuleSound(mModuleType, ModuleAction.TurnLoop);
+					SoundDefinition startSound = SoundList.getInstance().getModuleSound(mModuleType, ModuleAction.TurnStart);
+					Singleton<AudioPlayer>.getInstance().play(startSound, this);
+					mTurnSoundId = Singleton<AudioPlayer>.getInstance().playLoop(loopSound, this);
 				}
 			} else if (mTurnSoundId != -1) {
 				Singleton<AudioPlayer>.getInstance().stopSound(mTurnSoundId);
-				SoundDefinition moduleSound3 = SoundList.getInstance().getModuleSound(mModuleType, ModuleAction.TurnEnd);
-				Singleton<AudioPlayer>.getInstance().play(moduleSound3, this);
+				SoundDefinition endSound = SoundList.getInstance().getModuleSound(mModuleType, ModuleAction.TurnEnd);
+				Singleton<AudioPlayer>.getInstance().play(endSound, this);
 				mTurnSoundId = -1;
 			}
 		}
@@ -703,8 +703,8 @@ namespace Planetbase
 				// balance.
 				if ((mGrid.getCollector(GridResource.Power) == this && mGrid.getBalance(GridResource.Power) < 0f) || (mGrid.getCollector(GridResource.Water) == this && mGrid.getBalance(GridResource.Water) < 0f)) {
 					if (mReleaseSoundId == -1) {
-						SoundDefinition moduleSound = SoundList.getInstance().getModuleSound(mModuleType, ModuleAction.Release);
-						mReleaseSoundId = Singleton<AudioPlayer>.getInstance().playLoop(moduleSound, this);
+						SoundDefinition releaseSound = SoundList.getInstance().getModuleSound(mModuleType, ModuleAction.Release);
+						mReleaseSoundId = Singleton<AudioPlayer>.getInstance().playLoop(releaseSound, this);
 					}
 				} else if (this.mReleaseSoundId != -1) {
 					Singleton<AudioPlayer>.getInstance().stopSound(mReleaseSoundId);
@@ -717,7 +717,7 @@ namespace Planetbase
         public void updateLaser(float timeStep)
         {
 			if (hasFlag(ModuleType.FlagAntiMeteorLaser) && isBuilt()) {
-				GameObject gameObject = this.mObjectMobile.transform.GetChild(0).gameObject;
+				GameObject barrel = this.mObjectMobile.transform.GetChild(0).gameObject;
 				if (mTargetMeteor == null) {
 					if (mLaserLine != null) {
 						UnityEngine.Object.Destroy(mLaserLine);
@@ -730,46 +730,46 @@ namespace Planetbase
 						// Recharges 1/120 of the full charge per second, so an empty laser refills
 						// in 120 seconds.
 						mLaserChargeIndicator.increase(timeStep / 120f);
-						Vector3 eulerAngles = gameObject.transform.rotation.eulerAngles;
+						Vector3 eulerAngles = barrel.transform.rotation.eulerAngles;
 						if (eulerAngles.y > -45f) {
 							eulerAngles.y -= timeStep * 0.1f;
-							gameObject.transform.rotation = Quaternion.Euler(eulerAngles);
+							barrel.transform.rotation = Quaternion.Euler(eulerAngles);
 						}
-						Vector3 forward = gameObject.transform.forward;
-						Vector3 normalized = new Vector3(forward.x, 0f, forward.z).normalized;
-						Vector3 normalized2 = (normalized + Vector3.up).normalized;
+						Vector3 forward = barrel.transform.forward;
+						Vector3 horizontalForward = new Vector3(forward.x, 0f, forward.z).normalized;
+						Vector3 idleDirection = (horizontalForward + Vector3.up).normalized;
 						// 0.996194661 is cos 5°. The idle barrel is turned toward 45° up from
 						// horizontal only while it is more than 5° away, which stops it jittering
 						// once it is close.
-						if (Vector3.Dot(forward, normalized2) < 0.996194661f) {
-							gameObject.transform.forward = Vector3.RotateTowards(forward, normalized2, 0.03f, 2f);
+						if (Vector3.Dot(forward, idleDirection) < 0.996194661f) {
+							barrel.transform.forward = Vector3.RotateTowards(forward, idleDirection, 0.03f, 2f);
 						}
 					}
 				} else {
-					Vector3 normalized3 = (mTargetMeteor.transform.position - gameObject.transform.position).normalized;
-					Vector3 normalized4 = new Vector3(normalized3.x, 0f, normalized3.z).normalized;
-					mObjectMobile.transform.forward = Vector3.RotateTowards(mObjectMobile.transform.forward, normalized4, 0.3f, 2f);
-					gameObject.transform.forward = Vector3.RotateTowards(gameObject.transform.forward, normalized3, 0.3f, 2f);
-					GameObject gameObject2 = mModel.findTaggedObject("AnchorPoint");
+					Vector3 meteorDirection = (mTargetMeteor.transform.position - barrel.transform.position).normalized;
+					Vector3 flatMeteorDirection = new Vector3(meteorDirection.x, 0f, meteorDirection.z).normalized;
+					mObjectMobile.transform.forward = Vector3.RotateTowards(mObjectMobile.transform.forward, flatMeteorDirection, 0.3f, 2f);
+					barrel.transform.forward = Vector3.RotateTowards(barrel.transform.forward, meteorDirection, 0.3f, 2f);
+					GameObject anchorPoint = mModel.findTaggedObject("AnchorPoint");
 					// 0.9998476 is cos 1°. The beam and its sound start only once the barrel
 					// points within 1° of the meteor, and they start only once per target because
 					// mLaserLine must still be null.
-					if (Vector3.Dot(gameObject.transform.forward, normalized3) > 0.9998476f && mLaserLine == null) {
-						Vector3 position = gameObject2.transform.position;
-						Vector3 position2 = mTargetMeteor.transform.position;
+					if (Vector3.Dot(barrel.transform.forward, meteorDirection) > 0.9998476f && mLaserLine == null) {
+						Vector3 beamStart = anchorPoint.transform.position;
+						Vector3 beamEnd = mTargetMeteor.transform.position;
 						Material material = ResourceList.getInstance().Materials.Laser;
-						mLaserLine = Util.createLine(position, position2, mModel, 2.5f, material).GetComponent<LineRenderer>();
+						mLaserLine = Util.createLine(beamStart, beamEnd, mModel, 2.5f, material).GetComponent<LineRenderer>();
 						mLaserSoundId = playSoundLoop(SoundList.getInstance().Laser);
 					} else if (mLaserLine != null) {
-						Vector3 position3 = gameObject2.transform.position;
-						Vector3 position4 = mTargetMeteor.transform.position;
-						mLaserLine.SetPosition(0, position3);
+						Vector3 beamStart = anchorPoint.transform.position;
+						Vector3 beamEnd = mTargetMeteor.transform.position;
+						mLaserLine.SetPosition(0, beamStart);
 						// The line renderer is given five points spaced evenly at quarters from
 						// the anchor to the meteor.
-						mLaserLine.SetPosition(1, Vector3.Lerp(position3, position4, 0.25f));
-						mLaserLine.SetPosition(2, Vector3.Lerp(position3, position4, 0.5f));
-						mLaserLine.SetPosition(3, Vector3.Lerp(position3, position4, 0.75f));
-						mLaserLine.SetPosition(4, position4);
+						mLaserLine.SetPosition(1, Vector3.Lerp(beamStart, beamEnd, 0.25f));
+						mLaserLine.SetPosition(2, Vector3.Lerp(beamStart, beamEnd, 0.5f));
+						mLaserLine.SetPosition(3, Vector3.Lerp(beamStart, beamEnd, 0.75f));
+						mLaserLine.SetPosition(4, beamEnd);
 					}
 					mTargetMeteor.GetComponent<MeteorBehaviour>().laserHit(this, timeStep);
 					// Firing drains 1/4 of the charge per second, so a full laser fires for at
@@ -788,14 +788,14 @@ namespace Planetbase
 			// Rotation uses hysteresis. Turning starts when the target is more than about 36° away
 			// (dot below 0.81) and continues until it is within about 5° (dot below 0.996). This
 			// keeps the turn sound from flickering on and off for small changes.
-			float num = Vector3.Dot(targetDirection, gameObject.transform.forward);
+			float alignment = Vector3.Dot(targetDirection, gameObject.transform.forward);
 			if (mRotating) {
 				// Turns at most 0.1 radians per second, so a 90° correction takes roughly 16
 				// seconds.
 				gameObject.transform.forward = Vector3.RotateTowards(gameObject.transform.forward, targetDirection, timeStep * 0.1f, 0.1f);
-				mRotating = (num < 0.996f);
+				mRotating = (alignment < 0.996f);
 			} else {
-				mRotating = (num < 0.81f);
+				mRotating = (alignment < 0.81f);
 			}
 		}
 
@@ -852,18 +852,18 @@ namespace Planetbase
 		// Function:    getOxygenGeneration
 		public override int getOxygenGeneration()
 		{
-			int num = 0;
+			int oxygenGeneration = 0;
 			if (mPower) {
 				if (mHasWater && mModuleType != null && isBuilt()) {
-					num += mModuleType.getOxygenGeneration(getSizeFactor());
+					oxygenGeneration += mModuleType.getOxygenGeneration(getSizeFactor());
 				}
 				int count = mComponents.Count;
 				for (int i = 0; i < count; i++) {
 					ConstructionComponent constructionComponent = mComponents[i];
-					num += constructionComponent.getOxygenGeneration();
+					oxygenGeneration += constructionComponent.getOxygenGeneration();
 				}
 			}
-			return num;
+			return oxygenGeneration;
 		}
 
 		// Function:    findClosestNavigationNode
@@ -880,7 +880,7 @@ namespace Planetbase
 		//     The NavigationNode closest to <position>.
 		public NavigationNode findClosestNavigationNode(Vector3 position, NavigationNode excludedNode = null)
 		{
-			float num = float.MaxValue;
+			float closestSqrDistance = float.MaxValue;
 			NavigationNode result = null;
 			if (mNavigationNodes != null)
 			{
@@ -890,9 +890,9 @@ namespace Planetbase
 					if (navigationNode != excludedNode)
 					{
 						float sqrMagnitude = (navigationNode.getPosition() - position).sqrMagnitude;
-						if (sqrMagnitude < num)
+						if (sqrMagnitude < closestSqrDistance)
 						{
-							num = sqrMagnitude;
+							closestSqrDistance = sqrMagnitude;
 							result = navigationNode;
 						}
 					}
@@ -1179,11 +1179,11 @@ namespace Planetbase
 			{
 				mDescriptionItems.add(new DescriptionItem(string.Empty, ResourceList.StaticIcons.DeadEnd, StringList.get("tooltip_dead_end")));
 			}
-			int num;
+			int builtCount;
 			// Keeps a per-type count of built modules. destroy decrements it and removes the key
 			// at zero, which isModuleTypeBuilt relies on.
-			if (Construction.mModuleTypes.TryGetValue(mModuleType, out num)) {
-				Construction.mModuleTypes[mModuleType] = num + 1;
+			if (Construction.mModuleTypes.TryGetValue(mModuleType, out builtCount)) {
+				Construction.mModuleTypes[mModuleType] = builtCount + 1;
 			} else {
 				Construction.mModuleTypes.Add(mModuleType, 1);
 			}
@@ -1213,20 +1213,20 @@ namespace Planetbase
 				mWaterStorageIndicator = new Indicator(StringList.get("water_storage"), ResourceList.StaticIcons.Water, IndicatorType.Storage, 0f, 1f);
 			}
 			if (hasFlag(ModuleType.FlagAntiMeteorLaser)) {
-				Texture2D icon2 = TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeAntiMeteorLaser>().getIcon();
-				mLaserChargeIndicator = new Indicator(StringList.get("laser_charge"), icon2, IndicatorType.Normal, 0f, 1f);
+				Texture2D icon = TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeAntiMeteorLaser>().getIcon();
+				mLaserChargeIndicator = new Indicator(StringList.get("laser_charge"), icon, IndicatorType.Normal, 0f, 1f);
 			}
 			if (mModuleType.getRadioInterceptionChance(mSizeIndex) > 0f) {
-				Texture2D icon3 = TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeRadioAntenna>().getIcon();
-				mRadioInterceptionChanceIndicator = new Indicator(StringList.get("radio_interception_chance"), icon3, IndicatorType.InterceptionChance, 0f, 1f);
+				Texture2D icon = TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeRadioAntenna>().getIcon();
+				mRadioInterceptionChanceIndicator = new Indicator(StringList.get("radio_interception_chance"), icon, IndicatorType.InterceptionChance, 0f, 1f);
 			}
 			if (mModuleType.getDisasterInterceptionChance(mSizeIndex) > 0f) {
-				Texture2D icon4 = TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeTelescope>().getIcon();
-				mDisasterInterceptionChanceIndicator = new Indicator(StringList.get("disaster_interception_chance"), icon4, IndicatorType.InterceptionChance, 0f, 1f);
+				Texture2D icon = TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeTelescope>().getIcon();
+				mDisasterInterceptionChanceIndicator = new Indicator(StringList.get("disaster_interception_chance"), icon, IndicatorType.InterceptionChance, 0f, 1f);
 			}
 			if (hasFlag(ModuleType.FlagAntiMeteorLaser)) {
-				Texture2D icon5 = TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeTelescope>().getIcon();
-				mDisasterInterceptionChanceIndicator = new Indicator(StringList.get("laser_chance"), icon5, IndicatorType.InterceptionChance, 0f, 1f);
+				Texture2D icon = TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeTelescope>().getIcon();
+				mDisasterInterceptionChanceIndicator = new Indicator(StringList.get("laser_chance"), icon, IndicatorType.InterceptionChance, 0f, 1f);
 			}
 		}
 
@@ -1266,10 +1266,10 @@ namespace Planetbase
 				// of their renderers' bounds.
 				mHeight = getRadius() + 1f;
 			} else {
-				Renderer[] componentsInChildren = mModel.GetComponentsInChildren<Renderer>();
+				Renderer[] renderers = mModel.GetComponentsInChildren<Renderer>();
 				mHeight = 0f;
-				for (int i = 0; i < componentsInChildren.Length; i++) {
-					this.mHeight = Mathf.Max(this.mHeight, componentsInChildren[i].bounds.center.y + componentsInChildren[i].bounds.extents.y);
+				for (int i = 0; i < renderers.Length; i++) {
+					this.mHeight = Mathf.Max(this.mHeight, renderers[i].bounds.center.y + renderers[i].bounds.extents.y);
 				}
 			}
 		}
@@ -1288,9 +1288,9 @@ namespace Planetbase
             // Iterates over a copy so that destroying a link can change mLinks without breaking
             // the loop.
             List<Construction> links = new List<Construction>(mLinks);
-            foreach (Construction current in links)
+            foreach (Construction link in links)
             {
-                current.destroy();
+                link.destroy();
             }
             if (isBuilt())
             {
@@ -1299,9 +1299,9 @@ namespace Planetbase
             base.destroy();
             if (mNavigationNodes != null)
             {
-                foreach (NavigationNode current2 in mNavigationNodes)
+                foreach (NavigationNode navigationNode in mNavigationNodes)
                 {
-                    NavigationGraph.getInstance(getLocation()).removeMode(current2);
+                    NavigationGraph.getInstance(getLocation()).removeMode(navigationNode);
                 }
             }
             if (mResourceStorage != null)
@@ -1310,10 +1310,10 @@ namespace Planetbase
             }
             if (isBuilt())
             {
-                int num = Construction.mModuleTypes[mModuleType];
-                if (num > 1)
+                int builtCount = Construction.mModuleTypes[mModuleType];
+                if (builtCount > 1)
                 {
-                    Construction.mModuleTypes[mModuleType] = num - 1;
+                    Construction.mModuleTypes[mModuleType] = builtCount - 1;
                 }
                 else
                 {
@@ -1384,14 +1384,14 @@ namespace Planetbase
 		{
 			// Old edited meshes are freed before a new model is built.
 			mMeshes.destroyAll();
-			GameObject gameObject = moduleType.createModel(mSizeIndex);
-			if (gameObject != null)
+			GameObject model = moduleType.createModel(mSizeIndex);
+			if (model != null)
 			{
 				if (mModel != null)
 				{
 					UnityEngine.Object.Destroy(mModel);
 				}
-				mModel = gameObject;
+				mModel = model;
 				mModel.transform.SetParent(mObject.transform, false);
 				mModel.layer = Constants.LayerConstructions;
 				mModel.disablePhysics();
@@ -1399,10 +1399,10 @@ namespace Planetbase
 			mAnimation = mModel.GetComponent<Animation>();
 			if (mAnimation != null) {
 				mAnimationNames = new string[mAnimation.GetClipCount()];
-				int num = 0;
+				int clipIndex = 0;
 				foreach (AnimationState animationState in mAnimation) {
-					mAnimationNames[num] = animationState.name;
-					num++;
+					mAnimationNames[clipIndex] = animationState.name;
+					clipIndex++;
 				}
 			}
 			mObjectFloor = mModel.findTaggedObject("DomeFloor");
@@ -1417,23 +1417,23 @@ namespace Planetbase
 			}
 			mObjectMobile = mModel.findTaggedObject("DomeMobile");
 			// Props go on LayerProps, matching setupLayers.
-			if (gameObject != null) {
-				foreach (Transform transform in gameObject.transform) {
-					GameObject gameObject3 = transform.gameObject;
-					if (gameObject3.CompareTag("DomeProp")) {
-						gameObject3.layer = Constants.LayerProps;
+			if (model != null) {
+				foreach (Transform transform in model.transform) {
+					GameObject child = transform.gameObject;
+					if (child.CompareTag("DomeProp")) {
+						child.layer = Constants.LayerProps;
 					}
 				}
 			}
-			GameObject gameObject2 = mModel.findTaggedObject("VideoScreen");
-			if (gameObject2 != null) {
+			GameObject videoScreen = mModel.findTaggedObject("VideoScreen");
+			if (videoScreen != null) {
 				// Screens are textured later in checkPendingVideoScreens. Until then, they show
 				// black.
-				mPendingVideoScreens.Add(new VideoScreenData(this, gameObject2));
-				Renderer component = gameObject2.GetComponent<Renderer>();
+				mPendingVideoScreens.Add(new VideoScreenData(this, videoScreen));
+				Renderer screenRenderer = videoScreen.GetComponent<Renderer>();
 				MaterialPropertyBlock materialPropertyBlock = new MaterialPropertyBlock();
 				materialPropertyBlock.SetTexture(ShaderProperty.ScrollTex, Texture2D.blackTexture);
-				component.SetPropertyBlock(materialPropertyBlock);
+				screenRenderer.SetPropertyBlock(materialPropertyBlock);
 			}
 			updateTint();
 			updateGaugeEffect();
@@ -1550,8 +1550,8 @@ namespace Planetbase
 			{
 				foreach (Connection connection in this.mLinks)
 				{
-					Vector3 normalized = (connection.getPosition() - getPosition()).normalized;
-					disableProps(getPosition() + normalized * getRadius(), connection.getRadius());
+					Vector3 direction = (connection.getPosition() - getPosition()).normalized;
+					disableProps(getPosition() + direction * getRadius(), connection.getRadius());
 				}
 			}
 		}
@@ -1568,10 +1568,10 @@ namespace Planetbase
 		{
 			foreach (Transform transform in this.mModel.transform)
 			{
-				GameObject gameObject = transform.gameObject;
-				if (gameObject.CompareTag("DomeProp") && this.isColliding(position, radius, gameObject))
+				GameObject child = transform.gameObject;
+				if (child.CompareTag("DomeProp") && this.isColliding(position, radius, child))
 				{
-					gameObject.SetActive(false);
+					child.SetActive(false);
 				}
 			}
 		}
@@ -1580,10 +1580,10 @@ namespace Planetbase
 		private bool isColliding(Vector3 position, float radius, GameObject gameObject)
 		{
 			Vector3 extents = gameObject.GetComponent<Renderer>().bounds.extents;
-			float num = Mathf.Max(extents.x, extents.z);
+			float propRadius = Mathf.Max(extents.x, extents.z);
 			// Props are treated as circles covering their larger horizontal extent.
-			float num2 = num + radius;
-			return (position - gameObject.GetComponent<Renderer>().bounds.center).sqrMagnitude < num2 * num2;
+			float combinedRadius = propRadius + radius;
+			return (position - gameObject.GetComponent<Renderer>().bounds.center).sqrMagnitude < combinedRadius * combinedRadius;
 		}
 
 		// Function:    updateMining
@@ -1603,8 +1603,8 @@ namespace Planetbase
 
 				// One worker mines at rate 1, two at 1.5 and three at 2. With a work speed of 1,
 				// one ore takes 150 seconds.
-				float num = 0.5f + this.getInteractionCount() * 0.5f;
-				if (this.mProductionProgressIndicator.increase(timeStep * character.getWorkSpeed() * num / 150f))
+				float miningRate = 0.5f + this.getInteractionCount() * 0.5f;
+				if (this.mProductionProgressIndicator.increase(timeStep * character.getWorkSpeed() * miningRate / 150f))
 				{
 					// Progress resets even when no drop spot is found, so that ore is lost.
 					this.mProductionProgressIndicator.setValue(0f);
@@ -1632,17 +1632,17 @@ namespace Planetbase
 		//     the left side of the module.
 		private bool findValidProductionPosition(out Vector3 dropPosition)
 		{
-			Vector3 vector;
-			float num = Singleton<TerrainGenerator>.getInstance().getFloorHeight() + 2.5f;
+			Vector3 floorPosition;
+			float maxFloorHeight = Singleton<TerrainGenerator>.getInstance().getFloorHeight() + 2.5f;
 			// Tries a spot 1.5 radii in front and 2 units to the right, then the same spot on the
 			// left. A spot is rejected when the floor there is more than 2.5 above the base floor.
 			dropPosition = getPosition() + getTransform().forward * getRadius() * FlattenSize + getTransform().right * 2.0f;
-			if (PhysicsUtil.findFloor(dropPosition, out vector, 1280) && vector.y <= num)
+			if (PhysicsUtil.findFloor(dropPosition, out floorPosition, 1280) && floorPosition.y <= maxFloorHeight)
 			{
 				return true;
 			}
 			dropPosition = getPosition() + getTransform().forward * getRadius() * FlattenSize - getTransform().right * 2.0f;
-			if (PhysicsUtil.findFloor(dropPosition, out vector, 1280) && vector.y <= num)
+			if (PhysicsUtil.findFloor(dropPosition, out floorPosition, 1280) && floorPosition.y <= maxFloorHeight)
 			{
 				return true;
 			}
@@ -1679,16 +1679,16 @@ namespace Planetbase
 			if (this.mModel != null)
 			{
 				Module module = this;
-				Module module2 = (Module)((link.getLink(0) != this) ? link.getLink(0) : link.getLink(1));
+				Module otherModule = (Module)((link.getLink(0) != this) ? link.getLink(0) : link.getLink(1));
 				// Holes are cut in the dome meshes and base meshes where the connection meets the
 				// wall. Larger connections use a bigger sphere, placed lower and further out.
 				Vector3 position = module.getPosition();
-				Vector3 position2 = module2.getPosition();
-				Vector3 vector = position2 - position;
-				vector.y = 0f;
-				vector.Normalize();
+				Vector3 otherPosition = otherModule.getPosition();
+				Vector3 direction = otherPosition - position;
+				direction.y = 0f;
+				direction.Normalize();
 				float radius = module.getRadius();
-				float radius2 = link.getRadius();
+				float linkRadius = link.getRadius();
 				float value_hole_offset = 0.5f;
 				float sphere_radius = 2.0f;
 				float value_hole_position = 0.25f;
@@ -1701,30 +1701,30 @@ namespace Planetbase
 					value_hole_offset = 0.25f;
 					value_hole_position = 0.375f;
 				}
-				Vector3 vector2 = position + vector * radius;
+				Vector3 wallPoint = position + direction * radius;
 				foreach (Transform transform in this.mModel.transform)
 				{
-					GameObject gameObject = transform.gameObject;
-					if (this.isDomeMesh(gameObject))
+					GameObject child = transform.gameObject;
+					if (this.isDomeMesh(child))
 					{
-						MeshFilter component = gameObject.GetComponent<MeshFilter>();
-						if (component != null)
+						MeshFilter meshFilter = child.GetComponent<MeshFilter>();
+						if (meshFilter != null)
 						{
-							Vector3 arg = gameObject.transform.InverseTransformPoint(vector2 + vector * value_hole_position);
-							MeshUtil.makeSphericHole(component.mesh, arg + Vector3.up * value_hole_offset, sphere_radius);
+							Vector3 holeCenter = child.transform.InverseTransformPoint(wallPoint + direction * value_hole_position);
+							MeshUtil.makeSphericHole(meshFilter.mesh, holeCenter + Vector3.up * value_hole_offset, sphere_radius);
 							// The edited mesh copies are tracked so that end and createModels can
 							// free them.
-							this.mMeshes.add(component.mesh);
+							this.mMeshes.add(meshFilter.mesh);
 						}
 					}
-					if (this.isBaseMesh(gameObject))
+					if (this.isBaseMesh(child))
 					{
-						Vector3 arg2 = gameObject.transform.InverseTransformPoint(vector2);
-						MeshFilter component2 = gameObject.GetComponent<MeshFilter>();
-						if (component2 != null)
+						Vector3 baseHoleCenter = child.transform.InverseTransformPoint(wallPoint);
+						MeshFilter baseMeshFilter = child.GetComponent<MeshFilter>();
+						if (baseMeshFilter != null)
 						{
-							MeshUtil.makeSphericHole(component2.mesh, arg2 + Vector3.up * 0.5f, radius2);
-							this.mMeshes.add(component2.mesh);
+							MeshUtil.makeSphericHole(baseMeshFilter.mesh, baseHoleCenter + Vector3.up * 0.5f, linkRadius);
+							this.mMeshes.add(baseMeshFilter.mesh);
 						}
 					}
 				}
@@ -1774,32 +1774,32 @@ namespace Planetbase
 			// and the diagonals sit at 5.30 on each axis.
 			float radius = size * 0.5f;
 			radius *= FlattenSize;
-			float num2 = radius / 1.41421354f;
+			float diagonal = radius / 1.41421354f;
 			Vector3[] positions = new Vector3[]
 			{
 				position + new Vector3(radius, 0f, 0f),
 				position + new Vector3(-radius, 0f, 0f),
 				position + new Vector3(0f, 0f, radius),
 				position + new Vector3(0f, 0f, -radius),
-				position + new Vector3(num2, 0f, num2),
-				position + new Vector3(num2, 0f, -num2),
-				position + new Vector3(-num2, 0f, num2),
-				position + new Vector3(-num2, 0f, -num2)
+				position + new Vector3(diagonal, 0f, diagonal),
+				position + new Vector3(diagonal, 0f, -diagonal),
+				position + new Vector3(-diagonal, 0f, diagonal),
+				position + new Vector3(-diagonal, 0f, -diagonal)
 			};
 			Vector3 intersection;
 			if (hasFlag(ModuleType.FlagMine))
 			{
-				bool flag = false;
+				bool anyNearFloor = false;
 				for (int i = 0; i < positions.Length; i++)
 				{
 					PhysicsUtil.findFloor(positions[i], out intersection, Constants.LayerMaskTerrain);
 					if (intersection.y < floorHeight + 1f && intersection.y > floorHeight - 1f)
 					{
-						flag = true;
+						anyNearFloor = true;
 						break;
 					}
 				}
-				if (!flag)
+				if (!anyNearFloor)
 				{
 					return false;
 				}
@@ -1820,9 +1820,9 @@ namespace Planetbase
 			// From here on the checks run at the floor height, not at the raw cursor height.
 			position.y = floorHeight;
 			// Placement is limited to 375 units from the point (1000, 1000).
-			Vector2 a = new Vector2(2000f, 2000f) * 0.5f;
-			float magnitude = (a - new Vector2(position.x, position.z)).magnitude;
-			if (magnitude > 375f)
+			Vector2 mapCenter = new Vector2(2000f, 2000f) * 0.5f;
+			float distanceFromCenter = (mapCenter - new Vector2(position.x, position.z)).magnitude;
+			if (distanceFromCenter > 375f)
 			{
 				return false;
 			}
@@ -1835,29 +1835,29 @@ namespace Planetbase
 			// The sweep starts 20 units up and travels 40 units down, reaching its radius plus 9
 			// around the spot. Any connection hit rejects the spot, and other constructions must
 			// leave a rim-to-rim gap of at least 9 (MinSeparation).
-			RaycastHit[] array = Physics.SphereCastAll(position + Vector3.up * 20f, size * 0.5f + 9f, Vector3.down, 40f, 4198400);
-			if (array != null)
+			RaycastHit[] hits = Physics.SphereCastAll(position + Vector3.up * 20f, size * 0.5f + 9f, Vector3.down, 40f, 4198400);
+			if (hits != null)
 			{
-				for (int k = 0; k < array.Length; k++)
+				for (int k = 0; k < hits.Length; k++)
 				{
-					RaycastHit raycastHit = array[k];
-					GameObject gameObject = raycastHit.collider.gameObject.transform.root.gameObject;
-					Construction construction = Construction.mConstructionDictionary[gameObject];
+					RaycastHit raycastHit = hits[k];
+					GameObject rootObject = raycastHit.collider.gameObject.transform.root.gameObject;
+					Construction construction = Construction.mConstructionDictionary[rootObject];
 					if (construction != null)
 					{
 						if (construction is Connection)
 						{
 							return false;
 						}
-						float num3 = (position - construction.getPosition()).magnitude - getRadius() - construction.getRadius();
-						if (num3 < 9f)
+						float gap = (position - construction.getPosition()).magnitude - getRadius() - construction.getRadius();
+						if (gap < 9f)
 						{
 							return false;
 						}
 					}
 					else
 					{
-						Debug.LogWarning("Not hitting construction: " + gameObject.name);
+						Debug.LogWarning("Not hitting construction: " + rootObject.name);
 					}
 				}
 			}
@@ -1873,12 +1873,12 @@ namespace Planetbase
 			}
 			if (hasFlag(ModuleType.FlagMine))
 			{
-				Vector3 normalized = new Vector3(normal.x, 0f, normal.z).normalized;
+				Vector3 flatNormal = new Vector3(normal.x, 0f, normal.z).normalized;
 				// 0.866025448 is cos 30°. A mine is turned to face the surface normal only when it
 				// is more than 30° off, so small cursor moves do not spin it.
-				if (Vector3.Dot(mObject.transform.forward, normalized) < 0.866025448f)
+				if (Vector3.Dot(mObject.transform.forward, flatNormal) < 0.866025448f)
 				{
-					mObject.transform.forward = normalized;
+					mObject.transform.forward = flatNormal;
 				}
 			}
 			return true;
@@ -1910,29 +1910,29 @@ namespace Planetbase
                 }
                 for (int j = 0; j < resourceAmounts.getCount(); j++)
                 {
-                    ResourceAmount resourceAmount2 = resourceAmounts.get(j);
+                    ResourceAmount resourceAmount = resourceAmounts.get(j);
                     // Refund is 80% rounded up: a cost of 10 returns 8, and a damaged cost of 10
                     // becomes 9, then 7.2, rounded up to 8.
-                    resourceAmount2.setAmount(Mathf.CeilToInt(resourceAmount2.getAmount() * 0.8f));
+                    resourceAmount.setAmount(Mathf.CeilToInt(resourceAmount.getAmount() * 0.8f));
                 }
             }
-            foreach (ConstructionComponent current in mComponents)
+            foreach (ConstructionComponent component in mComponents)
             {
-                if (current.isBuilt())
+                if (component.isBuilt())
                 {
-                    resourceAmounts.add(current.calculateRecycleAmounts());
+                    resourceAmounts.add(component.calculateRecycleAmounts());
                 }
             }
             if (anyBuiltInteriorLinks())
             {
                 // With a built interior link, the first interior link is not refunded and every
                 // other link is. Without one, every link after index 0 is refunded.
-                bool flag = false;
+                bool skippedInteriorLink = false;
                 for (int k = 0; k < mLinks.Count; k++)
                 {
-                    if (mLinks[k].getLocation() == Location.Interior && !flag)
+                    if (mLinks[k].getLocation() == Location.Interior && !skippedInteriorLink)
                     {
-                        flag = true;
+                        skippedInteriorLink = true;
                     }
                     else
                     {
@@ -1980,12 +1980,12 @@ namespace Planetbase
 					Module module = Construction.mConstructions[i] as Module;
 					if (module != null && module != this && Connection.canLink(this, module))
 					{
-						Vector3 normalized = module.getFloorPosition() - getFloorPosition();
-						normalized.y = 0f;
-						normalized.Normalize();
-						Vector3 normalized2 = getFloorPosition() + (normalized * getRadius());
-						Vector3 normalized3 = module.getFloorPosition() - (normalized * module.getRadius());
-						Util.createLine(normalized2, normalized3, mLinkableModuleLines, 0.5f);
+						Vector3 direction = module.getFloorPosition() - getFloorPosition();
+						direction.y = 0f;
+						direction.Normalize();
+						Vector3 start = getFloorPosition() + (direction * getRadius());
+						Vector3 end = module.getFloorPosition() - (direction * module.getRadius());
+						Util.createLine(start, end, mLinkableModuleLines, 0.5f);
 					}
 				}
 			}
@@ -2036,9 +2036,9 @@ namespace Planetbase
 			} else if (mObjectFloor != null) {
 				GameObjectExtensions.setLayerRecursive(mObjectFloor, Constants.LayerExteriorFloors);
 			}
-			List<GameObject> list = GameObjectExtensions.findTaggedObjects(mModel, "DomeProp");
-			for (int i = 0; i < list.Count; i++) {
-				GameObjectExtensions.setLayerRecursive(list[i], Constants.LayerProps);
+			List<GameObject> props = GameObjectExtensions.findTaggedObjects(mModel, "DomeProp");
+			for (int i = 0; i < props.Count; i++) {
+				GameObjectExtensions.setLayerRecursive(props[i], Constants.LayerProps);
 			}
 		}
 
@@ -2050,20 +2050,20 @@ namespace Planetbase
 		{
 			if (this.mPowerStorageIndicator != null && this.mPowerStorageIndicator.isValidValue())
 			{
-				GameObject gameObject = this.mModel.findTaggedObject("Gauge");
-				if (gameObject != null)
+				GameObject gauge = this.mModel.findTaggedObject("Gauge");
+				if (gauge != null)
 				{
-					float val = 0f;
+					float plugged = 0f;
 					// The plugged flag is on while power storage is discharging into the grid.
 					if (this.mGrid != null && this.mGrid.getCollector(GridResource.Power) == this && this.mGrid.getBalance(GridResource.Power) < 0f)
 					{
-						val = 1f;
+						plugged = 1f;
 					}
-					Renderer component = gameObject.GetComponent<Renderer>();
+					Renderer gaugeRenderer = gauge.GetComponent<Renderer>();
 					MaterialPropertyBlock materialPropertyBlock = new MaterialPropertyBlock();
-					materialPropertyBlock.SetFloat(ShaderProperty.Plugged, val);
+					materialPropertyBlock.SetFloat(ShaderProperty.Plugged, plugged);
 					materialPropertyBlock.SetFloat(ShaderProperty.FillRatio, this.mPowerStorageIndicator.getRatio());
-					component.SetPropertyBlock(materialPropertyBlock);
+					gaugeRenderer.SetPropertyBlock(materialPropertyBlock);
 				}
 			}
 		}
@@ -2076,12 +2076,12 @@ namespace Planetbase
 		{
 			if (mWaterStorageIndicator != null && mWaterStorageIndicator.isValidValue()) {
 				float ratio = mWaterStorageIndicator.getRatio();
-				GameObject gameObject = mModel.findTaggedObject("Tank");
-				if (gameObject != null) {
-					Renderer component = gameObject.GetComponent<Renderer>();
+				GameObject tank = mModel.findTaggedObject("Tank");
+				if (tank != null) {
+					Renderer tankRenderer = tank.GetComponent<Renderer>();
 					MaterialPropertyBlock materialPropertyBlock = new MaterialPropertyBlock();
 					materialPropertyBlock.SetFloat(ShaderProperty.FillRatio, ratio);
-					component.SetPropertyBlock(materialPropertyBlock);
+					tankRenderer.SetPropertyBlock(materialPropertyBlock);
 				}
 			}
 		}	
@@ -2108,18 +2108,18 @@ namespace Planetbase
 		// Function:    snapToComponentLocation
 		private void snapToComponentLocation(ConstructionComponent component)
 		{
-			SimpleTransform simpleTransform = null;
-			float num = float.PositiveInfinity;
-			int num2 = mComponentLocations.Length;
-			for (int i = 0; i < num2; i++) {
+			SimpleTransform closest = null;
+			float closestSqrDistance = float.PositiveInfinity;
+			int count = mComponentLocations.Length;
+			for (int i = 0; i < count; i++) {
 				float sqrMagnitude = (mComponentLocations[i].getPosition() - component.getPosition()).sqrMagnitude;
-				if (sqrMagnitude < num)	{
-					num = sqrMagnitude;
-					simpleTransform = mComponentLocations[i];
+				if (sqrMagnitude < closestSqrDistance)	{
+					closestSqrDistance = sqrMagnitude;
+					closest = mComponentLocations[i];
 				}
 			}
-			component.setPosition(simpleTransform.getPosition());
-			component.setRotation(simpleTransform.getRotation());
+			component.setPosition(closest.getPosition());
+			component.setRotation(closest.getRotation());
 		}
 
 		// Function:    clampComponentPosition
@@ -2133,13 +2133,13 @@ namespace Planetbase
 				// Cross and circular layouts keep components 1 unit from the wall. For example,
 				// radius 6.25 with a component of radius 1 allows a centre up to 4.25 from the
 				// middle.
-				float num = (layoutType == ModuleType.LayoutType.Cross || layoutType == ModuleType.LayoutType.Circular) ? 1f : 0f;
+				float wallMargin = (layoutType == ModuleType.LayoutType.Cross || layoutType == ModuleType.LayoutType.Circular) ? 1f : 0f;
 				float radius = getRadius();
-				float radius2 = component.getRadius();
-				float num2 = radius - radius2 - num;
-				if ((component.getPosition() - position).sqrMagnitude > num2 * num2) {
-					Vector3 normalized = (component.getPosition() - position).normalized;
-					component.setPosition(position + normalized * num2);
+				float componentRadius = component.getRadius();
+				float maxDistance = radius - componentRadius - wallMargin;
+				if ((component.getPosition() - position).sqrMagnitude > maxDistance * maxDistance) {
+					Vector3 direction = (component.getPosition() - position).normalized;
+					component.setPosition(position + direction * maxDistance);
 				}
 			}
 		}
@@ -2174,66 +2174,66 @@ namespace Planetbase
 		{
 			float radius_of_module = getRadius();
 			float radius_of_component = component.getRadius();
-			Vector3 vector = mObject.transform.InverseTransformPoint(component.getPosition());
+			Vector3 localPosition = mObject.transform.InverseTransformPoint(component.getPosition());
 			ModuleType.LayoutType layoutType = mModuleType.getLayoutType();
 			bool hasNoFoundation = component.hasFlag(ComponentType.FlagWallComponent);
 			Vector3 floorPosition = getFloorPosition();
 			if (component.hasFlag(ComponentType.FlagWallComponent))
 			{
-				Vector3 normalized = (component.getPosition() - floorPosition).normalized;
-				normalized.y = 0f;
-				normalized.Normalize();
-				float num2 = component.hasFlag(ComponentType.FlagHangingComponent) ? radius_of_module : (radius_of_module - component.getComponentType().getWallSeparation());
+				Vector3 direction = (component.getPosition() - floorPosition).normalized;
+				direction.y = 0f;
+				direction.Normalize();
+				float wallDistance = component.hasFlag(ComponentType.FlagHangingComponent) ? radius_of_module : (radius_of_module - component.getComponentType().getWallSeparation());
 				// Wall-mounted components are pushed to 95% of the wall distance and turned to
 				// face the centre. 57.29578 converts radians to degrees.
-				component.setPosition(floorPosition + normalized * num2 * 0.95f);
-				normalized = -getTransform().InverseTransformDirection(normalized);
-				component.setRotation(Mathf.Atan2(normalized.x, normalized.z) * 57.29578f);
+				component.setPosition(floorPosition + direction * wallDistance * 0.95f);
+				direction = -getTransform().InverseTransformDirection(direction);
+				component.setRotation(Mathf.Atan2(direction.x, direction.z) * 57.29578f);
 				Transform anchorPoint = component.getAnchorPoint(-1);
 				if (anchorPoint != null && !isHittingComponent(anchorPoint.position))
 				{
 					return false;
 				}
 			}
-			float num3;
+			float scaledRadius;
 			if (hasFlag(ModuleType.FlagSnapComponents) && !component.hasFlag(ComponentType.FlagWallComponent))
 			{
 				// Snaps to a grid whose cells are 2.05 component radii wide, placing components in
 				// cell centres. In a cross layout, the grid is shifted 0.625 away from each axis
 				// to leave the central paths clear. For example, with radius 1 and a normal
 				// layout, x = 3 snaps to 1.5 × 2.05 = 3.075.
-				num3 = radius_of_component * 2.05f;
-				float num4 = (layoutType == ModuleType.LayoutType.Cross) ? 0.625f : 0f;
-				if (Math.Abs(vector.x) > num4)
+				scaledRadius = radius_of_component * 2.05f;
+				float axisOffset = (layoutType == ModuleType.LayoutType.Cross) ? 0.625f : 0f;
+				if (Math.Abs(localPosition.x) > axisOffset)
 				{
-					vector.x -= num4 * Mathf.Sign(vector.x);
+					localPosition.x -= axisOffset * Mathf.Sign(localPosition.x);
 				}
-				if (Math.Abs(vector.z) > num4)
+				if (Math.Abs(localPosition.z) > axisOffset)
 				{
-					vector.z -= num4 * Mathf.Sign(vector.z);
+					localPosition.z -= axisOffset * Mathf.Sign(localPosition.z);
 				}
-				Vector3 a = MathUtil.Floor(vector / num3) + new Vector3(0.5f, 0f, 0.5f);
+				Vector3 cell = MathUtil.Floor(localPosition / scaledRadius) + new Vector3(0.5f, 0f, 0.5f);
 				// The offset is added back on the side each coordinate came from.
-				vector = num3 * a + MathUtil.Sign(a) * num4;
-				Vector3 vector2 = mObject.transform.right * vector.x + mObject.transform.forward * vector.z;
-				component.setPosition(getFloorPosition() + vector2);
+				localPosition = scaledRadius * cell + MathUtil.Sign(cell) * axisOffset;
+				Vector3 worldOffset = mObject.transform.right * localPosition.x + mObject.transform.forward * localPosition.z;
+				component.setPosition(getFloorPosition() + worldOffset);
 			}
 			if (component.hasFlag(ComponentType.FlagKeepAnchorPointAwayFromCorridor))
 			{
-				Transform anchorPoint2 = component.getAnchorPoint(-1);
-				Vector3 vector3 = mObject.transform.InverseTransformPoint(anchorPoint2.position);
-				if (Mathf.Abs(vector3.x) < 0.5f || Mathf.Abs(vector3.z) < 0.5f)
+				Transform anchorPoint = component.getAnchorPoint(-1);
+				Vector3 localAnchor = mObject.transform.InverseTransformPoint(anchorPoint.position);
+				if (Mathf.Abs(localAnchor.x) < 0.5f || Mathf.Abs(localAnchor.z) < 0.5f)
 				{
 					component.setRotation(component.getRotation() + 90f);
 				}
 			}
 			if (component.hasFlag(ComponentType.FlagFaceCorridor))
 			{
-				if (Mathf.Abs(vector.z) > FoundationSize)
+				if (Mathf.Abs(localPosition.z) > FoundationSize)
 				{
-					component.setRotation((vector.x < 0f) ? 90f : (-90f));
+					component.setRotation((localPosition.x < 0f) ? 90f : (-90f));
 				}
-				else if (vector.z > 0f && vector.z < 2f)
+				else if (localPosition.z > 0f && localPosition.z < 2f)
 				{
 					component.setRotation(180f);
 				}
@@ -2242,12 +2242,12 @@ namespace Planetbase
 					component.setRotation(0f);
 				}
 			}
-			vector.y = 0f;
+			localPosition.y = 0f;
 			if (component.hasFlag(ComponentType.FlagQuadrantAutoRotation))
 			{
-				num3 = radius_of_component * FoundationSize;
+				scaledRadius = radius_of_component * FoundationSize;
 				// Components placed beyond 2 radii on either axis turn 90°.
-				if (Math.Abs(vector.x) > num3 || Math.Abs(vector.z) > num3)
+				if (Math.Abs(localPosition.x) > scaledRadius || Math.Abs(localPosition.z) > scaledRadius)
 				{
 					component.setRotation(90f);
 				}
@@ -2262,16 +2262,16 @@ namespace Planetbase
 			}
 			if (layoutType == ModuleType.LayoutType.Cross && !hasNoFoundation)
 			{
-				float num5 = radius_of_module - 1f - radius_of_component;
-				float num6 = radius_of_component + CrossLayoutCenterSpacing;
+				float maxDistance = radius_of_module - 1f - radius_of_component;
+				float minAxisDistance = radius_of_component + CrossLayoutCenterSpacing;
 				// In a cross layout, components must fit inside the wall margin and stay at least
 				// their radius plus 0.25 off both axes, which keeps the paths walkable.
-				return vector.sqrMagnitude <= num5 * num5 && Mathf.Abs(vector.x) >= num6 && Mathf.Abs(vector.z) >= num6;
+				return localPosition.sqrMagnitude <= maxDistance * maxDistance && Mathf.Abs(localPosition.x) >= minAxisDistance && Mathf.Abs(localPosition.z) >= minAxisDistance;
 			}
 			if (layoutType == ModuleType.LayoutType.Circular && !hasNoFoundation)
 			{
-				float num7 = radius_of_module - 1f - radius_of_component;
-				return vector.sqrMagnitude < num7 * num7;
+				float maxDistance = radius_of_module - 1f - radius_of_component;
+				return localPosition.sqrMagnitude < maxDistance * maxDistance;
 			}
 			return true;
 		}
@@ -2298,18 +2298,18 @@ namespace Planetbase
 			if (component.hasFlag(ComponentType.FlagWallComponent))
 			{
 				float radius = component.getRadius();
-				float radius2 = getRadius();
+				float moduleRadius = getRadius();
 				int count = mLinks.Count;
 				for (int i = 0; i < count; i++)
 				{
 					Connection connection = (Connection)mLinks[i];
 					if (connection.getLocation() == Location.Interior)
 					{
-						Vector3 normalized = (connection.getPosition() - getPosition()).normalized;
-						Vector3 a = getPosition() + normalized * radius2;
+						Vector3 direction = (connection.getPosition() - getPosition()).normalized;
+						Vector3 opening = getPosition() + direction * moduleRadius;
 						// The overlap test allows 0.5 of slack between the component and the
 						// opening of the link.
-						if ((a - component.getPosition()).magnitude < connection.getRadius() + radius - 0.5f)
+						if ((opening - component.getPosition()).magnitude < connection.getRadius() + radius - 0.5f)
 						{
 							return true;
 						}
@@ -2584,9 +2584,9 @@ namespace Planetbase
 			if (getLocation() == Location.Interior)
 			{
 				ParticleSystemData particleSystemData = Singleton<ParticleManager>.getInstance().create(ResourceList.getInstance().Particles.ShatterDome);
-				GameObject gameObject = particleSystemData.getGameObject();
-				gameObject.transform.localScale = Vector3.one * getRadius();
-				gameObject.transform.position = getPosition();
+				GameObject shatter = particleSystemData.getGameObject();
+				shatter.transform.localScale = Vector3.one * getRadius();
+				shatter.transform.position = getPosition();
 				Singleton<ParticleManager>.getInstance().autoDelete(particleSystemData);
 			}
 		}
@@ -2674,17 +2674,17 @@ namespace Planetbase
 		// static
 		public static Module findClosestModule(Vector3 position, Module.Category category)
 		{
-			List<Module> list = mModuleCategories[(int)category];
-			float num = float.MaxValue;
+			List<Module> categoryModules = mModuleCategories[(int)category];
+			float closestSqrDistance = float.MaxValue;
 			Module result = null;
-			if (list != null) {
-				int count = list.Count;
+			if (categoryModules != null) {
+				int count = categoryModules.Count;
 				for (int i = 0; i < count; i++) {
-					Module module = list[i];
+					Module module = categoryModules[i];
 					float sqrMagnitude = (module.getPosition() - position).sqrMagnitude;
-					if (sqrMagnitude < num) {
+					if (sqrMagnitude < closestSqrDistance) {
 						result = module;
-						num = sqrMagnitude;
+						closestSqrDistance = sqrMagnitude;
 					}
 				}
 			}
@@ -2737,8 +2737,8 @@ namespace Planetbase
 					Module storage_module = storage_component_modules[i];
 					if (storage_module.isOperational() && storage_module.isSurvivable(character)) {
 						List<ConstructionComponent> storage_module_components = storage_module.getComponents();
-						int count2 = storage_module_components.Count;
-						for (int j = 0; j < count2; j++) {
+						int componentCount = storage_module_components.Count;
+						for (int j = 0; j < componentCount; j++) {
 							ConstructionComponent component = storage_module_components[j];
 							if (component.isOperational()) {
 								List<ResourceType> storedResources = component.getComponentType().getStoredResources();
@@ -2761,7 +2761,7 @@ namespace Planetbase
 		// static
 		public static Module findOperational(Character character, int flag, int maxTargeters = int.MaxValue)
 		{
-			float num = float.MaxValue;
+			float closestSqrDistance = float.MaxValue;
 			Module result = null;
 			Vector3 position = character.getPosition();
 			int count = mModules.Count;
@@ -2771,9 +2771,9 @@ namespace Planetbase
 				if (module.hasFlag(flag) && module.isOperational() && module.getPotentialUserCount(character) <= maxTargeters) {
 					if (module.getLocation() == Location.Exterior || module.isSurvivable(character)) {
 						float sqrMagnitude = (module.getPosition() - position).sqrMagnitude;
-						if (sqrMagnitude < num) {
+						if (sqrMagnitude < closestSqrDistance) {
 							result = module;
-							num = sqrMagnitude;
+							closestSqrDistance = sqrMagnitude;
 						}
 					}
 				}
@@ -2823,7 +2823,7 @@ namespace Planetbase
 				List<AirlockDistance> airlockDistances = navigationNode.getAirlockDistances();
 				if (airlockDistances != null)
 				{
-					float num = float.MaxValue;
+					float bestDistance = float.MaxValue;
 					Module result = null;
 					for (int i = 0; i < airlockDistances.Count; i++)
 					{
@@ -2833,11 +2833,11 @@ namespace Planetbase
 						{
 							// Each character already using an airlock adds 10 to its path
 							// distance.
-							float num2 = airlockDistance.getDistance() + 10f * airlock.getPotentialUserCount(character);
-							if (num2 < num)
+							float weightedDistance = airlockDistance.getDistance() + 10f * airlock.getPotentialUserCount(character);
+							if (weightedDistance < bestDistance)
 							{
 								result = airlockDistance.getAirlock();
-								num = num2;
+								bestDistance = weightedDistance;
 							}
 						}
 					}
@@ -2847,36 +2847,36 @@ namespace Planetbase
 					}
 				}
 			}
-			List<Module> list = mModuleCategories[(int)Category.Airlock];
-			if (list != null)
+			List<Module> airlocks = mModuleCategories[(int)Category.Airlock];
+			if (airlocks != null)
 			{
-				float num3 = float.MaxValue;
-				Module result2 = null;
-				int num4 = (navigationNode != null) ? navigationNode.getColorIndex() : (-1);
-				int count = list.Count;
+				float bestSqrDistance = float.MaxValue;
+				Module fallbackAirlock = null;
+				int colorIndex = (navigationNode != null) ? navigationNode.getColorIndex() : (-1);
+				int count = airlocks.Count;
 				for (int j = 0; j < count; j++)
 				{
-					Module module = list[j];
+					Module module = airlocks[j];
 					if (!module.isDestroyed() && module.isOperational() && module.isSurvivable(character))
 					{
-						float num5 = (module.getPosition() - exteriorPosition).sqrMagnitude;
-						float num6 = 10f * module.getPotentialUserCount(character);
+						float sqrDistance = (module.getPosition() - exteriorPosition).sqrMagnitude;
+						float userPenalty = 10f * module.getPotentialUserCount(character);
 						// The fallback compares squared distances, so the user penalty is squared
 						// as well, keeping the two on the same scale. Only airlocks with the same
 						// exterior colour index as the nearest node are accepted.
-						num5 += num6 * num6;
-						if (num5 < num3)
+						sqrDistance += userPenalty * userPenalty;
+						if (sqrDistance < bestSqrDistance)
 						{
 							int exteriorColorIndex = NavigationGraph.getExteriorColorIndex(module.getPosition());
-							if (num4 == exteriorColorIndex)
+							if (colorIndex == exteriorColorIndex)
 							{
-								result2 = module;
-								num3 = num5;
+								fallbackAirlock = module;
+								bestSqrDistance = sqrDistance;
 							}
 						}
 					}
 				}
-				return result2;
+				return fallbackAirlock;
 			}
 			return null;
 		}
@@ -2938,14 +2938,14 @@ namespace Planetbase
 		// static
 		public static int calculateTotalPrestige()
 		{
-			int num = 0;
+			int totalPrestige = 0;
 			int count = mModules.Count;
 			for (int i = 0; i < count; i++) {
 				if (mModules[i].isBuilt()) {
-					num += mModules[i].getModuleType().getPrestige();
+					totalPrestige += mModules[i].getModuleType().getPrestige();
 				}
 			}
-			return num;
+			return totalPrestige;
 		}	
 
 		// Function:    isModuleTypeBuilt
@@ -3024,7 +3024,7 @@ namespace Planetbase
 		// static
 		public static float calculateRadioInterceptionChance()
 		{
-			float num = 0f;
+			float chance = 0f;
 			int count = mModules.Count;
 			for (int i = 0; i < count; i++) {
 				Module module = mModules[i];
@@ -3032,27 +3032,27 @@ namespace Planetbase
 					float radioInterceptionChance = module.getModuleType().getRadioInterceptionChance(module.getSizeIndex());
 					// Combines the chances as independent events, so the total never exceeds 1.
 					// For example, 0.3 then 0.5 gives 0.3 + 0.7 × 0.5 = 0.65.
-					num += (1f - num) * radioInterceptionChance;
+					chance += (1f - chance) * radioInterceptionChance;
 				}
 			}
-			return num;
+			return chance;
 		}	
 
 		// Function:    calculateDisasterInterceptionChance
 		// static
 		public static float calculateDisasterInterceptionChance()
 		{
-			float num = 0f;
+			float chance = 0f;
 			int count = mModules.Count;
 			for (int i = 0; i < count; i++) {
 				Module module = mModules[i];
 				if (module.isOperational() && !module.isUnoperated()) {
 					float disasterInterceptionChance = module.getModuleType().getDisasterInterceptionChance(module.getSizeIndex());
 					// Uses the same independent-event combination as the radio chance.
-					num += (1f - num) * disasterInterceptionChance;
+					chance += (1f - chance) * disasterInterceptionChance;
 				}
 			}
-			return num;
+			return chance;
 		}		
 
 		// Function:    findLaser
@@ -3063,23 +3063,23 @@ namespace Planetbase
 		public static Module findLaser(Vector3 position)
 		{
 			int count = mModules.Count;
-			float num = 0f;
+			float bestCharge = 0f;
 			Module result = null;
 			// 32400 is 180 squared. Lasers cover 180 units horizontally, because y is zeroed
 			// before the distance check.
-			float num2 = 32400f;
+			float maxSqrDistance = 32400f;
 			for (int i = 0; i < count; i++) {
 				Module module = mModules[i];
 				if (module.hasFlag(ModuleType.FlagAntiMeteorLaser) && module.isOperational() && module.mTargetMeteor == null) {
-					Vector3 vector = module.getPosition() - position;
-					vector.y = 0f;
-					if (vector.sqrMagnitude < num2 || Singleton<DebugManager>.getInstance().is100PercentInterceptionChance()) {
-						float value = module.mLaserChargeIndicator.getValue();
+					Vector3 offset = module.getPosition() - position;
+					offset.y = 0f;
+					if (offset.sqrMagnitude < maxSqrDistance || Singleton<DebugManager>.getInstance().is100PercentInterceptionChance()) {
+						float charge = module.mLaserChargeIndicator.getValue();
 						// Only lasers more than half charged can take a target. Among those in
 						// range, the most charged one wins rather than the nearest.
-						if (value > 0.5f && value > num) {
+						if (charge > 0.5f && charge > bestCharge) {
 							result = module;
-							num = value;
+							bestCharge = charge;
 						}
 					}
 				}
@@ -3107,16 +3107,16 @@ namespace Planetbase
 		// Counts the total power storage capacity of all the modules in the power storage category.
 		public static int getOverallPowerStorageCapacity()
 		{
-			List<Module> list = mModuleCategories[(int)Category.PowerStorage];
-			if (list != null) {
-				int count = list.Count;
-				int num = 0;
+			List<Module> modules = mModuleCategories[(int)Category.PowerStorage];
+			if (modules != null) {
+				int count = modules.Count;
+				int capacity = 0;
 				for (int i = 0; i < count; i++) {
-					num += list[i].getPowerStorageCapacity();
+					capacity += modules[i].getPowerStorageCapacity();
 				}
 				// Totals are returned in thousands of the per-module units; integer division drops
 				// the remainder, so 2999 reads as 2.
-				return num / 1000;
+				return capacity / 1000;
 			}
 			return 0;
 		}
@@ -3125,14 +3125,14 @@ namespace Planetbase
 		// static
 		public static int getOverallWaterStorageCapacity()
 		{
-			List<Module> list = mModuleCategories[(int)Category.WaterStorage];
-			if (list != null) {
-				int count = list.Count;
-				int num = 0;
+			List<Module> modules = mModuleCategories[(int)Category.WaterStorage];
+			if (modules != null) {
+				int count = modules.Count;
+				int capacity = 0;
 				for (int i = 0; i < count; i++) {
-					num += list[i].getWaterStorageCapacity();
+					capacity += modules[i].getWaterStorageCapacity();
 				}
-				return num / 1000;
+				return capacity / 1000;
 			}
 			return 0;
 		}	
@@ -3141,16 +3141,16 @@ namespace Planetbase
 		// static
 		public static int getOverallPowerStorage()
 		{
-			List<Module> list = mModuleCategories[(int)Category.PowerStorage];
-			if (list != null) {
-				int count = list.Count;
-				int num = 0;
+			List<Module> modules = mModuleCategories[(int)Category.PowerStorage];
+			if (modules != null) {
+				int count = modules.Count;
+				int storedPower = 0;
 				for (int i = 0; i < count; i++) {
-					num += list[i].getStoredPower();
+					storedPower += modules[i].getStoredPower();
 				}
 				// Uses the same thousands scale as the capacity, which keeps the storage
 				// percentages in updatePowerStorage consistent.
-				return num / 1000;
+				return storedPower / 1000;
 			}
 			return 0;
 		}
@@ -3159,14 +3159,14 @@ namespace Planetbase
 		// static
 		public static int getOverallWaterStorage()
 		{
-			List<Module> list = mModuleCategories[(int)Category.WaterStorage];
-			if (list != null) {
-				int count = list.Count;
-				int num = 0;
+			List<Module> modules = mModuleCategories[(int)Category.WaterStorage];
+			if (modules != null) {
+				int count = modules.Count;
+				int storedWater = 0;
 				for (int i = 0; i < count; i++) {
-					num += list[i].getStoredWater();
+					storedWater += modules[i].getStoredWater();
 				}
-				return num / 1000;
+				return storedWater / 1000;
 			}
 			return 0;
 		}		
@@ -3179,13 +3179,13 @@ namespace Planetbase
 		public static int getOverallPowerBalance()
 		{
 			int count = mModules.Count;
-			int num = 0;
+			int powerGeneration = 0;
 			for (int i = 0; i < count; i++) {
-				num += mModules[i].getPowerGeneration();
+				powerGeneration += mModules[i].getPowerGeneration();
 			}
 			// Generation values are in thousandths, as the rounding in
 			// calculateCurrentPowerGeneration shows. The division drops fractions.
-			return num / 1000;
+			return powerGeneration / 1000;
 		}
 
 		// Function:    getOverallWaterBalance
@@ -3196,11 +3196,11 @@ namespace Planetbase
 		public static int getOverallWaterBalance()
 		{
 			int count = mModules.Count;
-			int num = 0;
+			int waterGeneration = 0;
 			for (int i = 0; i < count; i++) {
-				num += mModules[i].getWaterGeneration();
+				waterGeneration += mModules[i].getWaterGeneration();
 			}
-			return num / 1000;
+			return waterGeneration / 1000;
 		}	
 
 		// Function:    getOverallOxygenGeneration
@@ -3210,11 +3210,11 @@ namespace Planetbase
 		public static int getOverallOxygenGeneration()
 		{
 			int count = mModules.Count;
-			int num = 0;
+			int oxygenGeneration = 0;
 			for (int i = 0; i < count; i++) {
-				num += mModules[i].getOxygenGeneration();
+				oxygenGeneration += mModules[i].getOxygenGeneration();
 			}
-			return num;
+			return oxygenGeneration;
 		}
 
 		// Function:    anyVideoScreensPending
@@ -3231,15 +3231,15 @@ namespace Planetbase
 		{
 			for (int i = 0; i < mPendingVideoScreens.Count; i++) {
 				if (mPendingVideoScreens[i] != null) {
-					GameObject gameObject = mPendingVideoScreens[i].getGameObject();
-					if (gameObject != null) {
-						Renderer component = gameObject.GetComponent<Renderer>();
+					GameObject videoScreen = mPendingVideoScreens[i].getGameObject();
+					if (videoScreen != null) {
+						Renderer screenRenderer = videoScreen.GetComponent<Renderer>();
 						string targetMessage = Singleton<Colony>.getInstance().getName().ToUpper();
 						string copyrightMessage = StringList.get("signpost_subtitle");
 						Texture2D texture2D = TextToTextureRenderer.RenderTextToTexture(targetMessage, copyrightMessage, ResourceList.getInstance().PrefabSignpostTextScene);
 						MaterialPropertyBlock materialPropertyBlock = new MaterialPropertyBlock();
 						materialPropertyBlock.SetTexture(ShaderProperty.ScrollTex, texture2D);
-						component.SetPropertyBlock(materialPropertyBlock);
+						screenRenderer.SetPropertyBlock(materialPropertyBlock);
 						mPendingVideoScreens[i].getModule().mTextures.add(texture2D);
 					}
 				}
@@ -3258,13 +3258,13 @@ namespace Planetbase
 		public static int getCountOfType(ModuleType moduleType)
 		{
 			int count = mModules.Count;
-			int num = 0;
+			int typeCount = 0;
 			for (int i = 0; i < count; i++) {
 				if (mModules[i].getModuleType() == moduleType) {
-					num++;
+					typeCount++;
 				}
 			}
-			return num;
+			return typeCount;
 		}
 
 		// Function:    getOperationalCountOfType
@@ -3272,13 +3272,13 @@ namespace Planetbase
 		public static int getOperationalCountOfType(ModuleType moduleType)
 		{
 			int count = mModules.Count;
-			int num = 0;
+			int operationalCount = 0;
 			for (int i = 0; i < count; i++) {
 				if (mModules[i].getModuleType() == moduleType && mModules[i].isOperational()) {
-					num++;
+					operationalCount++;
 				}
 			}
-			return num;
+			return operationalCount;
 		}
 
 		// Function:    getBuiltCountOfType
@@ -3286,13 +3286,13 @@ namespace Planetbase
 		public static int getBuiltCountOfType(ModuleType moduleType)
 		{
 			int count = mModules.Count;
-			int num = 0;
+			int builtCount = 0;
 			for (int i = 0; i < count; i++) {
 				if (mModules[i].getModuleType() == moduleType && mModules[i].isBuilt()) {
-					num++;
+					builtCount++;
 				}
 			}
-			return num;
+			return builtCount;
 		}	
 
 		// Function:    getCategoryModules
