@@ -38,44 +38,43 @@ namespace Planetbase
       this.mExtraSizeTech = (Tech) TypeList<Tech, TechList>.find<TechFarmDome>();
       this.mFlags = 1058864;
       this.mLayoutType = ModuleType.LayoutType.Cross;
-      // Layout constants: num1 is the pad span, num2 the row step, and num3 the inner offset from
-      // the centre.
-      float num1 = 2f;
-      float num2 = 1f;
-      float num3 = 1.25f;
-      // num4 = 1.25 + 2 = 3.25, the first row just past the inner pads.
-      float num4 = num3 + num1;
+      // Layout constants; the inner offset is measured from the centre.
+      float padSpan = 2f;
+      float rowStep = 1f;
+      float innerOffset = 1.25f;
+      // firstRow = 1.25 + 2 = 3.25, the first row just past the inner pads.
+      float firstRow = innerOffset + padSpan;
       // Indexed by module size. Index 0 stays null because the minimum size is 1.
       this.mResourcePositions = new List<Vector2>[5];
-      List<Vector2> vector2List1 = new List<Vector2>();
+      List<Vector2> size1Positions = new List<Vector2>();
       // Size 1 gets points at (1.25, 3.25) and (3.25, 1.25), each mirrored into all four
       // quadrants.
-      ModuleType.addQuadrantPositions(vector2List1, num3, num4);
-      ModuleType.addQuadrantPositions(vector2List1, num4, num3);
-      this.mResourcePositions[1] = vector2List1;
-      List<Vector2> vector2List2 = new List<Vector2>();
-      ModuleType.addQuadrantPositions(vector2List2, num4, num4);
-      ModuleType.addQuadrantPositions(vector2List2, num4, num4 + num2);
-      ModuleType.addQuadrantPositions(vector2List2, num4 + num2, num4);
-      this.mResourcePositions[2] = vector2List2;
-      List<Vector2> vector2List3 = new List<Vector2>();
-      // num5 = 3.25 + 2 + 0.1 = 5.35; the extra 0.1 keeps the outer ring clear of the pads.
-      float num5 = num4 + num1 + 0.1f;
-      ModuleType.addQuadrantPositions(vector2List3, num4, num5);
-      ModuleType.addQuadrantPositions(vector2List3, num4 + num2, num5);
-      ModuleType.addQuadrantPositions(vector2List3, num5, num4);
-      ModuleType.addQuadrantPositions(vector2List3, num5, num4 + num2);
-      this.mResourcePositions[3] = vector2List3;
-      List<Vector2> vector2List4 = new List<Vector2>();
+      ModuleType.addQuadrantPositions(size1Positions, innerOffset, firstRow);
+      ModuleType.addQuadrantPositions(size1Positions, firstRow, innerOffset);
+      this.mResourcePositions[1] = size1Positions;
+      List<Vector2> size2Positions = new List<Vector2>();
+      ModuleType.addQuadrantPositions(size2Positions, firstRow, firstRow);
+      ModuleType.addQuadrantPositions(size2Positions, firstRow, firstRow + rowStep);
+      ModuleType.addQuadrantPositions(size2Positions, firstRow + rowStep, firstRow);
+      this.mResourcePositions[2] = size2Positions;
+      List<Vector2> size3Positions = new List<Vector2>();
+      // outerRow = 3.25 + 2 + 0.1 = 5.35; the extra 0.1 keeps the outer ring clear of the pads.
+      float outerRow = firstRow + padSpan + 0.1f;
+      ModuleType.addQuadrantPositions(size3Positions, firstRow, outerRow);
+      ModuleType.addQuadrantPositions(size3Positions, firstRow + rowStep, outerRow);
+      ModuleType.addQuadrantPositions(size3Positions, outerRow, firstRow);
+      ModuleType.addQuadrantPositions(size3Positions, outerRow, firstRow + rowStep);
+      this.mResourcePositions[3] = size3Positions;
+      List<Vector2> size4Positions = new List<Vector2>();
       // Size 4 repeats the size 3 points and adds an extra row outward on each axis, at 5.35 + 1 =
       // 6.35.
-      ModuleType.addQuadrantPositions(vector2List4, num4, num5);
-      ModuleType.addQuadrantPositions(vector2List4, num4, num5 + num2);
-      ModuleType.addQuadrantPositions(vector2List4, num4 + num2, num5);
-      ModuleType.addQuadrantPositions(vector2List4, num5, num4);
-      ModuleType.addQuadrantPositions(vector2List4, num5, num4 + num2);
-      ModuleType.addQuadrantPositions(vector2List4, num5 + num2, num4);
-      this.mResourcePositions[4] = vector2List4;
+      ModuleType.addQuadrantPositions(size4Positions, firstRow, outerRow);
+      ModuleType.addQuadrantPositions(size4Positions, firstRow, outerRow + rowStep);
+      ModuleType.addQuadrantPositions(size4Positions, firstRow + rowStep, outerRow);
+      ModuleType.addQuadrantPositions(size4Positions, outerRow, firstRow);
+      ModuleType.addQuadrantPositions(size4Positions, outerRow, firstRow + rowStep);
+      ModuleType.addQuadrantPositions(size4Positions, outerRow + rowStep, firstRow);
+      this.mResourcePositions[4] = size4Positions;
       this.mRequiredStructure.set<ModuleTypeOxygenGenerator>();
       // Five base cost entries, one for each size slot 0 to 4.
       this.mBaseCosts = new int[5]{ 0, 2, 5, 7, 10 };
