@@ -14,28 +14,28 @@ namespace Planetbase
       // Order of the component slots is the order offered for placement.
       this.mComponentTypes = new ComponentType[15]
       {
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<PeaPad>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<RicePad>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<PotatoPad>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<WheatPad>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<MaizePad>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<TomatoPad>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<LettucePad>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<OnionPad>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<RadishPad>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<MushroomPad>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<MedicinalPad>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<PineTree>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<OakTree>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<GmTomatoPad>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<GmOnionPad>()
+        TypeList<ComponentType, ComponentTypeList>.find<PeaPad>(),
+        TypeList<ComponentType, ComponentTypeList>.find<RicePad>(),
+        TypeList<ComponentType, ComponentTypeList>.find<PotatoPad>(),
+        TypeList<ComponentType, ComponentTypeList>.find<WheatPad>(),
+        TypeList<ComponentType, ComponentTypeList>.find<MaizePad>(),
+        TypeList<ComponentType, ComponentTypeList>.find<TomatoPad>(),
+        TypeList<ComponentType, ComponentTypeList>.find<LettucePad>(),
+        TypeList<ComponentType, ComponentTypeList>.find<OnionPad>(),
+        TypeList<ComponentType, ComponentTypeList>.find<RadishPad>(),
+        TypeList<ComponentType, ComponentTypeList>.find<MushroomPad>(),
+        TypeList<ComponentType, ComponentTypeList>.find<MedicinalPad>(),
+        TypeList<ComponentType, ComponentTypeList>.find<PineTree>(),
+        TypeList<ComponentType, ComponentTypeList>.find<OakTree>(),
+        TypeList<ComponentType, ComponentTypeList>.find<GmTomatoPad>(),
+        TypeList<ComponentType, ComponentTypeList>.find<GmOnionPad>()
       };
       this.mIcon = loadIcon();
       this.mPowerGeneration = -1000;
       this.mMinSize = 1;
       this.mMaxSize = 3;
       this.mExtraSize = 4;
-      this.mExtraSizeTech = (Tech) TypeList<Tech, TechList>.find<TechFarmDome>();
+      this.mExtraSizeTech = TypeList<Tech, TechList>.find<TechFarmDome>();
       this.mFlags = 1058864;
       this.mLayoutType = ModuleType.LayoutType.Cross;
       // Layout constants; the inner offset is measured from the centre.
