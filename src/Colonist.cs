@@ -8,21 +8,19 @@ namespace Planetbase
 		/// </summary>
 		public static Colonist findNearestStanding(Character character)
 		{
-			float num = float.MaxValue;
+			float nearestSqrDistance = float.MaxValue;
 			Colonist result = null;
 			foreach (Character current in Character.mCharacters)
 			{
 				Colonist colonist = current as Colonist;
-				bool flag = current != character && colonist != null && !colonist.isDead() && !colonist.isKo() && colonist.getLocation() == Location.Exterior;
-				if (flag)
+				if (current != character && colonist != null && !colonist.isDead() && !colonist.isKo() && colonist.getLocation() == Location.Exterior)
 				{
 					// Squared distance gives the same ordering as distance without a square root.
 					float sqrMagnitude = (character.getPosition() - colonist.getPosition()).sqrMagnitude;
-					bool flag2 = sqrMagnitude < num;
-					if (flag2)
+					if (sqrMagnitude < nearestSqrDistance)
 					{
 						result = colonist;
-						num = sqrMagnitude;
+						nearestSqrDistance = sqrMagnitude;
 					}
 				}
 			}
@@ -34,20 +32,18 @@ namespace Planetbase
 		/// </summary>
 		public static Colonist findNearestVictim(Character character)
 		{
-			float num = float.MaxValue;
+			float nearestSqrDistance = float.MaxValue;
 			Colonist result = null;
 			foreach (Character current in Character.mCharacters)
 			{
 				Colonist colonist = current as Colonist;
-				bool flag = colonist != null && colonist.getLocation() == Location.Exterior && current != character && !colonist.hasFlag(32) && !colonist.isDead();
-				if (flag)
+				if (colonist != null && colonist.getLocation() == Location.Exterior && current != character && !colonist.hasFlag(32) && !colonist.isDead())
 				{
 					float sqrMagnitude = (character.getPosition() - colonist.getPosition()).sqrMagnitude;
-					bool flag2 = sqrMagnitude < num;
-					if (flag2)
+					if (sqrMagnitude < nearestSqrDistance)
 					{
 						result = colonist;
-						num = sqrMagnitude;
+						nearestSqrDistance = sqrMagnitude;
 					}
 				}
 			}
