@@ -28,7 +28,7 @@ namespace Planetbase
 		}
 		/// <summary>
 		/// Unlike findNearestStanding, this also picks knocked-out colonists, but skips any with
-		/// flag 32 set.
+		/// Specialization.FlagSecurity set.
 		/// </summary>
 		public static Colonist findNearestVictim(Character character)
 		{
@@ -37,7 +37,7 @@ namespace Planetbase
 			foreach (Character current in Character.mCharacters)
 			{
 				Colonist colonist = current as Colonist;
-				if (colonist != null && colonist.getLocation() == Location.Exterior && current != character && !colonist.hasFlag(32) && !colonist.isDead())
+				if (colonist != null && colonist.getLocation() == Location.Exterior && current != character && !colonist.hasFlag(Specialization.FlagSecurity) && !colonist.isDead())
 				{
 					float sqrMagnitude = (character.getPosition() - colonist.getPosition()).sqrMagnitude;
 					if (sqrMagnitude < nearestSqrDistance)
