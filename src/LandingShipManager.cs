@@ -41,39 +41,39 @@ namespace Planetbase
 			{
 				return;
 			}
-			int countOfType = Character.getCountOfType<Colonist>();
-			float ratio = Singleton<Colony>.getInstance().getPrestigeIndicator().getRatio();
-			float ratio2 = Singleton<Colony>.getInstance().getWelfareIndicator().getRatio();
+			int colonistCount = Character.getCountOfType<Colonist>();
+			float prestige = Singleton<Colony>.getInstance().getPrestigeIndicator().getRatio();
+			float welfare = Singleton<Colony>.getInstance().getWelfareIndicator().getRatio();
 			// Shared period multiplier. Each factor runs from 1.25 down to 0.75 as prestige,
 			// welfare or population (capped at 400 characters) rises. With all three maxed it
 			// comes to 0.75^3 ≈ 0.42, which is shorter waits.
-			float num = 1f;
-			num *= 1.25f - ratio * 0.5f;
-			num *= 1.25f - ratio2 * 0.5f;
-			num *= 1.25f - Mathf.Clamp01((float)Character.getCount() * 0.0025f) * 0.5f;
+			float periodMultiplier = 1f;
+			periodMultiplier *= 1.25f - prestige * 0.5f;
+			periodMultiplier *= 1.25f - welfare * 0.5f;
+			periodMultiplier *= 1.25f - Mathf.Clamp01((float)Character.getCount() * 0.0025f) * 0.5f;
 			float challengePeriodModifier = this.getChallengePeriodModifier();
-			num *= challengePeriodModifier;
-			float num2 = 1f;
+			periodMultiplier *= challengePeriodModifier;
+			float colonistPeriodMultiplier = 1f;
 			// Above 300 colonists, the colonist period doubles for every further 100. At 400
 			// colonists the wait is twice as long.
-			if (countOfType > 300)
+			if (colonistCount > 300)
 			{
-				float num3 = (float)(countOfType - 300) * 0.01f;
-				num2 *= Mathf.Pow(2f, num3);
+				float extraHundreds = (float)(colonistCount - 300) * 0.01f;
+				colonistPeriodMultiplier *= Mathf.Pow(2f, extraHundreds);
 			}
-			bool flag = this.mLandingPermissions.areColonistsAllowed() || this.mLandingPermissions.areVisitorsAllowed();
-			if (flag && !Singleton<ChallengeManager>.getInstance().isGameplayModifierActive(GameplayModifierType.DisableIntruders) && ratio > PlanetManager.getCurrentPlanet().getIntruderMinPrestige())
+			bool peopleMayLand = this.mLandingPermissions.areColonistsAllowed() || this.mLandingPermissions.areVisitorsAllowed();
+			if (peopleMayLand && !Singleton<ChallengeManager>.getInstance().isGameplayModifierActive(GameplayModifierType.DisableIntruders) && prestige > PlanetManager.getCurrentPlanet().getIntruderMinPrestige())
 			{
 				// The intruder countdown drains 1 to 4 times faster with prestige. It only runs
 				// while colonists or visitors may land and prestige is above the planet's minimum.
-				this.mTimeToNextIntruder -= timeStep * Mathf.Lerp(1f, 4f, ratio);
+				this.mTimeToNextIntruder -= timeStep * Mathf.Lerp(1f, 4f, prestige);
 			}
-			if (ratio2 > 0.5f && this.mLandingPermissions.areColonistsAllowed())
+			if (welfare > 0.5f && this.mLandingPermissions.areColonistsAllowed())
 			{
 				this.mTimeSinceLastColonistLanding += timeStep;
 				// Base waits: 240 for colonists, 540 for merchants, 300 for visitors. The counter
 				// resets even when no pad is found, so a failed spawn costs a full period.
-				if (this.mTimeSinceLastColonistLanding > 240f * num * num2)
+				if (this.mTimeSinceLastColonistLanding > 240f * periodMultiplier * colonistPeriodMultiplier)
 				{
 					this.mTimeSinceLastColonistLanding = 0f;
 					this.trySpawnColonistShip();
@@ -82,18 +82,18 @@ namespace Planetbase
 			if (this.mLandingPermissions.areMerchantsAllowed())
 			{
 				this.mTimeSinceLastMerchantLanding += timeStep;
-				if (this.mTimeSinceLastMerchantLanding > 540f * num)
+				if (this.mTimeSinceLastMerchantLanding > 540f * periodMultiplier)
 				{
 					this.mTimeSinceLastMerchantLanding = 0f;
 					this.trySpawnMerchantShip();
 				}
 			}
-			bool flag2 = Singleton<ChallengeManager>.getInstance().isGameplayModifierActive(GameplayModifierType.DisableVisitorRequirements);
-			bool flag3 = ratio > 0.075f && ratio2 > 0.5f;
-			if ((flag3 || flag2) && this.mLandingPermissions.areVisitorsAllowed())
+			bool visitorRequirementsDisabled = Singleton<ChallengeManager>.getInstance().isGameplayModifierActive(GameplayModifierType.DisableVisitorRequirements);
+			bool visitorRequirementsMet = prestige > 0.075f && welfare > 0.5f;
+			if ((visitorRequirementsMet || visitorRequirementsDisabled) && this.mLandingPermissions.areVisitorsAllowed())
 			{
 				this.mTimeSinceLastVisitorLanding += timeStep;
-				if (this.mTimeSinceLastVisitorLanding > 300f * num)
+				if (this.mTimeSinceLastVisitorLanding > 300f * periodMultiplier)
 				{
 					this.mTimeSinceLastVisitorLanding = 0f;
 					this.trySpawnVisitorShip();
@@ -103,9 +103,9 @@ namespace Planetbase
 
 		private float getChallengePeriodModifier()
 		{
-			ChallengeManager instance = Singleton<ChallengeManager>.getInstance();
+			ChallengeManager challengeManager = Singleton<ChallengeManager>.getInstance();
 			float result = 1f;
-			GameplayModifier gameplayModifier = instance.getGameplayModifier(GameplayModifierType.ShipFrequency);
+			GameplayModifier gameplayModifier = challengeManager.getGameplayModifier(GameplayModifierType.ShipFrequency);
 			if (gameplayModifier != null)
 			{
 				// The modifier is a frequency, so its inverse scales the periods. It is clamped so
@@ -152,24 +152,24 @@ namespace Planetbase
 		public static int getExtraIntruders()
 		{
 			Planet currentPlanet = PlanetManager.getCurrentPlanet();
-			float ratio = Singleton<Colony>.getInstance().getPrestigeIndicator().getRatio();
-			float num = ratio - currentPlanet.getIntruderMinPrestige();
-			int num2 = currentPlanet.getExtraIntruders();
+			float prestige = Singleton<Colony>.getInstance().getPrestigeIndicator().getRatio();
+			float prestigeAboveMinimum = prestige - currentPlanet.getIntruderMinPrestige();
+			int extraIntruders = currentPlanet.getExtraIntruders();
 			// These bonuses stack. More than 0.5 above the minimum prestige adds 6 extra
 			// intruders.
-			if (num > 0.1f)
+			if (prestigeAboveMinimum > 0.1f)
 			{
-				num2++;
+				extraIntruders++;
 			}
-			if (num > 0.3f)
+			if (prestigeAboveMinimum > 0.3f)
 			{
-				num2 += 2;
+				extraIntruders += 2;
 			}
-			if (num > 0.5f)
+			if (prestigeAboveMinimum > 0.5f)
 			{
-				num2 += 3;
+				extraIntruders += 3;
 			}
-			return num2;
+			return extraIntruders;
 		}
 
 		private void resetIntruderTimer()
@@ -195,8 +195,8 @@ namespace Planetbase
 
 		public void trySpawnVisitorShip()
 		{
-			ModuleType moduleTypeClass = TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeStarport>();
-			if (Module.isModuleTypeBuilt(moduleTypeClass))
+			ModuleType starportType = TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeStarport>();
+			if (Module.isModuleTypeBuilt(starportType))
 			{
 				LandingShip.Size size = (UnityEngine.Random.Range(0, 2) != 0) ? LandingShip.Size.Large : LandingShip.Size.Regular;
 				Module module = findLandingModule(size);
