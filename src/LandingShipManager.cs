@@ -50,7 +50,7 @@ namespace Planetbase
 			float periodMultiplier = 1f;
 			periodMultiplier *= 1.25f - prestige * 0.5f;
 			periodMultiplier *= 1.25f - welfare * 0.5f;
-			periodMultiplier *= 1.25f - Mathf.Clamp01((float)Character.getCount() * 0.0025f) * 0.5f;
+			periodMultiplier *= 1.25f - Mathf.Clamp01(Character.getCount() * 0.0025f) * 0.5f;
 			float challengePeriodModifier = this.getChallengePeriodModifier();
 			periodMultiplier *= challengePeriodModifier;
 			float colonistPeriodMultiplier = 1f;
@@ -58,7 +58,7 @@ namespace Planetbase
 			// colonists the wait is twice as long.
 			if (colonistCount > 300)
 			{
-				float extraHundreds = (float)(colonistCount - 300) * 0.01f;
+				float extraHundreds = (colonistCount - 300) * 0.01f;
 				colonistPeriodMultiplier *= Mathf.Pow(2f, extraHundreds);
 			}
 			bool peopleMayLand = this.mLandingPermissions.areColonistsAllowed() || this.mLandingPermissions.areVisitorsAllowed();
