@@ -218,12 +218,12 @@ namespace Planetbase
 			Vector3 from = MathUtil.randFlatVector(1000f);
 			if (size == LandingShip.Size.Large)
 			{
-				return Module.findOperational(from, 16384, 0);
+				return Module.findOperational(from, ModuleType.FlagStarport, 0);
 			}
-			Module module = Module.findOperational(from, 1, 0);
+			Module module = Module.findOperational(from, ModuleType.FlagLandingPad, 0);
 			if (module == null)
 			{
-				module = Module.findOperational(from, 16384, 0);
+				module = Module.findOperational(from, ModuleType.FlagStarport, 0);
 			}
 			return module;
 		}
