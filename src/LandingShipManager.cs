@@ -18,7 +18,7 @@ namespace Planetbase
 
 		private float mTimeSinceLastMerchantLanding;
 
-		private float mTickTime = 1.1372f;
+		private float mTickTime = TickTime;
 
 		private float mTimeToNextIntruder = 4200f;
 
@@ -29,8 +29,8 @@ namespace Planetbase
 			this.mTickTime -= timeStep;
 			if (this.mTickTime <= 0f)
 			{
-				this.tick(1.1372f);
-				this.mTickTime = 1.1372f;
+				this.tick(TickTime);
+				this.mTickTime = TickTime;
 			}
 		}
 
