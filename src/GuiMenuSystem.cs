@@ -69,20 +69,20 @@ namespace Planetbase
 			this.mMenuBaseManagement.addItem(new GuiMenuItem(resourceList.Icons.Stats, StringList.get("stats"), ActionType.PanelStats, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiStatsWindow>), null, 2));
 			this.mMenuBaseManagement.addItem(new GuiMenuItem(resourceList.Icons.Charts, StringList.get("charts"), ActionType.PanelCharts, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiChartsWindow>), null, 2));
 			this.mMenuBaseManagement.addItem(new GuiMenuItem(resourceList.Icons.Grids, StringList.get("grid"), ActionType.PanelGrids, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiGridWindow>), null, 2));
-			GuiMenuItem item3 = new GuiMenuItem(resourceList.Icons.LandingPermissions, StringList.get("landing_permissions"), ActionType.PanelLandingPermissions, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiLandingPermissions>), null, 2);
-			item3.setRequiredModuleType(TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeLandingPad>(), TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeStarport>());
-			this.mMenuBaseManagement.addItem(item3);
-			GuiMenuItem item4 = new GuiMenuItem(resourceList.Icons.Security, StringList.get("security_controls"), ActionType.PanelSecurityControls, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiSecurityWindow>), null, 2);
-			item4.setRequiredModuleType(TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeControlCenter>(), null);
-			this.mMenuBaseManagement.addItem(item4);
-			GuiMenuItem item5 = new GuiMenuItem(TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeFactory>().getIcon(), StringList.get("manufacture_limits"), ActionType.PanelManufacturingLimits, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiManufactureLimitsWindow>), null, 2);
-			item5.setRequiredModuleType(TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeFactory>(), null);
-			this.mMenuBaseManagement.addItem(item5);
+			GuiMenuItem landingPermissionsItem = new GuiMenuItem(resourceList.Icons.LandingPermissions, StringList.get("landing_permissions"), ActionType.PanelLandingPermissions, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiLandingPermissions>), null, 2);
+			landingPermissionsItem.setRequiredModuleType(TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeLandingPad>(), TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeStarport>());
+			this.mMenuBaseManagement.addItem(landingPermissionsItem);
+			GuiMenuItem securityItem = new GuiMenuItem(resourceList.Icons.Security, StringList.get("security_controls"), ActionType.PanelSecurityControls, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiSecurityWindow>), null, 2);
+			securityItem.setRequiredModuleType(TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeControlCenter>(), null);
+			this.mMenuBaseManagement.addItem(securityItem);
+			GuiMenuItem manufactureLimitsItem = new GuiMenuItem(TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeFactory>().getIcon(), StringList.get("manufacture_limits"), ActionType.PanelManufacturingLimits, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiManufactureLimitsWindow>), null, 2);
+			manufactureLimitsItem.setRequiredModuleType(TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeFactory>(), null);
+			this.mMenuBaseManagement.addItem(manufactureLimitsItem);
 			this.mMenuBaseManagement.addItem(new GuiMenuItem(resourceList.Icons.Tech, StringList.get("techs"), ActionType.PanelTechs, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiTechsWindow>), null, 2));
-			GuiMenuItem guiMenuItem = new GuiMenuItem(resourceList.Icons.Milestone, StringList.get("milestones"), ActionType.PanelMilestones, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiMilestonesWindow>), null, 2);
-			this.mMenuBaseManagement.addItem(guiMenuItem);
+			GuiMenuItem milestonesItem = new GuiMenuItem(resourceList.Icons.Milestone, StringList.get("milestones"), ActionType.PanelMilestones, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiMilestonesWindow>), null, 2);
+			this.mMenuBaseManagement.addItem(milestonesItem);
 			// Milestones stay listed but are disabled while a challenge is enabled.
-			guiMenuItem.setEnabled(!Singleton<ChallengeManager>.getInstance().isChallengeEnabled());
+			milestonesItem.setEnabled(!Singleton<ChallengeManager>.getInstance().isChallengeEnabled());
 			this.mMenuBaseManagement.addBackItem(new GuiDefinitions.Callback(this.onButtonMainMenu));
 			this.mMenuBuild = this.addMenu(StringList.get("build"), 5, 0);
 			this.mItemBuildInterior = new GuiMenuItem(resourceList.Icons.BuildInterior, StringList.get("build_interior"), ActionType.MenuBuildInterior, new GuiDefinitions.Callback(this.onButtonBuildInterior), 1, 0);
@@ -99,55 +99,55 @@ namespace Planetbase
 			this.mMenuBuildInterior = this.addMenu(StringList.get("build_interior"), 5, 0);
 			// Each item's parameter is its ModuleType. The tutorial highlight matches against that
 			// parameter, and onButtonBuildModule receives it.
-			foreach (ModuleType current in TypeList<ModuleType, ModuleTypeList>.get())
+			foreach (ModuleType moduleType in TypeList<ModuleType, ModuleTypeList>.get())
 			{
-				if (!current.isExterior())
+				if (!moduleType.isExterior())
 				{
-					GuiMenuItem guiMenuItem2 = new GuiMenuItem(current.getIcon(), "(Build)" + current.GetType().Name, new GuiDefinitions.Callback(this.mGameStateGame.onButtonBuildModule), current, 0);
-					this.mMenuBuildInterior.addItem(guiMenuItem2);
-					if (Singleton<ChallengeManager>.getInstance().isModuleDisabled(current))
+					GuiMenuItem moduleItem = new GuiMenuItem(moduleType.getIcon(), "(Build)" + moduleType.GetType().Name, new GuiDefinitions.Callback(this.mGameStateGame.onButtonBuildModule), moduleType, 0);
+					this.mMenuBuildInterior.addItem(moduleItem);
+					if (Singleton<ChallengeManager>.getInstance().isModuleDisabled(moduleType))
 					{
-						guiMenuItem2.setEnabled(false);
-						guiMenuItem2.setTooltip(StringList.get("challenge_disabled_element"));
+						moduleItem.setEnabled(false);
+						moduleItem.setTooltip(StringList.get("challenge_disabled_element"));
 					}
 				}
 			}
 			this.mMenuBuildInterior.addBackItem(new GuiDefinitions.Callback(this.onButtonBuild));
 			this.mMenuBuildExterior = this.addMenu(StringList.get("build_exterior"), 5, 0);
-			foreach (ModuleType current2 in TypeList<ModuleType, ModuleTypeList>.get())
+			foreach (ModuleType moduleType in TypeList<ModuleType, ModuleTypeList>.get())
 			{
-				if (current2.isExterior())
+				if (moduleType.isExterior())
 				{
-					GuiMenuItem guiMenuItem3 = new GuiMenuItem(current2.getIcon(), "(Build)" + current2.GetType().Name, new GuiDefinitions.Callback(this.mGameStateGame.onButtonBuildModule), current2, 0);
+					GuiMenuItem moduleItem = new GuiMenuItem(moduleType.getIcon(), "(Build)" + moduleType.GetType().Name, new GuiDefinitions.Callback(this.mGameStateGame.onButtonBuildModule), moduleType, 0);
 					// Each failing check below overwrites the tooltip, so when several apply, the
 					// last one shown is kept. The challenge check runs last, so its tooltip takes
 					// precedence. A failing item is still listed, only disabled.
-					if (current2.hasFlag(64) && PlanetManager.getCurrentPlanet().getAtmosphereDensity() == Planet.Quantity.None)
+					if (moduleType.hasFlag(64) && PlanetManager.getCurrentPlanet().getAtmosphereDensity() == Planet.Quantity.None)
 					{
-						guiMenuItem3.setEnabled(false);
-						guiMenuItem3.setTooltip(StringList.get("tooltip_no_atmosphere"));
+						moduleItem.setEnabled(false);
+						moduleItem.setTooltip(StringList.get("tooltip_no_atmosphere"));
 					}
-					if (current2.hasFlag(2097152) && PlanetManager.getCurrentPlanet().getMeteorRisk() == Planet.Quantity.None)
+					if (moduleType.hasFlag(2097152) && PlanetManager.getCurrentPlanet().getMeteorRisk() == Planet.Quantity.None)
 					{
-						guiMenuItem3.setEnabled(false);
-						guiMenuItem3.setTooltip(StringList.get("tooltip_no_meteors"));
+						moduleItem.setEnabled(false);
+						moduleItem.setTooltip(StringList.get("tooltip_no_meteors"));
 					}
-					if (current2.hasFlag(8388608) && !PlanetManager.getCurrentPlanet().anyPredictableDisasters())
+					if (moduleType.hasFlag(8388608) && !PlanetManager.getCurrentPlanet().anyPredictableDisasters())
 					{
-						guiMenuItem3.setEnabled(false);
-						guiMenuItem3.setTooltip(StringList.get("tooltip_no_predictable_disasters"));
+						moduleItem.setEnabled(false);
+						moduleItem.setTooltip(StringList.get("tooltip_no_predictable_disasters"));
 					}
-					if (current2.hasFlag(4194304) && PlanetManager.getCurrentPlanet().getThunderstormRisk() == Planet.Quantity.None)
+					if (moduleType.hasFlag(4194304) && PlanetManager.getCurrentPlanet().getThunderstormRisk() == Planet.Quantity.None)
 					{
-						guiMenuItem3.setEnabled(false);
-						guiMenuItem3.setTooltip(StringList.get("tooltip_no_thunderstorms"));
+						moduleItem.setEnabled(false);
+						moduleItem.setTooltip(StringList.get("tooltip_no_thunderstorms"));
 					}
-					if (Singleton<ChallengeManager>.getInstance().isModuleDisabled(current2))
+					if (Singleton<ChallengeManager>.getInstance().isModuleDisabled(moduleType))
 					{
-						guiMenuItem3.setEnabled(false);
-						guiMenuItem3.setTooltip(StringList.get("challenge_disabled_element"));
+						moduleItem.setEnabled(false);
+						moduleItem.setTooltip(StringList.get("challenge_disabled_element"));
 					}
-					this.mMenuBuildExterior.addItem(guiMenuItem3);
+					this.mMenuBuildExterior.addItem(moduleItem);
 				}
 			}
 			this.mMenuBuildExterior.addBackItem(new GuiDefinitions.Callback(this.onButtonBuild));
@@ -208,17 +208,17 @@ namespace Planetbase
 		public void setActionMenu()
 		{
 			this.mMenuAction.clear();
-			bool flag;
+			bool recycleEnabled;
 			// The out flag says whether recycling is currently allowed. When it is not, the item
 			// is still listed, but disabled.
-			if (Selection.isDeleteable(out flag))
+			if (Selection.isDeleteable(out recycleEnabled))
 			{
 				this.mItemRecycle = new GuiMenuItem(ResourceList.StaticIcons.Recycle, StringList.get("tooltip_recycle"), ActionType.Recycle, new GuiDefinitions.Callback(this.mGameStateGame.onButtonRecycle), Selection.getSelected(), 0);
 				// Backspace is bound to the item just created, so it always targets the current
 				// selection.
 				Singleton<ShortcutManager>.getInstance().addShortcut(KeyCode.Backspace, new GuiDefinitions.Callback(this.mItemRecycle.onShortcut), false);
-				this.mItemRecycle.setEnabled(flag);
-				if (!flag)
+				this.mItemRecycle.setEnabled(recycleEnabled);
+				if (!recycleEnabled)
 				{
 					if (Selection.getSelected() is Construction)
 					{
@@ -235,23 +235,23 @@ namespace Planetbase
 			}
 			// This flag gates edit, enable/disable and lock/unlock. Recycle and priority items do
 			// not depend on it.
-			bool flag2 = Selection.isActionMenuEnabled();
+			bool actionMenuEnabled = Selection.isActionMenuEnabled();
 			if (Selection.isEditable())
 			{
 				this.mItemEdit = new GuiMenuItem(ResourceList.StaticIcons.Edit, StringList.get("tooltip_edit"), new GuiDefinitions.Callback(this.mGameStateGame.onButtonEdit), Selection.getSelected(), 0);
-				this.mItemEdit.setEnabled(flag2);
-				if (!flag2)
+				this.mItemEdit.setEnabled(actionMenuEnabled);
+				if (!actionMenuEnabled)
 				{
 					this.mItemEdit.setTooltip(StringList.get("tooltip_cant_edit"));
 				}
 				this.mMenuAction.addItem(this.mItemEdit);
 			}
-			bool flag3;
-			if (Selection.canBeDisabled(out flag3))
+			bool offerEnable;
+			if (Selection.canBeDisabled(out offerEnable))
 			{
 				// When the out flag is set, the item offers Enable, otherwise Disable. The same
 				// pattern holds for lock and priority below.
-				if (flag3)
+				if (offerEnable)
 				{
 					this.mItemEnable = new GuiMenuItem(ResourceList.StaticIcons.Enable, StringList.get("tooltip_enable"), new GuiDefinitions.Callback(this.onButtonEnable), null, 4);
 				}
@@ -259,45 +259,45 @@ namespace Planetbase
 				{
 					this.mItemEnable = new GuiMenuItem(ResourceList.StaticIcons.Disable, StringList.get("tooltip_disable"), new GuiDefinitions.Callback(this.onButtonDisable), null, 4);
 				}
-				this.mItemEnable.setEnabled(flag2);
-				if (!flag2)
+				this.mItemEnable.setEnabled(actionMenuEnabled);
+				if (!actionMenuEnabled)
 				{
 					this.mItemEnable.setTooltip(StringList.get("tooltip_cant_edit"));
 				}
 				this.mMenuAction.addItem(this.mItemEnable);
 			}
-			bool flag4;
-			if (Selection.canBeLocked(out flag4))
+			bool offerLock;
+			if (Selection.canBeLocked(out offerLock))
 			{
-				GuiMenuItem guiMenuItem;
-				if (flag4)
+				GuiMenuItem lockItem;
+				if (offerLock)
 				{
-					guiMenuItem = new GuiMenuItem(ResourceList.StaticIcons.Lock, StringList.get("tooltip_lock"), new GuiDefinitions.Callback(this.onButtonLock), null, 4);
+					lockItem = new GuiMenuItem(ResourceList.StaticIcons.Lock, StringList.get("tooltip_lock"), new GuiDefinitions.Callback(this.onButtonLock), null, 4);
 				}
 				else
 				{
-					guiMenuItem = new GuiMenuItem(ResourceList.StaticIcons.Unlock, StringList.get("tooltip_unlock"), new GuiDefinitions.Callback(this.onButtonUnlock), null, 4);
+					lockItem = new GuiMenuItem(ResourceList.StaticIcons.Unlock, StringList.get("tooltip_unlock"), new GuiDefinitions.Callback(this.onButtonUnlock), null, 4);
 				}
-				guiMenuItem.setEnabled(flag2);
-				if (!flag2)
+				lockItem.setEnabled(actionMenuEnabled);
+				if (!actionMenuEnabled)
 				{
-					guiMenuItem.setTooltip(StringList.get("tooltip_cant_edit"));
+					lockItem.setTooltip(StringList.get("tooltip_cant_edit"));
 				}
-				this.mMenuAction.addItem(guiMenuItem);
+				this.mMenuAction.addItem(lockItem);
 			}
-			bool flag5;
-			if (Selection.hasPriorityControls(out flag5))
+			bool offerPriorityUp;
+			if (Selection.hasPriorityControls(out offerPriorityUp))
 			{
-				GuiMenuItem item;
-				if (flag5)
+				GuiMenuItem priorityItem;
+				if (offerPriorityUp)
 				{
-					item = new GuiMenuItem(ResourceList.StaticIcons.PriorityUp, StringList.get("tooltip_priority_up"), new GuiDefinitions.Callback(this.onButtonPriorityUp), 0);
+					priorityItem = new GuiMenuItem(ResourceList.StaticIcons.PriorityUp, StringList.get("tooltip_priority_up"), new GuiDefinitions.Callback(this.onButtonPriorityUp), 0);
 				}
 				else
 				{
-					item = new GuiMenuItem(ResourceList.StaticIcons.PriorityDown, StringList.get("tooltip_priority_down"), new GuiDefinitions.Callback(this.onButtonPriorityDown), 0);
+					priorityItem = new GuiMenuItem(ResourceList.StaticIcons.PriorityDown, StringList.get("tooltip_priority_down"), new GuiDefinitions.Callback(this.onButtonPriorityDown), 0);
 				}
-				this.mMenuAction.addItem(item);
+				this.mMenuAction.addItem(priorityItem);
 			}
 			// An empty action menu is not shown: the current menu becomes null.
 			if (this.mMenuAction.getItems().Count > 0)
