@@ -122,22 +122,22 @@ namespace Planetbase
 					// Each failing check below overwrites the tooltip, so when several apply, the
 					// last one shown is kept. The challenge check runs last, so its tooltip takes
 					// precedence. A failing item is still listed, only disabled.
-					if (moduleType.hasFlag(64) && PlanetManager.getCurrentPlanet().getAtmosphereDensity() == Planet.Quantity.None)
+					if (moduleType.hasFlag(ModuleType.FlagNeedsWind) && PlanetManager.getCurrentPlanet().getAtmosphereDensity() == Planet.Quantity.None)
 					{
 						moduleItem.setEnabled(false);
 						moduleItem.setTooltip(StringList.get("tooltip_no_atmosphere"));
 					}
-					if (moduleType.hasFlag(2097152) && PlanetManager.getCurrentPlanet().getMeteorRisk() == Planet.Quantity.None)
+					if (moduleType.hasFlag(ModuleType.FlagAntiMeteorLaser) && PlanetManager.getCurrentPlanet().getMeteorRisk() == Planet.Quantity.None)
 					{
 						moduleItem.setEnabled(false);
 						moduleItem.setTooltip(StringList.get("tooltip_no_meteors"));
 					}
-					if (moduleType.hasFlag(8388608) && !PlanetManager.getCurrentPlanet().anyPredictableDisasters())
+					if (moduleType.hasFlag(ModuleType.FlagDisasterDetector) && !PlanetManager.getCurrentPlanet().anyPredictableDisasters())
 					{
 						moduleItem.setEnabled(false);
 						moduleItem.setTooltip(StringList.get("tooltip_no_predictable_disasters"));
 					}
-					if (moduleType.hasFlag(4194304) && PlanetManager.getCurrentPlanet().getThunderstormRisk() == Planet.Quantity.None)
+					if (moduleType.hasFlag(ModuleType.FlagLightningRod) && PlanetManager.getCurrentPlanet().getThunderstormRisk() == Planet.Quantity.None)
 					{
 						moduleItem.setEnabled(false);
 						moduleItem.setTooltip(StringList.get("tooltip_no_thunderstorms"));
@@ -401,7 +401,7 @@ namespace Planetbase
 								guiMenuItem.setEnabled(false);
 								guiMenuItem.setTooltip(StringList.get("challenge_disabled_element"));
 							}
-							if (componentType.hasFlag(134217728) && !PlanetManager.getCurrentPlanet().anyPredictableDisasters())
+							if (componentType.hasFlag(ComponentType.FlagDisasterDetector) && !PlanetManager.getCurrentPlanet().anyPredictableDisasters())
 							{
 								guiMenuItem.setEnabled(false);
 								guiMenuItem.setTooltip(StringList.get("tooltip_no_predictable_disasters"));
