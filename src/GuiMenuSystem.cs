@@ -49,10 +49,10 @@ namespace Planetbase
 			this.mGameStateGame = gameStateGame;
 			ResourceList resourceList = ResourceList.getInstance();
 			this.mMenuMain = this.addMenu(string.Empty, 2147483647, 0);
-			this.mItemBuild = new GuiMenuItem(resourceList.Icons.Build, StringList.get("build"), new GuiDefinitions.Callback(this.onButtonBuild), 1);
+			this.mItemBuild = new GuiMenuItem(resourceList.Icons.Build, StringList.get("build"), new GuiDefinitions.Callback(this.onButtonBuild), GuiMenuItem.FlagMenuSwitch);
 			this.mMenuMain.addItem(this.mItemBuild);
-			this.mMenuMain.addItem(new GuiMenuItem(resourceList.Icons.BaseManagement, StringList.get("menu_base_management"), new GuiDefinitions.Callback(this.onButtonBaseManagement), 1));
-			this.mItemSpeed = new GuiMenuItem(resourceList.Icons.Speed, StringList.get("menu_speed"), new GuiDefinitions.Callback(this.onButtonSpeed), 1);
+			this.mMenuMain.addItem(new GuiMenuItem(resourceList.Icons.BaseManagement, StringList.get("menu_base_management"), new GuiDefinitions.Callback(this.onButtonBaseManagement), GuiMenuItem.FlagMenuSwitch));
+			this.mItemSpeed = new GuiMenuItem(resourceList.Icons.Speed, StringList.get("menu_speed"), new GuiDefinitions.Callback(this.onButtonSpeed), GuiMenuItem.FlagMenuSwitch);
 			this.mMenuMain.addItem(this.mItemSpeed);
 			this.mItemRenderTops = new GuiMenuItem(resourceList.Icons.RenderTopsOn, StringList.get("tooltip_render_tops"), ActionType.ToggleShowTops, new GuiDefinitions.Callback(this.onButtonRenderTops), null, 0);
 			this.mMenuMain.addItem(this.mItemRenderTops);
@@ -63,23 +63,23 @@ namespace Planetbase
 			this.mMenuMain.addItem(this.mItemQuicksave);
 			this.mItemGameMenu = new GuiMenuItem(resourceList.Icons.Menu, StringList.get("game_menu"), KeyCode.F10, new GuiDefinitions.Callback(this.mGameStateGame.onGameMenu), null, 0);
 			this.mMenuMain.addItem(this.mItemGameMenu);
-			this.mItemHelp = new GuiMenuItem(resourceList.Icons.Help, StringList.get("help"), ActionType.PanelHelp, new GuiDefinitions.Callback(this.mGameStateGame.onHelp), null, 2);
+			this.mItemHelp = new GuiMenuItem(resourceList.Icons.Help, StringList.get("help"), ActionType.PanelHelp, new GuiDefinitions.Callback(this.mGameStateGame.onHelp), null, GuiMenuItem.FlagInfo);
 			this.mMenuMain.addItem(this.mItemHelp);
 			this.mMenuBaseManagement = this.addMenu(StringList.get("menu_base_management"), 5, 0);
-			this.mMenuBaseManagement.addItem(new GuiMenuItem(resourceList.Icons.Stats, StringList.get("stats"), ActionType.PanelStats, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiStatsWindow>), null, 2));
-			this.mMenuBaseManagement.addItem(new GuiMenuItem(resourceList.Icons.Charts, StringList.get("charts"), ActionType.PanelCharts, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiChartsWindow>), null, 2));
-			this.mMenuBaseManagement.addItem(new GuiMenuItem(resourceList.Icons.Grids, StringList.get("grid"), ActionType.PanelGrids, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiGridWindow>), null, 2));
-			GuiMenuItem landingPermissionsItem = new GuiMenuItem(resourceList.Icons.LandingPermissions, StringList.get("landing_permissions"), ActionType.PanelLandingPermissions, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiLandingPermissions>), null, 2);
+			this.mMenuBaseManagement.addItem(new GuiMenuItem(resourceList.Icons.Stats, StringList.get("stats"), ActionType.PanelStats, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiStatsWindow>), null, GuiMenuItem.FlagInfo));
+			this.mMenuBaseManagement.addItem(new GuiMenuItem(resourceList.Icons.Charts, StringList.get("charts"), ActionType.PanelCharts, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiChartsWindow>), null, GuiMenuItem.FlagInfo));
+			this.mMenuBaseManagement.addItem(new GuiMenuItem(resourceList.Icons.Grids, StringList.get("grid"), ActionType.PanelGrids, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiGridWindow>), null, GuiMenuItem.FlagInfo));
+			GuiMenuItem landingPermissionsItem = new GuiMenuItem(resourceList.Icons.LandingPermissions, StringList.get("landing_permissions"), ActionType.PanelLandingPermissions, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiLandingPermissions>), null, GuiMenuItem.FlagInfo);
 			landingPermissionsItem.setRequiredModuleType(TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeLandingPad>(), TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeStarport>());
 			this.mMenuBaseManagement.addItem(landingPermissionsItem);
-			GuiMenuItem securityItem = new GuiMenuItem(resourceList.Icons.Security, StringList.get("security_controls"), ActionType.PanelSecurityControls, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiSecurityWindow>), null, 2);
+			GuiMenuItem securityItem = new GuiMenuItem(resourceList.Icons.Security, StringList.get("security_controls"), ActionType.PanelSecurityControls, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiSecurityWindow>), null, GuiMenuItem.FlagInfo);
 			securityItem.setRequiredModuleType(TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeControlCenter>(), null);
 			this.mMenuBaseManagement.addItem(securityItem);
-			GuiMenuItem manufactureLimitsItem = new GuiMenuItem(TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeFactory>().getIcon(), StringList.get("manufacture_limits"), ActionType.PanelManufacturingLimits, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiManufactureLimitsWindow>), null, 2);
+			GuiMenuItem manufactureLimitsItem = new GuiMenuItem(TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeFactory>().getIcon(), StringList.get("manufacture_limits"), ActionType.PanelManufacturingLimits, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiManufactureLimitsWindow>), null, GuiMenuItem.FlagInfo);
 			manufactureLimitsItem.setRequiredModuleType(TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeFactory>(), null);
 			this.mMenuBaseManagement.addItem(manufactureLimitsItem);
-			this.mMenuBaseManagement.addItem(new GuiMenuItem(resourceList.Icons.Tech, StringList.get("techs"), ActionType.PanelTechs, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiTechsWindow>), null, 2));
-			GuiMenuItem milestonesItem = new GuiMenuItem(resourceList.Icons.Milestone, StringList.get("milestones"), ActionType.PanelMilestones, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiMilestonesWindow>), null, 2);
+			this.mMenuBaseManagement.addItem(new GuiMenuItem(resourceList.Icons.Tech, StringList.get("techs"), ActionType.PanelTechs, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiTechsWindow>), null, GuiMenuItem.FlagInfo));
+			GuiMenuItem milestonesItem = new GuiMenuItem(resourceList.Icons.Milestone, StringList.get("milestones"), ActionType.PanelMilestones, new GuiDefinitions.Callback(this.mGameStateGame.toggleWindow<GuiMilestonesWindow>), null, GuiMenuItem.FlagInfo);
 			this.mMenuBaseManagement.addItem(milestonesItem);
 			// Milestones stay listed but are disabled while a challenge is enabled.
 			milestonesItem.setEnabled(!Singleton<ChallengeManager>.getInstance().isChallengeEnabled());
@@ -253,11 +253,11 @@ namespace Planetbase
 				// pattern holds for lock and priority below.
 				if (offerEnable)
 				{
-					this.mItemEnable = new GuiMenuItem(ResourceList.StaticIcons.Enable, StringList.get("tooltip_enable"), new GuiDefinitions.Callback(this.onButtonEnable), null, 4);
+					this.mItemEnable = new GuiMenuItem(ResourceList.StaticIcons.Enable, StringList.get("tooltip_enable"), new GuiDefinitions.Callback(this.onButtonEnable), null, GuiMenuItem.FlagSilent);
 				}
 				else
 				{
-					this.mItemEnable = new GuiMenuItem(ResourceList.StaticIcons.Disable, StringList.get("tooltip_disable"), new GuiDefinitions.Callback(this.onButtonDisable), null, 4);
+					this.mItemEnable = new GuiMenuItem(ResourceList.StaticIcons.Disable, StringList.get("tooltip_disable"), new GuiDefinitions.Callback(this.onButtonDisable), null, GuiMenuItem.FlagSilent);
 				}
 				this.mItemEnable.setEnabled(actionMenuEnabled);
 				if (!actionMenuEnabled)
@@ -272,11 +272,11 @@ namespace Planetbase
 				GuiMenuItem lockItem;
 				if (offerLock)
 				{
-					lockItem = new GuiMenuItem(ResourceList.StaticIcons.Lock, StringList.get("tooltip_lock"), new GuiDefinitions.Callback(this.onButtonLock), null, 4);
+					lockItem = new GuiMenuItem(ResourceList.StaticIcons.Lock, StringList.get("tooltip_lock"), new GuiDefinitions.Callback(this.onButtonLock), null, GuiMenuItem.FlagSilent);
 				}
 				else
 				{
-					lockItem = new GuiMenuItem(ResourceList.StaticIcons.Unlock, StringList.get("tooltip_unlock"), new GuiDefinitions.Callback(this.onButtonUnlock), null, 4);
+					lockItem = new GuiMenuItem(ResourceList.StaticIcons.Unlock, StringList.get("tooltip_unlock"), new GuiDefinitions.Callback(this.onButtonUnlock), null, GuiMenuItem.FlagSilent);
 				}
 				lockItem.setEnabled(actionMenuEnabled);
 				if (!actionMenuEnabled)
