@@ -429,11 +429,10 @@ namespace Planetbase
 
 			// Projection of the point onto the axis, measured from start; inside 0..mLength uses
 			// perpendicular distance, otherwise the nearer end.
-			float doubleProjected = Vector3.Dot(position - start, direction);
+			float distanceAlong = Vector3.Dot(position - start, direction);
 
-			if (doubleProjected > 0.0f && doubleProjected < mLength) {
-				float projected = (start + direction * doubleProjected - position).magnitude;
-				return projected;
+			if (distanceAlong > 0.0f && distanceAlong < mLength) {
+				return (start + direction * distanceAlong - position).magnitude;
 			}
 
 			return Mathf.Min((start - position).magnitude, (end - position).magnitude);
@@ -760,11 +759,11 @@ namespace Planetbase
 			// radius.
 			pos1 += direction * m1.getRadius();
 			pos2 -= direction * m2.getRadius();
-			float d = (pos2 - pos1).magnitude;
+			float distance = (pos2 - pos1).magnitude;
 			float radius = Mathf.Min(m1.getRadius(), m2.getRadius()) * 0.5f;
 
 			// Shoot a sphere along to see if something is hit
-			RaycastHit[] hits = Physics.SphereCastAll(pos1, radius, direction, d, (1 << 12) | (1 << 22));
+			RaycastHit[] hits = Physics.SphereCastAll(pos1, radius, direction, distance, (1 << 12) | (1 << 22));
 			if (hits != null) {
 				foreach (RaycastHit hit in hits) {
 					GameObject hitObject = hit.collider.gameObject.transform.root.gameObject;
