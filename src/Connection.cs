@@ -52,7 +52,7 @@ namespace Planetbase
 			// RoundToInt can give zero parts for a flat length under half ModelLength, and
 			// partLength then divides by zero; e.g. 7.0 gives 2 parts of 3.5.
 			int numParts = Mathf.RoundToInt(flatLength / ModelLength);
-			float partLength = flatLength / (float)numParts;
+			float partLength = flatLength / numParts;
 			
 			GameObject prefabCableJoint = ResourceList.getInstance().PrefabCableJoint;
 			
@@ -65,8 +65,8 @@ namespace Planetbase
 			Vector3[] globalPositions = new Vector3[numParts + 1];
 			
 			for (int i = 0; i <= numParts; i++) {
-				localPositions[i] = new Vector3(0.0f, 0.0f, -halfFlatLength + (float)i * partLength);
-				globalPositions[i] = refPosition + refDirection * (-halfFlatLength + (float)i * partLength);
+				localPositions[i] = new Vector3(0.0f, 0.0f, -halfFlatLength + i * partLength);
+				globalPositions[i] = refPosition + refDirection * (-halfFlatLength + i * partLength);
 			}
 			
 			for (int i = 0; i < numParts; i++) {
@@ -898,12 +898,12 @@ namespace Planetbase
 					GameObject corridorFrameBase = resources.PrefabCorridorFrameBase[validSizeIndex];
 
 					// Animated tiles to be combined
-					CombineInstance[] floorTilesAnimated = new CombineInstance[(int)parts];
+					CombineInstance[] floorTilesAnimated = new CombineInstance[parts];
 					// Sized for one base tile per part, parts-1 joint bases and two frame bases:
 					// 2*parts+1 in total.
-					CombineInstance[] baseTilesAnimated = new CombineInstance[(int)parts * 2 + 1];
+					CombineInstance[] baseTilesAnimated = new CombineInstance[parts * 2 + 1];
 					// Sized for parts-1 joints plus two door frames: parts+1.
-					CombineInstance[] opaqueTilesAnimated = new CombineInstance[(int)parts + 1];
+					CombineInstance[] opaqueTilesAnimated = new CombineInstance[parts + 1];
 
 					mModel = new GameObject();
 					mModel.transform.parent = mObject.transform;
