@@ -201,13 +201,13 @@ namespace Planetbase
 		{
 			ConnectionType type = ConnectionType.Regular;
 			
-			// Not the same location and neither module has flag 4?
-			if (module1.getLocation() != module2.getLocation() && !module1.hasFlag(4) && !module2.hasFlag(4)) {
+			// Not the same location and neither module has ModuleType.FlagAirlock?
+			if (module1.getLocation() != module2.getLocation() && !module1.hasFlag(ModuleType.FlagAirlock) && !module2.hasFlag(ModuleType.FlagAirlock)) {
 				type = ConnectionType.Cable;
 			}
 			
-			// Both modules have flag 2?
-			if (module1.hasFlag(2) && module2.hasFlag(2)) {
+			// Both modules have ModuleType.FlagMine?
+			if (module1.hasFlag(ModuleType.FlagMine) && module2.hasFlag(ModuleType.FlagMine)) {
 				type = ConnectionType.Cable;
 			}
 			
@@ -531,9 +531,9 @@ namespace Planetbase
 				Module module1 = getModule1();
 				Module module2 = getModule2();
 				// Door shows if either this connection or the module is locked; the frame also
-				// shows for flag 4 modules or a fully opaque top.
-				setEndLockVisible(module1, mLocked || module1.isLocked(), mLocked || module1.isLocked() || module1.hasFlag(4) || mTopAlpha == 1.0f);
-				setEndLockVisible(module2, mLocked || module2.isLocked(), mLocked || module2.isLocked() || module2.hasFlag(4) || mTopAlpha == 1.0f);
+				// shows for ModuleType.FlagAirlock modules or a fully opaque top.
+				setEndLockVisible(module1, mLocked || module1.isLocked(), mLocked || module1.isLocked() || module1.hasFlag(ModuleType.FlagAirlock) || mTopAlpha == 1.0f);
+				setEndLockVisible(module2, mLocked || module2.isLocked(), mLocked || module2.isLocked() || module2.hasFlag(ModuleType.FlagAirlock) || mTopAlpha == 1.0f);
 			}
 		}
 
@@ -605,8 +605,8 @@ namespace Planetbase
 		// Check whether or not construction has the given flag
 		public override bool hasFlag(int flag)
 		{
-			// Connections answer true only for flag 2048.
-			if (flag == 2048) {
+			// Connections answer true only for ModuleType.FlagWalkable.
+			if (flag == ModuleType.FlagWalkable) {
 				return true;
 			}
 			
@@ -718,12 +718,12 @@ namespace Planetbase
 			}
 			
 			// Check complex flag
-			if (m1.hasFlag(1024) && m1.getInteriorLinkCount() >= 1 && !m2.getModuleType().isExterior()) {
+			if (m1.hasFlag(ModuleType.FlagDeadEnd) && m1.getInteriorLinkCount() >= 1 && !m2.getModuleType().isExterior()) {
 				return false;
 			}
 			
 			// Check complex flag
-			if (m2.hasFlag(1024) && m2.getInteriorLinkCount() >= 1 && !m1.getModuleType().isExterior()) {
+			if (m2.hasFlag(ModuleType.FlagDeadEnd) && m2.getInteriorLinkCount() >= 1 && !m1.getModuleType().isExterior()) {
 				return false;
 			}
 			
@@ -932,13 +932,13 @@ namespace Planetbase
 					Vector3 posFrameBase1 = new Vector3(0.0f, 0.0f, -(halfLength - FloorHeight));
 					Vector3 posFrameBase2 = new Vector3(0.0f, 0.0f, halfLength - FloorHeight);
 
-					// Modules with flag 131072 push the frame 0.24 inward at their end; the same
+					// Modules with ModuleType.FlagCylindricalBase push the frame 0.24 inward at their end; the same
 					// positions are reused below for the locks and frames, so they stay aligned.
-					if (module1.hasFlag(131072)) {
+					if (module1.hasFlag(ModuleType.FlagCylindricalBase)) {
 						posFrameBase1.z += 0.24f;
 					}
 
-					if (module2.hasFlag(131072)) {
+					if (module2.hasFlag(ModuleType.FlagCylindricalBase)) {
 						posFrameBase2.z -= 0.24f;
 					}
 
@@ -1016,10 +1016,10 @@ namespace Planetbase
 
 			// Rotate interior modules that follow their connections
 			if (mLocation == Location.Interior) {
-				if (module1.hasFlag(32768)) {
+				if (module1.hasFlag(ModuleType.FlagAutoRotate)) {
 					module1.autoRotate(this);
 				}
-				if (module2.hasFlag(32768)) {
+				if (module2.hasFlag(ModuleType.FlagAutoRotate)) {
 					module2.autoRotate(this);
 				}
 			}
