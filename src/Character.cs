@@ -675,13 +675,13 @@ namespace Planetbase
                     // the error: a 90 degree error turns at 225 degrees per second.
                     if (UnityEngine.Vector3.Dot(desiredDirection, direction) < 0.9961946f)
                     {
-                        Vector3 projectedToTarget1 = toTarget;
+                        Vector3 flatToTarget = toTarget;
                         // Flattened so the look rotation stays level when the waypoint is at a
                         // different height.
-                        projectedToTarget1.y = 0.0f;
+                        flatToTarget.y = 0.0f;
                         float angleToTarget = Vector3.Angle(desiredDirection, direction);
                         float rotationSpeed = UnityEngine.Mathf.Lerp(90.0f, 360.0f, angleToTarget / 180.0f) * timeStep;
-                        setRotation(UnityEngine.Quaternion.RotateTowards(getRotation(), UnityEngine.Quaternion.LookRotation(projectedToTarget1), rotationSpeed));
+                        setRotation(UnityEngine.Quaternion.RotateTowards(getRotation(), UnityEngine.Quaternion.LookRotation(flatToTarget), rotationSpeed));
                     }
                 }
             }
