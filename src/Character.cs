@@ -613,8 +613,8 @@ namespace Planetbase
             return mLocation;
         }
         /// <summary>
-        /// An inactive navigation node can still be used when the target carries flag 1, the same
-        /// flag that is passed to path calculation.
+        /// An inactive navigation node can still be used when the target carries Target.FlagIgnoreLocks,
+        /// the same flag that is passed to path calculation.
         /// </summary>
         private bool isValidNode(NavigationNode node)
         {
@@ -622,7 +622,7 @@ namespace Planetbase
             {
                 return true;
             }
-            if (mTarget.hasFlag(1))
+            if (mTarget.hasFlag(Target.FlagIgnoreLocks))
             {
                 return true;
             }
@@ -727,7 +727,7 @@ namespace Planetbase
                 // character, so the final approach is done directly toward the target.
                 Vector3 desiredDirection = (mTarget.getPosition() - getPosition()).normalized;
                 Vector3 navigationEnd = mTarget.getPosition() - desiredDirection;
-                int navigationFlags = mTarget.hasFlag(1) ? 1 : 0;
+                int navigationFlags = mTarget.hasFlag(Target.FlagIgnoreLocks) ? 1 : 0;
                 Vector3 blockOffset = Vector3.zero;
                 // After each block, the path start is moved to a different diagonal corner. For
                 // example, a block count of 5 gives x = +1, y = -1, scaled by min(5/4, 4) = 1.
@@ -1505,11 +1505,11 @@ namespace Planetbase
         }
         /// <summary>
         /// A character holding a weapon is not fit for ordinary work unless its specialization has
-        /// flag 32.
+        /// Specialization.FlagSecurity.
         /// </summary>
         public bool isFitForWork()
         {
-            if (hasStatusFlag(StatusFlagArmed) && !mSpecialization.hasFlag(32))
+            if (hasStatusFlag(StatusFlagArmed) && !mSpecialization.hasFlag(Specialization.FlagSecurity))
             {
                 return false;
             }
@@ -2123,7 +2123,7 @@ namespace Planetbase
             if (interactionConstruction != null)
             {
                 var module = interactionConstruction.getSelectable() as Module;
-                if (module.hasFlag(2))
+                if (module.hasFlag(ModuleType.FlagMine))
                 {
                     return true;
                 }
@@ -2131,7 +2131,7 @@ namespace Planetbase
             return false;
         }
         /// <summary>
-        /// A character is protected when indoors, or when working at a module with flag 2.
+        /// A character is protected when indoors, or when working at a module with ModuleType.FlagMine.
         /// </summary>
         public bool isProtected()
         {
@@ -2523,7 +2523,7 @@ namespace Planetbase
         }
         /// <summary>
         /// Walking outdoors, everyone stops. Indoors, only those walking to a construction with
-        /// flag 4 stop.
+        /// ModuleType.FlagAirlock stop.
         /// </summary>
         public static void onAlert()
         {
@@ -2536,7 +2536,7 @@ namespace Planetbase
                     if (character.getState() == State.Walking)
                     {
                         var construction = character.getTargetConstruction();
-                        if (construction != null && construction.hasFlag(4))
+                        if (construction != null && construction.hasFlag(ModuleType.FlagAirlock))
                         {
                             character.setIdle(null, CharacterAnimation.PlayMode.CrossFade);
                         }
