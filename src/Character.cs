@@ -803,7 +803,7 @@ namespace Planetbase
                     // With no nodes left, the target is walked to directly only within 12 m. A
                     // partial path (one that stopped short) is recalculated up to two times, and
                     // not at all once oxygen is low.
-                    if (toTarget.sqrMagnitude > 12.0f * 12.0f)
+                    if (toTarget.sqrMagnitude > MaxImmediateTargetDistance * MaxImmediateTargetDistance)
                     {
                         if (mNavigationPath != null && mNavigationPath.isPartial())
                         {
