@@ -284,19 +284,19 @@ namespace Planetbase
         public bool hasCarryPriority(Character character)
         {
             // Colonists carry only when no bot is free; bots always may.
-            return character is Bot || false == Bot.anyFree(16);
+            return character is Bot || false == Bot.anyFree(Specialization.FlagCarrier);
         }
 
         public bool hasBuildPriority(Character character)
         {
-            // Characters for which hasFlag(2) is false pass; otherwise bots pass, and others pass
-            // only when Bot.anyFree(2) is false.
-            return false == character.hasFlag(2) || character is Bot || false == Bot.anyFree(2);
+            // Characters for which hasFlag(Specialization.FlagBuilder) is false pass; otherwise bots pass, and others pass
+            // only when Bot.anyFree(Specialization.FlagBuilder) is false.
+            return false == character.hasFlag(Specialization.FlagBuilder) || character is Bot || false == Bot.anyFree(Specialization.FlagBuilder);
         }
 
         public bool hasMinePriority(Character character)
         {
-            return character is Bot || false == Bot.anyFree(1);
+            return character is Bot || false == Bot.anyFree(Specialization.FlagMiner);
         }
 
         public override string ToString()

@@ -9,12 +9,12 @@ namespace Planetbase
         }
         
         /// <summary>
-        /// Needs canBuild, build priority and character flag 2. Constructions waiting for a builder
+        /// Needs canBuild, build priority and the character's Specialization.FlagBuilder. Constructions waiting for a builder
         /// are served before components.
         /// </summary>
         public override bool update( Character character )
         {
-            if( canBuild( character ) && hasBuildPriority( character ) && character.hasFlag( 2 ) )
+            if( canBuild( character ) && hasBuildPriority( character ) && character.hasFlag( Specialization.FlagBuilder ) )
             {
                 Buildable constructionTarget = Construction.findAwaitingBuilder(character);
                 if( null == constructionTarget )

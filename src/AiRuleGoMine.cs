@@ -13,7 +13,7 @@ namespace Planetbase
 
         public override bool update(Character character)
         {
-            if (character.hasFlag(1) && canWork(character) && hasMinePriority(character))
+            if (character.hasFlag(Specialization.FlagMiner) && canWork(character) && hasMinePriority(character))
             {
                 if( Singleton<SecurityManager>.getInstance().isGoingOutsideAllowed() ) {
                     bool highPriorityOnly = Priority.HighPriorityOnly == mPriority;
