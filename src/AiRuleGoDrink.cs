@@ -24,7 +24,7 @@ namespace Planetbase
                 }
                 if( character.isIndicatorLessOrEqual( CharacterIndicator.Hydration, modifiedHydrationLevel ) )
                 {
-                    ConstructionComponent drinkingTap = ConstructionComponent.findFree(character, 4096);
+                    ConstructionComponent drinkingTap = ConstructionComponent.findFree(character, ComponentType.FlagHydrating);
                     if (null == drinkingTap)
                     {
                         bool isVeryThirsty = character.isIndicatorLessOrEqual(CharacterIndicator.Hydration, IndicatorLevel.VeryLow);
@@ -32,7 +32,7 @@ namespace Planetbase
                         {
                             // The third argument true is used only when very thirsty and the first
                             // search found nothing.
-                            drinkingTap = ConstructionComponent.findFree(character, 4096, true);
+                            drinkingTap = ConstructionComponent.findFree(character, ComponentType.FlagHydrating, true);
                         }
                     }
                     if( null != drinkingTap ) {

@@ -15,7 +15,7 @@ namespace Planetbase
                 // A non-null condition sends the character for healing even with full health.
                 if (character.isStatusSuboptimal(CharacterIndicator.Health) || null != character.getCondition() )
                 {
-                    ConstructionComponent medicalBay = ConstructionComponent.findFree(character, 64 );
+                    ConstructionComponent medicalBay = ConstructionComponent.findFree(character, ComponentType.FlagHeal );
                     if( null != medicalBay ) {
                         return goTarget( character, medicalBay );
                     }

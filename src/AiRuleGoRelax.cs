@@ -12,7 +12,7 @@ namespace Planetbase
         }
 
         /// <summary>
-        /// Goes to a free component matching flag 16 when morale is at or below the configured
+        /// Goes to a free component matching ComponentType.FlagRelaxing when morale is at or below the configured
         /// level.
         /// </summary>
         public override bool update(Character character)
@@ -23,7 +23,7 @@ namespace Planetbase
                 {
                     ConstructionComponent relaxSpot = null;
                     if( null == relaxSpot ) {
-                        relaxSpot = ConstructionComponent.findFree( character, 16 );
+                        relaxSpot = ConstructionComponent.findFree( character, ComponentType.FlagRelaxing );
                     }
                     if( null != relaxSpot )
                     {

@@ -12,10 +12,10 @@ namespace Planetbase
         {
             if (false == character.isLoaded())
             {
-                // Goes to a free component matching flag 4 when condition is suboptimal.
+                // Goes to a free component matching ComponentType.FlagRepair when condition is suboptimal.
                 if (character.isStatusSuboptimal(CharacterIndicator.Condition) )
                 {
-                    ConstructionComponent repairChair = ConstructionComponent.findFree(character, 4);
+                    ConstructionComponent repairChair = ConstructionComponent.findFree(character, ComponentType.FlagRepair);
                     if( null != repairChair ) {
                         return goTarget( character, repairChair );
                     }

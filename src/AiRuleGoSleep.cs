@@ -31,8 +31,8 @@ namespace Planetbase
                     ConstructionComponent sleepingBag = null;
                     if (null == sleepingBag)
                     {
-                        // Free component matching flag 2 is searched for.
-                        sleepingBag = ConstructionComponent.findFree( character, 2 );
+                        // Free component matching ComponentType.FlagSleeper is searched for.
+                        sleepingBag = ConstructionComponent.findFree( character, ComponentType.FlagSleeper );
                     }
                     if( null != sleepingBag ) {
                         // An index of -1 is passed to getTransitionPoint; with a point, the
