@@ -10,16 +10,16 @@ namespace Planetbase
 
         public override bool update( Character character )
         {
-            // Aims for the floor position at the repair radius. Target flag 1 is set only when the
+            // Aims for the floor position at the repair radius. Target.FlagIgnoreLocks is set only when the
             // character is inside.
-            if( character.getSpecialization().hasFlag(2) && true == character.isFitForCriticalWork() && hasBuildPriority( character ) )
+            if( character.getSpecialization().hasFlag(Specialization.FlagBuilder) && true == character.isFitForCriticalWork() && hasBuildPriority( character ) )
             {
                 Construction brokenBuildable = Construction.findExtremelyDamagedInterior( character );
                 if( null != brokenBuildable )
                 {
                     Target target = new Target( brokenBuildable );
                     if( Location.Interior == character.getLocation() ) {
-                        target.setFlag(1);
+                        target.setFlag(Target.FlagIgnoreLocks);
                     }
                     target.setRadius( brokenBuildable.getRepairRadius() );
                     target.setPosition(brokenBuildable.getFloorPosition());

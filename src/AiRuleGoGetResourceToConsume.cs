@@ -24,7 +24,7 @@ namespace Planetbase
                 if (Location.Exterior == characterLocation)
                 {
                     // Should have enough time to walk to the farm
-                    Module farmModule = Module.findOperational(character, 4, int.MaxValue);
+                    Module farmModule = Module.findOperational(character, ModuleType.FlagAirlock, int.MaxValue);
                     if (null == farmModule)
                     {
                         return false;   // If no farm, don't look for food otherwise character will just starve outside

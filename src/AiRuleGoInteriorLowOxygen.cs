@@ -37,8 +37,8 @@ namespace Planetbase
                         if (linkCount > 0 && currentModule.getLink(linkIndex).isBuilt())
                         {
                             Module randomModule = currentModule.getLinkedModule(linkIndex);
-                            // The module must be operational, survivable and have flag 2048.
-                            if (randomModule.isOperational() && randomModule.isSurvivable(character) && true == randomModule.hasFlag(2048))
+                            // The module must be operational, survivable and have ModuleType.FlagWalkable.
+                            if (randomModule.isOperational() && randomModule.isSurvivable(character) && true == randomModule.hasFlag(ModuleType.FlagWalkable))
                             {
                                 return goTarget(character, new Target(randomModule, randomModule.getRandomWalkablePosition()));
                             }

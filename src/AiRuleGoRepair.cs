@@ -24,17 +24,17 @@ namespace Planetbase
                     Construction brokenConstruction = brokenBuildable as Construction;
                     if (null != brokenConstruction)
                     {
-                        // Target flag 1 only when both the construction and the character are
+                        // Target.FlagIgnoreLocks only when both the construction and the character are
                         // inside.
                         if (Location.Interior == brokenConstruction.getLocation() && Location.Interior == character.getLocation())
                         {
-                            target.setFlag(1);
+                            target.setFlag(Target.FlagIgnoreLocks);
                         }
                         target.setRadius(brokenConstruction.getRepairRadius());
                         target.setPosition(brokenConstruction.getFloorPosition());
-                        // For flag-4 constructions the character's own location overrides routing,
+                        // For ModuleType.FlagAirlock constructions the character's own location overrides routing,
                         // so no airlock trip is started.
-                        if (brokenConstruction.hasFlag(4)) {
+                        if (brokenConstruction.hasFlag(ModuleType.FlagAirlock)) {
                             targetLocation = character.getLocation();
                         }
                     }

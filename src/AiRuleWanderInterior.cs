@@ -49,10 +49,10 @@ namespace Planetbase
                                 int linkCount = currentConstruction.getLinkCount();
                                 if (linkCount > 0)
                                 {
-                                    // The linked construction must be built, without flag 4, and
+                                    // The linked construction must be built, without ModuleType.FlagAirlock, and
                                     // in the interior before anyone is sent there.
                                     Construction randomConstruction = currentConstruction.getLink(Random.Range(0, linkCount));
-                                    if (randomConstruction.isBuilt() && false == randomConstruction.hasFlag(4) && Location.Interior == randomConstruction.getLocation())
+                                    if (randomConstruction.isBuilt() && false == randomConstruction.hasFlag(ModuleType.FlagAirlock) && Location.Interior == randomConstruction.getLocation())
                                     {
                                         if (randomConstruction.getIdlePosition(out idlePosition))
                                         {
