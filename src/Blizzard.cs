@@ -179,14 +179,14 @@ namespace Planetbase
                 UnityEngine.Random.value <= Singleton<Colony>.getInstance().getDisasterInterceptionChance())
             {
                 // blizzard caught in 5 minutes
-                Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_blizzard_detected"), TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeTelescope>().getIcon(), 4));
+                Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_blizzard_detected"), TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeTelescope>().getIcon(), Message.FlagImportant));
             }
 
             if (timeLeft > 2.0f * 60.0f && timeLeft - timeStep <= 2.0f * 60.0f &&
                 UnityEngine.Random.value <= Singleton<Colony>.getInstance().getDisasterInterceptionChance()) // 2 minutes
             {
                 // Bad weather, blizzard in two minutes
-                Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_blizzard_soon"), TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeTelescope>().getIcon(), 4));
+                Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_blizzard_soon"), TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeTelescope>().getIcon(), Message.FlagImportant));
             }
         }
 
@@ -227,7 +227,7 @@ namespace Planetbase
 
             updatePositon();
 
-            Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_blizzard_now"), ResourceList.StaticIcons.MessageBlizzard, 1));
+            Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_blizzard_now"), ResourceList.StaticIcons.MessageBlizzard, Message.FlagWarning));
 
             Singleton<EnvironmentManager>.getInstance().refreshAmbientSound();
         }

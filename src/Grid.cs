@@ -403,14 +403,14 @@ namespace Planetbase
 					{
 						string messageString = StringList.get("message_structure_no_power", construction.getName());
 						Texture2D texture = ResourceList.StaticIcons.PowerConsumption;
-						message = new Message(messageString, texture, construction, 2);
+						message = new Message(messageString, texture, construction, Message.FlagPowerDown);
 						message.setCondensedMessage(Message.StructuresNoPower);
 					}
 					else
 					{
 						string messageString = StringList.get("message_structure_no_water", construction.getName());
 						Texture2D texture = ResourceList.StaticIcons.WaterConsumption;
-						message = new Message(messageString, texture, construction, 1);
+						message = new Message(messageString, texture, construction, Message.FlagWarning);
 						message.setCondensedMessage(Message.StructuresNoWater);
 					}
 					MessageLog.getInstance().addMessage(message);
