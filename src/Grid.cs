@@ -464,7 +464,7 @@ namespace Planetbase
 			{
 				// Only Modules contribute, so other constructions with storage are left out of
 				// these totals.
-				Module module = (Module)(construction as Module);
+				Module module = construction as Module;
 				if (module != null)
 				{
 					power += module.getStoredPower();
@@ -497,7 +497,7 @@ namespace Planetbase
 			
 			foreach(Construction construction in mConstructions)
 			{
-				Module module = (Module)(construction as Module);
+				Module module = construction as Module;
 				if (module != null)
 				{
 					water += module.getStoredWater();
