@@ -25,8 +25,7 @@ namespace Planetbase
 		{
 			mAnimationType = animationType;
 			// Once prop2 is given, prop1 is stored as passed, even if it is Count.
-			bool flag = prop2 != CharacterProp.Count;
-			if (flag)
+			if (prop2 != CharacterProp.Count)
 			{
 				mProps = new CharacterProp[2];
 				mProps[0] = prop1;
@@ -34,8 +33,7 @@ namespace Planetbase
 			}
 			else
 			{
-				bool flag2 = prop1 != CharacterProp.Count;
-				if (flag2)
+				if (prop1 != CharacterProp.Count)
 				{
 					mProps = new CharacterProp[1];
 					mProps[0] = prop1;
