@@ -37,13 +37,13 @@ namespace Planetbase
         /// <summary>
         /// Created lazily from the prefab on first request.
         /// </summary>
-        private static CharacterDefinitions mInstance = (CharacterDefinitions)null;
+        private static CharacterDefinitions mInstance = null;
 
         public static CharacterDefinitions getInstance()
         {
             // Unity's overloaded null check also catches a destroyed instance, so it is recreated.
             // If the prefab lacks this component, null is returned.
-            if ((UnityEngine.Object)CharacterDefinitions.mInstance == (UnityEngine.Object)null)
+            if (CharacterDefinitions.mInstance == null)
                 CharacterDefinitions.mInstance = UnityEngine.Object.Instantiate<GameObject>(ResourceUtil.loadPrefab("Prefabs/Misc/PrefabCharacterDefinitions")).GetComponent<CharacterDefinitions>();
             return CharacterDefinitions.mInstance;
         }
