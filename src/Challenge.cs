@@ -383,7 +383,7 @@ namespace Planetbase
 		private Vector4 getVector4Attribute( XmlElement node, string name )
 		{
 			string valueString = getAttribute( node, name );
-			Vector4 vector = Vector4.zero;
+			Vector4 result = Vector4.zero;
 
 			if( valueString.Length > 0 )
 			{
@@ -395,11 +395,11 @@ namespace Planetbase
 					if( !float.TryParse( part, NumberStyles.Float, CultureInfo.InvariantCulture, out value ) )
 						throw new ChallengeException( "Invalid float value: " + part );
 
-					vector[i] = value;
+					result[i] = value;
 				}
 			}
 
-			return vector;
+			return result;
 		}
 
 		public void applyTerrainModifiers( PlanetDefinition planetDefinition )
