@@ -66,7 +66,7 @@ namespace Planetbase
 				XmlDocument document = new XmlDocument();
 				document.LoadXml( text );
 
-				XmlElement challengeNode = ( XmlElement )document[ "challenge" ];
+				XmlElement challengeNode = document[ "challenge" ];
 				if( challengeNode == null )
 				{
 					UnityEngine.Debug.LogError( "Error loading: " + path + "\nChallenge has no root node" );
@@ -98,7 +98,7 @@ namespace Planetbase
 				mDoneDescription = StringList.get( mId + "_done" ).Trim();
 
 				// Starting location
-				XmlElement startNode = ( XmlElement )challengeNode[ "starting_location" ];
+				XmlElement startNode = challengeNode[ "starting_location" ];
 				if( startNode != null )
 				{
 					// Without a starting_location node, planet index, latitude and longitude stay
