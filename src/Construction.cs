@@ -160,7 +160,7 @@ namespace Planetbase
         link.removeLink(this);
       }
 
-      UnityEngine.Object.Destroy((UnityEngine.Object) mObject);
+      UnityEngine.Object.Destroy(mObject);
       mObject = null;
       mGrid = null;
 
