@@ -100,7 +100,7 @@ namespace Planetbase
 			mModel.name = "Component Model";
 			mModel.disablePhysics();
 
-			if ( mComponentType.hasFlag( 0x400000 ) ) // Generate Anchor Point
+			if ( mComponentType.hasFlag( ComponentType.FlagAutoAnchor ) ) // Generate Anchor Point
 			{
 				generateAnchorPoint();
 			}
@@ -217,7 +217,7 @@ namespace Planetbase
 			{
 				// With several consumed types and not Hold one, only the types not yet held are
 				// requested, one of each.
-				if ( resourceConsumption.Count > 1 && !mComponentType.hasFlag( 0x40000 ) ) // Hold one type
+				if ( resourceConsumption.Count > 1 && !mComponentType.hasFlag( ComponentType.FlagAlternativeConsumption ) ) // Hold one type
 				{
 					List<ResourceType> neededResources = new List<ResourceType>();
 					for ( int i = 0; i < resourceConsumption.Count; ++i )
@@ -259,7 +259,7 @@ namespace Planetbase
 			List<ResourceType> resourceConsumption = mComponentType.getResourceConsumption();
 			if ( resourceConsumption != null && mResourceContainer != null && mResourceContainer.isSpaceAvailable() )
 			{
-				if ( resourceConsumption.Count > 1 && !mComponentType.hasFlag( 0x40000 ) ) // Hold one type
+				if ( resourceConsumption.Count > 1 && !mComponentType.hasFlag( ComponentType.FlagAlternativeConsumption ) ) // Hold one type
 				{
 					// When predicted users would fill the space, this branch falls through and the
 					// method returns null.
@@ -435,7 +435,7 @@ namespace Planetbase
 
 		public override string getHelpId()
 		{
-			if ( hasFlag( 0x10 ) ) // Leisure
+			if ( hasFlag( ComponentType.FlagRelaxing ) ) // Leisure
 			{
 				return "LeisureComponent";
 			}
@@ -564,16 +564,16 @@ namespace Planetbase
 				mDescriptionItems.add( new DescriptionItem( string.Empty, specialization.getIcon(), StringList.get( "tooltip_operator" ) + " " + specialization.getName() ) );
 			}
 
-			if ( hasFlag( 0x400 ) ) // Slow production
+			if ( hasFlag( ComponentType.FlagSlowProduction ) ) // Slow production
 			{
 				mDescriptionItems.add( new DescriptionItem( string.Empty, ResourceList.StaticIcons.SlowProduction, StringList.get( "tooltip_slow_production" ) ) );
 			}
-			if ( hasFlag( 0x800 ) ) // Fast production
+			if ( hasFlag( ComponentType.FlagFastProduction ) ) // Fast production
 			{
 				mDescriptionItems.add( new DescriptionItem( string.Empty, ResourceList.StaticIcons.FastProduction, StringList.get( "tooltip_fast_production" ) ) );
 			}
 
-			if ( hasFlag( 0x10 ) ) // Leisure
+			if ( hasFlag( ComponentType.FlagRelaxing ) ) // Leisure
 			{
 				mDescriptionItems.add( DescriptionItem.Relaxing );
 			}
@@ -675,7 +675,7 @@ namespace Planetbase
 
 		private void updateSparks()
 		{
-			if ( hasFlag( 0x800000 ) ) // Sparks
+			if ( hasFlag( ComponentType.FlagSparks ) ) // Sparks
 			{
 				if ( isOperational() && anyInteractions() )
 				{
@@ -841,7 +841,7 @@ namespace Planetbase
 			List<ResourceType> resourceConsumption = mComponentType.getResourceConsumption();
 			if ( resourceConsumption != null )
 			{
-				if ( mComponentType.hasFlag( 0x40000 ) ) // Hold one type
+				if ( mComponentType.hasFlag( ComponentType.FlagAlternativeConsumption ) ) // Hold one type
 				{
 					// With Hold one type, production needs holdCount items summed across all
 					// consumed types; if the container holds fewer, the need drops to what it
@@ -923,9 +923,9 @@ namespace Planetbase
 		{
 			if ( mParentConstruction.isEnabled() && !mConditionIndicator.isExtremelyLow() && mComponentType.isProducer() && isOperational() && canProduce() )
 			{
-				// Components with flag 8 only progress while someone is interacting; others run on
+				// Components with ComponentType.FlagRequiresOperator only progress while someone is interacting; others run on
 				// their own.
-				if ( !mComponentType.hasFlag( 8 ) || anyInteractions() ) // Operator type
+				if ( !mComponentType.hasFlag( ComponentType.FlagRequiresOperator ) || anyInteractions() ) // Operator type
 				{
 					float deltaTime = 1.0f;
 					if ( anyInteractions() )
@@ -972,7 +972,7 @@ namespace Planetbase
 
 						// Hold one removes a single item per cycle; otherwise one of each present
 						// type is removed.
-						if ( mComponentType.hasFlag( 0x40000 ) ) // Hold one
+						if ( mComponentType.hasFlag( ComponentType.FlagAlternativeConsumption ) ) // Hold one
 						{
 							break;
 						}
@@ -1000,8 +1000,8 @@ namespace Planetbase
 
 		private bool shouldEmbedProduction()
 		{
-			// Flag 0x1 sends production to the floor even when a container exists.
-			return mResourceContainer != null && !hasFlag( 0x1 );
+			// ComponentType.FlagExtractProduction sends production to the floor even when a container exists.
+			return mResourceContainer != null && !hasFlag( ComponentType.FlagExtractProduction );
 		}
 
 		private void completeProduction()
@@ -1037,7 +1037,7 @@ namespace Planetbase
 					consumeResources( resourceConsumption );
 				}
 
-				if ( hasFlag( 0x20000 ) ) // Select one item to be produced
+				if ( hasFlag( ComponentType.FlagAlternativeProduction ) ) // Select one item to be produced
 				{
 					// With select-one production, only the chosen index is made, so it must be
 					// within the production list.
@@ -1309,8 +1309,8 @@ namespace Planetbase
 		private bool updateHeal( Character character, float timeStep, out bool done )
 		{
 			done = false;
-			// Flag 0x40 marks healing components; done is set once health is maxed.
-			if ( hasFlag( 0x40 ) )
+			// ComponentType.FlagHeal marks healing components; done is set once health is maxed.
+			if ( hasFlag( ComponentType.FlagHeal ) )
 			{
 				done = character.isStatusMaxedOut( CharacterIndicator.Health );
 				return true;
@@ -1334,7 +1334,7 @@ namespace Planetbase
 
 		public override bool canBeDisabled()
 		{
-			return mComponentType.hasFlag( 0x20 ); // Disableable
+			return mComponentType.hasFlag( ComponentType.FlagCanBeDisabled ); // Disableable
 		}
 
 		public override bool isDamaged( Specialization specialization )
@@ -1555,9 +1555,9 @@ namespace Planetbase
 
 		private bool canBeUsed()
 		{
-			if ( hasFlag( 0x80 ) ) // Can be used when disabled
+			if ( hasFlag( ComponentType.FlagNoPowerNeeded ) ) // Can be used when disabled
 			{
-				// Flag 0x80 allows use without power or other operational checks, but still needs
+				// ComponentType.FlagNoPowerNeeded allows use without power or other operational checks, but still needs
 				// this component and its parent enabled.
 				return !isDestroyed() && isBuilt() && mEnabled && mParentConstruction.isEnabled();
 			}
@@ -1578,7 +1578,7 @@ namespace Planetbase
 			mProductionProgress.setValue( 0 );
 
 			// Update the production progress icon
-			if ( hasFlag( 0x20000 ) && mProductionProgress != null )
+			if ( hasFlag( ComponentType.FlagAlternativeProduction ) && mProductionProgress != null )
 			{
 				mProductionProgress.setIcon( mComponentType.getProduction()[ mProducedItemIndex ].getIcon() );
 			}
@@ -1592,7 +1592,7 @@ namespace Planetbase
 		public int getOxygenGeneration()
 		{
 			int oxygenGeneration = mComponentType.getOxygenGeneration();
-			if ( mComponentType.hasFlag( 0x8000 ) ) // Half generation at night
+			if ( mComponentType.hasFlag( ComponentType.FlagTree ) ) // Half generation at night
 			{
 				EnvironmentManager environmentManager = Singleton<EnvironmentManager>.getInstance();
 				if ( !environmentManager.isDay() )
@@ -1781,7 +1781,7 @@ namespace Planetbase
 		{
 			// An operator is wanted only when production can run or the type does not produce, and
 			// when any remote module it operates still lacks an operator.
-			if ( hasFlag( 8 ) && ( !mComponentType.isProducer() || canProduce() ) ) // Target only if the right component can be produced
+			if ( hasFlag( ComponentType.FlagRequiresOperator ) && ( !mComponentType.isProducer() || canProduce() ) ) // Target only if the right component can be produced
 			{
 				ModuleType operatedModuleType = mComponentType.getOperatedModuleType();
 				if ( operatedModuleType == null )
