@@ -542,7 +542,7 @@ namespace Planetbase
 
 			// Rebuilding the model replaces the under-construction material with the normal one.
 			createModel();
-			mObject.setLayerRecursive( 15 );
+			mObject.setLayerRecursive( Constants.LayerComponents );
 
 			// A negative generation means consumption, shown as a positive amount.
 			int consumedPower = mComponentType.getPowerGeneration();
