@@ -817,8 +817,8 @@ namespace Planetbase
 			}
 			else if ( mSurveyedConstructions != null )
 			{
-				int surveyedConstructionCount2 = mSurveyedConstructions.Count;
-				for ( int i = 0; i < surveyedConstructionCount2; ++i )
+				int claimedCount = mSurveyedConstructions.Count;
+				for ( int i = 0; i < claimedCount; ++i )
 				{
 					mSurveyedConstructions[ i ].setSurveyorComponent( null );
 				}
