@@ -16,9 +16,9 @@ namespace Planetbase
 
             // Create line renderer
             GameObject lineObject = new GameObject();
-            // Layer 2 is Unity's built-in Ignore Raycast layer, so debug geometry does not
+            // Constants.LayerIgnoreRaycasts is Unity's built-in Ignore Raycast layer, so debug geometry does not
             // intercept picking rays.
-            lineObject.layer = 2;
+            lineObject.layer = Constants.LayerIgnoreRaycasts;
             LineRenderer lineRenderer = lineObject.AddComponent<LineRenderer>();
             lineRenderer.SetVertexCount(2);
             lineRenderer.SetPosition(0, startPoint);
@@ -47,7 +47,7 @@ namespace Planetbase
 
             // Create cube
             GameObject cubeObject = GameObject.CreatePrimitive(PrimitiveType.Cube);
-            cubeObject.layer = 2;
+            cubeObject.layer = Constants.LayerIgnoreRaycasts;
             cubeObject.name = "Cube";
             cubeObject.transform.position = position;
             cubeObject.transform.parent = mDebugObjects[group].transform;
