@@ -64,23 +64,23 @@ namespace Planetbase
 			mTimeIndicator = new Indicator(StringList.get("time_of_day"), ResourceList.StaticIcons.Day, IndicatorType.Time, 0.0f, 1.0f);
 
 			mPlanetDefinition = PlanetManager.getCurrentPlanet().getDefinition();
-			mEnvironmentParamatersObject = (GameObject)UnityEngine.Object.Instantiate(mPlanetDefinition.EnvironmentParameters);
+			mEnvironmentParamatersObject = UnityEngine.Object.Instantiate(mPlanetDefinition.EnvironmentParameters);
 			mEnvironmentParamaters = mEnvironmentParamatersObject.GetComponent<EnvironmentParameters>();
 		
 			if(mPlanetDefinition.SunFlare != null)
 			{
-				mSunFlare = (GameObject)UnityEngine.Object.Instantiate(mPlanetDefinition.SunFlare);
+				mSunFlare = UnityEngine.Object.Instantiate(mPlanetDefinition.SunFlare);
 			}
 		
-			mSkydome = (GameObject)UnityEngine.Object.Instantiate(ResourceList.getInstance().PrefabSkydome);
+			mSkydome = UnityEngine.Object.Instantiate(ResourceList.getInstance().PrefabSkydome);
 			mSkydome.name = "Skydome";
 		
-			mSkydomeMaterial = (Material)UnityEngine.Object.Instantiate(ResourceList.getInstance().Materials.Skydome);
+			mSkydomeMaterial = UnityEngine.Object.Instantiate(ResourceList.getInstance().Materials.Skydome);
 			mSkydomeMaterial.mainTextureScale = ResourceList.getInstance().Materials.Skydome.mainTextureScale;
 
 			if(mPlanetDefinition.MaterialSkydomeClose != null)
 			{
-				mSkydomeCloseMaterial = (Material)UnityEngine.Object.Instantiate(mPlanetDefinition.MaterialSkydomeClose);
+				mSkydomeCloseMaterial = UnityEngine.Object.Instantiate(mPlanetDefinition.MaterialSkydomeClose);
 				mSkydomeCloseMaterial.mainTextureScale = mPlanetDefinition.MaterialSkydomeClose.mainTextureScale;
 			}
 
@@ -90,7 +90,7 @@ namespace Planetbase
 
 				for(int i = 0; i < mPlanetDefinition.Satellites.Length; ++i)
 				{
-					GameObject satellite = (GameObject)UnityEngine.Object.Instantiate(mPlanetDefinition.Satellites[i].Prefab);
+					GameObject satellite = UnityEngine.Object.Instantiate(mPlanetDefinition.Satellites[i].Prefab);
 					satellite.transform.position = -Vector3.forward * mPlanetDefinition.Satellites[i].Distance;
 					satellite.setLayerRecursive(18);
 					mSatelliteRenderers.AddRange(satellite.GetComponentsInChildren<Renderer>());
