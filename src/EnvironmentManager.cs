@@ -92,7 +92,7 @@ namespace Planetbase
 				{
 					GameObject satellite = UnityEngine.Object.Instantiate(mPlanetDefinition.Satellites[i].Prefab);
 					satellite.transform.position = -Vector3.forward * mPlanetDefinition.Satellites[i].Distance;
-					satellite.setLayerRecursive(18);
+					satellite.setLayerRecursive(Constants.LayerSkydome);
 					mSatelliteRenderers.AddRange(satellite.GetComponentsInChildren<Renderer>());
 				}
 			}
