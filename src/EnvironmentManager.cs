@@ -624,10 +624,10 @@ namespace Planetbase
 		{
 			// Folds the cycle so that each half sweeps from 0 to 1. Night is reversed, so the sun
 			// retraces its path: 0.25 gives 0.5 (the max angle), and 0.6 gives 1 - 0.2 = 0.8.
-			float timeOfDay1 = (timeOfDay % 0.5f) * 2.0f;
+			float foldedTime = (timeOfDay % 0.5f) * 2.0f;
 			if(timeOfDay > 0.5f)
 			{
-				timeOfDay1 = 1.0f - timeOfDay1;
+				foldedTime = 1.0f - foldedTime;
 			}
 		
 			Quaternion maxAngleQuaternion = Quaternion.Euler(maxAngle, 0.0f, 0.0f);
@@ -638,12 +638,12 @@ namespace Planetbase
 
 			// The first half swings from the min vector up to the max angle. The second half
 			// swings down to the min vector mirrored in x and z, which is the opposite horizon.
-			if(timeOfDay1 < 0.5f)
+			if(foldedTime < 0.5f)
 			{
-				return Vector3.Slerp(minSunVector, maxSunVector, timeOfDay1 * 2.0f);
+				return Vector3.Slerp(minSunVector, maxSunVector, foldedTime * 2.0f);
 			}
 
-			return Vector3.Slerp(maxSunVector, new Vector3(-minSunVector.x, minSunVector.y, -minSunVector.z), (timeOfDay1 - 0.5f) * 2.0f);
+			return Vector3.Slerp(maxSunVector, new Vector3(-minSunVector.x, minSunVector.y, -minSunVector.z), (foldedTime - 0.5f) * 2.0f);
 		}
 	
 		private void updateLightPosition(float timeOfDay)
