@@ -225,7 +225,7 @@ namespace Planetbase
 				Vector3 direction = new Vector3( Mathf.Sin( angle ), 0.0f, Mathf.Cos( angle ) ) * radius;
 				Vector3 pos = position + direction;
 				Vector3 hitPos;
-				if( PhysicsUtil.findFloor( pos, out hitPos, 256 ) )
+				if( PhysicsUtil.findFloor( pos, out hitPos, Constants.LayerMaskTerrain ) )
 				{
 					// A point counts as flat only if the floor under every probe is within 0.1
 					// units of the floor height. Any probe that misses the floor rejects the
@@ -271,7 +271,7 @@ namespace Planetbase
 			{
 				Vector3 pos2 = pos + offsets[i];
 				Vector3 hitPos;
-				if( PhysicsUtil.findFloor( pos2, out hitPos, 256 ) )
+				if( PhysicsUtil.findFloor( pos2, out hitPos, Constants.LayerMaskTerrain ) )
 				{
 					totalDistance += Mathf.Abs( hitPos.y - targetHeight );
 
@@ -343,7 +343,7 @@ namespace Planetbase
 			}
 
 			// We know this point is on floor already.
-			NavigationNode startNode = NavigationGraph.getExterior().findNearestNode( startPos, 1, null );
+			NavigationNode startNode = NavigationGraph.getExterior().findNearestNode( startPos, (int)AIFlags.IgnoreActive, null );
 			if( startNode != null )
 			{
 				startPos.x = startNode.getPosition().x;
@@ -1232,8 +1232,8 @@ namespace Planetbase
 				}
 			}
 
-			// Flag 2 selects the mine hint; the flag's meaning is defined by ModuleType.
-			if( mPlacedModuleType.hasFlag( 2 ) )
+			// ModuleType.FlagMine selects the mine hint; the flag's meaning is defined by ModuleType.
+			if( mPlacedModuleType.hasFlag( ModuleType.FlagMine ) )
 			{
 				text += StringList.get( "hint_placement_mine" ) + "\n";
 			}
@@ -1547,7 +1547,7 @@ namespace Planetbase
 		{
 			Ray ray = Camera.main.ScreenPointToRay( Input.mousePosition );
 			RaycastHit hit;
-			const int MASK = 256;
+			const int MASK = Constants.LayerMaskTerrain;
 			if( Physics.Raycast( ray, out hit, 150.0f, MASK ) )
 			{
 				// Module.ValidSizes is indexed by the size index, so mCurrentModuleSize has to
@@ -1629,7 +1629,7 @@ namespace Planetbase
 		{
 			Ray ray = Camera.main.ScreenPointToRay( Input.mousePosition );
 			RaycastHit hit;
-			const int MASK = 4096;
+			const int MASK = Constants.LayerMaskInteriorFloors;
 			if( Physics.Raycast( ray, out hit, 100.0f, MASK ) )
 			{
 				Module module = mActiveModule;
@@ -1715,7 +1715,7 @@ namespace Planetbase
 					{
 						// The confirmation window is shown only when recycling returns resources;
 						// otherwise the object is recycled at once.
-						mGameGui.setWindow( new GuiConfirmWindow( StringList.get( "confirm_recycle" ), onRecycle, null, resources, 1 ) );
+						mGameGui.setWindow( new GuiConfirmWindow( StringList.get( "confirm_recycle" ), onRecycle, null, resources, GuiConfirmItem.FlagSilentYes ) );
 					}
 					else
 					{
@@ -1856,17 +1856,17 @@ namespace Planetbase
 
 		private void updateMiniPanelVisibility()
 		{
-			// Panel 1 shows the general panel with a small resource panel of 5 beside it. Panel 2
+			// GameGui.FlagMiniPanelGeneral shows the general panel with a small resource panel of 5 beside it. GameGui.FlagMiniPanelResources
 			// on its own shows a wider resource panel of 7. When neither is visible, the previous
 			// panels are left as they are.
-			if( mGameGui.isMiniPanelVisible( 1 ) )
+			if( mGameGui.isMiniPanelVisible( GameGui.FlagMiniPanelGeneral ) )
 			{
 				if( mGeneralPanel == null )
 				{
 					mGeneralPanel = new GuiGeneralPanel();
 				}
 
-				if( mGameGui.isMiniPanelVisible( 2 ) )
+				if( mGameGui.isMiniPanelVisible( GameGui.FlagMiniPanelResources ) )
 				{
 					mGuiResourcePanel = new GuiResourcePanel( 5, GuiStyles.getIconSize() );
 				}
@@ -1875,7 +1875,7 @@ namespace Planetbase
 					mGuiResourcePanel = null;
 				}
 			}
-			else if( mGameGui.isMiniPanelVisible( 2 ) )
+			else if( mGameGui.isMiniPanelVisible( GameGui.FlagMiniPanelResources ) )
 			{
 				mGeneralPanel = null;
 				mGuiResourcePanel = new GuiResourcePanel( 7, 0.0f );
@@ -1964,14 +1964,14 @@ namespace Planetbase
 		{
 			Milestone milestone = (Milestone)parameter;
 			string text = StringList.get( "milestone_x_reached", milestone.getName() );
-			MessageLog.getInstance().addMessage( new Message( text, ResourceList.StaticIcons.Milestone, onMilestoneMessageClick, parameter, 4 ) );
+			MessageLog.getInstance().addMessage( new Message( text, ResourceList.StaticIcons.Milestone, onMilestoneMessageClick, parameter, Message.FlagImportant ) );
 		}
 
 		private void onTech( object parameter )
 		{
 			Tech tech = (Tech)parameter;
 			string text = StringList.get( "tech_x_acquired", tech.getName() );
-			MessageLog.getInstance().addMessage( new Message( text, ResourceList.StaticIcons.Tech, onTechMessageClick, parameter, 4 ) );
+			MessageLog.getInstance().addMessage( new Message( text, ResourceList.StaticIcons.Tech, onTechMessageClick, parameter, Message.FlagImportant ) );
 		}
 
 		private void onMilestoneMessageClick( object parameter )
