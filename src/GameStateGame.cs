@@ -146,10 +146,10 @@ namespace Planetbase
 			{
 				for( float z = -TEST_RADIUS; z <= TEST_RADIUS; z += TEST_STEP )
 				{
-					Vector3 vec = new Vector3( x, 0.0f, z );
-					if( vec.magnitude <= TEST_RADIUS )
+					Vector3 offset = new Vector3( x, 0.0f, z );
+					if( offset.magnitude <= TEST_RADIUS )
 					{
-						Vector3 pos = center + vec;
+						Vector3 pos = center + offset;
 						if( isZeroBumpiness( pos, floorHeight, 1, 0.0f ) )
 						{
 							flatPositions.Add( pos );
@@ -269,9 +269,9 @@ namespace Planetbase
 			float totalDistance = 0.0f;
 			for( int i = 0; i < offsets.Length; ++i )
 			{
-				Vector3 pos2 = pos + offsets[i];
+				Vector3 probePos = pos + offsets[i];
 				Vector3 hitPos;
-				if( PhysicsUtil.findFloor( pos2, out hitPos, Constants.LayerMaskTerrain ) )
+				if( PhysicsUtil.findFloor( probePos, out hitPos, Constants.LayerMaskTerrain ) )
 				{
 					totalDistance += Mathf.Abs( hitPos.y - targetHeight );
 
@@ -1035,11 +1035,11 @@ namespace Planetbase
 				Vector3 endPos = Selection.getLinkTarget().getPosition();
 
 				// Move start and end positions towards each other so they are just on the edge of each radius
-				Vector3 sub = endPos - startPos;
-				sub.y = 0.0f;
-				sub.Normalize();
-				startPos += sub * Selection.getSelected().getRadius();
-				endPos -= sub * Selection.getLinkTarget().getRadius();
+				Vector3 direction = endPos - startPos;
+				direction.y = 0.0f;
+				direction.Normalize();
+				startPos += direction * Selection.getSelected().getRadius();
+				endPos -= direction * Selection.getLinkTarget().getRadius();
 
 				// Convert start/end to screen space
 				startPos = Camera.main.WorldToScreenPoint( startPos );
