@@ -28,7 +28,7 @@ namespace Planetbase
 				mPlanets[i].transform.position = getPlanetPosition(i);
 	
 				Planet planet		= TypeList<Planet, PlanetList>.get()[i];
-				Renderer[] renderer	= mPlanets[i].GetComponentsInChildren<Renderer>();
+				Renderer[] renderers	= mPlanets[i].GetComponentsInChildren<Renderer>();
 				// Planets that need more milestones than the profile has earned get a far light so
 				// they appear unlit.
 				bool locked			= planet.getMilestonesToUnlock() > Singleton<Profile>.getInstance().getTotalMilestoneCount();
@@ -36,9 +36,9 @@ namespace Planetbase
 				// Shifts the light per index in proportion to its depth, so each planet is lit
 				// from the same angle relative to its own spot in the row.
 				lightPos.x			+= i * lightPos.z * 0.15f;
-				for(int j = 0; j < renderer.Length; ++j)
+				for(int j = 0; j < renderers.Length; ++j)
 				{
-					renderer[j].sharedMaterial.SetVector(ShaderProperty.SunPos, lightPos);
+					renderers[j].sharedMaterial.SetVector(ShaderProperty.SunPos, lightPos);
 				}
 			}
 		}
@@ -264,7 +264,7 @@ namespace Planetbase
 		public void renderMilestoneGauge(int planetIndex, float x, float y)
 		{
 			GUIStyle labelStyle	= mGuiRenderer.getLabelStyle(FontSize.VeryLarge, FontStyle.Bold, TextAnchor.UpperCenter, FontType.Normal);
-			GUIStyle labelStyle2= mGuiRenderer.getLabelStyle(FontSize.VeryLarge, FontStyle.Bold, TextAnchor.UpperCenter, FontType.Title);
+			GUIStyle titleLabelStyle = mGuiRenderer.getLabelStyle(FontSize.VeryLarge, FontStyle.Bold, TextAnchor.UpperCenter, FontType.Title);
 
 			float side			= GuiStyles.getIconSizeMedium() * 0.8f * getPlanetCountScale();
 
@@ -299,9 +299,9 @@ namespace Planetbase
 				GUI.Label(rect, content, labelStyle);
 			}
 
-			float count2	= Screen.width * 0.1f;
+			float labelWidth	= Screen.width * 0.1f;
 			string milestoneCount	= Singleton<Profile>.getInstance().getMilestoneCount(planetIndex) + "/" + count;
-			GUI.Label(new Rect(x - count2 * 0.5f, y + side * 0.5f, count2, Screen.height * 0.1f), milestoneCount, labelStyle2);
+			GUI.Label(new Rect(x - labelWidth * 0.5f, y + side * 0.5f, labelWidth, Screen.height * 0.1f), milestoneCount, titleLabelStyle);
 		}
 
 		public override void update(float timeStep)
