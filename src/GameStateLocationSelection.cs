@@ -70,7 +70,7 @@ namespace Planetbase
 
 		GameObject createPlanet(Planet planet, int index)
 		{
-			GameObject gameObject			= (GameObject)GameObject.Instantiate(planet.getPrefab());
+			GameObject gameObject			= GameObject.Instantiate(planet.getPrefab());
 			gameObject.name					= "Planet (" + planet.GetType().Name + ")";
 			gameObject.transform.localScale	= new Vector3(PlanetSelectScale, PlanetSelectScale, PlanetSelectScale);
 			gameObject.transform.SetParent(mScene.transform, false);
@@ -103,7 +103,7 @@ namespace Planetbase
 				mPlanets[i] = createPlanet(TypeList<Planet, PlanetList>.get()[i], i);
 			}
 
-			GameObject environment		= (GameObject)GameObject.Instantiate(ResourceList.getInstance().PrefabPlanetSelectionScene);
+			GameObject environment		= GameObject.Instantiate(ResourceList.getInstance().PrefabPlanetSelectionScene);
 			environment.name			= "background";
 			environment.transform.SetParent(mScene.transform, false);
 
