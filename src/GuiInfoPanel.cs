@@ -134,10 +134,10 @@ namespace Planetbase
 			if (component != null)
 			{
 				ComponentType componentType = component.getComponentType();
-				// Component type flags: 262144 marks alternative consumption and 131072 marks
+				// Component type flags: ComponentType.FlagAlternativeConsumption marks alternative consumption and ComponentType.FlagAlternativeProduction marks
 				// alternative production.
-				mAlternativeConsumption = componentType.hasFlag(262144);
-				mAlternativeProduction = componentType.hasFlag(131072);
+				mAlternativeConsumption = componentType.hasFlag(ComponentType.FlagAlternativeConsumption);
+				mAlternativeProduction = componentType.hasFlag(ComponentType.FlagAlternativeProduction);
 				mResourceConsumption = componentType.getResourceConsumption();
 				mOperatorSpecialization = componentType.getOperatorSpecialization();
 				mProduction = componentType.getProduction();

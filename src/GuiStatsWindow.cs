@@ -96,9 +96,9 @@ namespace Planetbase
 					string guiText = totalCount.ToString();
 					string tooltip = resourceType.getName() + ": " + totalCount.ToString();
 
-					// Usable counts appear in brackets only for resource types with flag 128, and
+					// Usable counts appear in brackets only for resource types with ResourceType.EFlags.Used, and
 					// only when they differ from the total.
-					if (totalCount != usableCount && resourceType.hasFlag(128))
+					if (totalCount != usableCount && resourceType.hasFlag(ResourceType.EFlags.Used))
 					{
 						guiText += " (" + usableCount + ")";
 						tooltip = StringList.get("tooltip_resource_usable", resourceType.getName(), totalCount.ToString(), usableCount.ToString());
