@@ -103,7 +103,7 @@ namespace Planetbase
                     mSpecializationLabelItems.Add(labelItem);
                     // Desired percentages run from 0 to 100 in steps of 5, bound to the stored
                     // permission value.
-                    GuiAmountSelector selector = new GuiAmountSelector(0, 100, AmountSelectorStep, landingPermissions.getSpecializationPercentage(specialization), onChange, 1);
+                    GuiAmountSelector selector = new GuiAmountSelector(0, 100, AmountSelectorStep, landingPermissions.getSpecializationPercentage(specialization), onChange, GuiAmountSelector.FlagShowPercentages);
                     selector.setHeight(iconSize);
                     selector.setTooltip(StringList.get("tooltip_specialization_target", selector.getCurrent() + "%", specialization.getNamePlural()));
                     specializationRowItem.addChild(selector);

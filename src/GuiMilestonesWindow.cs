@@ -17,7 +17,7 @@ namespace Planetbase
 			{
 				bool completed = Singleton<MilestoneManager>.getInstance().isCompleted(milestone);
 				Texture2D icon = completed ? ResourceList.getInstance().TextureMilestoneGaugeCompleted : ResourceList.getInstance().TextureMilestoneGauge;
-				currentRow.addChild(new GuiLabelItem(milestone.getName(), icon, milestone.getDescription(), 1));
+				currentRow.addChild(new GuiLabelItem(milestone.getName(), icon, milestone.getDescription(), GuiLabelItem.FlagNobackground));
 
 				// Starts a new row after every second item. When the count is even, this leaves an
 				// empty row at the end.
