@@ -30,7 +30,7 @@ namespace Planetbase
 			Vector3 floorPosition;
 			// The camera is kept 18 units above the ground under it so the approach never clips
 			// into terrain.
-			PhysicsUtil.findFloor( position, out floorPosition, 256 );
+			PhysicsUtil.findFloor( position, out floorPosition, Constants.LayerMaskTerrain );
 			float minHeight = floorPosition.y + 18.0f;
 
 			if( position.y < minHeight )
