@@ -349,9 +349,9 @@ namespace Planetbase
 		void updateHealth( float timeStep )
 		{
 			Indicator health = getIndicator( CharacterIndicator.Health );
-			// Humans with no condition, or with a condition carrying flag 4 while health is at
+			// Humans with no condition, or with a condition carrying ConditionType.FlagRecoverWhenHealthy while health is at
 			// VeryLow or above, recover instead of decaying.
-			if( mCondition == null || ( mCondition.hasFlag( 4 ) && health.getLevel() >= IndicatorLevel.VeryLow ) )
+			if( mCondition == null || ( mCondition.hasFlag( ConditionType.FlagRecoverWhenHealthy ) && health.getLevel() >= IndicatorLevel.VeryLow ) )
 			{
 				// Outside during a storm no recovery happens, since the storm in update is
 				// draining health at the same time.
@@ -400,7 +400,7 @@ namespace Planetbase
 						// Special case where doctors do better condition care
 						if( isInSickBaybed() )
 						{
-							// Being in a sick bay bed (flag 64 component) cuts condition health
+							// Being in a sick bay bed (ComponentType.FlagHeal component) cuts condition health
 							// decay by 25%.
 							updateTime *= 0.75f;  // Curious fact: not affect nutrition, water, sleep :)
 						}
@@ -413,7 +413,7 @@ namespace Planetbase
 					}
 					
 					// Contagious process
-					if( mInmunityToContagionTime <= 0.0f && conditionType.hasFlag( 1 ) && mCondition.getContagionTime() > 30.0f )
+					if( mInmunityToContagionTime <= 0.0f && conditionType.hasFlag( ConditionType.FlagContagious ) && mCondition.getContagionTime() > 30.0f )
 					{
 						mCondition.resetContagionTime();
 
@@ -443,7 +443,7 @@ namespace Planetbase
 				for( int i = 0; i < mInteractions.Count; i++ )
 				{
 					ConstructionComponent component = mInteractions[i].getSelectable() as ConstructionComponent;
-					if( component != null && component.getComponentType().hasFlag( 64 ) )
+					if( component != null && component.getComponentType().hasFlag( ComponentType.FlagHeal ) )
 					{
 						return true;
 					}
@@ -825,7 +825,7 @@ namespace Planetbase
 					if( component != null )
 					{
 						ComponentType componentType = component.getComponentType();
-						if( componentType.hasFlag( 2 ) || componentType.hasFlag( 64 ) )
+						if( componentType.hasFlag( ComponentType.FlagSleeper ) || componentType.hasFlag( ComponentType.FlagHeal ) )
 						{
 							return true;
 						}
@@ -849,9 +849,9 @@ namespace Planetbase
 		public override bool needsRestoring( )
 		{
 			ConstructionComponent component = getInteractionComponent();
-			// Only people interacting with a sick bay (flag 64) component and having a condition
+			// Only people interacting with a sick bay (ComponentType.FlagHeal) component and having a condition
 			// ask for a medic.
-			if( component != null && component.hasFlag( 64 ) && mState == Character.State.Interacting )
+			if( component != null && component.hasFlag( ComponentType.FlagHeal ) && mState == Character.State.Interacting )
 			{
 				return mCondition != null;
 			}
@@ -944,9 +944,9 @@ namespace Planetbase
 				for( int j = 0; j < intruders.Count; j++ )
 				{
 					Guest intruder = intruders[j] as Guest;
-					// Only living, conscious, interior intruders with status flag 4 and no more
+					// Only living, conscious, interior intruders with Character.StatusFlagDetected and no more
 					// than maxTargeters targeters qualify.
-					if( intruder != null && intruder.getTargeterCount() <= maxTargeters && intruder.getLocation() == Location.Interior && intruder != character && !intruder.isDead() && !intruder.isKo() && intruder.hasStatusFlag( 4 ) )
+					if( intruder != null && intruder.getTargeterCount() <= maxTargeters && intruder.getLocation() == Location.Interior && intruder != character && !intruder.isDead() && !intruder.isKo() && intruder.hasStatusFlag( Character.StatusFlagDetected ) )
 					{
 						float sqrLength = (character.getPosition() - intruder.getPosition()).sqrMagnitude;
 						if( sqrLength < maxSqrRange && sqrLength < longerSqrRange )
