@@ -762,10 +762,10 @@ namespace Planetbase
             GUIStyle style = getLabelStyle( FontSize.Normal, FontStyle.Bold, TextAnchor.LowerLeft );
             float height = GuiStyles.getIconSize();
             float offsetY = margin;
-            float offsetY2 = offsetY + margin * 2;
-            float offsetY3 = iconSize;
+            float iconOffsetY = offsetY + margin * 2;
+            float indicatorHeight = iconSize;
             float indicatorSize = Screen.height * 0.45f * 0.25f;
-            float indicatorOffsetY = offsetY2;
+            float indicatorOffsetY = iconOffsetY;
             ResourceList resourceList = ResourceList.getInstance();
             
             float width = Screen.height * 0.45f;
@@ -782,7 +782,7 @@ namespace Planetbase
             renderBigBox( new Rect( offsetX, offsetY, width, height ), true );
             offsetX += margin * 3;
 
-            Rect iconRect = new Rect( offsetX, offsetY2, iconSize, iconSize );
+            Rect iconRect = new Rect( offsetX, iconOffsetY, iconSize, iconSize );
             GUI.DrawTexture( iconRect, resourceList.Ui.Icon );
             // The width grows to 2.25 icons after the background is drawn, so the label text fits
             // to the right of the icon.
@@ -790,13 +790,13 @@ namespace Planetbase
             GUI.Label( iconRect, getContent( generalPanel.getColonistCountString(), resourceList.Icons.Male, StringList.get( "colonists" ) ), style );
             offsetX += iconRect.width + margin;
 
-            iconRect = new Rect( offsetX, offsetY2, iconSize, iconSize );
+            iconRect = new Rect( offsetX, iconOffsetY, iconSize, iconSize );
             GUI.DrawTexture( iconRect, resourceList.Ui.Icon );
             iconRect.width *= 2.25f;
             GUI.Label( iconRect, getContent( generalPanel.getBotCountString(), resourceList.Icons.Bot, StringList.get( "bots" ) ), style );
             offsetX += iconRect.width + margin;
             
-            renderIndicator( new Rect( offsetX, indicatorOffsetY, indicatorSize, offsetY3 ), environmentManager.getTimeIndicator(), style );
+            renderIndicator( new Rect( offsetX, indicatorOffsetY, indicatorSize, indicatorHeight ), environmentManager.getTimeIndicator(), style );
 
             // Extra indicator for displaying the time count after the game has ended.
             Challenge challenge = ChallengeManager.getInstance().getCurrentChallenge();
@@ -808,20 +808,20 @@ namespace Planetbase
                 GUIStyle timeIndicatorStyle = new GUIStyle( style );
                 timeIndicatorStyle.alignment = TextAnchor.MiddleCenter;
                 int currentDay = ( int )( Colony.getInstance().getGameTime() / EnvironmentManager.getInstance().getTime1Day() );
-                GUI.Label( new Rect( offsetX + indicatorSize * 0.1f, indicatorOffsetY, indicatorSize, offsetY3 ), currentDay + StringList.get( "charts_day_initial" ), timeIndicatorStyle );
+                GUI.Label( new Rect( offsetX + indicatorSize * 0.1f, indicatorOffsetY, indicatorSize, indicatorHeight ), currentDay + StringList.get( "charts_day_initial" ), timeIndicatorStyle );
                 GUI.color = Color.white;
             }
             
             if ( environmentManager.isWindIndicatorVisible() )
             {
                 offsetX += indicatorSize + margin * 2;
-                renderIndicator( new Rect( offsetX, indicatorOffsetY, indicatorSize, offsetY3 ), environmentManager.getWindIndicator(), style );
+                renderIndicator( new Rect( offsetX, indicatorOffsetY, indicatorSize, indicatorHeight ), environmentManager.getWindIndicator(), style );
             }
             
             if ( environmentManager.isCloudCoverIndicatorVisible() )
             {
                 offsetX += indicatorSize + margin * 2;
-                renderIndicator( new Rect( offsetX, indicatorOffsetY, indicatorSize, offsetY3 ), environmentManager.getCloudCoverIndicator(), style );
+                renderIndicator( new Rect( offsetX, indicatorOffsetY, indicatorSize, indicatorHeight ), environmentManager.getCloudCoverIndicator(), style );
             }
             
             renderSwitchPanelButton( callback );
