@@ -41,8 +41,8 @@ namespace Planetbase
 				for (int i = 0; i < count; i++)
 				{
 					ResourceAmount amount = totalAmounts.getAmount(i);
-					int amount2 = this.mUsableAmounts.getAmount(amount.getResourceType());
-					this.mResourceInfos[i].setAmount(amount.getResourceType(), amount.getAmount(), amount2);
+					int usableAmount = this.mUsableAmounts.getAmount(amount.getResourceType());
+					this.mResourceInfos[i].setAmount(amount.getResourceType(), amount.getAmount(), usableAmount);
 				}
 			}
 			else
@@ -50,9 +50,9 @@ namespace Planetbase
 				this.mResourceInfos.Clear();
 				for (int j = 0; j < count; j++)
 				{
-					ResourceAmount amount3 = totalAmounts.getAmount(j);
-					int amount4 = this.mUsableAmounts.getAmount(amount3.getResourceType());
-					this.mResourceInfos.Add(new ResourceInfo(amount3.getResourceType(), amount3.getAmount(), amount4));
+					ResourceAmount amount = totalAmounts.getAmount(j);
+					int usableAmount = this.mUsableAmounts.getAmount(amount.getResourceType());
+					this.mResourceInfos.Add(new ResourceInfo(amount.getResourceType(), amount.getAmount(), usableAmount));
 				}
 			}
 			// Sorted on every update because the in-place writes above follow the totals' order,
