@@ -46,8 +46,7 @@ namespace Planetbase
 		/// </summary>
 		private void onNoAlert(object parameter)
 		{
-			bool isTicked = mNoAlertItem.isTicked();
-			if (isTicked)
+			if (mNoAlertItem.isTicked())
 			{
 				Singleton<SecurityManager>.getInstance().setAlertState(AlertState.NoAlert);
 				mYellowAlertItem.setTicked(false);
@@ -59,8 +58,7 @@ namespace Planetbase
 
 		private void onYellowAlert(object parameter)
 		{
-			bool isTicked = mYellowAlertItem.isTicked();
-			if (isTicked)
+			if (mYellowAlertItem.isTicked())
 			{
 				Singleton<SecurityManager>.getInstance().setAlertState(AlertState.YellowAlert);
 				mNoAlertItem.setTicked(false);
@@ -72,8 +70,7 @@ namespace Planetbase
 
 		private void onRedAlert(object parameter)
 		{
-			bool isTicked = mRedAlertItem.isTicked();
-			if (isTicked)
+			if (mRedAlertItem.isTicked())
 			{
 				Singleton<SecurityManager>.getInstance().setAlertState(AlertState.RedAlert);
 				mNoAlertItem.setTicked(false);
