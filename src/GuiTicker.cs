@@ -23,10 +23,9 @@ namespace Planetbase
 			if (evolution < 0)
 			{
 				stringBuilder.AppendFormat("{0} ({1})", resourceType.getName(), evolution);
-				string text2 = text;
 				text = string.Concat(new object[]
 				{
-					text2,
+					text,
 					" (",
 					evolution,
 					")"
@@ -35,10 +34,9 @@ namespace Planetbase
 			else if (evolution > 0)
 			{
 				stringBuilder.AppendFormat("{0} (+{1})", resourceType.getName(), evolution);
-				string text3 = text;
 				text = string.Concat(new object[]
 				{
-					text3,
+					text,
 					" (+",
 					evolution,
 					")"
