@@ -127,7 +127,7 @@ namespace Planetbase
       /// <summary>
       /// Same hue as the main color with alpha 210 of 255, about 82% opaque.
       /// </summary>
-      public static readonly Color32 UiColorSelection = new Color32(UiColorMain.r, UiColorMain.g, UiColorMain.b, (byte)210);
+      public static readonly Color32 UiColorSelection = new Color32(UiColorMain.r, UiColorMain.g, UiColorMain.b, 210);
       public static readonly Color32 UiColorLow = new Color32(0xF2, 0xC9, 0x0C, 0xFF);
       public static readonly Color32 UiColorVeryLow = new Color32(0xE5, 0x6F, 0x19, 0xFF);
       public static readonly Color32 UiColorExtremelyLow = new Color32(0xD8, 0x31, 0x38, 0xFF);

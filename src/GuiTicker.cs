@@ -77,7 +77,7 @@ namespace Planetbase
 		{
 			if (this.mVisible)
 			{
-				this.mMaxOffset = (float)Screen.height * 0.15f;
+				this.mMaxOffset = Screen.height * 0.15f;
 				// At 2.5 per second the offset passes 10 after about 4 s of timeStep. It then
 				// resets and the first item is removed.
 				this.mOffset += timeStep * 2.5f;
