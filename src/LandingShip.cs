@@ -110,18 +110,18 @@ namespace Planetbase
 			this.mSize = size;
 			// The ship starts 75 units above the module and up to 150 units to either side, so
 			// each arrival comes in from a different place.
-			Vector3 vector = targetModule.getPosition() + Vector3.up * 75f + Vector3.right * UnityEngine.Random.Range(-150f, 150f);
+			Vector3 startPosition = targetModule.getPosition() + Vector3.up * 75f + Vector3.right * UnityEngine.Random.Range(-150f, 150f);
 			Vector3 floorPosition = targetModule.getFloorPosition();
-			Vector3 vector2 = new Vector3(floorPosition.x, vector.y, floorPosition.z);
-			Vector3 normalized = (vector2 - vector).normalized;
+			Vector3 levelTarget = new Vector3(floorPosition.x, startPosition.y, floorPosition.z);
+			Vector3 direction = (levelTarget - startPosition).normalized;
 			// Only the horizontal heading is kept. The ship faces the pad and then gets up to 45
 			// degrees of random yaw.
-			normalized.y = 0f;
-			this.mOriginalRotation = Quaternion.LookRotation(normalized) * Quaternion.Euler(0f, UnityEngine.Random.Range(-45f, 45f), 0f);
+			direction.y = 0f;
+			this.mOriginalRotation = Quaternion.LookRotation(direction) * Quaternion.Euler(0f, UnityEngine.Random.Range(-45f, 45f), 0f);
 			this.mFinalRotation = Quaternion.Euler(0f, UnityEngine.Random.Range(0f, 360f), 0f);
 			this.mState = LandingShip.State.Landing;
 			this.mTargetModule = targetModule;
-			this.mObject.transform.position = vector;
+			this.mObject.transform.position = startPosition;
 			this.mObject.transform.rotation = this.mOriginalRotation;
 		}
 
@@ -145,25 +145,25 @@ namespace Planetbase
 			int childCount = this.mModel.transform.childCount;
 			for (int i = 0; i < childCount; i++)
 			{
-				GameObject gameObject = this.mModel.transform.GetChild(i).gameObject;
-				if (gameObject.CompareTag("ShipEngine"))
+				GameObject child = this.mModel.transform.GetChild(i).gameObject;
+				if (child.CompareTag("ShipEngine"))
 				{
 					if (this.mObjectEngines == null)
 					{
 						this.mObjectEngines = new List<GameObject>();
 						this.mEngineParticles = new List<ParticleSystemData>();
 					}
-					int childCount2 = gameObject.transform.childCount;
-					for (int j = 0; j < childCount2; j++)
+					int engineChildCount = child.transform.childCount;
+					for (int j = 0; j < engineChildCount; j++)
 					{
-						GameObject gameObject2 = gameObject.transform.GetChild(j).gameObject;
+						GameObject engineChild = child.transform.GetChild(j).gameObject;
 						// One engine particle system per child of each ShipEngine-tagged object.
 						// They are released in end(), and setEnginesActive toggles them all.
 						ParticleSystemData particleSystemData = Singleton<ParticleManager>.getInstance().create(ResourceList.getInstance().Particles.Engine);
-						particleSystemData.getGameObject().transform.SetParent(gameObject2.transform, false);
+						particleSystemData.getGameObject().transform.SetParent(engineChild.transform, false);
 						this.mEngineParticles.Add(particleSystemData);
 					}
-					this.mObjectEngines.Add(gameObject);
+					this.mObjectEngines.Add(child);
 				}
 			}
 			this.mAnimation = this.mModel.GetComponent<Animation>();
@@ -438,14 +438,14 @@ namespace Planetbase
 
 		private void updateFlight(float timeStep)
 		{
-			Vector3 a = new Vector3(0.15f, 0.3f, 0.025f);
+			Vector3 drag = new Vector3(0.15f, 0.3f, 0.025f);
 			// Thrust is scaled by 10 against per-axis linear drag, in ship-local axes. At full
 			// forward thrust, terminal speed is 10/0.025 = 400; at full vertical thrust it is
 			// 10/0.3 ≈ 33.
-			this.mVelocity += (this.mThrust * 10f - Vector3.Scale(this.mVelocity, a)) * timeStep;
+			this.mVelocity += (this.mThrust * 10f - Vector3.Scale(this.mVelocity, drag)) * timeStep;
 			this.mRotationSpeed += (this.mRotationThrust * 10f - this.mRotationSpeed * 0.5f) * timeStep;
-			Vector3 b = this.mObject.transform.right * this.mVelocity.x + this.mObject.transform.up * this.mVelocity.y + this.mObject.transform.forward * this.mVelocity.z;
-			this.mObject.transform.position += b * timeStep;
+			Vector3 worldVelocity = this.mObject.transform.right * this.mVelocity.x + this.mObject.transform.up * this.mVelocity.y + this.mObject.transform.forward * this.mVelocity.z;
+			this.mObject.transform.position += worldVelocity * timeStep;
 			Vector3 eulerAngles = this.mObject.transform.rotation.eulerAngles;
 			// Roll and pitch are set outright each frame as cosmetic banking, from turn rate and
 			// forward speed. Pitch is capped at 10 degrees. Only yaw accumulates.
