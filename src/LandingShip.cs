@@ -554,8 +554,7 @@ namespace Planetbase
 		{
 			float magnitude = (this.getPosition() - this.mTargetModule.getPosition()).magnitude;
 			// Scales from 0 at the module up to 10 at 20 units or more away.
-			float result = 10f * Mathf.Min(20f, magnitude) * 0.05f;
-			return result;
+			return 10f * Mathf.Min(20f, magnitude) * 0.05f;
 		}
 
 		protected Vector3 getSpawnPosition(int i)
