@@ -561,7 +561,7 @@ namespace Planetbase
 		{
 			// Spawn points form rows of five behind the ship, stepping back one unit per row and
 			// with columns at -1 to 3 to the side, plus a small random jitter.
-			return this.getPosition() - this.getTransform().forward * (this.mTargetModule.getRadius() * 0.9f + (float)(i / 5)) + this.getTransform().right * (float)(i % 5 - 1) + MathUtil.randFlatVector(0.25f);
+			return this.getPosition() - this.getTransform().forward * (this.mTargetModule.getRadius() * 0.9f + (i / 5)) + this.getTransform().right * (i % 5 - 1) + MathUtil.randFlatVector(0.25f);
 		}
 
 		protected virtual bool canTakeOff()
