@@ -139,9 +139,9 @@ namespace Planetbase
 			this.mModel.name = "Landing Ship Model";
 			this.mModel.disablePhysics();
 			this.mTargetModule.addTargeter(this);
-			// Layer 16 is applied to the whole hierarchy, so it runs after the model has been
+			// Constants.LayerShips is applied to the whole hierarchy, so it runs after the model has been
 			// parented.
-			this.mObject.setLayerRecursive(16);
+			this.mObject.setLayerRecursive(Constants.LayerShips);
 			int childCount = this.mModel.transform.childCount;
 			for (int i = 0; i < childCount; i++)
 			{
