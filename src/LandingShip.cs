@@ -132,7 +132,7 @@ namespace Planetbase
 
 		protected virtual void postInit()
 		{
-			this.mModel = (GameObject)UnityEngine.Object.Instantiate(this.getPrefab());
+			this.mModel = UnityEngine.Object.Instantiate(this.getPrefab());
 			this.mModel.transform.parent = this.mObject.transform;
 			this.mModel.transform.position = this.mObject.transform.position;
 			this.mModel.transform.rotation = this.mObject.transform.rotation;
