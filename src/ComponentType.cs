@@ -163,10 +163,10 @@ namespace Planetbase
 
 			// If the prefab failed to load, mModel is still null here and Instantiate is called on
 			// it anyway.
-			GameObject component = UnityEngine.Object.Instantiate(mModel) as GameObject;
-			component.SetActive(true);
+			GameObject instance = UnityEngine.Object.Instantiate(mModel) as GameObject;
+			instance.SetActive(true);
 
-			return component;
+			return instance;
 		}
 
 		public List<ProductionItem> getProduction()
