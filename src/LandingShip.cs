@@ -552,9 +552,9 @@ namespace Planetbase
 
 		private float getSpeed()
 		{
-			float magnitude = (this.getPosition() - this.mTargetModule.getPosition()).magnitude;
+			float distance = (this.getPosition() - this.mTargetModule.getPosition()).magnitude;
 			// Scales from 0 at the module up to 10 at 20 units or more away.
-			return 10f * Mathf.Min(20f, magnitude) * 0.05f;
+			return 10f * Mathf.Min(20f, distance) * 0.05f;
 		}
 
 		protected Vector3 getSpawnPosition(int i)
@@ -575,15 +575,15 @@ namespace Planetbase
 			base.serialize(parent, name);
 			// base.serialize has just appended this ship's node, and the ship's fields are written
 			// into that node.
-			XmlNode lastChild = parent.LastChild;
-			Serialization.serializeFloat(lastChild, "state-time", this.mStateTime);
-			Serialization.serializeInt(lastChild, "state", (int)this.mState);
-			Serialization.serializeInt(lastChild, "target-module", this.mTargetModule.getId());
-			Serialization.serializeQuaternion(lastChild, "original-rotation", this.mOriginalRotation);
-			Serialization.serializeQuaternion(lastChild, "final-rotation", this.mFinalRotation);
-			Serialization.serializeInt(lastChild, "size", (int)this.mSize);
-			Serialization.serializeBool(lastChild, "intruders", this.mIntruders);
-			Serialization.serializeVector3(lastChild, "velocity", this.mVelocity);
+			XmlNode shipNode = parent.LastChild;
+			Serialization.serializeFloat(shipNode, "state-time", this.mStateTime);
+			Serialization.serializeInt(shipNode, "state", (int)this.mState);
+			Serialization.serializeInt(shipNode, "target-module", this.mTargetModule.getId());
+			Serialization.serializeQuaternion(shipNode, "original-rotation", this.mOriginalRotation);
+			Serialization.serializeQuaternion(shipNode, "final-rotation", this.mFinalRotation);
+			Serialization.serializeInt(shipNode, "size", (int)this.mSize);
+			Serialization.serializeBool(shipNode, "intruders", this.mIntruders);
+			Serialization.serializeVector3(shipNode, "velocity", this.mVelocity);
 		}
 
 		protected override void deserialize(XmlNode node)
