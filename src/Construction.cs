@@ -2295,11 +2295,11 @@ namespace Planetbase
       for (int i = mConstructions.Count, j = 0; j < i; ++j)
       {
         Construction candidate = mConstructions[j];
-        float sqrMagnitude = (candidate.getPosition() - position).sqrMagnitude;
-        if (sqrMagnitude < nearestSqrDistance)
+        float sqrDistance = (candidate.getPosition() - position).sqrMagnitude;
+        if (sqrDistance < nearestSqrDistance)
         {
           nearest = candidate;
-          nearestSqrDistance = sqrMagnitude;
+          nearestSqrDistance = sqrDistance;
         }
       }
       return nearest;
@@ -2314,11 +2314,11 @@ namespace Planetbase
         Construction candidate = mConstructions[j];
         if (candidate.getLocation() == Location.Interior)
         {
-          float sqrMagnitude = (candidate.getPosition() - position).sqrMagnitude;
-          if (sqrMagnitude < nearestSqrDistance)
+          float sqrDistance = (candidate.getPosition() - position).sqrMagnitude;
+          if (sqrDistance < nearestSqrDistance)
           {
             nearest = candidate;
-            nearestSqrDistance = sqrMagnitude;
+            nearestSqrDistance = sqrDistance;
           }
         }
       }
@@ -2383,10 +2383,10 @@ namespace Planetbase
           int potentialUserCount = construction.getPotentialUserCount(character);
           if (potentialUserCount == 0)
           {
-            float magnitude = (construction.getPosition() - character.getPosition()).magnitude;
-            if (magnitude < minDistance)
+            float distance = (construction.getPosition() - character.getPosition()).magnitude;
+            if (distance < minDistance)
             {
-              minDistance = magnitude;
+              minDistance = distance;
               result = construction;
             }
           }
