@@ -17,9 +17,9 @@ namespace Planetbase
       this.mMaxSize = 1;
       this.mHeight = 2f;
       this.mCost = new ResourceAmounts((string) null);
-      this.mCost.add((ResourceType) TypeList<ResourceType, ResourceTypeList>.find<Metal>(), 5);
-      this.mCost.add((ResourceType) TypeList<ResourceType, ResourceTypeList>.find<Bioplastic>(), 2);
-      this.mCost.add((ResourceType) TypeList<ResourceType, ResourceTypeList>.find<Semiconductors>(), 2);
+      this.mCost.add(TypeList<ResourceType, ResourceTypeList>.find<Metal>(), 5);
+      this.mCost.add(TypeList<ResourceType, ResourceTypeList>.find<Bioplastic>(), 2);
+      this.mCost.add(TypeList<ResourceType, ResourceTypeList>.find<Semiconductors>(), 2);
       this.mRequiredStructure.set<ModuleTypeTelescope>();
       // Replaces all flags with the named laser flag instead of ORing it in.
       this.mFlags = ModuleType.FlagAntiMeteorLaser;

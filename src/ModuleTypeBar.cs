@@ -15,11 +15,11 @@ namespace Planetbase
       // Includes tables both with and without chairs, so layouts can fit either.
       this.mComponentTypes = new ComponentType[5]
       {
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<DrinksMachine>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<BarTable>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<BarTableNoChairs>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<VideoScreen>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<DrinkingFountain>()
+        TypeList<ComponentType, ComponentTypeList>.find<DrinksMachine>(),
+        TypeList<ComponentType, ComponentTypeList>.find<BarTable>(),
+        TypeList<ComponentType, ComponentTypeList>.find<BarTableNoChairs>(),
+        TypeList<ComponentType, ComponentTypeList>.find<VideoScreen>(),
+        TypeList<ComponentType, ComponentTypeList>.find<DrinkingFountain>()
       };
       this.mFlags = 141360;
       this.mLayoutType = ModuleType.LayoutType.Cross;

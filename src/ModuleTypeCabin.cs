@@ -14,7 +14,7 @@ namespace Planetbase
       this.mMaxSize = 1;
       this.mComponentTypes = new ComponentType[1]
       {
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<Bed>()
+        TypeList<ComponentType, ComponentTypeList>.find<Bed>()
       };
       this.mFlags = 33808;
       this.mRequiredStructure.set<ModuleTypeDorm>();

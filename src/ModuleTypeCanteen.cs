@@ -15,11 +15,11 @@ namespace Planetbase
       this.mMaxSize = 2;
       this.mComponentTypes = new ComponentType[5]
       {
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<MealMaker>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<Table>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<TableSmall>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<VideoScreen>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<DrinkingFountain>()
+        TypeList<ComponentType, ComponentTypeList>.find<MealMaker>(),
+        TypeList<ComponentType, ComponentTypeList>.find<Table>(),
+        TypeList<ComponentType, ComponentTypeList>.find<TableSmall>(),
+        TypeList<ComponentType, ComponentTypeList>.find<VideoScreen>(),
+        TypeList<ComponentType, ComponentTypeList>.find<DrinkingFountain>()
       };
       // Same flags as the bar.
       this.mFlags = 141360;

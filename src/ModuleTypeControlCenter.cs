@@ -20,10 +20,10 @@ namespace Planetbase
       // before this constructor runs.
       this.mComponentTypes = new ComponentType[4]
       {
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<SecurityConsole>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<RadioConsole>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<TelescopeConsole>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<Armory>()
+        TypeList<ComponentType, ComponentTypeList>.find<SecurityConsole>(),
+        TypeList<ComponentType, ComponentTypeList>.find<RadioConsole>(),
+        TypeList<ComponentType, ComponentTypeList>.find<TelescopeConsole>(),
+        TypeList<ComponentType, ComponentTypeList>.find<Armory>()
       };
       // Cannot be built until an oxygen generator exists.
       this.mRequiredStructure.set<ModuleTypeOxygenGenerator>();

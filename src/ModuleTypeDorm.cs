@@ -14,7 +14,7 @@ namespace Planetbase
       this.mMaxSize = 2;
       this.mComponentTypes = new ComponentType[1]
       {
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<Bunk>()
+        TypeList<ComponentType, ComponentTypeList>.find<Bunk>()
       };
       // Same flags as the cabin, so both house colonists in the same way.
       this.mFlags = 33808;

@@ -15,9 +15,9 @@ namespace Planetbase
       this.mLayoutType = ModuleType.LayoutType.Cross;
       this.mComponentTypes = new ComponentType[3]
       {
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<SparesWorkshop>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<SemiconductorFoundry>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<ArmsWorkshop>()
+        TypeList<ComponentType, ComponentTypeList>.find<SparesWorkshop>(),
+        TypeList<ComponentType, ComponentTypeList>.find<SemiconductorFoundry>(),
+        TypeList<ComponentType, ComponentTypeList>.find<ArmsWorkshop>()
       };
       this.mFlags = 1058864;
       // Chain: oxygen generator, then processing plant, then factory, then robotics facility.

@@ -15,8 +15,8 @@ namespace Planetbase
       this.mLayoutType = ModuleType.LayoutType.Normal;
       this.mComponentTypes = new ComponentType[2]
       {
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<Workbench>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<TissueSynthesizer>()
+        TypeList<ComponentType, ComponentTypeList>.find<Workbench>(),
+        TypeList<ComponentType, ComponentTypeList>.find<TissueSynthesizer>()
       };
       // Same flags as the control center.
       this.mFlags = 1050672;

@@ -12,9 +12,9 @@ namespace Planetbase
     {
       // Any existing "ModuleTypes" scene object is destroyed before the types are registered.
       GameObject gameObject = GameObject.Find("ModuleTypes");
-      if ((UnityEngine.Object) gameObject != (UnityEngine.Object) null)
+      if (gameObject != null)
       {
-        UnityEngine.Object.Destroy((UnityEngine.Object) gameObject);
+        UnityEngine.Object.Destroy(gameObject);
       }
       // Registration order is the order of the list. Requirements are stored by name, so a type
       // may name one that is registered later.

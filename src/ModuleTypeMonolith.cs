@@ -16,9 +16,9 @@ namespace Planetbase
       this.mPrestige = 60;
       // Explicit cost of 10 bioplastic, 30 metal and 10 semiconductors.
       this.mCost = new ResourceAmounts((string) null);
-      this.mCost.add((ResourceType) TypeList<ResourceType, ResourceTypeList>.find<Bioplastic>(), 10);
-      this.mCost.add((ResourceType) TypeList<ResourceType, ResourceTypeList>.find<Metal>(), 30);
-      this.mCost.add((ResourceType) TypeList<ResourceType, ResourceTypeList>.find<Semiconductors>(), 10);
+      this.mCost.add(TypeList<ResourceType, ResourceTypeList>.find<Bioplastic>(), 10);
+      this.mCost.add(TypeList<ResourceType, ResourceTypeList>.find<Metal>(), 30);
+      this.mCost.add(TypeList<ResourceType, ResourceTypeList>.find<Semiconductors>(), 10);
       this.mRequiredStructure.set<ModuleTypePyramid>();
       this.initStrings();
     }

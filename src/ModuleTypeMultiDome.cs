@@ -15,12 +15,12 @@ namespace Planetbase
       this.mMaxSize = 3;
       this.mComponentTypes = new ComponentType[6]
       {
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<Bench>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<DecorativePlant>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<Treadmill>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<ExerciseBar>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<VideoScreen>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<DrinkingFountain>()
+        TypeList<ComponentType, ComponentTypeList>.find<Bench>(),
+        TypeList<ComponentType, ComponentTypeList>.find<DecorativePlant>(),
+        TypeList<ComponentType, ComponentTypeList>.find<Treadmill>(),
+        TypeList<ComponentType, ComponentTypeList>.find<ExerciseBar>(),
+        TypeList<ComponentType, ComponentTypeList>.find<VideoScreen>(),
+        TypeList<ComponentType, ComponentTypeList>.find<DrinkingFountain>()
       };
       this.mFlags = ModuleType.FlagDome | ModuleType.FlagLightAtNight | ModuleType.FlagWalkable | ModuleType.FlagSnapComponents;
       this.mLayoutType = ModuleType.LayoutType.Cross;

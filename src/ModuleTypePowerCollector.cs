@@ -13,7 +13,7 @@ namespace Planetbase
       this.mMaxSize = 2;
       // Size 3 is unlocked by the mega collector tech, beyond the normal range of 0 to 2.
       this.mExtraSize = 3;
-      this.mExtraSizeTech = (Tech) TypeList<Tech, TechList>.find<TechMegaCollector>();
+      this.mExtraSizeTech = TypeList<Tech, TechList>.find<TechMegaCollector>();
       this.mPowerStorageCapacity = 5000000;
       this.mExterior = true;
       this.mHeight = 1.5f;

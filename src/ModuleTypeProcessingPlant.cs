@@ -10,8 +10,8 @@ namespace Planetbase
     {
       this.mComponentTypes = new ComponentType[2]
       {
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<BioplasticProcessor>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<MetalProcessor>()
+        TypeList<ComponentType, ComponentTypeList>.find<BioplasticProcessor>(),
+        TypeList<ComponentType, ComponentTypeList>.find<MetalProcessor>()
       };
       this.mIcon = loadIcon();
       this.mPowerGeneration = -1000;

@@ -17,8 +17,8 @@ namespace Planetbase
       this.mPrestige = 30;
       // Cost is built here rather than left at the default.
       this.mCost = new ResourceAmounts((string) null);
-      this.mCost.add((ResourceType) TypeList<ResourceType, ResourceTypeList>.find<Bioplastic>(), 20);
-      this.mCost.add((ResourceType) TypeList<ResourceType, ResourceTypeList>.find<Metal>(), 10);
+      this.mCost.add(TypeList<ResourceType, ResourceTypeList>.find<Bioplastic>(), 20);
+      this.mCost.add(TypeList<ResourceType, ResourceTypeList>.find<Metal>(), 10);
       this.mRequiredStructure.set<ModuleTypeSolarPanel>();
       this.mFlags |= 32;
       // Navigation radius is half of the fourth valid size.

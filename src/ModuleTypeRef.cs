@@ -22,9 +22,9 @@ namespace Planetbase
     /// </summary>
     public ModuleType get()
     {
-      if (this.mModuleType == (ModuleType) null && this.mName != null)
+      if (this.mModuleType == null && this.mName != null)
       {
-        this.mModuleType = (ModuleType) TypeList<ModuleType, ModuleTypeList>.find(this.mName);
+        this.mModuleType = TypeList<ModuleType, ModuleTypeList>.find(this.mName);
       }
       return this.mModuleType;
     }

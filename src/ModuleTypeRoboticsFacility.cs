@@ -11,8 +11,8 @@ namespace Planetbase
     {
       this.mComponentTypes = new ComponentType[2]
       {
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<BotAutoRepair>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<BotWorkshop>()
+        TypeList<ComponentType, ComponentTypeList>.find<BotAutoRepair>(),
+        TypeList<ComponentType, ComponentTypeList>.find<BotWorkshop>()
       };
       this.mIcon = loadIcon();
       this.mPowerGeneration = -3000;

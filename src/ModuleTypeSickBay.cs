@@ -15,8 +15,8 @@ namespace Planetbase
       this.mMaxSize = 1;
       this.mComponentTypes = new ComponentType[2]
       {
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<SickBayBed>(),
-        (ComponentType) TypeList<ComponentType, ComponentTypeList>.find<MedicalCabinet>()
+        TypeList<ComponentType, ComponentTypeList>.find<SickBayBed>(),
+        TypeList<ComponentType, ComponentTypeList>.find<MedicalCabinet>()
       };
       this.mFlags = ModuleType.FlagDome | ModuleType.FlagLightAtNight | ModuleType.FlagWalkable;
       this.mLayoutType = ModuleType.LayoutType.Normal;

@@ -14,12 +14,12 @@ namespace Planetbase
       this.mMinSize = 1;
       this.mMaxSize = 3;
       this.mExtraSize = 4;
-      this.mExtraSizeTech = (Tech) TypeList<Tech, TechList>.find<TechColossalPanel>();
+      this.mExtraSizeTech = TypeList<Tech, TechList>.find<TechColossalPanel>();
       this.mHeight = 1.5f;
       // The decay time controls how often repairs are needed.
       this.mCondicionDecayTime = 2400f;
       this.mFlags = 128;
-      this.mRepairResource = (ResourceType) TypeList<ResourceType, ResourceTypeList>.find<Spares>();
+      this.mRepairResource = TypeList<ResourceType, ResourceTypeList>.find<Spares>();
       this.mExteriorNavRadius = 2f;
       this.initStrings();
     }

@@ -14,7 +14,7 @@ namespace Planetbase
       this.mMinSize = 1;
       this.mMaxSize = 3;
       this.mExtraSize = 4;
-      this.mExtraSizeTech = (Tech) TypeList<Tech, TechList>.find<TechMassiveStorage>();
+      this.mExtraSizeTech = TypeList<Tech, TechList>.find<TechMassiveStorage>();
       this.mFlags = 56;
       this.mLayoutType = ModuleType.LayoutType.Circular;
       this.mRequiredStructure.set<ModuleTypeOxygenGenerator>();

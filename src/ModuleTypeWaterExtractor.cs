@@ -15,7 +15,7 @@ namespace Planetbase
       this.mMaxSize = 1;
       // Size 2 is only offered once the super extractor tech is known.
       this.mExtraSize = 2;
-      this.mExtraSizeTech = (Tech) TypeList<Tech, TechList>.find<TechSuperExtractor>();
+      this.mExtraSizeTech = TypeList<Tech, TechList>.find<TechSuperExtractor>();
       this.mHeight = 1f;
       this.mWaterGeneration = 5000;
       this.mExteriorNavRadius = 3f;

@@ -15,12 +15,12 @@ namespace Planetbase
       this.mMinSize = 0;
       this.mMaxSize = 2;
       this.mExtraSize = 3;
-      this.mExtraSizeTech = (Tech) TypeList<Tech, TechList>.find<TechGoliathTurbine>();
+      this.mExtraSizeTech = TypeList<Tech, TechList>.find<TechGoliathTurbine>();
       this.mHeight = 2f;
       // Decays over 3300, compared with 2400 for the solar panel.
       this.mCondicionDecayTime = 3300f;
       this.mFlags = 65600;
-      this.mRepairResource = (ResourceType) TypeList<ResourceType, ResourceTypeList>.find<Spares>();
+      this.mRepairResource = TypeList<ResourceType, ResourceTypeList>.find<Spares>();
       this.mRequiredStructure.set<ModuleTypeSolarPanel>();
       this.mExteriorNavRadius = 2f;
       this.initStrings();
