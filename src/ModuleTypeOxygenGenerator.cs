@@ -17,7 +17,7 @@ namespace Planetbase
       this.mMaxSize = 1;
       // Many interior modules require this module, so it gates most of the base.
       this.mOxygenGeneration = 20;
-      this.mFlags = 16;
+      this.mFlags = ModuleType.FlagDome;
       this.mLayoutType = ModuleType.LayoutType.Circular;
       this.initStrings();
     }

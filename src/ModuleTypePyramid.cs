@@ -20,7 +20,7 @@ namespace Planetbase
       this.mCost.add(TypeList<ResourceType, ResourceTypeList>.find<Bioplastic>(), 20);
       this.mCost.add(TypeList<ResourceType, ResourceTypeList>.find<Metal>(), 10);
       this.mRequiredStructure.set<ModuleTypeSolarPanel>();
-      this.mFlags |= 32;
+      this.mFlags |= ModuleType.FlagLightAtNight;
       // Navigation radius is half of the fourth valid size.
       this.mExteriorNavRadius = Module.ValidSizes[3] * 0.5f;
       this.mRequiredStructure.set<ModuleTypeSignpost>();

@@ -18,7 +18,7 @@ namespace Planetbase
       this.mHeight = 1.5f;
       // The decay time controls how often repairs are needed.
       this.mCondicionDecayTime = 2400f;
-      this.mFlags = 128;
+      this.mFlags = ModuleType.FlagNeedsLight;
       this.mRepairResource = TypeList<ResourceType, ResourceTypeList>.find<Spares>();
       this.mExteriorNavRadius = 2f;
       this.initStrings();
