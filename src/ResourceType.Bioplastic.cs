@@ -14,7 +14,7 @@ namespace Planetbase
 			mSize = ResourceType.LargeResourceSize;
 			mMerchantCategory = MerchantCategory.Industrial;
 			// Adds to base-class flags instead of replacing them.
-			mFlags |= 128;
+			mFlags |= ResourceType.EFlags.Used;
 		}
 	}
 }

@@ -12,7 +12,7 @@ namespace Planetbase
 			mModel = null;
 			mIcon = loadIcon();
 			mValue = 1;
-			mFlags = 2;
+			mFlags = ResourceType.EFlags.Inmaterial;
 		}
 	}
 }

@@ -14,7 +14,7 @@ namespace Planetbase
 			mValue = 15;
 			mMerchantCategory = MerchantCategory.Industrial;
 			// OR-ed in, keeping any flags the base class set.
-			mFlags |= 128;
+			mFlags |= ResourceType.EFlags.Used;
 		}
 	}
 }
