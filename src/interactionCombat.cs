@@ -47,7 +47,7 @@ namespace Planetbase
 		{
 			// Gun particles are attached only for an armed character whose first interaction is
 			// this one, so a character fighting several foes gets only one emitter.
-			if(character.hasStatusFlag(1) && this == character.getFirstInteraction())
+			if(character.hasStatusFlag(Character.StatusFlagArmed) && this == character.getFirstInteraction())
 			{
 				GameObject particles = Object.Instantiate(ResourceList.getInstance().Particles.Gun) as GameObject;
 				Transform weaponAnchor = character.getProp().findTaggedObject("AnchorPoint").transform;
@@ -90,7 +90,7 @@ namespace Planetbase
 				// Sounds repeat every 0.5 s when firing and every 1 s when punching.
 				if(mSoundTimeA <= 0)
 				{
-					if(mCharacter.hasStatusFlag(1))
+					if(mCharacter.hasStatusFlag(Character.StatusFlagArmed))
 					{
 						mCharacter.playSound(SoundList.getInstance().CharacterFire);
 						mSoundTimeA = 0.5f;
@@ -119,7 +119,7 @@ namespace Planetbase
 				mSoundTimeB -= timeStep;
 				if(mSoundTimeB <= 0)
 				{
-					if(character.hasStatusFlag(1))
+					if(character.hasStatusFlag(Character.StatusFlagArmed))
 					{
 						character.playSound(SoundList.getInstance().CharacterFire);
 						mSoundTimeB = 0.5f;
@@ -143,10 +143,10 @@ namespace Planetbase
 			// attack, provided character is still alive
 			if(!characterB.isDead())
 			{
-				if(characterA.hasStatusFlag(1))
+				if(characterA.hasStatusFlag(Character.StatusFlagArmed))
 				{
 					// shooting someone hurts, some specializations take less damage
-					float damageFactor = characterB.getSpecialization().hasFlag(32) ? 0.8f : 1.0f;
+					float damageFactor = characterB.getSpecialization().hasFlag(Specialization.FlagSecurity) ? 0.8f : 1.0f;
 
 					characterB.setCondition(TypeList<ConditionType, ConditionTypeList>.find<ConditionCombatWounds>());
 					if (characterB.decayIndicator(CharacterIndicator.Health, Random.Range(timeStep * 0.1f, timeStep * 0.2f) * damageFactor))
@@ -194,7 +194,7 @@ namespace Planetbase
 		{
 			List<CharacterAnimation> characterAnimations = new List<CharacterAnimation>();
 			
-			if(character.hasStatusFlag(1))
+			if(character.hasStatusFlag(Character.StatusFlagArmed))
 			{
 				characterAnimations.Add(new CharacterAnimation(CharacterAnimationType.Shoot, CharacterProp.Count, CharacterProp.Gun));
 			}

@@ -99,12 +99,12 @@ namespace Planetbase
 
 		public override bool requiresTracksuit()
 		{
-			return ((ConstructionComponent)mSelectable).hasFlag(33554432);
+			return ((ConstructionComponent)mSelectable).hasFlag(ComponentType.FlagRequiresTracksuit);
 		}
 
 		public override bool requiresUncoveredHead()
 		{
-			return ((ConstructionComponent)mSelectable).hasFlag(67108864);
+			return ((ConstructionComponent)mSelectable).hasFlag(ComponentType.FlagRequiresUncoveredHead);
 		}
 
 		public override Construction getCurrentConstruction()

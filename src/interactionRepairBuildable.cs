@@ -19,7 +19,7 @@ namespace Planetbase
 			base.postInit();
 			
 			// add sparks emitter (if a person is repairing)
-			if(mCharacter != null && mCharacter.hasFlag(2))
+			if(mCharacter != null && mCharacter.hasFlag(Specialization.FlagBuilder))
 			{
 				mSparks = Singleton<ParticleManager>.getInstance().create(ResourceList.getInstance().Particles.Sparks);
 				mSparks.setName("RepairBuildable Sparks");
@@ -62,7 +62,7 @@ namespace Planetbase
 			if(base.update(timeStep))
 				return true;
 			
-			if(mCharacter.hasFlag(2) && mSoundId == -1)
+			if(mCharacter.hasFlag(Specialization.FlagBuilder) && mSoundId == -1)
 				mSoundId = mSelectable.playSoundLoop(SoundList.getInstance().ConstructionRepair);
 			
 			bool unfitForWork = mTime > 65f || !mCharacter.isFitForCriticalWork() || (!mCharacter.isFitForWork() && mTime > 19.5f);
