@@ -108,7 +108,7 @@ namespace Planetbase
                             // A 60Hz frame lasts about 16667 us, so percent is average / 16667 *
                             // 100, which is roughly average * 0.006; for example 1000 us gives
                             // 6.00%.
-                            GUI.Label(new Rect(columnLeft4, left, 200, 100), ((float) average * 0.006f).ToString("n2")+"%");
+                            GUI.Label(new Rect(columnLeft4, left, 200, 100), (average * 0.006f).ToString("n2")+"%");
                         }
                     }
 
