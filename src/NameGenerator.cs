@@ -78,15 +78,15 @@ namespace Planetbase
 			string[] tokens = lastName.Split( new char[] { '-' } );
 			if( tokens.Length > 1 && random != 0 )
 			{
-				string[] tokens1 = null;
+				string[] otherTokens = null;
 				// Loops until it finds a hyphenated last name, so it never ends if the list has
 				// none.
-				while( tokens1 == null || tokens1.Length <= 1 )
+				while( otherTokens == null || otherTokens.Length <= 1 )
 				{
-					tokens1 = mLastNames[mRandom.Next( 0, mLastNames.Length )].Split( new char[] { '-' } );
+					otherTokens = mLastNames[mRandom.Next( 0, mLastNames.Length )].Split( new char[] { '-' } );
 				}
 				
-				return tokens[0] + tokens1[tokens1.Length - 1];
+				return tokens[0] + otherTokens[otherTokens.Length - 1];
 			}
 			
 			// Hyphens join parts with no gap, for example "A-b" becomes "Ab".
