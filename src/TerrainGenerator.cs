@@ -213,7 +213,7 @@ namespace Planetbase
             // Check the four corners of a patch
             Vector3 position = terrain.transform.position;
             Vector3 forward = camera.transform.forward;
-            Vector3 position2 = camera.transform.position;
+            Vector3 cameraPosition = camera.transform.position;
             Vector3[] corners =
             {
                 position,
@@ -224,7 +224,7 @@ namespace Planetbase
 
             // If the camera is over a terrain patch, it must be visible.
             // Note that for this to work properly, the size of a patch should always be larger than half of the camera's far distance.
-            Vector3 positionDifference = position2 - terrain.transform.position;
+            Vector3 positionDifference = cameraPosition - terrain.transform.position;
             if (positionDifference.x >= 0f && positionDifference.x <= PatchSize &&
                 positionDifference.z >= 0f && positionDifference.z <= PatchSize)
             {
@@ -234,7 +234,7 @@ namespace Planetbase
             // If any corner of a terrain patch is in front of the camera, it must be visible.
             for (int i = 0; i < 4; i++)
             {
-                Vector3 cornerForward = (corners[i] - position2).normalized;
+                Vector3 cornerForward = (corners[i] - cameraPosition).normalized;
                 // A corner counts as in front when it lies within 60 degrees of the view direction
                 // (cos 60 degrees = 0.5).
                 if (Vector3.Dot(cornerForward, forward) > 0.5f)
@@ -684,7 +684,7 @@ namespace Planetbase
                     Debug.LogWarning("Size should be an odd number but it is:" + size);
                 }
 
-                float value = getFactor(depth, RandomFactors);
+                float noiseAmplitude = getFactor(depth, RandomFactors);
 
                 // Apply distance affecting random as well as global features
                 int mapSize = HeightmapSize;
@@ -703,7 +703,7 @@ namespace Planetbase
                 }
                 if (distancePercent > 0.25f)
                 {
-                    value += getFactor(depth, DistantRandomFactors);
+                    noiseAmplitude += getFactor(depth, DistantRandomFactors);
                 }
 
                 int rightX = x + size - 1;
@@ -718,23 +718,23 @@ namespace Planetbase
                 // keeps neighbouring squares continuous.
                 if (mHeights[x, y + halfSizeInt] == Invalid)
                 {
-                    mHeights[x, y + halfSizeInt] = (topLeft + bottomLeft) * 0.5f + Random.Range(-value, value) + heightOffset;
+                    mHeights[x, y + halfSizeInt] = (topLeft + bottomLeft) * 0.5f + Random.Range(-noiseAmplitude, noiseAmplitude) + heightOffset;
                 }
                 if (mHeights[rightX, y + halfSizeInt] == Invalid)
                 {
-                    mHeights[rightX, y + halfSizeInt] = (topRight + bottomRight) * 0.5f + Random.Range(-value, value) + heightOffset;
+                    mHeights[rightX, y + halfSizeInt] = (topRight + bottomRight) * 0.5f + Random.Range(-noiseAmplitude, noiseAmplitude) + heightOffset;
                 }
                 if (mHeights[x + halfSizeInt, y] == Invalid)
                 {
-                    mHeights[x + halfSizeInt, y] = (topLeft + topRight) * 0.5f + Random.Range(-value, value) + heightOffset;
+                    mHeights[x + halfSizeInt, y] = (topLeft + topRight) * 0.5f + Random.Range(-noiseAmplitude, noiseAmplitude) + heightOffset;
                 }
                 if (mHeights[x + halfSizeInt, bottomY] == Invalid)
                 {
-                    mHeights[x + halfSizeInt, bottomY] = (bottomLeft + bottomRight) * 0.5f + Random.Range(-value, value) + heightOffset;
+                    mHeights[x + halfSizeInt, bottomY] = (bottomLeft + bottomRight) * 0.5f + Random.Range(-noiseAmplitude, noiseAmplitude) + heightOffset;
                 }
                 if (mHeights[x + halfSizeInt, y + halfSizeInt] == Invalid)
                 {
-                    mHeights[x + halfSizeInt, y + halfSizeInt] = (topLeft + topRight + bottomLeft + bottomRight) * 0.25f + Random.Range(-value, value) + heightOffset;
+                    mHeights[x + halfSizeInt, y + halfSizeInt] = (topLeft + topRight + bottomLeft + bottomRight) * 0.25f + Random.Range(-noiseAmplitude, noiseAmplitude) + heightOffset;
                 }
 
                 iterateGeneration(x, y, halfSizePlusOne, depth + 1);
@@ -779,20 +779,20 @@ namespace Planetbase
 
             if (limitStartX != limitEndX)
             {
-                Terrain terrain2 = mTerrainGrid[limitEndX, limitStartZ];
-                flattenSurface(terrain2, position, radius, height);
+                Terrain neighbourTerrain = mTerrainGrid[limitEndX, limitStartZ];
+                flattenSurface(neighbourTerrain, position, radius, height);
             }
 
             if (limitStartZ != limitEndZ)
             {
-                Terrain terrain2 = mTerrainGrid[limitStartX, limitEndZ];
-                flattenSurface(terrain2, position, radius, height);
+                Terrain neighbourTerrain = mTerrainGrid[limitStartX, limitEndZ];
+                flattenSurface(neighbourTerrain, position, radius, height);
             }
 
             if (limitStartX != limitEndX && limitStartZ != limitEndZ)
             {
-                Terrain terrain2 = mTerrainGrid[limitEndX, limitEndZ];
-                flattenSurface(terrain2, position, radius, height);
+                Terrain neighbourTerrain = mTerrainGrid[limitEndX, limitEndZ];
+                flattenSurface(neighbourTerrain, position, radius, height);
             }
 
             // Snap exterior navigation nodes to flat terrain, so that agents don't stop at the edge.
@@ -802,12 +802,12 @@ namespace Planetbase
         }
 
         // Flatten a terrain line.
-        public void flatten(Vector3 position, Vector3 position2, float radius, float height)
+        public void flatten(Vector3 position, Vector3 endPosition, float radius, float height)
         {
             mFlattenTimer.start();
 
-            float distance = (position2 - position).magnitude;
-            Vector3 directionNorm = (position2 - position).normalized;
+            float distance = (endPosition - position).magnitude;
+            Vector3 directionNorm = (endPosition - position).normalized;
             // Discs are 0.75 * radius apart, so consecutive discs overlap. The end point itself is
             // not included.
             float overlap = radius * 0.75f;
@@ -837,20 +837,20 @@ namespace Planetbase
 
                 if (limitStartX != limitEndX)
                 {
-                    Terrain terrain2 = mTerrainGrid[limitEndX, limitStartZ];
-                    addTexture(terrain2, position, radius, texture);
+                    Terrain neighbourTerrain = mTerrainGrid[limitEndX, limitStartZ];
+                    addTexture(neighbourTerrain, position, radius, texture);
                 }
 
                 if (limitStartZ != limitEndZ)
                 {
-                    Terrain terrain2 = mTerrainGrid[limitStartX, limitEndZ];
-                    addTexture(terrain2, position, radius, texture);
+                    Terrain neighbourTerrain = mTerrainGrid[limitStartX, limitEndZ];
+                    addTexture(neighbourTerrain, position, radius, texture);
                 }
 
                 if (limitStartX != limitEndX && limitStartZ != limitEndZ)
                 {
-                    Terrain terrain2 = mTerrainGrid[limitEndX, limitEndZ];
-                    addTexture(terrain2, position, radius, texture);
+                    Terrain neighbourTerrain = mTerrainGrid[limitEndX, limitEndZ];
+                    addTexture(neighbourTerrain, position, radius, texture);
                 }
             }
 
@@ -919,20 +919,20 @@ namespace Planetbase
 
                 if (limitStartX != limitEndX)
                 {
-                    Terrain terrain2 = mTerrainGrid[limitEndX, limitStartZ];
-                    clearDetails(terrain2, position, radius);
+                    Terrain neighbourTerrain = mTerrainGrid[limitEndX, limitStartZ];
+                    clearDetails(neighbourTerrain, position, radius);
                 }
 
                 if (limitStartZ != limitEndZ)
                 {
-                    Terrain terrain2 = mTerrainGrid[limitStartX, limitEndZ];
-                    clearDetails(terrain2, position, radius);
+                    Terrain neighbourTerrain = mTerrainGrid[limitStartX, limitEndZ];
+                    clearDetails(neighbourTerrain, position, radius);
                 }
 
                 if (limitStartX != limitEndX && limitStartZ != limitEndZ)
                 {
-                    Terrain terrain2 = mTerrainGrid[limitEndX, limitEndZ];
-                    clearDetails(terrain2, position, radius);
+                    Terrain neighbourTerrain = mTerrainGrid[limitEndX, limitEndZ];
+                    clearDetails(neighbourTerrain, position, radius);
                 }
             }
 
