@@ -947,10 +947,10 @@ namespace Planetbase
             position -= terrain.transform.position;
             // Half-width of the sample window. For r = 10 that is 257 * 20 / 500 = 10.28 samples,
             // and the window is 21 samples wide.
-            float displacement = (float)PatchHeightmapSize * 2f * radius / PatchSize;
+            float displacement = PatchHeightmapSize * 2f * radius / PatchSize;
             int size = Mathf.RoundToInt(displacement * 2f);
-            int x = Mathf.RoundToInt((float)PatchHeightmapSize * position.x / PatchSize - displacement);
-            int y = Mathf.RoundToInt((float)PatchHeightmapSize * position.z / PatchSize - displacement);
+            int x = Mathf.RoundToInt(PatchHeightmapSize * position.x / PatchSize - displacement);
+            int y = Mathf.RoundToInt(PatchHeightmapSize * position.z / PatchSize - displacement);
             // About 1.95 world units per heightmap sample.
             float factor = TotalSize / AlphamapSize;
             int sizeX = Mathf.Clamp(x + size, 0, PatchHeightmapSize);
@@ -1003,8 +1003,8 @@ namespace Planetbase
 
             float displacement = 256f * radius / PatchSize;
             int size = Mathf.RoundToInt(displacement * 2f);
-            int x = Mathf.RoundToInt((float)PatchDetailSize * position.x / PatchSize - displacement);
-            int y = Mathf.RoundToInt((float)PatchDetailSize * position.z / PatchSize - displacement);
+            int x = Mathf.RoundToInt(PatchDetailSize * position.x / PatchSize - displacement);
+            int y = Mathf.RoundToInt(PatchDetailSize * position.z / PatchSize - displacement);
             // 500 / 127, about 3.94 units per detail cell.
             float factor = PatchSize / (PatchDetailSize - 1);
             int sizeX = Mathf.Clamp(x + size, 0, PatchDetailSize);
@@ -1050,12 +1050,12 @@ namespace Planetbase
             position -= terrain.transform.position;
             // For r = 10 this gives 256 * 10 / 500 = 5.12 texels, and the window is 10 texels
             // wide.
-            float displacement = (float)PatchAlphamapSize * radius / PatchSize;
+            float displacement = PatchAlphamapSize * radius / PatchSize;
             int size = Mathf.RoundToInt(displacement * 2f);
-            int x = Mathf.RoundToInt((float)PatchAlphamapSize * position.x / PatchSize - displacement);
-            int y = Mathf.RoundToInt((float)PatchAlphamapSize * position.z / PatchSize - displacement);
+            int x = Mathf.RoundToInt(PatchAlphamapSize * position.x / PatchSize - displacement);
+            int y = Mathf.RoundToInt(PatchAlphamapSize * position.z / PatchSize - displacement);
             // 500 / 255, about 1.96 units per alpha texel.
-            float factor = data.size.x / (float)(PatchAlphamapSize - 1);
+            float factor = data.size.x / (PatchAlphamapSize - 1);
             int sizeX = Mathf.Clamp(x + size, 0, PatchAlphamapSize);
             int sizeY = Mathf.Clamp(y + size, 0, PatchAlphamapSize);
             x = Mathf.Clamp(x, 0, PatchAlphamapSize - 1);
