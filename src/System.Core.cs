@@ -1192,16 +1192,16 @@ namespace Planetbase
             return ResourceUtil.loadIconColor(iconName);
         }
 
-        public float getConditionDecayTime(int mSizeIndex)
+        public float getConditionDecayTime(int sizeIndex)
         {
             float result = mCondicionDecayTime;
             // Smaller buildings decay more slowly. Size index 0 takes 1.5 times as long and index
             // 1 takes 1.25 times as long; larger sizes keep the base time.
-            if ( mSizeIndex == 0 )
+            if ( sizeIndex == 0 )
             {
                 result *= 1.5f;
             }
-            else if ( mSizeIndex == 1 )
+            else if ( sizeIndex == 1 )
             {
                 result *= 1.25f;
             }
