@@ -231,7 +231,7 @@ namespace Planetbase
             // the rounded time left is even.
             if ( hasFlag(FlagImportant) )
             {
-                if ( (int)UnityEngine.Mathf.RoundToInt(mTimeLeft)%2 == 0 )
+                if ( UnityEngine.Mathf.RoundToInt(mTimeLeft)%2 == 0 )
                 {
                     return 1f;
                 }
@@ -1026,7 +1026,7 @@ namespace Planetbase
 
             // The loaded prefab instance stays inactive as a template. Each call returns an active
             // copy of it.
-            model = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(mModels[sizeIndex]);
+            model = UnityEngine.Object.Instantiate(mModels[sizeIndex]);
             model.name = "Module Model";
             model.SetActive(true);
 
@@ -1043,7 +1043,7 @@ namespace Planetbase
             // Scaled by size, then cut for the planet. Low light halves light-powered output, and
             // thin atmosphere cuts wind-powered output to 66%. For example, 1000 * 1.5 = 1500, and
             // at low density 1500 * 66 / 100 = 990. The integer math rounds down.
-            int result = (int)(UnityEngine.Mathf.RoundToInt(mPowerGeneration*sizeFactor));
+            int result = UnityEngine.Mathf.RoundToInt(mPowerGeneration*sizeFactor);
             if( lightAmount == Planet.Quantity.Low && hasFlag(FlagNeedsLight) )
             {
                 result /= 2;
@@ -1143,9 +1143,9 @@ namespace Planetbase
             // The prefab path comes from the class name minus "ModuleType", plus the size index +
             // 1. For example, size index 0 loads a prefab named ...1.
             string moduleResource = "Prefabs/Modules/Prefab" + GetType().Name.Replace("ModuleType", string.Empty) + (sizeIndex + 1);
-            UnityEngine.GameObject prefab = (UnityEngine.GameObject)ResourceUtil.loadPrefab(moduleResource);
+            UnityEngine.GameObject prefab = ResourceUtil.loadPrefab(moduleResource);
 
-            UnityEngine.GameObject model = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(prefab);
+            UnityEngine.GameObject model = UnityEngine.Object.Instantiate(prefab);
 
             model.calculateSmoothMeshRecursive(mMeshes);
 
