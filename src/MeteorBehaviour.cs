@@ -148,7 +148,7 @@ namespace Planetbase
                         var meteorCrater = PlanetManager.getCurrentPlanet().getDefinition().MeteorCrater;
                         if (meteorCrater != null)
                         {
-                            var crater = (GameObject)Instantiate(meteorCrater);
+                            var crater = Instantiate(meteorCrater);
 
                             crater.transform.position = strikePoint;
                             crater.transform.up = strikeNormal;
