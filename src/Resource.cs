@@ -88,7 +88,7 @@ namespace Planetbase
 
 		private GameObject instantiateModel(GameObject prefab)
 		{
-			GameObject model = (GameObject)Object.Instantiate(prefab);
+			GameObject model = Object.Instantiate(prefab);
 			model.transform.SetParent(mObject.transform, false);
 			model.SetActive(true);
 			return model;
