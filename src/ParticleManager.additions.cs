@@ -145,9 +145,9 @@ namespace Planetbase
 
         public void destroy(IEnumerable<ParticleSystemData> particleSystems)
         {
-            foreach (ParticleSystemData current in particleSystems)
+            foreach (ParticleSystemData particleSystemData in particleSystems)
             {
-                this.destroy(current);
+                this.destroy(particleSystemData);
             }
         }
 
@@ -184,17 +184,17 @@ namespace Planetbase
 
         public void stop(IEnumerable<ParticleSystemData> particleSystems)
         {
-            foreach (ParticleSystemData current in particleSystems)
+            foreach (ParticleSystemData particleSystemData in particleSystems)
             {
-                this.stop(current);
+                this.stop(particleSystemData);
             }
         }
 
         public void autoDelete(IEnumerable<ParticleSystemData> particleSystems)
         {
-            foreach (ParticleSystemData current in particleSystems)
+            foreach (ParticleSystemData particleSystemData in particleSystems)
             {
-                this.autoDelete(current);
+                this.autoDelete(particleSystemData);
             }
         }
 
@@ -204,13 +204,13 @@ namespace Planetbase
             // not destroyed here.
             if (mParticleSystems.Count > 0)
             {
-                string text = string.Empty;
+                string names = string.Empty;
                 foreach (ParticleSystemData element in mParticleSystems)
                 {
-                    text = text + element.getGameObject().name + " ";
+                    names = names + element.getGameObject().name + " ";
                 }
 
-                Debug.LogError("Particle manager should be empty, and we still have: " + text);
+                Debug.LogError("Particle manager should be empty, and we still have: " + names);
             }
 
             for (int i = 0; i < mStoppedSystems.Count; i++)
