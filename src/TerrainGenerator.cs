@@ -445,9 +445,9 @@ namespace Planetbase
                     }
                     terrainData.name = "Terrain Data (" + x + "," + y + ")";
                     GameObject terrainObject = Terrain.CreateTerrainGameObject(terrainData);
-                    // Layer 8 and layer 19 for rocks are fixed layer indices that other code
-                    // depends on.
-                    terrainObject.layer = 8;
+                    // LayerTerrain and LayerTerrainRocks for rocks are fixed layer indices that other
+                    // code depends on.
+                    terrainObject.layer = Constants.LayerTerrain;
                     terrainObject.transform.parent = mTerrains.transform;
                     terrainObject.isStatic = false;
                     Terrain terrainComponent = terrainObject.GetComponent<Terrain>();
@@ -1363,13 +1363,13 @@ namespace Planetbase
                     {
                         float positionX = TotalSize * x / HeightmapSize;
                         float positionZ = TotalSize * y / HeightmapSize;
-                        rock.layer = 19;
+                        rock.layer = Constants.LayerTerrainRocks;
                         // Rocks sit at the floor height, not at the local terrain height.
                         rock.transform.position = new Vector3(positionX, mFloorHeight, positionZ);
                         rock.transform.parent = mRocks.transform;
                         rock.transform.rotation = Quaternion.Euler(0f, Random.Range(0f, 360f), 0f);
                         rock.name = "Rock " + rockCount;
-                        rock.setLayerRecursive(19);
+                        rock.setLayerRecursive(Constants.LayerTerrainRocks);
                         float scale = Random.Range(0.75f, 1.5f);
                         rock.transform.localScale = new Vector3(scale, scale, scale);
                         mRockBounds.Add(getRockBounds(rock));
@@ -1401,7 +1401,7 @@ namespace Planetbase
                 mLiquid.transform.localScale = new Vector3(TotalSize, TotalSize, 1f);
                 mLiquid.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
                 mLiquid.name = "Liquid";
-                mLiquid.setLayerRecursive(23);
+                mLiquid.setLayerRecursive(Constants.LayerLiquid);
 
                 Renderer renderer = mLiquid.GetComponent<Renderer>();
                 renderer.shadowCastingMode = ShadowCastingMode.Off;
