@@ -82,8 +82,8 @@ namespace Planetbase
                 {
                     var hit = false;
                     RaycastHit closeHit;
-                    // Sweeps layers 12 and 22 only.
-                    const int CastLayerMask = (1 << 12) | (1 << 22);
+                    // Sweeps the interior and exterior floor layers only.
+                    const int CastLayerMask = Constants.LayerMaskInteriorFloors | Constants.LayerMaskExteriorFloors;
                     // Casts down from 20 above the strike point, so buildings on top of it are
                     // found.
                     var ray = new Ray(strikePoint + Vector3.up * 20.0f, Vector3.down);

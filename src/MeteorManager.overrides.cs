@@ -63,7 +63,7 @@ namespace Planetbase
 
             GameObject meteor = GameObject.Instantiate(meteorPrefabs[rand.Next(0, meteorPrefabs.Length)]);
             Vector3 center = TerrainGenerator.getInstance().getCenter();
-            meteor.setLayerRecursive(9);
+            meteor.setLayerRecursive(Constants.LayerMeteor);
             float randScale = Util.range(rand, 0.75f, 1.25f);
             meteor.transform.localScale = new Vector3(randScale, randScale, randScale);
             meteor.name = "Meteor " + mIndex;

@@ -14,13 +14,13 @@ namespace Planetbase
 		/// Finds the highest floor on the given layers (the terrain by default) under or over the
 		/// position. On a miss, floorPosition is zero.
 		/// </summary>
-		public static bool findFloor (Vector3 position, out Vector3 floorPosition, int layerMask = 256)
+		public static bool findFloor (Vector3 position, out Vector3 floorPosition, int layerMask = Constants.LayerMaskTerrain)
 		{
 			Vector3 floorNormal;
 			return findFloor (position, out floorPosition, out floorNormal, layerMask);
 		}
 
-		public static bool findFloor (Vector3 position, out Vector3 floorPosition, out Vector3 floorNormal, int layerMask = 256)
+		public static bool findFloor (Vector3 position, out Vector3 floorPosition, out Vector3 floorNormal, int layerMask = Constants.LayerMaskTerrain)
 		{
 			Ray ray = new Ray (new Vector3 (position.x, RayHeight, position.z), Vector3.down);
 			RaycastHit hit;

@@ -47,8 +47,8 @@ namespace Planetbase
 			renderCamera.targetTexture = renderTexture;
 			renderCamera.clearFlags = CameraClearFlags.SolidColor;
 			renderCamera.backgroundColor = new Color(0.0f, 0.0f, 0.0f, 0.0f);
-			// Only objects on layer 21 are rendered, so the prefab's text must sit on that layer.
-			renderCamera.cullingMask = 0x00200000;
+			// Only objects on LayerTextRendering are rendered, so the prefab's text must sit on that layer.
+			renderCamera.cullingMask = Constants.LayerMaskTextRendering;
 			// ReadPixels reads from the active render texture, so it must be set before Render and
 			// before reading, and reset afterwards.
 			RenderTexture.active = renderTexture;

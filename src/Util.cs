@@ -349,7 +349,7 @@ namespace Planetbase
             {
                 connectionLineObject.transform.parent = parent.transform;
             }
-            connectionLineObject.layer = 2;
+            connectionLineObject.layer = Constants.LayerIgnoreRaycasts;
             LineRenderer lineRenderer = connectionLineObject.AddComponent<LineRenderer>();
 
             lineRenderer.SetWidth(size, size);
