@@ -164,7 +164,7 @@ namespace Planetbase
                 UnityEngine.Random.value <= Singleton<Colony>.getInstance().getDisasterInterceptionChance())
             {
                 // Sandstorm caught in 5 minutes
-                Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_sandstorm_detected"), TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeTelescope>().getIcon(), 4));
+                Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_sandstorm_detected"), TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeTelescope>().getIcon(), Message.FlagImportant));
             }
 
             // This threshold reuses SandstormTime, 120 seconds, so changing the storm length also
@@ -173,7 +173,7 @@ namespace Planetbase
                 UnityEngine.Random.value <= Singleton<Colony>.getInstance().getDisasterInterceptionChance()) // 2 minutes
             {
                 // Bad weather, sandstorm in two minutes
-                Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_sandstorm_soon"), TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeTelescope>().getIcon(), 4));
+                Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_sandstorm_soon"), TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeTelescope>().getIcon(), Message.FlagImportant));
             }
         }
 
@@ -211,7 +211,7 @@ namespace Planetbase
 
             updatePositon();
 
-            Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_sandstorm_now"), ResourceList.StaticIcons.MessageSandstorm, 1));
+            Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_sandstorm_now"), ResourceList.StaticIcons.MessageSandstorm, Message.FlagWarning));
 
             Singleton<EnvironmentManager>.getInstance().refreshAmbientSound();
         }

@@ -131,7 +131,7 @@ namespace Planetbase
                 UnityEngine.Random.value <= Singleton<Colony>.getInstance().getDisasterInterceptionChance())
             {
                 // Solar flare caught in 5 minutes
-                Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_solar_flare_detected"), TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeTelescope>().getIcon(), 4));
+                Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_solar_flare_detected"), TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeTelescope>().getIcon(), Message.FlagImportant));
             }
 
             // This threshold reuses FlareTime, 120 seconds. Once the countdown is negative neither
@@ -140,7 +140,7 @@ namespace Planetbase
                 UnityEngine.Random.value <= Singleton<Colony>.getInstance().getDisasterInterceptionChance()) // 2 minutes
             {
                 // Bad weather, solar flare in two minutes
-                Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_solar_flare_soon"), TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeTelescope>().getIcon(), 4));
+                Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_solar_flare_soon"), TypeList<ModuleType, ModuleTypeList>.find<ModuleTypeTelescope>().getIcon(), Message.FlagImportant));
             }
         }
 
@@ -169,7 +169,7 @@ namespace Planetbase
             // Force time to normal speed at the start of the solar flare
             Singleton<TimeManager>.getInstance().setNormalSpeed();
 
-            Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_solar_flare_now"), ResourceList.StaticIcons.MessageSolarFlare, 1));
+            Singleton<MessageLog>.getInstance().addMessage(new Message(StringList.get("message_solar_flare_now"), ResourceList.StaticIcons.MessageSolarFlare, Message.FlagWarning));
 
             Singleton<EnvironmentManager>.getInstance().refreshAmbientSound();
         }
