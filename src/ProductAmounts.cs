@@ -135,13 +135,13 @@ namespace Planetbase
 
 		public int getTotalAmount()
 		{
-			int r_value = 0;
+			int r_totalAmount = 0;
 			foreach (ProductAmount productAmount in mProductAmounts.Values)
 			{
-				r_value += productAmount.getAmount();
+				r_totalAmount += productAmount.getAmount();
 			}
 
-			return r_value;
+			return r_totalAmount;
 		}
 
 		public void setName(string name)
