@@ -54,8 +54,8 @@ namespace Planetbase
         {
             if (mRenderEnabled)
             {
-                // Despite its name this is the running vertical position of the next label row.
-                float left = 100;
+                // The running vertical position of the next label row.
+                float top = 100;
                 const float columnLeft1 = 100;
                 const float columnLeft2 = 300;
                 const float columnLeft3 = 400;
@@ -67,31 +67,31 @@ namespace Planetbase
                     gatherObjectStats();
 
                     int totalObjectCount = 0;
-                    GUI.Label(new Rect(columnLeft1, left, 300, 100), "Active object stats");
-                    left += 40;
+                    GUI.Label(new Rect(columnLeft1, top, 300, 100), "Active object stats");
+                    top += 40;
 
                     // Counts are whatever was gathered when this page was entered, so objects
                     // created later are not picked up until the page is left and re-entered.
                     foreach(KeyValuePair<string, int> pair in mObjectStats)
                     {
-                        GUI.Label(new Rect(columnLeft1, left, 400, 100), pair.Key + ": " + pair.Value);
-                        left += 20;
+                        GUI.Label(new Rect(columnLeft1, top, 400, 100), pair.Key + ": " + pair.Value);
+                        top += 20;
                         totalObjectCount += pair.Value;
                     }
 
-                    left += 10;
-                    GUI.Label(new Rect(columnLeft1, left, 300, 100), "Total: " + totalObjectCount);
+                    top += 10;
+                    GUI.Label(new Rect(columnLeft1, top, 300, 100), "Total: " + totalObjectCount);
                 }
                 else
                 {
                     // Drops the cached counts so the next visit to page -1 walks the scene again.
                     mObjectStats = null;
 
-                    GUI.Label(new Rect(columnLeft1, left, 200, 100), "Timer");
-                    GUI.Label(new Rect(columnLeft2, left, 200, 100), "Last (us)");
-                    GUI.Label(new Rect(columnLeft3, left, 200, 100), "Average (us)");
-                    GUI.Label(new Rect(columnLeft4, left, 200, 100), "% of 60Hz");
-                    if (GUI.Button(new Rect(600, left, 80, 40), "Clear"))
+                    GUI.Label(new Rect(columnLeft1, top, 200, 100), "Timer");
+                    GUI.Label(new Rect(columnLeft2, top, 200, 100), "Last (us)");
+                    GUI.Label(new Rect(columnLeft3, top, 200, 100), "Average (us)");
+                    GUI.Label(new Rect(columnLeft4, top, 200, 100), "% of 60Hz");
+                    if (GUI.Button(new Rect(600, top, 80, 40), "Clear"))
                     {
                         clear();
                     }
@@ -100,19 +100,19 @@ namespace Planetbase
                     {
                         if (timer.getPage() == mPage)
                         {
-                            left += 20;
+                            top += 20;
                             long average = timer.getAverageMicros();
-                            GUI.Label(new Rect(columnLeft1, left, 200, 100), timer.getName());
-                            GUI.Label(new Rect(columnLeft2, left, 200, 100), timer.getLastMicros().ToString());
-                            GUI.Label(new Rect(columnLeft3, left, 200, 100), average.ToString());
+                            GUI.Label(new Rect(columnLeft1, top, 200, 100), timer.getName());
+                            GUI.Label(new Rect(columnLeft2, top, 200, 100), timer.getLastMicros().ToString());
+                            GUI.Label(new Rect(columnLeft3, top, 200, 100), average.ToString());
                             // A 60Hz frame lasts about 16667 us, so percent is average / 16667 *
                             // 100, which is roughly average * 0.006; for example 1000 us gives
                             // 6.00%.
-                            GUI.Label(new Rect(columnLeft4, left, 200, 100), (average * 0.006f).ToString("n2")+"%");
+                            GUI.Label(new Rect(columnLeft4, top, 200, 100), (average * 0.006f).ToString("n2")+"%");
                         }
                     }
 
-                    left += 30;
+                    top += 30;
                 }
             }
 
