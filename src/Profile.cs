@@ -257,9 +257,9 @@ namespace Planetbase
 
 					// Milestones.
 					XmlNode milestonesNode = Serialization.createNode(node, "milestones", null);
-					foreach (Milestone type in mPlanetMilestones[i])
+					foreach (Milestone milestone in mPlanetMilestones[i])
 					{
-						Serialization.serializeString(milestonesNode, "milestone", type.GetType().Name);
+						Serialization.serializeString(milestonesNode, "milestone", milestone.GetType().Name);
 					}
 				}
 
