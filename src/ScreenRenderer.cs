@@ -86,7 +86,7 @@ namespace Planetbase
          float height = Screen.height * 0.1f;
          float x = (Screen.width - width) * 0.5f;
 
-         string text = loaded ? StringList.get("press_any_key") : StringList.get("loading");
+         string labelText = loaded ? StringList.get("press_any_key") : StringList.get("loading");
 
          if(loaded)
          {
@@ -99,7 +99,7 @@ namespace Planetbase
          // call.
          labelStyle.font = StringList.getFontTitles();
 
-         GUI.Label(new Rect(x, Screen.height * 0.87f, width, height), text, labelStyle);
+         GUI.Label(new Rect(x, Screen.height * 0.87f, width, height), labelText, labelStyle);
       }
 
       public void renderLogo(Texture2D logo, float alpha)

@@ -290,22 +290,22 @@ namespace Planetbase
 		{
 			if (mSigns.Count > 0)
 			{
-				Sign fMostImportantSign = null;
+				Sign mostImportantSign = null;
 
 				foreach (KeyValuePair<int, Sign> item in mSigns)
 				{
 					Sign sign = item.Value;
 
-					if (fMostImportantSign == null || sign.isMoreImportantThan(fMostImportantSign))
+					if (mostImportantSign == null || sign.isMoreImportantThan(mostImportantSign))
 					{
-						fMostImportantSign = sign;
+						mostImportantSign = sign;
 					}
 				}
 
 				foreach (KeyValuePair<int, Sign> item in mSigns)
 				{
 					Sign sign = item.Value;
-					sign.setActive(sign == fMostImportantSign);
+					sign.setActive(sign == mostImportantSign);
 				}
 			}
 		}
