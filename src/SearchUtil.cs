@@ -15,7 +15,7 @@ namespace Planetbase
         /// </summary>
         public static Buildable findAwaitingMaterials<T>(IEnumerable<T> buildables, Character character, ResourceType resourceType)
         {
-            float closestDistanceSq = float.MaxValue;
+            float closestDistance = float.MaxValue;
             Buildable closestBuildable = null;
             Vector3 characterPosition = character.getPosition();
 
@@ -33,20 +33,20 @@ namespace Planetbase
                         if (resourceType == null || constructionCosts.containsResourceType(resourceType))
                         {
                             // Check also if it's the closest
-                            float distanceSq = (candidate.getPosition() - characterPosition).magnitude;
+                            float distance = (candidate.getPosition() - characterPosition).magnitude;
 
                             if (candidate.isHighPriorityConstruction())
                             {
                                 // Priority bias in distance units: a high-priority site 20 away
                                 // scores -480 and beats a normal site 5 away.
-                                distanceSq -= 500f;
+                                distance -= 500f;
                             }
 
                             // Reachability is tested last, so it only runs for a candidate that
                             // would otherwise win.
-                            if (distanceSq < closestDistanceSq && candidate.calculateBuildLocationReachable())
+                            if (distance < closestDistance && candidate.calculateBuildLocationReachable())
                             {
-                                closestDistanceSq = distanceSq;
+                                closestDistance = distance;
                                 closestBuildable = candidate;
                             }
                         }
@@ -105,9 +105,9 @@ namespace Planetbase
             float closestDistanceSq = float.MaxValue;
             Buildable closestBuildable = null;
 
-            foreach (T i in buildables)
+            foreach (T buildable in buildables)
             {
-                Buildable candidate = i as Buildable;
+                Buildable candidate = buildable as Buildable;
 
                 if (candidate.getState() == state && candidate.getTargeterCount() <= maxTargets)
                 {
