@@ -231,8 +231,7 @@ namespace Planetbase
 						UnityEngine.Material originalMaterial =
 							previousSkinnedMeshRenderer.material;
 						UnityEngine.Material outlineMaterial =
-							UnityEngine.Object.Instantiate(resourceList.Materials.SelectionCharacters) as
-							UnityEngine.Material;
+							UnityEngine.Object.Instantiate(resourceList.Materials.SelectionCharacters);
 						// Registered at once so clearSelectionOutlines destroys it.
 						mMaterials.add(outlineMaterial);
 						outlineMaterial.color = GuiStyles.UiColorSelection;
@@ -315,8 +314,7 @@ namespace Planetbase
 								
 								UnityEngine.Material outlineMaterial = null;
 								outlineMaterial =
-									UnityEngine.Object.Instantiate(resourceList.Materials.SelectionExtruded) as
-									UnityEngine.Material;
+									UnityEngine.Object.Instantiate(resourceList.Materials.SelectionExtruded);
 								mMaterials.add(outlineMaterial);
 								outlineMaterial.color = GuiStyles.UiColorSelection;
 								
@@ -337,8 +335,7 @@ namespace Planetbase
 								stencilGameObject.name = "Selection Stencil - " + stencilGameObject.name;
 								
 								UnityEngine.Material stencilMaterial =
-									UnityEngine.Object.Instantiate(ResourceList.getInstance().Materials.SelectionStencil) as
-									UnityEngine.Material;
+									UnityEngine.Object.Instantiate(ResourceList.getInstance().Materials.SelectionStencil);
 								mMaterials.add(stencilMaterial);
 								
 								stencilGameObject.destroyChildrenWithComponent<UnityEngine.ParticleSystem>();
@@ -389,7 +386,7 @@ namespace Planetbase
 		{
 			// Resetting the layer to 0 and removing the collider keeps the clone out of
 			// layer-based rendering and from adding collision or raycast hits.
-			UnityEngine.GameObject outlineGameObject = UnityEngine.Object.Instantiate(gameObject) as UnityEngine.GameObject;
+			UnityEngine.GameObject outlineGameObject = UnityEngine.Object.Instantiate(gameObject);
 			outlineGameObject.layer = 0;
 			// Destroy is deferred to the end of the frame, so childCount stays fixed while this
 			// loop runs.
@@ -426,7 +423,7 @@ namespace Planetbase
 		public static UnityEngine.GameObject addActionRadius(Selectable selectable, float actionRadius)
 		{
 			UnityEngine.GameObject actionRadiusObject =
-				UnityEngine.Object.Instantiate(ResourceList.getInstance().PrefabActionRadius) as UnityEngine.GameObject;
+				UnityEngine.Object.Instantiate(ResourceList.getInstance().PrefabActionRadius);
 			// Only x and z follow the radius; height is fixed at 10. With worldPositionStays
 			// false, the scale is relative to the selectable's own scale.
 			actionRadiusObject.transform.localScale = new UnityEngine.Vector3(actionRadius, 10f, actionRadius);
