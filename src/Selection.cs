@@ -371,12 +371,12 @@ namespace Planetbase
 				// plus 0.35. For example, floors at (0,0,0) and (10,2,0) with radii 3 and 2 give a
 				// line from (3.35,0,0) to (7.65,2,0). If the two points share x and z, Normalize
 				// yields zero and the line collapses to a point.
-				UnityEngine.Vector3 dif = targetPosition - position;
-				dif.y = 0f;
-				dif.Normalize();
+				UnityEngine.Vector3 direction = targetPosition - position;
+				direction.y = 0f;
+				direction.Normalize();
 				
-				position += dif * (selectable.getRadius() + 0.35f);
-				targetPosition -= dif * (linkTarget.getRadius() + 0.35f);
+				position += direction * (selectable.getRadius() + 0.35f);
+				targetPosition -= direction * (linkTarget.getRadius() + 0.35f);
 				
 				mSelectionObjects.Add(Util.createLine(position, targetPosition, null, 0.5f, null));
 			}
