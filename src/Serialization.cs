@@ -109,8 +109,8 @@ namespace Planetbase
 			byte[] bytes = Util.captureScreenshot(135);
 
 			XmlNode screenshotNode = createNode(mRootNode, "screenshot");
-			string text = Convert.ToBase64String(bytes);
-			XmlCDataSection cdata = mDocument.CreateCDataSection(text);
+			string base64Text = Convert.ToBase64String(bytes);
+			XmlCDataSection cdata = mDocument.CreateCDataSection(base64Text);
 			screenshotNode.AppendChild(cdata);
 		}
 
@@ -439,9 +439,9 @@ namespace Planetbase
 
 		public static List<T> deserializeList<T>(XmlNode node)
 		{
-			string list = deserializeString(node);
+			string listText = deserializeString(node);
 			// An empty string stands for an empty list, so it is not split into one empty element.
-			string[] split = list.Length > 0 ? list.Split(' ') : new string[0];
+			string[] split = listText.Length > 0 ? listText.Split(' ') : new string[0];
 			List<T> newList = new List<T>();
 			for (int strIndex = 0; strIndex < split.Length; ++strIndex)
 			{
