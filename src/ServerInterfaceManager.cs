@@ -249,9 +249,7 @@ namespace Planetbase
             string achievementName = achievement.GetType().Name;
             // The class name doubles as the Steam achievement API name, so the two must match
             // exactly.
-            bool isCompleted = mCompletedAchievements.Contains(achievementName);
-
-            return isCompleted;
+            return mCompletedAchievements.Contains(achievementName);
         }
 
         public override void resetAllAchievements()
