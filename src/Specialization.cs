@@ -69,9 +69,9 @@ namespace Planetbase
         /// </summary>
         public GameObject createTracksuitModel(ObjectList<Material> newMaterials, Human.Gender gender = Human.Gender.Unknown, int headIndex = 0, int skinColorIndex = 0, int hairColorIndex = 0)
 		{
-            GameObject G = createModel(newMaterials, gender, headIndex, skinColorIndex, hairColorIndex, mModelTracksuit, mModelTracksuitFemale, true);
+            GameObject model = createModel(newMaterials, gender, headIndex, skinColorIndex, hairColorIndex, mModelTracksuit, mModelTracksuitFemale, true);
 
-            SkinnedMeshRenderer[] renderers = G.GetComponentsInChildren<SkinnedMeshRenderer>();
+            SkinnedMeshRenderer[] renderers = model.GetComponentsInChildren<SkinnedMeshRenderer>();
             for(int i = 0; i < renderers.Length; ++i)
             {
                 if(renderers[i].sharedMaterial.HasProperty(ShaderProperty.PrimaryTint))
@@ -83,7 +83,7 @@ namespace Planetbase
                 }
             }
 
-            return G;
+            return model;
 		}
 		
         /// <summary>
