@@ -40,20 +40,20 @@ namespace Planetbase
 
         public static void remove(GameObject sprite)
         {
-            SpriteData value;
-            if (mSprites.TryGetValue(sprite, out value))
+            SpriteData spriteData;
+            if (mSprites.TryGetValue(sprite, out spriteData))
             {
                 mSprites.Remove(sprite);
-                value.destroy();
+                spriteData.destroy();
             }
         }
 
         // Destroy the sprites
         public static void destroyAll()
         {
-            foreach (SpriteData current in mSprites.Values)
+            foreach (SpriteData spriteData in mSprites.Values)
             {
-                current.destroy();
+                spriteData.destroy();
             }
 
             mSprites.Clear();
