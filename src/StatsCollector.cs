@@ -136,9 +136,7 @@ namespace Planetbase
 
         public int getEvolution(string name)
         {
-            CountHistory data = mData[name];
-
-            return data.getEvolution();
+            return mData[name].getEvolution();
         }
 
         public void serialize(XmlNode parent, string name)
