@@ -203,21 +203,21 @@ namespace Planetbase
 
             XmlDocument doc = new XmlDocument();
 
-            string text;
+            string xmlText;
             if (textAsset != null)
             {
-                text = textAsset.text;
+                xmlText = textAsset.text;
             }
             else
             {
-                text = System.IO.File.ReadAllText(path);
+                xmlText = System.IO.File.ReadAllText(path);
             }
 
-            if(text == null) Debug.LogError("Could not load text file at path: " + path);
+            if(xmlText == null) Debug.LogError("Could not load text file at path: " + path);
 
             try
             {
-                doc.LoadXml(text);
+                doc.LoadXml(xmlText);
             }
             catch (XmlException e)
             {
