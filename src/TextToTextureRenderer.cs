@@ -17,7 +17,7 @@ namespace Planetbase
 		{
 			// Render text into a render texture, which then becomes a normal texture.
 
-			GameObject sceneInstance = GameObject.Instantiate(scenePrefab) as GameObject;
+			GameObject sceneInstance = GameObject.Instantiate(scenePrefab);
 			Camera renderCamera = sceneInstance.GetComponentInChildren<Camera>();
 			TextMesh[] textMeshes = sceneInstance.GetComponentsInChildren<TextMesh>();
 
