@@ -57,14 +57,14 @@ namespace Planetbase
 		/// </summary>
 		private GameObject findNamed(string name)
 		{
-			GameObject obj = mSceneObject.findNamedObject(name);
+			GameObject namedObject = mSceneObject.findNamedObject(name);
 			
-			if(obj == null)
+			if(namedObject == null)
 			{
 				Debug.LogError("Could not find object in menu: " + name);
 			}
 			
-			return obj;
+			return namedObject;
 		}
 	
 		/// <summary>
@@ -120,14 +120,14 @@ namespace Planetbase
 				return;
 			}
 
-			TitleTextures Title = ResourceList.getInstance().Title;
+			TitleTextures titleTextures = ResourceList.getInstance().Title;
 
-			Texture2D topLeftTexture = Title.BackgroundTopLeft;
+			Texture2D topLeftTexture = titleTextures.BackgroundTopLeft;
 			
 			float topLeftHeight = Screen.height * topLeftTexture.height / 1080f;
 			GUI.DrawTexture(new Rect(-mLeftOffset, 0, topLeftHeight * topLeftTexture.width / topLeftTexture.height, topLeftHeight), topLeftTexture);
 			
-			Texture2D bottomLeftTexture = Title.BackgroundBottomLeft;
+			Texture2D bottomLeftTexture = titleTextures.BackgroundBottomLeft;
 
 			float bottomLeftHeight = Screen.height * bottomLeftTexture.height / 1080f;
 			GUI.DrawTexture(new Rect(-mLeftOffset, Screen.height - bottomLeftHeight, bottomLeftHeight * bottomLeftTexture.width / bottomLeftTexture.height, bottomLeftHeight), bottomLeftTexture);
