@@ -47,8 +47,7 @@ namespace Planetbase
 				var sound = mLightningRod != null ? SoundList.getInstance().ThunderAbsorved : SoundList.getInstance().Thunder;
 				
 				applyFilterParameters(sound);
-				var source = mAudioSource;
-				source.play(sound, false, Singleton<Profile>.getInstance().getSfxVolumeNormalized());
+				mAudioSource.play(sound, false, Singleton<Profile>.getInstance().getSfxVolumeNormalized());
 
 				mSoundPlayed = true;
 			}
