@@ -30,7 +30,7 @@ namespace Planetbase
 			
 			// The scene prefab is chosen per planet, so create must run again after the planet
 			// changes, as switchPlanet does.
-			mSceneObject = Object.Instantiate(planet.getDefinition().TitleScene) as GameObject;
+			mSceneObject = Object.Instantiate(planet.getDefinition().TitleScene);
 			mSceneObject.name = "TitleScene";
 			mSunPosPlanet = findNamed("SunPosPlanet");
 			mShip = findNamed("MenuShip");
