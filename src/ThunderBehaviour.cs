@@ -89,7 +89,7 @@ namespace Planetbase
 		{
 			Vector3 floorPosition, floorNormal;
 			
-			if(PhysicsUtil.findFloor(target, out floorPosition, out floorNormal, 256))
+			if(PhysicsUtil.findFloor(target, out floorPosition, out floorNormal, Constants.LayerMaskTerrain))
 			{
 				const int filterGroups = 4198400;
 				// The cast starts 20 units above the floor and goes straight down.
