@@ -91,13 +91,13 @@ namespace Planetbase
 		/// <returns>Type instance, if found, null otherwise.</returns>
 		public static T find<S>()
 		{
-			TypeList<T, LT> full = (TypeList<T, LT>)(getInstance());
+			TypeList<T, LT> full = getInstance();
 			string typeName = typeof(S).Name;
 			// Lookup is by the simple class name, so classes with the same name in different
 			// namespaces collide.
 			if ( full.mTypeDictionary.ContainsKey(typeName) )
 			{
-				return (T)TypeList<T, LT>.getInstance().mTypeDictionary[typeName];
+				return TypeList<T, LT>.getInstance().mTypeDictionary[typeName];
 			}
 
 			return default(T);
@@ -111,7 +111,7 @@ namespace Planetbase
 		/// <returns>Type instance, if found, null otherwise.</returns>
 		public static T findCaseInsensitive(string typeName)
 		{
-			TypeList<T, LT> full = (TypeList<T, LT>)(getInstance());
+			TypeList<T, LT> full = getInstance();
 			// ToLower uses the current culture; the entry names are lowered the same way, so both
 			// sides compare alike.
 			typeName = typeName.ToLower();
@@ -135,7 +135,7 @@ namespace Planetbase
 		/// <returns>Type instance, if found, null otherwise.</returns>
 		public static T find(string typeName)
 		{
-			TypeList<T, LT> full = (TypeList<T, LT>)(getInstance());
+			TypeList<T, LT> full = getInstance();
 			if ( full.mTypeDictionary.ContainsKey(typeName) )
 			{
 				return full.mTypeDictionary[typeName];
@@ -151,7 +151,7 @@ namespace Planetbase
 		/// <returns>Type instance, if found, null otherwise.</returns>
 		public static T findPartial(string typeName)
 		{
-			TypeList<T, LT> full = (TypeList<T, LT>)(getInstance());
+			TypeList<T, LT> full = getInstance();
 			int size = full.mTypeList.Count;
 			for ( int i = 0; i < size; ++i )
 			{
