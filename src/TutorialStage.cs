@@ -131,9 +131,9 @@ namespace Planetbase
                         }
                         else if (mTasks[i].isWaiting())
                         {
-                            string doing = StringList.get("tutorial_waiting");
-                            combined += " - " + doing;
-                            combined = Util.highlightText(combined, doing, GuiStyles.UiColorLowHex);
+                            string waiting = StringList.get("tutorial_waiting");
+                            combined += " - " + waiting;
+                            combined = Util.highlightText(combined, waiting, GuiStyles.UiColorLowHex);
                         }
                         else
                         {
@@ -395,10 +395,10 @@ namespace Planetbase
         private ModuleType mModuleType1;
         private ModuleType mModuleType2;
 
-        public TutorialTaskConnectStructures(ModuleType m1 = null, ModuleType m2 = null)
+        public TutorialTaskConnectStructures(ModuleType moduleType1 = null, ModuleType moduleType2 = null)
         {
-            mModuleType1 = m1;
-            mModuleType2 = m2;
+            mModuleType1 = moduleType1;
+            mModuleType2 = moduleType2;
         }
 
         public override string getString()
