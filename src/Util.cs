@@ -670,26 +670,26 @@ namespace Planetbase
 
             const int c_PeHeaderOffset = 60;
             const int c_LinkerTimestampOffset = 8;
-            var b = new byte[2048];
-            Stream s = null;
+            var buffer = new byte[2048];
+            Stream stream = null;
 
             try
             {
-                s = new FileStream(target, FileMode.Open, FileAccess.Read);
-                s.Read(b, 0, 2048);
+                stream = new FileStream(target, FileMode.Open, FileAccess.Read);
+                stream.Read(buffer, 0, 2048);
             }
             finally
             {
-                if (s != null)
-                    s.Close();
+                if (stream != null)
+                    stream.Close();
             }
 
-            int i = BitConverter.ToInt32(b, c_PeHeaderOffset);
-            int secondsSince1970 = BitConverter.ToInt32(b, i + c_LinkerTimestampOffset);
-            DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            int peHeaderPosition = BitConverter.ToInt32(buffer, c_PeHeaderOffset);
+            int secondsSince1970 = BitConverter.ToInt32(buffer, peHeaderPosition + c_LinkerTimestampOffset);
+            DateTime linkerTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
-            dt = dt.AddSeconds(secondsSince1970);
-            return dt;
+            linkerTime = linkerTime.AddSeconds(secondsSince1970);
+            return linkerTime;
 #else
             return new DateTime();
 #endif
