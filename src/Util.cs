@@ -600,9 +600,7 @@ namespace Planetbase
         public static string getTempSavePath(string path)
         {
             string directory = Path.GetDirectoryName(path);
-            string tempPath = directory + "/temp.sav";
-
-            return tempPath;
+            return directory + "/temp.sav";
         }
 
         public static string buildHighlighted(string text)
