@@ -129,8 +129,8 @@ namespace Planetbase
 						mCharacter.setDirection(move);
 						// Clamping to the remaining distance keeps the character from overshooting
 						// the target. At 4 units/s and a 0.1 s step it moves at most 0.4.
-						float dist = Mathf.Min(distance, MoveSpeed * timeStep);
-						mCharacter.setPosition(mCharacter.getPosition() + mCharacter.getDirection() * dist);
+						float moveDistance = Mathf.Min(distance, MoveSpeed * timeStep);
+						mCharacter.setPosition(mCharacter.getPosition() + mCharacter.getDirection() * moveDistance);
 					}
 				}
 				else if(cosAngle < BuildCosAngle) /// if character is within build target distance, then just rotate, until facing target
