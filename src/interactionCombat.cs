@@ -49,7 +49,7 @@ namespace Planetbase
 			// this one, so a character fighting several foes gets only one emitter.
 			if(character.hasStatusFlag(Character.StatusFlagArmed) && this == character.getFirstInteraction())
 			{
-				GameObject particles = Object.Instantiate(ResourceList.getInstance().Particles.Gun) as GameObject;
+				GameObject particles = Object.Instantiate(ResourceList.getInstance().Particles.Gun);
 				Transform weaponAnchor = character.getProp().findTaggedObject("AnchorPoint").transform;
 				particles.transform.SetParent(weaponAnchor, false);
 				particles.name = "Gun Particles";
