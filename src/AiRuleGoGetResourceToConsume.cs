@@ -24,8 +24,8 @@ namespace Planetbase
                 if (Location.Exterior == characterLocation)
                 {
                     // Should have enough time to walk to the farm
-                    Module farmModule = Module.findOperational(character, ModuleType.FlagAirlock, int.MaxValue);
-                    if (null == farmModule)
+                    Module airlock = Module.findOperational(character, ModuleType.FlagAirlock, int.MaxValue);
+                    if (null == airlock)
                     {
                         return false;   // If no farm, don't look for food otherwise character will just starve outside
                     }
