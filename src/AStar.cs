@@ -46,13 +46,13 @@ namespace Planetbase
 			mFlags = flags;
 			mStartNode = graph.findNearestNode (startPosition, flags, null);
 			mEndNode = graph.findNearestNode (endPosition, flags, null);
-			openNode (mStartNode);
-			mStartNode.getAStarData ().setHScore (heuristic (mStartNode, mEndNode, HeuristicWeights [0]));
 			mUpdateIndex = 0;
 			mIterationCount = 0;
 			mPath = new NavigationPath ();
 			if (mStartNode != null && mEndNode != null)
 			{
+				openNode (mStartNode);
+				mStartNode.getAStarData ().setHScore (heuristic (mStartNode, mEndNode, HeuristicWeights [0]));
 				mPath.setStatus (NavigationPath.Status.Processing);
 				mBusy = true;
 			}
