@@ -681,11 +681,11 @@ namespace Planetbase
 						// Bias the wind change so that the wind tends to stay in its current range of low or high.
 						if(mWindIndicator.getValue() < 0.2f)
 						{
-							mWindOffset = UnityEngine.Random.Range(-0.015f, 0.025f);
+							mWindOffset = UnityEngine.Random.Range(-0.025f, 0.015f);
 						}
 						else if(mWindIndicator.getValue() > 0.8f)
 						{
-							mWindOffset = UnityEngine.Random.Range(-0.025f, 0.015f);
+							mWindOffset = UnityEngine.Random.Range(-0.015f, 0.025f);
 						}
 						else
 						{

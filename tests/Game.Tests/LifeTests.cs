@@ -145,6 +145,24 @@ namespace Game.Tests
             Assert.False(last.isDead());
         }
 
+        /// <summary>A new wind drift keeps the wind in its range: below 0.2 it falls faster than it rises, above 0.8 it
+        /// rises faster than it falls (over 20 s, by up to 0.5 against 0.3).</summary>
+        [Fact]
+        public void WindKeepsToItsLowOrHighRange()
+        {
+            new GameRun().Title().NewGame();
+            Indicator wind = EnvironmentManager.getInstance().getWindIndicator();
+            for (int i = 0; i < 100; i++)
+            {
+                wind.setValue(0.1f);
+                EnvironmentManager.getInstance().update(20f);
+                Assert.InRange(wind.getValue(), 0f, 0.4001f);
+                wind.setValue(0.9f);
+                EnvironmentManager.getInstance().update(20f);
+                Assert.InRange(wind.getValue(), 0.5999f, 1f);
+            }
+        }
+
         /// <summary>A click selects a colonist, a resource, a module or the ship and the info panel shows it;
         /// a placed module's priority is raised and lowered; recycling asks first, and a refusal keeps the ship.</summary>
         [Fact]
