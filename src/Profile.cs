@@ -59,8 +59,6 @@ namespace Planetbase
 			{
 				// Milestone sets are built for every planet before parsing, so a missing or broken
 				// file still leaves usable empty sets.
-				XmlNode profileNode = Serialization.beginLoad(ProfilePath);
-
 				// Initialize milestones.
 				int planetTypeCount = TypeList<Planet, PlanetList>.get().Count;
 				mPlanetMilestones = new HashSet<Milestone>[planetTypeCount];
@@ -68,6 +66,8 @@ namespace Planetbase
 				{
 					mPlanetMilestones[i] = new HashSet<Milestone>();
 				}
+
+				XmlNode profileNode = Serialization.beginLoad(ProfilePath);
 
 				if (profileNode != null)
 				{
@@ -349,6 +349,11 @@ namespace Planetbase
 			}
 
 			mCompletedAchievements.Add(achievementId);
+		}
+
+		public void clearAchievements()
+		{
+			mCompletedAchievements = null;
 		}
 
 		public bool isMilestoneCompleted(int planetIndex, Milestone milestone)

@@ -165,6 +165,8 @@ namespace Planetbase
         public override void resetAllAchievements()
         {
             mCompletedAchievements.Clear();
+            Singleton<Profile>.getInstance().clearAchievements();
+            Singleton<Profile>.getInstance().save();
         }
 
         public override bool isWorkshopEnabled()
