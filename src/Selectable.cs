@@ -226,8 +226,8 @@ namespace Planetbase
 			if (mSigns.Count != 1 || !mSigns.ContainsKey((int) signId))
 			{
 				clearSigns();
-				setSignEnabled(signId, severity, texture);
 			}
+			setSignEnabled(signId, severity, texture);
 		}
 
 		public void setSignEnabled(SignType signId, Sign.Severity severity, Texture2D texture = null)

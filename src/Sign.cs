@@ -39,7 +39,7 @@ namespace Planetbase
 			mSeverity = severity;
 
 			float yOffset = parentSelectable != null ? parentSelectable.getSignYOffset() : 0.0f;
-			float signSize = parentSelectable.getSignSize();
+			float signSize = parentSelectable != null ? parentSelectable.getSignSize() : 1.0f;
 			mSprite = SpriteManager.add(signTexture, signSize, yOffset, SeverityColors[(int)severity], parentObject);
 		}
 
